@@ -1,0 +1,6 @@
+namespace MITANIA.FrontEnd.Model
+{
+    public class ControlProperty1
+    {
+    }
+}

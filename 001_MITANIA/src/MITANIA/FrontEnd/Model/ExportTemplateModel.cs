@@ -1,0 +1,338 @@
+using System;
+using System.Data;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Data;
+using MITANIA.FrontEnd.DataAccess;
+using MITANIA.FrontEnd.ViewModel;
+using System.Data.SQLite;
+using System.Windows;
+
+namespace MITANIA.FrontEnd.Model
+{
+    public class ExportTemplateModel
+    {
+        public ICollectionView GetProjectTemplates
+        {
+            get
+            {
+                DataTable listtemployee = new DataTable();
+                try
+                {
+                    listtemployee = ConnectionHelper.ExecuteDataTable("select * from Project_Master");
+                    if (listtemployee.Columns[0].ColumnName.Equals("PROJECTID")) listtemployee.Columns[0].ColumnName = "ProjectId";
+                    if (listtemployee.Columns[1].ColumnName.Equals("PROJECTNAME")) listtemployee.Columns[1].ColumnName = "ProjectName";
+                }
+                catch (Exception e)
+                {
+                    MessageBox.Show(e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+                return CollectionViewSource.GetDefaultView(listtemployee);
+            }
+        }
+        public string CardId
+        {
+            get;
+            set;
+        }
+        public ICollectionView GetCardTemplates
+        {
+            get
+            {
+                DataTable listtemployee = new DataTable();
+                try
+                {
+                    listtemployee = ConnectionHelper.ExecuteDataTable("select CardId, CardName from Card_Master Where ProjectId = " + CardId);
+                    if (listtemployee.Columns[0].ColumnName.Equals("CARDID")) listtemployee.Columns[0].ColumnName = "CardId";
+                    if (listtemployee.Columns[1].ColumnName.Equals("CARDNAME")) listtemployee.Columns[1].ColumnName = "CardName";
+                }
+                catch (Exception e)
+                {
+                    MessageBox.Show(e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+                return CollectionViewSource.GetDefaultView(listtemployee);
+            }
+        }
+
+        public static void ImportTableDtls(string tableName, SQLiteCommand SCmd, int cardid, String[] uniquekeys)
+        {
+            SCmd.CommandText = "create table CTemplate." + tableName + " as select * from " + tableName + " WHERE CardId=0";
+            if (tableName.ToLower().Equals("design_property"))
+                SCmd.CommandText = "create table CTemplate." + tableName + " as select * from " + tableName + " WHERE designid=0";
+            SCmd.ExecuteNonQuery();
+            String Qry = "SELECT * FROM " + tableName + " WHERE CardId=" + cardid.ToString();
+            if (tableName.ToLower().Equals("design_property"))
+                Qry = "select * from Design_Property where designid in (select designid from Design_Master where cardid =" + cardid.ToString() + ")";
+            using (DataTable dt = ConnectionHelper.ExecuteDataTable(Qry))
+            {
+                if (dt.Rows.Count > 0)
+                {
+                    String InsQry = "INSERT INTO CTemplate." + tableName + " (";
+                    foreach (DataColumn column in dt.Columns)
+                    {
+                        if (!uniquekeys.Contains(column.ColumnName))
+                            InsQry += column.ColumnName + ", ";
+                    }
+                    String cols = InsQry.Remove(InsQry.LastIndexOf(',')) + ") VALUES (";
+                    foreach (DataRow row in dt.Rows)
+                    {
+                        String Values = "";
+                        foreach (DataColumn column in dt.Columns)
+                        {
+                            if (!uniquekeys.Contains(column.ColumnName))
+                                Values += "'" + row[column.ColumnName].ToString().Replace("'", "''") + "', ";
+                        }
+                        String inst = Values.Remove(Values.LastIndexOf(','));
+                        String finalqry = cols + inst + ")";
+                        SCmd.CommandText = finalqry;
+                        SCmd.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
+        public void ExportTemplate(string CardId, string CardName, bool ImportData, string SavePath)
+        {
+            try
+            {
+                string savepath = SavePath + "\\" + CardName + ".lorvoto";
+                if (ImportData) savepath = SavePath + "\\" + CardName + "_data.lorvoto";
+                SQLiteConnection.CreateFile(savepath);
+                SQLiteConnection exportdb = new SQLiteConnection("Data Source=" + savepath + ";Version=3;New=False;Compress=True;Password=EXPORT_DB_PASSWORD;");
+                exportdb.Open();
+                SQLiteCommand exportCmd = exportdb.CreateCommand();
+                exportCmd.CommandText = "create table tbl1(one varchar(10), two smallint);" +
+                                        "insert into tbl1 values('hello!',10);" +
+                                        "insert into tbl1 values('goodbye', 20);";
+                exportCmd.ExecuteNonQuery();
+                exportdb.Close();
+                SQLiteConnection mycontrl = ConnectionHelper.sqlCon();
+                SQLiteCommand Scmd = new SQLiteCommand(mycontrl);
+                Scmd.CommandText = "ATTACH DATABASE '" + savepath.Replace("'", "''") + "' AS CTemplate KEY 'EXPORT_DB_PASSWORD';";
+                Scmd.ExecuteNonQuery();
+                if (ConnectionHelper.ActiveConnection == "Default")
+                {
+                    Scmd.CommandText = "create table CTemplate.Card_Master as select * from card_master where cardid = " + CardId.ToString();
+                    Scmd.ExecuteNonQuery();
+
+                    Scmd.CommandText = "create table CTemplate.Card_Graphic as select * from Card_Graphic where cardid = " + CardId.ToString();
+                    Scmd.ExecuteNonQuery();
+
+                    Scmd.CommandText = "create table CTemplate.Card_Laminate as select * from Card_Laminate where cardid = " + CardId.ToString();
+                    Scmd.ExecuteNonQuery();
+
+                    Scmd.CommandText = "create table CTemplate.Card_Print as select * from Card_Print where cardid = " + CardId.ToString();
+                    Scmd.ExecuteNonQuery();
+
+                    Scmd.CommandText = "create table CTemplate.Design_Master as select * from Design_Master where cardid = " + CardId.ToString();
+                    Scmd.ExecuteNonQuery();
+
+                    Scmd.CommandText = "create table CTemplate.Design_Property as select * from Design_Property where designid in (select designid from Design_Master where cardid = " + CardId.ToString() + ")";
+                    Scmd.ExecuteNonQuery();
+                }
+                else
+                {
+                    ImportTableDtls("Card_Master", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ImportTableDtls("Card_Graphic", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ImportTableDtls("Card_Laminate", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ImportTableDtls("Card_Print", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ImportTableDtls("Design_Master", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ImportTableDtls("Design_Property", Scmd, Int32.Parse(CardId), new string[] { "" });
+                }
+                if (ImportData)
+                {
+                    string datacols = "";
+                    DataTable dataqry = ConnectionHelper.ExecuteDataTable("select * from Design_Master where cardid = " + CardId.ToString());
+                    foreach (DataRow drqry in dataqry.Rows)
+                    {
+                        datacols += "Field_" + drqry["DesignId"].ToString() + " TEXT,";
+                        if (drqry["TypeId"].ToString().Equals("3") || drqry["TypeId"].ToString().Equals("9"))
+                            datacols += "Field_ImgType_" + drqry["DesignId"].ToString() + " TEXT,";
+                    }
+                    string creatcols = datacols.Remove(datacols.LastIndexOf(','));
+                    Scmd.CommandText = "create table CTemplate.Card_" + CardId.ToString() + " (RecId INTEGER PRIMARY KEY  AUTOINCREMENT  NOT NULL , AddedDate TEXT, AddedBy TEXT, ModifiedDate TEXT, ModifiedBy TEXT, Printed NUMERIC, " + creatcols + ")";
+                    Scmd.ExecuteNonQuery();
+                    if (ConnectionHelper.ActiveConnection == "Default")
+                    {
+                        Scmd.CommandText = "insert into CTemplate.Card_" + CardId.ToString() + " select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed," + creatcols + " from Card_" + CardId.ToString();
+                        Scmd.ExecuteNonQuery();
+                    }
+                    else
+                    {
+                        using (DataTable dt = ConnectionHelper.ExecuteDataTable("select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed," + creatcols.Replace(" TEXT", "") + " from Card_" + CardId.ToString()))
+                        {
+                            String cols = "insert into CTemplate.Card_" + CardId.ToString() + "(RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed," + creatcols + ")VALUES(";
+                            foreach (DataRow row in dt.Rows)
+                            {
+                                String Values = "";
+                                foreach (DataColumn column in dt.Columns)
+                                    Values += "'" + row[column.ColumnName].ToString().Replace("'", "''") + "', ";
+                                String inst = Values.Remove(Values.LastIndexOf(','));
+                                Scmd.CommandText = cols.Replace(" TEXT", "") + inst + ")";
+                                Scmd.ExecuteNonQuery();
+                            }
+                        }
+                    }
+
+                    if (ConnectionHelper.ActiveConnection == "Default")
+                    {
+                        Scmd.CommandText = "create table CTemplate.ImageSave as select * from ImageSave where cardid = " + CardId.ToString();
+                        Scmd.ExecuteNonQuery();
+                        Scmd.CommandText = "create table CTemplate.ImageSrcs(RecId Int, DesignId int, imageval TEXT, FileName TEXT)";
+                        Scmd.ExecuteNonQuery();
+
+                        foreach (DataRow dr in Project.SelectCropImages(Int32.Parse(CardId)).Tables[0].Rows)
+                        {
+                            Scmd.CommandText = "insert into CTemplate.ImageSrcs(RecId, DesignId, imageval, FileName)values(" + dr["RecId"].ToString() + "," + dr["DesignId"].ToString() + ",@imageval, @FileName)";
+                            System.Windows.Controls.Image image = new System.Windows.Controls.Image();
+                            System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
+                            bitmapImage.BeginInit();
+                            bitmapImage.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                            bitmapImage.UriSource = new Uri(dr["FileName"].ToString());
+                            bitmapImage.EndInit();
+                            image.Source = bitmapImage;
+                            image.Width = bitmapImage.PixelWidth;
+                            image.Height = bitmapImage.PixelHeight;
+                            string img = "";
+                            string imgext = image.Source.ToString().Split('.')[image.Source.ToString().Split('.').Length - 1].ToLower();
+                            if (imgext.Contains("jpg"))
+                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            else if (imgext.Contains("png"))
+                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Png);
+                            else if (imgext.Contains("gif"))
+                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Gif);
+                            else if (imgext.Contains("bmp"))
+                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Bmp);
+                            else if (imgext.Contains("tif"))
+                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Tiff);
+                            else
+                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            Scmd.Parameters.Add("@imageval", System.Data.DbType.String).Value = img;
+                            Scmd.Parameters.Add("@FileName", System.Data.DbType.String).Value = dr["FileName"].ToString();
+                            Scmd.ExecuteNonQuery();
+                        }
+                    }
+                    else
+                    {
+                        Scmd.CommandText = "create table CTemplate.ImageSave as select * from ImageSave where cardid = 0";
+                        Scmd.ExecuteNonQuery();
+                        Scmd.CommandText = "create table CTemplate.ImageSrcs(RecId Int, DesignId int, imageval TEXT, FileName TEXT)";
+                        Scmd.ExecuteNonQuery();
+                        
+                        using (DataTable dtImage = ConnectionHelper.ExecuteDataTable("select ImgWidth, ImgHeight, DesignID, ID, CardID, RecId, ImageType, Transparency, ChromaKey, Sharpness, Saturation, Contrast, Brightness, LeftPoint, Toppoint, Height, Width, CropTop, CropLeft From ImageSave WHERE cardid=" + CardId))
+                        {
+                            foreach (DataRow drImg in dtImage.Rows)
+                            {
+                                string ext = drImg["ImageType"].ToString().Replace(".", "");
+                                if (ext.Equals("")) ext = "png";
+                                Scmd.CommandText = "INSERT INTO CTemplate.ImageSave(ImgWidth, ImgHeight, DesignID, FileName, ID, CardID, RecId, ImageType,Transparency, ChromaKey, Sharpness, Saturation, Contrast, Brightness, LeftPoint, Toppoint, Height, Width, CropTop, CropLeft)VALUES('" + drImg["ImgWidth"].ToString()
+                                + "', '" + drImg["ImgHeight"].ToString()
+                                + "', '" + drImg["DesignID"].ToString()
+                                + "', '" + DateTime.Now.ToString("ddMMyyyyhhmmss") + drImg["RecId"].ToString() + drImg["DesignID"].ToString() + "." + ext
+                                + "', '" + drImg["ID"].ToString()
+                                + "', '" + CardId
+                                + "', '" + drImg["RecId"].ToString()
+                                + "', '" + drImg["ImageType"].ToString()
+                                + "','" + drImg["Transparency"].ToString()
+                                + "','" + drImg["ChromaKey"].ToString()
+                                + "', '" + drImg["Sharpness"].ToString()
+                                + "', '" + drImg["Saturation"].ToString()
+                                + "', '" + drImg["Contrast"].ToString()
+                                + "', '" + drImg["Brightness"].ToString()
+                                + "', '" + drImg["LeftPoint"].ToString()
+                                + "', '" + drImg["Toppoint"].ToString()
+                                + "', '" + drImg["Height"].ToString()
+                                + "', '" + drImg["Width"].ToString()
+                                + "', '" + drImg["CropTop"].ToString()
+                                + "', '" + drImg["CropLeft"].ToString()
+                                + "')";
+                                Scmd.ExecuteNonQuery();
+
+                                using (DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT FileName FROM ImageSave WHERE ID=" + drImg["Id"].ToString()))
+                                {
+                                    foreach (DataRow dr in dt.Rows)
+                                    {
+                                        if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access" || ConnectionHelper.ActiveConnection == "Sql Server")
+                                        {
+                                            Scmd.CommandText = "Insert into CTemplate.ImageSrcs(RecId, DesignId, imageval, FileName)VALUES('" + drImg["RecId"].ToString() + "', '" + drImg["DesignId"].ToString() + "', '" + System.Convert.ToBase64String((byte[])dr["FileName"]) + "', '" + DateTime.Now.ToString("ddMMyyyyhhmmss") + drImg["RecId"].ToString() + drImg["DesignID"].ToString() + "." + ext + "')";
+                                            Scmd.ExecuteNonQuery();
+                                        }
+                                        else
+                                        {
+                                            Scmd.CommandText = "Insert into CTemplate.ImageSrcs(RecId, DesignId, imageval, FileName)VALUES('" + drImg["RecId"].ToString() + "', '" + drImg["DesignId"].ToString() + "', '" + dr["FileName"].ToString().Replace("'", "''") + "', '" + DateTime.Now.ToString("ddMMyyyyhhmmss") + drImg["RecId"].ToString() + drImg["DesignID"].ToString() + "." + ext + "')";
+                                            Scmd.ExecuteNonQuery();
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                mycontrl.Close();
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        public void ExportProject(string Projectid, string projectname, bool ImportData, string SavePath)
+        {
+            try
+            {
+                string savepath = SavePath + "\\" + projectname + ".lorvoto";
+                SQLiteConnection.CreateFile(savepath);
+                SQLiteConnection exportdb = new SQLiteConnection("Data Source=" + savepath + ";Version=3;New=False;Compress=True;Password=EXPORT_DB_PASSWORD;");
+                exportdb.Open();
+                SQLiteCommand exportCmd = exportdb.CreateCommand();
+                exportCmd.CommandText = "create table tbl1(one varchar(10), two smallint);" +
+                                        "insert into tbl1 values('hello!',10);" +
+                                        "insert into tbl1 values('goodbye', 20);";
+
+                ConnectionHelper.ExecuteNonQuery(exportCmd);
+                exportdb.Close();                
+                SQLiteConnection mycontrl = ConnectionHelper.sqlCon();
+                SQLiteCommand Scmd = new SQLiteCommand(mycontrl);
+                Scmd.CommandText = "ATTACH DATABASE '" + savepath.Replace("'", "''") + "' AS CTemplate KEY 'EXPORT_DB_PASSWORD';";
+                Scmd.ExecuteNonQuery();
+                Scmd.CommandText = "create table CTemplate.PROJECT_MASTER as select * from card_master where cardid = " + CardId.ToString();
+                ConnectionHelper.ExecuteNonQuery(Scmd);
+                SQLiteCommand cmd = mycontrl.CreateCommand();
+                cmd.CommandText = "SELECT * FROM CARD_MASTER WHERE ProjectId =" + Projectid;
+                foreach (DataRow row in ConnectionHelper.ExecuteDataSet(cmd).Tables[0].Rows)
+                {
+                    CardId = row["CardId"].ToString();
+                    Scmd.CommandText = "create table CTemplate.Card_Master as select * from card_master where cardid = " + CardId.ToString();
+                    ConnectionHelper.ExecuteNonQuery(Scmd);
+
+                    Scmd.CommandText = "create table CTemplate.Card_Graphic as select * from Card_Graphic where cardid = " + CardId.ToString();
+                    ConnectionHelper.ExecuteNonQuery(Scmd);
+
+                    Scmd.CommandText = "create table CTemplate.Card_Laminate as select * from Card_Laminate where cardid = " + CardId.ToString();
+                    ConnectionHelper.ExecuteNonQuery(Scmd);
+
+                    Scmd.CommandText = "create table CTemplate.Card_Print as select * from Card_Print where cardid = " + CardId.ToString();
+                    ConnectionHelper.ExecuteNonQuery(Scmd);
+
+                    Scmd.CommandText = "create table CTemplate.Design_Master as select * from Design_Master where cardid = " + CardId.ToString();
+                    ConnectionHelper.ExecuteNonQuery(Scmd);
+
+                    Scmd.CommandText = "create table CTemplate.Design_Property as select * from Design_Property where designid in (select designid from Design_Master where cardid = " + CardId.ToString() + ")";
+                    ConnectionHelper.ExecuteNonQuery(Scmd);
+                    if (ImportData)
+                    {
+                        Scmd.CommandText = "create table CTemplate.Card_" + CardId.ToString() + " as select * from Card_" + CardId.ToString();
+                        ConnectionHelper.ExecuteNonQuery(Scmd);
+                    }
+
+                    mycontrl.Close();
+                }
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+    }
+}

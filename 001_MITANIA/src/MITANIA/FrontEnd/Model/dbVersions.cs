@@ -1,0 +1,11 @@
+using MITANIA.FrontEnd.DataAccess;
+
+namespace MITANIA.FrontEnd.Model
+{
+    public class dbVersions
+    {
+        public static void CheckVersions()
+        {
+        }
+    }
+}

@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using MITANIA.FrontEnd.Model;
+using System.ComponentModel;
+using System.Data;
+using System.Data.SQLite;
+using Microsoft.Win32;
+using MITANIA.Card.FrontEnd;
+using System.Windows;
+using System.Windows.Controls;
+namespace MITANIA.FrontEnd.ViewModel
+{
+    public class ExportProjectViewModel : ViewModelBase
+    {
+
+        public Grid grdMain = new Grid();
+        private ExportProjectModel exportProjectModel = new ExportProjectModel();
+        public ExportProjectViewModel()
+        {
+            ProjectTemplates = exportProjectModel.GetProjectTemplates;
+
+        }
+
+
+        private ICollectionView _projectTemplates = null;
+        /// <summary> 
+        /// Retrieve and set list of template for project 
+        /// </summary> 
+        public ICollectionView ProjectTemplates
+        {
+            get { return _projectTemplates; }
+            set { _projectTemplates = value; OnPropertyChanged("ProjectTemplates"); }
+        }
+
+        private DataRowView _selectedProject = null;
+        /// <summary> 
+        /// Retrieve and set the selected project 
+        /// </summary> 
+        public DataRowView SelectedProject
+        {
+            get { return _selectedProject; }
+            set
+            {
+                _selectedProject = value;
+                // Each selection reloads the card list using the row's first column. Assigning
+                // null throws at value[0].
+                exportProjectModel.CardId = value[0].ToString();
+                CardTemplates = exportProjectModel.GetCardTemplates;
+                OnPropertyChanged("SelectedProject");
+            }
+        }
+
+        private ICollectionView _cardTemplates = null;
+        /// <summary> 
+        /// Retrieve and set list of card templates for the selected project 
+        /// </summary> 
+        public ICollectionView CardTemplates
+        {
+            get { return _cardTemplates; }
+            set { _cardTemplates = value; OnPropertyChanged("CardTemplates"); }
+        }
+
+        public ICommand CloseForm
+        {
+            get
+            {
+                return new RelayCommand(param => onCloseForm(param));
+            }
+        }
+
+        /// <summary> 
+        /// To export the selected project to a template file 
+        /// </summary> 
+        public ICommand ExportData
+        {
+            get
+            {
+                return new RelayCommand(param => onExportData(param));
+            }
+        }
+
+        public ICommand SelectAll
+        {
+            get
+            {
+                return new RelayCommand(param => onSelectAll(param));
+            }
+        }
+
+        public ICommand UncheckItem
+        {
+            get
+            {
+                return new RelayCommand(param => onUncheckItem());
+            }
+        }
+
+        private bool _selectAllChecked;
+        public bool SelectAllChecked
+        {
+            get
+            {
+                return _selectAllChecked;
+            }
+            set
+            {
+                _selectAllChecked = value;
+                OnPropertyChanged("SelectAllChecked");
+            }
+        }
+
+        private void onCloseForm(object param)
+        {
+            GlobalServices.ModalService.GoBackward(false);
+            if (grdMain != null)
+                grdMain.Children.Remove((UIElement)param);
+        }
+
+        private void onExportData(object param)
+        {
+            // With SavePath "", the file name becomes "\Staff.lorvoto" for project Staff, which is a
+            // path at the root of the current drive.
+            ExportProject(SelectedProject["ProjectId"].ToString(), SelectedProject["ProjectName"].ToString(), true, "");
+        }
+
+        private void onSelectAll(object param)
+        {
+            ListView view = (ListView)param;
+            // The parameter must be the ListView. The SelectAllChecked value decides whether
+            // everything is selected or cleared.
+            if (SelectAllChecked)
+                view.SelectAll();
+            else
+                view.UnselectAll();
+        }
+
+        private void onUncheckItem()
+        {
+            // Clears only the flag. Other selected items stay selected.
+            SelectAllChecked = false;
+        }
+
+        /// <summary>
+        /// Builds a password-protected SQLite file and copies the project's rows into it through an
+        /// attached schema. Any exception ends the export silently, and nothing is returned or
+        /// shown.
+        /// </summary>
+        public static void ExportProject(string Projectid, string projectname, bool ImportData, string SavePath)
+        {
+            try
+            {
+                // For example, SavePath "C:\Out" and project "Staff" give "C:\Out\Staff.lorvoto".
+                // CreateFile replaces an existing file of that name with an empty one.
+                string sSourceFilename = SavePath + "\\" + projectname + ".lorvoto";
+                SQLiteConnection.CreateFile(sSourceFilename);
+                // This key must match the KEY given to ATTACH below, or the attached file cannot
+                // be read.
+                SQLiteConnection con = new SQLiteConnection("Data Source=" + sSourceFilename + ";Version=3;New=False;Compress=True;Password=TEMPLATE_DB_PASSWORD;");
+                con.Open();
+                SQLiteCommand creatCmd = con.CreateCommand();
+
+                // The file keeps tbl1 and its two rows alongside the exported tables.
+                creatCmd.CommandText = "create table tbl1(one varchar(10), two smallint);" +
+                                                "insert into tbl1 values('hello!',10);" +
+                                                "insert into tbl1 values('goodbye', 20);";
+
+                creatCmd.ExecuteNonQuery();
+                con.Close();
+
+                SQLiteConnection conn = DataAccess.ConnectionHelper.sqlCon();
+                SQLiteCommand SqlCmd = new SQLiteCommand(conn);
+                // Attaching the file as CTemplate lets each "create table ... as select" copy rows
+                // from the main database in one statement.
+                SqlCmd.CommandText = "ATTACH DATABASE @TemplateFile AS CTemplate KEY 'TEMPLATE_DB_PASSWORD';";
+                SqlCmd.Parameters.AddWithValue("@TemplateFile", sSourceFilename);
+                SqlCmd.ExecuteNonQuery();
+
+
+                // Both parameters stay in the collection until Clear. PROJECT_MASTER takes the
+                // card_master rows whose cardid equals the project id.
+                SqlCmd.Parameters.AddWithValue("@ProjectId", Projectid);
+                SqlCmd.CommandText = "create table CTemplate.PROJECT_MASTER as select * from card_master where cardid = @ProjectId";
+                SqlCmd.ExecuteNonQuery();
+                SqlCmd.CommandText = "SELECT * FROM CARD_MASTER WHERE ProjectId = @ProjectId";
+                DataSet cards = new DataSet();
+                new SQLiteDataAdapter(SqlCmd).Fill(cards);
+                // Cleared because the per-card statements below put the card id straight into the
+                // SQL text.
+                SqlCmd.Parameters.Clear();
+
+                foreach (DataRow card in cards.Tables[0].Rows)
+                {
+                    string SaveId = card["cardid"].ToString();
+
+                    SqlCmd.CommandText = "create table CTemplate.Card_Master as select * from card_master where cardid = " + SaveId.ToString();
+                    SqlCmd.ExecuteNonQuery();
+
+                    SqlCmd.CommandText = "create table CTemplate.Card_Graphic as select * from Card_Graphic where cardid = " + SaveId.ToString();
+                    SqlCmd.ExecuteNonQuery();
+                    SqlCmd.CommandText = "create table CTemplate.Card_Laminate as select * from Card_Laminate where cardid = " + SaveId.ToString();
+                    SqlCmd.ExecuteNonQuery();
+                    SqlCmd.CommandText = "create table CTemplate.Card_Print as select * from Card_Print where cardid = " + SaveId.ToString();
+                    SqlCmd.ExecuteNonQuery();
+                    SqlCmd.CommandText = "create table CTemplate.Design_Master as select * from Design_Master where cardid = " + SaveId.ToString();
+                    SqlCmd.ExecuteNonQuery();
+                    // Properties are picked through the designs that belong to this card.
+                    SqlCmd.CommandText = "create table CTemplate.Design_Property as select * from Design_Property where designid in (select designid from Design_Master where cardid = " + SaveId.ToString() + ")";
+                    SqlCmd.ExecuteNonQuery();
+
+                    // When ImportData is true, the card's own data table and images are copied
+                    // too. For example, card id 7 copies Card_7.
+                    if (ImportData)
+                    {
+                        SqlCmd.CommandText = "create table CTemplate.Card_" + SaveId.ToString() + " as select * from Card_" + SaveId.ToString();
+                        SqlCmd.ExecuteNonQuery();
+                        SqlCmd.CommandText = "create table CTemplate.ImageSave as select * from ImageSave where cardid = " + SaveId.ToString();
+                        SqlCmd.ExecuteNonQuery();
+                    }
+
+                    conn.Close();
+                }
+            }
+            catch
+            { }
+
+        }
+
+        internal static void IsLoginNormalUser()
+        {
+            // Continues only when isToV equals "1". Any other value shows a message and shuts the
+            // application down. A null isToV throws here.
+            if (Model.MainWindowModel.isToV.Equals("1"))
+            {
+                return;
+            }
+            else
+            {
+                System.Windows.MessageBox.Show("1");
+                System.Windows.Application.Current.Shutdown();
+            }
+
+        }
+    }
+}
