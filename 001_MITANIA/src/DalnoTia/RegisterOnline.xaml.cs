@@ -1,4 +1,3 @@
-using MITANIA.FrontEnd.View;
 using MITANIA.FrontEnd.ViewModel;
 using Microsoft.SqlServer.Server;
 using System;

@@ -9,7 +9,7 @@ using System.Reflection;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;
 using MITANIA.FrontEnd.ViewModel;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 
 namespace DalnoTia.View.Admin
 {

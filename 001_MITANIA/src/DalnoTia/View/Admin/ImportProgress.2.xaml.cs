@@ -1,5 +1,4 @@
 using MITANIA.FrontEnd.Model.Admin;
-using funLib;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -10,14 +9,11 @@ using System.Net;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using DalnoTia.Model;
 using MITANIA.FrontEnd.ViewModel;
 using MITANIA.FrontEnd.Model;
-using MITANIA.FrontEnd.Model.Admin.ExcelControls;
+using static MITANIA.FrontEnd.Model.Admin.ExcelControls;
 using MITANIA.FrontEnd.DataAccess;
-using MITANIA.Card.FrontEnd.GlobalServices;
-using DalnoTia.Model.Controls;
-using DalnoTia.Controls;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 using System.Windows.Controls.Primitives;
 
 namespace DalnoTia.View.Admin

@@ -1,7 +1,6 @@
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
-using ViewModelLib;
 using MITANIA.FrontEnd.DataAccess;
 
 namespace DalnoTia.View.Admin

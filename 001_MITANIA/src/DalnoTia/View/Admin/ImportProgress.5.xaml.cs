@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 using MITANIA.FrontEnd.Model.Admin;
 using MITANIA.FrontEnd.ViewModel;
 

@@ -1,5 +1,3 @@
-using MITANIA.FrontEnd.Utilities.Helpers;
-using MITANIA.FrontEnd.View.Base;
 using MITANIA.FrontEnd.ViewModel;
 using Microsoft.Office.Interop.Excel;
 using System;

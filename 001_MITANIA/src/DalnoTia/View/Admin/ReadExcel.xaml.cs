@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 using MITANIA.FrontEnd;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;

@@ -8,7 +8,6 @@ using STUTablet;
 using STUTablet.DataObject;
 using System.Windows.Threading;
 using System.ComponentModel;
-using MITANIA.FrontEnd.Utilities.Helpers;
 using MITANIA.FrontEnd.ViewModel;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -18,7 +17,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Markup;
 using MITANIA.FrontEnd.DataAccess;
 using System.Reflection;
-using MITANIA.FrontEnd.View.Base;
 
 namespace DalnoTia.View.Admin
 {

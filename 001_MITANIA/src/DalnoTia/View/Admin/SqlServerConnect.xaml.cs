@@ -1,7 +1,7 @@
 using System.Data.SqlClient;
 using System.Windows;
 using System.Windows.Controls;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model.Admin;
 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Data.SqlClient;
 using Microsoft.Win32;
 using MITANIA.FrontEnd.DataAccess;
-using MITANIA.FrontEnd.Model.CardDesign;
 using MITANIA.FrontEnd;
 using System.Windows.Controls;
 using DalnoTia;

@@ -8,8 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using MITANIA.FrontEnd.ViewModel;
-using OutputHelper.Src;
-using Constants;
 using MITANIA.FrontEnd.Controls;
 
 

@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using MITANIA.DataEntryCore;
-using MITANIA.Outputs;
-using MITANIA.Projects;
 using MITANIA.FrontEnd.ViewModel;
 
 namespace MITANIA.Card.FrontEnd

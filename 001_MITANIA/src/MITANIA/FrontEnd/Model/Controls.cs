@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Data;
 using MITANIA.FrontEnd.DataAccess;
-using MITANIA.FrontEnd.BusinessLogic;
 using System.Windows.Ink;
 
 namespace MITANIA.FrontEnd.Model

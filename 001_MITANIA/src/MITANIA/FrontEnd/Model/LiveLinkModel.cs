@@ -9,7 +9,7 @@ using System.Data.OleDb;
 using System.Data.OracleClient;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.ViewModel;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 
 
 namespace MITANIA.FrontEnd.Model

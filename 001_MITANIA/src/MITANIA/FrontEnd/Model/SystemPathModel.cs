@@ -4,7 +4,7 @@ using System.Linq;
 using MITANIA.FrontEnd.ViewModel;
 using System.Windows;
 using MITANIA.FrontEnd.DataAccess;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 
 namespace MITANIA.FrontEnd.Model
 {

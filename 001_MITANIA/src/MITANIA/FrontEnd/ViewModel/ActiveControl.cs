@@ -1,4 +1,3 @@
-using MITANIA.FrontEnd.View;
 using MITANIA.FrontEnd.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using System.Windows.Media.Imaging;
 using System.Reflection;
 using System.ComponentModel;
 using MITANIA.FrontEnd.Model;
-using MITANIA.FrontEnd.Model.Card;
 using System.Windows.Controls.Primitives;
 using System.Globalization;
 using System.Windows.Ink;

@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Data;
-using com.zensanex.MITANIA.Common;
 using MITANIA.Card.FrontEnd;
 namespace MITANIA.FrontEnd.ViewModel
 {

@@ -1,6 +1,6 @@
 using MITANIA.FrontEnd.Common;
 using System.Data;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 
 namespace MITANIA.FrontEnd.ViewModel
 {

@@ -1,5 +1,5 @@
 using MITANIA.Card.FrontEnd;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 using MITANIA.FrontEnd.Model;
 using System.ComponentModel;
 using System.Data;

@@ -1,12 +1,6 @@
 using MITANIA.Card.FrontEnd;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;
-using MITANIA.FrontEnd.Properties;
-using MITANIAData;
-using MITANIASecurity;
-using MITANIAUtil;
-using Focus.Business;
-using Focus.Control;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,15 +1,9 @@
 using AC.AvalonControlsLibrary.Controls;
-using MITANIA.FrontEnd.Commands;
 using MITANIA.FrontEnd.Common;
 using MITANIA.FrontEnd.Controls;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;
-using MITANIA.FrontEnd.View;
-using MITANIA.FrontEnd.ViewModel.Helper;
-using MITANIA.IdentificationDevice;
-using MITANIAServerEnterprise;
 using Microsoft.Win32;
-using SignatureCapture;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -28,7 +22,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Timepaq;
 using Bitmap = System.Drawing.Bitmap;
 namespace MITANIA.FrontEnd.ViewModel
 {

@@ -15,13 +15,9 @@ using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 using AC.AvalonControlsLibrary.Controls;
 using MITANIA.Card.FrontEnd;
-using MITANIA.CompanyLogo.FrontEnd.Controls;
 using MITANIA.FrontEnd.Controls;
-using MITANIA.FrontEnd.CommonViewModel;
 using MITANIA.FrontEnd.Model;
 using MITANIA.FrontEnd.ViewModel;
-using MITANIA.Layout.FrontEnd.Controls;
-using MITANIA.FrontEnd.View;
 
 #endregion
 

@@ -19,7 +19,6 @@ using MITANIA.FrontEnd.Model;
 using MITANIA.FrontEnd.Model.Admin;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.Card.FrontEnd;
-using MITANIA.Card.FrontEnd.CardTemplate;
 using MITANIA.Card.FrontEnd.Admin;
 using MITANIA.FrontEnd.ViewModel;
 

@@ -13,7 +13,6 @@ namespace MITANIA.FrontEnd.ViewModel
     using System.Windows.Media.Effects;
     using System.Windows.Data;
     using MITANIA.FrontEnd.Controls;
-    using MITANIA.BusinessLogicLayer;
     using AC.AvalonControlsLibrary.Controls; 
 
     public partial class DataEntryViewModel : ViewModelBase 

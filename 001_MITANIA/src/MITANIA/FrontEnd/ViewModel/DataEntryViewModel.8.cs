@@ -1,8 +1,6 @@
 using AC.AvalonControlsLibrary.Controls;
 using MITANIA.FrontEnd.DataAccess;
-using MITANIA.FrontEnd.Helpers;
 using MITANIA.FrontEnd.Model;
-using Focus.VM;
 using Microsoft.Win32;
 using System;
 using System.Data;
@@ -10,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.DataVisualization;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Markup;

@@ -11,7 +11,6 @@ using System.Data.OracleClient;
 using System.Threading;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;
-using MITANIA.FrontEnd.Infrastructure;
 using MITANIA.Card.FrontEnd;
 
 namespace MITANIA.FrontEnd.ViewModel

@@ -11,7 +11,6 @@ using System.Collections.ObjectModel;
 using Fargo_NetAPI;
 using System.Windows;
 using STUTabletCOM;
-using ViewModel.Base;
 using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Data;

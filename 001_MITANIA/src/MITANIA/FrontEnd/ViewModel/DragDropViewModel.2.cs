@@ -5,13 +5,11 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using MITANIA.FrontEnd.Audit;
 using MITANIA.FrontEnd.Controls;
 using System.Windows.Documents;
 using System.Collections.Generic;
 using System.Collections;
 using System.ComponentModel;
-using MITANIA.FrontEnd.Command;
 
 namespace MITANIA.FrontEnd.ViewModel
 {

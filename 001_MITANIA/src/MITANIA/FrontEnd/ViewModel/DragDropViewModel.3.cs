@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using MITANIA.FrontEnd.Controls;
-using MITANIA.FrontEnd.Models;
 
 namespace MITANIA.FrontEnd.ViewModel
 {

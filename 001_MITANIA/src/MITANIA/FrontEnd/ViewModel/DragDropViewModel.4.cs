@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows.Controls;
 using System.Windows.Data;
-using MITANIA.FrontEnd.Control;
 
 namespace MITANIA.FrontEnd.ViewModel
 {

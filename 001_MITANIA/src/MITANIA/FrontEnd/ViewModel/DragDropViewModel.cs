@@ -10,7 +10,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using MITANIA.FrontEnd.Common;
-using MITANIA.FrontEnd.Model.Cards;
+using static MITANIA.FrontEnd.Model.Cards;
 namespace MITANIA.FrontEnd.ViewModel
 {
     public partial class DragDropViewModel : ViewModelBase

@@ -5,7 +5,6 @@ using MITANIA.FrontEnd.Model;
 using System.Windows.Controls;
 using System.IO.Ports;
 using System.Data;
-using MITANIA.BioMetric.Toshiba;
 using System.Windows;
 using System.ComponentModel;
 using System.Management;

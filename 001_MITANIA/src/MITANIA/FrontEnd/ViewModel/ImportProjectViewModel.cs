@@ -3,18 +3,13 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using System.Windows.Controls;
 using System.Windows;
-using System.Windows.Controls.DataVisualization;
-using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using System.Collections.Generic;
 using System.Data;
 using MITANIA.FrontEnd.DataAccess;
-using MITANIA.FrontEnd.Design;
 using System.Windows.Forms;
 using System;
-using MITANIA.FrontEnd.Utilities;
-using MITANIA.Card.FrontEnd.Views;
 namespace MITANIA.FrontEnd.ViewModel
 {
     /// <summary>

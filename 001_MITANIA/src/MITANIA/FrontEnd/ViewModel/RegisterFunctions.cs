@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.IO;
 using System.Linq;
 using System.Data;
-using appAlert;
 using MITANIA.FrontEnd.Common.ClassWiseDetail;
 using MITANIA.FrontEnd.Common.EventHandling;
 using System.Windows.Controls.Primitives;

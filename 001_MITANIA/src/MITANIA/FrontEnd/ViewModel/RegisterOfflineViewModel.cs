@@ -1,4 +1,3 @@
-using MITANIA.Card.DataLayer;
 using System;
 using System.Windows;
 using System.Windows.Input;

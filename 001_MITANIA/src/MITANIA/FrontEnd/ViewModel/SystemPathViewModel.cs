@@ -10,8 +10,6 @@ using MITANIA.FrontEnd.Model;
 using System.Reflection;
 using System.IO;
 using DalnoTia;
-using DalnoTia.Application;
-using MITANIA.FrontEnd.View.ENROLMENT.POPUP;
 
 namespace MITANIA.FrontEnd.ViewModel
 {

@@ -11,7 +11,7 @@ using MITANIA.FrontEnd.Model;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Common.EventHandling;
 using MITANIA.Card.FrontEnd;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 
 namespace MITANIA.FrontEnd.ViewModel
 {

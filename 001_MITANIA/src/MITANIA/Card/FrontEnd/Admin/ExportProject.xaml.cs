@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DALNOTIA.ServiceReference1;
 using DalnoTia.Utilities;
-using DALNOTIA.Utilities;
 using MITANIA.FrontEnd.ViewModel;
 
 

@@ -1,17 +1,14 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DALNOTIA.Utilities;
 using DalnoTia.Utilities;
 using System.ServiceModel;
-using DALNOTIA.ServiceReference1;
 using System.Data.OleDb;
 using FargoNetAPI;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using MITANIA.FrontEnd.Model.Admin;
 using DalnoTia;
-using MITANIA.CommonLIB;
 using MITANIA.FrontEnd.ViewModel;
 using System.Timers;
 

@@ -10,10 +10,8 @@ using System.Windows.Input;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using MITANIA.FrontEnd.ViewModel;
-using MITANIA.Data.FrontEnd;
-using MITANIA.Card.FrontEnd.Admin.Import_Export_Card_Information;
 using MITANIA.FrontEnd.Common;
-using MITANIA.Card.FrontEnd.Admin.ImportFromExcel;
+using static MITANIA.Card.FrontEnd.Admin.ImportFromExcel;
 
 namespace MITANIA.FrontEnd.Model.Admin
 {

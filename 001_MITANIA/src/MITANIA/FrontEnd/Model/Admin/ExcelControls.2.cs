@@ -6,31 +6,21 @@ using System.Text;
 using System.Data;
 using System.Windows.Controls;
 using MITANIA;
-using MITANIA.Forensics;
 using System.Windows;
-using MITANIA.Models.Card;
 using MITANIA.FrontEnd.DataAccess;
 using System.IO;
-using DataEntry.Modals.MediaCapture;
 using System.Net;
 using Microsoft.Office.Interop.Excel;
-using MITANIA.FrontEnd.ViewModel.Abstract;
-using MITANIA.FrontEnd.WebServiceAgent.BL;
-using MITANIA.FrontEnd.Collections;
 using MITANIA.FrontEnd.ViewModel;
-using MITANIA.FrontEnd.CommandBase;
-using MITANIA.FrontEnd.Views.Admin.DataExchange;
 using MITANIA.FrontEnd.Model.Admin;
 using Microsoft.Office.Interop.Excel;
 using System.Net;
-using MITANIA.FrontEnd.GlobalServices;
 using System.Data.OleDb;
 using System.Data.Sql;
 using System.Data.SqlClient;
 
 using System.Data.SQLite;
 using System.Data.OracleClient;
-using MITANIA.FrontEnd.Constants;
 
 #endregion
 namespace MITANIA.FrontEnd.Model.Admin

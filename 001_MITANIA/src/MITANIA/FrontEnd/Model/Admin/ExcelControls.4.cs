@@ -12,7 +12,6 @@ using System.Data.SqlClient;
 using System.Data.OracleClient;
 using System.Reflection;
 
-using MITANIA.IEngine.API;
 using System.Linq;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Text;
@@ -22,7 +21,6 @@ using System.Timers;
 
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.Card.FrontEnd.Admin;
-using MITANIA.FrontEnd.View.Admin;
 using System.Windows.Documents;
 
 

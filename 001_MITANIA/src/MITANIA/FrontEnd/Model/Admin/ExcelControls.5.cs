@@ -7,21 +7,13 @@ using System.IO;
 using System.Windows;
 
 using System.Windows.Controls;
-using MITANIA.Card.FrontEnd.Helpers;
-using MITANIA.Card.FrontEnd.Helpers.Enums;
-using MITANIA.Card.FrontEnd.GlobalVariables;
-using MITANIA.Card.FrontEnd.GlobalServices;
+using static MITANIA.Card.FrontEnd.GlobalServices;
 using System.Data;
 
 
 using MSExcel = Microsoft.Office.Interop.Excel;
 using FocusVMLib;
-using MITANIA.FrontEnd.Data;
 using MITANIA.FrontEnd.Model.Admin;
-using MITANIA.Card.FrontEnd.Views.Admin;
-using MITANIA.Card.FrontEnd.Views.Admin.TemplateDesign;
-using MITANIA.FrontEnd.View.Admin;
-using MITANIA.FrontEnd.ViewModel.TemplateDesign;
 using MITANIA.FrontEnd.DataAccess;
 
 

@@ -5,9 +5,6 @@ using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Windows;
 using System.Windows.Data;
-using MITANIA.Common;
-using MITANIA.Model.Data;
-using MITANIA.ViewModel.Users.CardMaker;
 
 namespace MITANIA.FrontEnd.Model.Admin
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.Windows;
 using MITANIA.FrontEnd.ViewModel;
-using MITANIA.Card.FrontEnd.Admin.Import_Export_Card_Information;
 using System.Windows.Input;
 
 namespace MITANIA.FrontEnd.Model.Admin
