@@ -189,7 +189,7 @@ namespace ObviRel
         {
             try
             {
-                
+                System.IO.Directory.CreateDirectory(ObviRel.My.MyProject.Application.Info.DirectoryPath + "\\LogFiles");
                 System.IO.StreamWriter LogfFile = new System.IO.StreamWriter(ObviRel.My.MyProject.Application.Info.DirectoryPath + "\\LogFiles\\Template Management " + Strings.Format(DateAndTime.Now.Date, "dd-MMM-yyyy") + ".txt", true);
                 LogfFile.WriteLine(Info + " - " + Strings.Format(DateAndTime.Now, "dd-MMM-yyy hh:mm:ss"));
                 LogfFile.Close();
@@ -721,7 +721,7 @@ namespace ObviRel
             tempstring = "";
             for (counter = 1; counter <= ctrl; counter++)
             {
-                tempstring = tempstring + Conversions.ToString(Strings.Chr(Convert.ToInt32(StrPass.Substring((counter - 1) * 3, 3)) - 100));
+                tempstring = tempstring + Conversions.ToString(Strings.Chr(Convert.ToInt32(StrPass.Substring((counter - 1) * 3, 3)) - 97));
             }
             return tempstring;
         }

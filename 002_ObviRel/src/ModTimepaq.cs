@@ -13,7 +13,7 @@ namespace ObviRel
             string firstKey;
             object svrObj, objProcessors;
 
-            svrObj = Interaction.GetObject("winmgmts:" +
+            svrObj = WbemScripting.Winmgmts.GetObject("winmgmts:" +
                         "{impersonationLevel=impersonate}!\\\\" +
                         computerMachine + "\\root\\cimv2");
 
