@@ -227,7 +227,7 @@ namespace ObviRel
                 
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.XmlResolver = null;
-                xmlDoc.Load(AppDomain.CurrentDomain.BaseDirectory + FileName);
+                xmlDoc.Load(AppDomain.CurrentDomain.BaseDirectory + "\\" + FileName);
                 XmlNode xmlName = xmlDoc.DocumentElement.SelectSingleNode(Path);
                 if (!string.IsNullOrEmpty(Attribute))
                 {
