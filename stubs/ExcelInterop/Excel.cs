@@ -172,7 +172,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Sheets
+    public class Sheets : System.Collections.IEnumerable
     {
         private readonly XLWorkbook book;
 
@@ -182,6 +182,11 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public int Count { get { return book.Worksheets.Count; } }
+
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            foreach (IXLWorksheet sheet in book.Worksheets) yield return new Worksheet(sheet);
+        }
 
         /// <summary>Sheets by position (from 1) or by name.</summary>
         public object this[object Index]

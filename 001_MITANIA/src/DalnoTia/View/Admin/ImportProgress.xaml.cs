@@ -75,6 +75,14 @@ namespace DalnoTia.View.Admin
                 new Thread(onImportFromActDir).Start();
         }
         /// <summary>
+        /// The SQL Server import is ExcelControls' own and writes to this view's controls, so it
+        /// runs on the UI thread.
+        /// </summary>
+        private void onImportFromSql()
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() => { MITANIA.FrontEnd.ViewModel.DataEntryViewModel.ec.onImportFromSql(); }));
+        }
+        /// <summary>
         /// This touches a control, so worker threads must invoke it through the dispatcher after
         /// setting lblvalue.
         /// </summary>

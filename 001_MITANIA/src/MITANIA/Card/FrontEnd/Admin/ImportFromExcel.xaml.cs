@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DalnoTia.Utilities;
 using System.ServiceModel;
 using System.Data.OleDb;
-using FargoNetAPI;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using MITANIA.FrontEnd.Model.Admin;
@@ -86,6 +84,8 @@ namespace MITANIA.Card.FrontEnd.Admin
                 (PresentationSource.FromVisual(this) as System.Windows.Interop.HwndSource).CompositionTarget.RenderMode = System.Windows.Interop.RenderMode.SoftwareOnly;
                 // Cast throws if the DataContext is not an ExcelControls, skipping the assignment.
                 ObjExcelCntrls = (ExcelControls)this.DataContext;
+                // The import (ImportProgress) reads the view model from here, on both paths.
+                DataEntryViewModel.ec = ObjExcelCntrls;
 
             }
             catch { }

@@ -28,7 +28,7 @@ namespace MITANIA.FrontEnd.Model.Admin
     public partial class ExcelControls : ViewModelBase
     {
 
-        private void onImportFromSql()
+        public void onImportFromSql()
         {
             System.Data.DataTable dtRecCount = ConnectionHelper.ExecuteDataTable("SELECT MAX(RecId) FROM card_" +
            Convert.ToInt32(SelectedViewSql[0]).ToString());

@@ -624,7 +624,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             set { _CardFieldsSql = value; OnPropertyChanged23("CardFieldsSql"); }
         }
 
-        public List<ExcelColumnValue> ExcelColumns
+        public List<ExcelColumnValue1> ExcelColumns
         {
             get { return _ExcelColumns; }
             set { _ExcelColumns = value; OnPropertyChanged23("ExcelColumns"); }
@@ -647,7 +647,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             get
             {
                 // A new command object is created on every read.
-                return new MITANIA.FrontEnd.ViewModel.RelayCommand(param => onBrowseExcelPath());
+                return new MITANIA.FrontEnd.RelayCommand(param => onBrowseExcelPath());
             }
         }
 
@@ -657,14 +657,14 @@ namespace MITANIA.FrontEnd.Model.Admin
         {
             get
             {
-                return new MITANIA.FrontEnd.ViewModel.RelayCommand(param => onOpenFolderPath(param));
+                return new MITANIA.FrontEnd.RelayCommand(param => onOpenFolderPath(param));
             }
         }
         public ICommand ConnectActiveDirectoryPath
         {
             get
             {
-                return new MITANIA.FrontEnd.ViewModel.RelayCommand(param => onConnectActiveDirectoryPath());
+                return new MITANIA.FrontEnd.RelayCommand(param => onConnectActiveDirectoryPath());
             }
         }
         /// <summary>

@@ -163,7 +163,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 using (var image = new System.Drawing.Bitmap(stream))
                                                 {
                                                     image.Save(appPath);
-                                                    ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                                    ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                     im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                     ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), maxRec);
                                                 }
@@ -191,7 +191,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 client.DownloadFile(url, appPath);
                                             }
                                             val = appPath;
-                                            ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                            ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                             im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                             ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), maxRec);
                                         }
@@ -304,7 +304,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                     using (var image = new System.Drawing.Bitmap(stream))
                                                     {
                                                         image.Save(appPath);
-                                                        ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                                        ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                         im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                         ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), maxRec);
                                                     }
@@ -333,7 +333,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                     client.DownloadFile(url, appPath);
                                                 }
                                                 val = appPath;
-                                                ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                                ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                 im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                 ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), maxRec);
                                             }
@@ -464,7 +464,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                         client.DownloadFile(url, appPath);
                                                     }
                                                     val = appPath;
-                                                    ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                                    ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                     im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                     ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), maxRec);
                                                 }
@@ -702,7 +702,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                     using (var image = new System.Drawing.Bitmap(stream))
                                                     {
                                                         image.Save(appPath);
-                                                        ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                                        ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                         im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                         ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), maxRec);
                                                     }
@@ -730,7 +730,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                     client.DownloadFile(url, appPath);
                                                 }
                                                 val = appPath;
-                                                ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                                ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), maxRec, fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                 im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                 ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), maxRec);
                                             }

@@ -117,8 +117,8 @@ namespace MITANIA.FrontEnd.Model.Admin
 
         public void onImportFromExcel(object parameter)
         {
-            // ActiveTab selects the source: 1 Access, 2 SQL, and any other value falls through to
-            // the Excel path below.
+            // ActiveTab selects the source: 1 Access, 2 SQL, 3 Active Directory, and any other
+            // value falls through to the Excel path below.
             if (MITANIA.Card.FrontEnd.Admin.ImportFromExcel.ActiveTab == 1)
             {
                 onImportFromAccess("");
@@ -126,6 +126,10 @@ namespace MITANIA.FrontEnd.Model.Admin
             else if (MITANIA.Card.FrontEnd.Admin.ImportFromExcel.ActiveTab == 2)
             {
                 SqlImport("");
+            }
+            else if (MITANIA.Card.FrontEnd.Admin.ImportFromExcel.ActiveTab == 3)
+            {
+                ShowImportProgress("ActString");
             }
             
             else

@@ -69,12 +69,12 @@ namespace MITANIA.FrontEnd.Model.Admin
                         string ColumnName = str + "#############@@@@@@@@@@@@" + dsExcel.Tables[0].Columns[index].ColumnName;
                         if (tControl2[i].imgformat != null)
                             ColumnName += "#############@@@@@@@@@@@@" + tControl2[i].imgformat[0].ToString();
-                        int j = InsertExcelInsertChild(iExcelImportId, int.Parse(strObjectId), ColumnName);
+                        InsertExcelInsertChild(iExcelImportId, int.Parse(strObjectId), ColumnName);
                     }
                     else
                         if (tControl2[i].Type != "AUTO NUMBER")
                     {
-                        int j = InsertExcelInsertChild(iExcelImportId, int.Parse(strObjectId), dsExcel.Tables[0].Columns[index].ColumnName);
+                        InsertExcelInsertChild(iExcelImportId, int.Parse(strObjectId), dsExcel.Tables[0].Columns[index].ColumnName);
                     }
                 }
             }

@@ -702,7 +702,7 @@ namespace MITANIA.FrontEnd.Model.Admin
         /// <summary>
         /// Public fields with no change notification.
         /// </summary>
-        public List<ExcelColumnValue> _ExcelColumns;
+        public List<ExcelColumnValue1> _ExcelColumns;
         public List<ExcelColumnValue1> _ExcelColumns1;
         private List<ExcelColumnValue1> _cardDbFieldLink;
         public List<ExcelColumnValue1> CardDbFieldLink
