@@ -9,7 +9,7 @@ CREATE TABLE Default_Module (UserName TEXT, ModuleName TEXT, LastOpened TEXT);
 CREATE TABLE LogTable (LogId INTEGER PRIMARY KEY AUTOINCREMENT, UserName TEXT, LogDate TEXT);
 CREATE TABLE Activities (UserName TEXT, CardName TEXT, Action TEXT, DateAndTime TEXT, DateValue TEXT);
 CREATE TABLE Registration (CompanyName TEXT, StateProvince TEXT, Contact TEXT, Country TEXT, Email TEXT, Name TEXT, ProductKey TEXT, SystemKey TEXT, ActivationKey TEXT);
-CREATE TABLE LocalUser (AutoId INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT, CompanyName TEXT, StateName TEXT, CountryName TEXT, Address TEXT, productKey TEXT, CDKey TEXT, RegistrationKey TEXT, ProductKeyValid TEXT, phone TEXT, email TEXT);
+CREATE TABLE LocalUser (AutoId INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT, CompanyName TEXT, StateName TEXT, CountryName TEXT, Address TEXT, productKey TEXT, CDKey TEXT, RegistrationKey TEXT, ProductKeyValid TEXT, phone TEXT, email TEXT, PrintCount TEXT);
 CREATE TABLE ApplicationKeys (KeyId INTEGER PRIMARY KEY, Keyvalue TEXT);
 CREATE TABLE CardHistory (HistoryId INTEGER PRIMARY KEY, CardId INTEGER);
 CREATE TABLE Project_Master (ProjectId INTEGER PRIMARY KEY AUTOINCREMENT, ProjectName TEXT);
