@@ -110,6 +110,7 @@ namespace DalnoTia
         void objRegister_Loaded(object sender, RoutedEventArgs e)
         {
             isloadfrm = true;
+            LoadControls();
             isloadfrm = false;
         }
 
@@ -150,6 +151,11 @@ namespace DalnoTia
         private void btn_cancel_Click_1(object sender, RoutedEventArgs e)
         {
 
+        }
+
+        private void button2_Click(object sender, RoutedEventArgs e)
+        {
+            new msgBox().ShowDialog();
         }
     }
 }

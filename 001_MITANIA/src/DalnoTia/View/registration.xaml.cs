@@ -68,7 +68,7 @@ namespace DalnoTia.View
             {
                 this.Title = "Register Online";
                 WebClient cl = new WebClient();
-                 String result = cl.DownloadString("https://licensing.example/service.aspx?ctype=actgenerate&slno=" + funs.ProdKey.Replace(" ", "") + "&syskey=" + txt_System.Text);
+                 String result = cl.DownloadString(MITANIA.FrontEnd.DataAccess.ConnectionHelper.Setting("LicenceServer", "http://localhost:8095") + "/service.aspx?ctype=actgenerate&slno=" + funs.ProdKey.Replace(" ", "") + "&syskey=" + txt_System.Text);
                  if (result == "Invalid Product SL Number" || result == "SL Key Activated" || result == "Invalid System Key")
                  {
                      MessageBox.Show(result);

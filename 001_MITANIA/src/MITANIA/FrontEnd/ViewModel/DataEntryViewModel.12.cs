@@ -782,14 +782,14 @@ namespace MITANIA.FrontEnd.ViewModel
             }
         }
         /// <summary>
-        /// param must be a Register window; it is shown and closed within the same call.
+        /// param must be a Register window; it is closed and the offline activation opens.
         /// </summary>
         public void onRegisterOffline(object param)
         {
           
             Register Rform = (Register)param;
 
-            Rform.Show();
+            new RegisterOffline().Show();
             Rform.Close();
         }
 

@@ -11,14 +11,13 @@ using System.Windows.Input;
 using System.IO;
 using System.Linq;
 using System.Data;
-using MITANIA.FrontEnd.Common.ClassWiseDetail;
-using MITANIA.FrontEnd.Common.EventHandling;
 using System.Windows.Controls.Primitives;
 using DalnoTia;
 using System.Net;
 using KeyGenerator;
 using System.Security.Cryptography;
 using ObviRel;
+using DalnoTia.Utilities;
 using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace MITANIA.FrontEnd.ViewModel
@@ -166,7 +165,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     if (RegistrationType == "Online")
                     {
                         WebClient wb = new WebClient();
-                        string uri = "https://activation.example/service.aspx?ctype=actsave&slno=" + ProdKey.Replace(" ", "") + "&ActKey=" + ActKey.Replace(" ", "") + "&syskey=" + SysKey.Replace(" ", "")  + "&timeregistration=" + DateTime.Now.ToString("ddMMyyyyHHmmss");
+                        string uri = ConnectionHelper.Setting("LicenceServer", "http://localhost:8095") + "/service.aspx?ctype=actsave&slno=" + ProdKey.Replace(" ", "") + "&ActKey=" + ActKey.Replace(" ", "") + "&syskey=" + SysKey.Replace(" ", "")  + "&timeregistration=" + DateTime.Now.ToString("ddMMyyyyHHmmss");
                         string response = wb.DownloadString(uri);
                         if (response == "Success")
                         {
@@ -328,7 +327,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
                 onlineRegistration OR = (onlineRegistration)param;
 
-                int iResult = GetWebResponse("http://registration.example/ClientAccess/ClientAccess.aspx?Action=XTNJGSWIOLGSDCBTQWV&CDKey="
+                int iResult = GetWebResponse(ConnectionHelper.Setting("LicenceServer", "http://localhost:8095") + "/ClientAccess/ClientAccess.aspx?Action=XTNJGSWIOLGSDCBTQWV&CDKey="
                                                      + OR.txtCDKey.Text + "&RegKey=" + OR.txtRegistration.Text);
 
                 if (iResult == 1)

@@ -6,6 +6,7 @@ using MITANIA.Card.FrontEnd;
 using System.Xml;
 using System.Configuration;
 using System.Management;
+using DalnoTia.Utilities;
 
 namespace MITANIA.FrontEnd.ViewModel
 {
