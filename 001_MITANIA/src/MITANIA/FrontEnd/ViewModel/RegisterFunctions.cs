@@ -391,6 +391,6 @@ namespace MITANIA.FrontEnd.ViewModel
             return value == null ? "" : value.Replace("'", "''");
         }
 
-        public DalnoTia.View.Registration register = null;
+        public dynamic register = null;
     }
 }
