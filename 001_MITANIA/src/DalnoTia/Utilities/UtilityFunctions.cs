@@ -8,7 +8,7 @@ namespace DalnoTia.Utilities
 {
     /// <summary>
     /// Licence members: the registered state, the print counter of an unregistered copy and the
-    /// client values kept in LocalUser (row AutoId 1).
+    /// client values kept in the SQLite LocalUser table (row AutoId 1), as Model.Registration keeps them.
     /// </summary>
     public static partial class UtilityFunctions
     {
@@ -68,7 +68,7 @@ namespace DalnoTia.Utilities
 
         private static string GetClientValue(string column)
         {
-            DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT " + column + " FROM LocalUser WHERE AutoId = 1");
+            DataTable dt = ConnectionHelper.ExecuteDataSet(ConnectionHelper.NewSqlLiteCommand("SELECT " + column + " FROM LocalUser WHERE AutoId = 1")).Tables[0];
             return dt.Rows.Count == 0 ? "" : dt.Rows[0][0].ToString();
         }
 
