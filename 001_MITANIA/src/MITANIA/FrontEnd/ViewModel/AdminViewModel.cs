@@ -8,6 +8,7 @@ using MITANIA.FrontEnd.Model.Admin;
 using System.Windows.Controls;
 using MITANIA.FrontEnd.Common;
 using MITANIA.Card.FrontEnd.Admin;
+using DalnoTia.Utilities;
 
 namespace MITANIA.FrontEnd.ViewModel
 {

@@ -62,7 +62,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
 
          /// <summary>
-         /// Switches to the admin form. Choosing Yes saves before the grid is cleared; No and
+         /// Switches to the admin menu. Choosing Yes saves before the grid is cleared; No and
          /// Cancel both discard changes and continue.
          /// </summary>
          private void onShowAdmin(object parameter)
@@ -101,8 +101,8 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             CardDesignViewModel.IsCardDesign = false;
             CardDesignViewModel.saveFlag = 0;
-            View.Admin.AdminForm template = new View.Admin.AdminForm();
-            // The grid is cleared again here, so the admin form is the only child.
+            // The admin menu (it opens on View.Admin.AdminForm); the grid is cleared again here, so it is the only child.
+            AdminView template = new AdminView();
             grdMain.Children.Clear();
             grdMain.Children.Add(template);
 

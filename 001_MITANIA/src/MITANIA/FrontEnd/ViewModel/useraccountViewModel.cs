@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using MITANIA.FrontEnd.Model;
 using MITANIA.FrontEnd.DataAccess;
-using MITANIA.FrontEnd.Common.EventHandling;
 using MITANIA.Card.FrontEnd;
 using static MITANIA.Card.FrontEnd.GlobalServices;
 
