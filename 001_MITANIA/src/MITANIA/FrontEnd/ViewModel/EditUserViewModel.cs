@@ -194,12 +194,13 @@ namespace MITANIA.FrontEnd.ViewModel
                     }
                     else
                     {
-                        int gh = editusers();
                         int n = 0;
                         if ((uid == 1 && Project.CurrentUId == 1) || uid != 1)
                             n = 1;
                         if (n == 1)
                         {
+                            // Saved only once the account may be edited: Uid 1 by Uid 1 alone.
+                            int gh = editusers();
                             if (gh == 1)
                             {
                                 MITANIA.Card.FrontEnd.GlobalServices.ModalService.NavigateTo(new MITANIA.Card.FrontEnd.Privilge1(uid, type), returnValue => { }
