@@ -13,8 +13,7 @@ namespace MITANIA.Card.FrontEnd
     public partial class Report : UserControl
     {
         /// <summary>
-        /// Nothing in this class fills this table, so as shown it has no columns or rows and the
-        /// header and row loops below add only the "Sl NO" cell.
+        /// The user activity rows, filled in the constructor for any report but the custom one.
         /// </summary>
         DataTable dtActivities = new DataTable();
 
@@ -406,6 +405,7 @@ namespace MITANIA.Card.FrontEnd
             // report type.
             if (MITANIA.FrontEnd.ViewModel.ProjectViewModel.rept != "Custom Report")
             {
+                dtActivities = MITANIA.FrontEnd.ViewModel.ReportViewModel.GetActivities("", "", "", "");
                 SetTableHeader();
                 // Each row becomes a horizontal strip of fixed 100-unit cells added under the
                 // header strip, so a column lines up with its header only while both loops walk

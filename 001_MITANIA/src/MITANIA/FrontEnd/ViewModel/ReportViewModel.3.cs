@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Windows.Controls;
+using System.Windows.Input;
+using MITANIA.Card.FrontEnd;
+using MITANIA.FrontEnd.Model;
+
+namespace MITANIA.FrontEnd.ViewModel
+{
+    /// <summary>
+    /// The advanced search of data entry: the conditions and sorts go to DataEntryViewModel's
+    /// lstSearch and searchCriteria, which the record loading reads.
+    /// </summary>
+    public partial class ReportViewModel
+    {
+        SearchCriteria objSearch;
+
+        /// <summary>
+        /// The fields of the card shown in data entry, "--Select--" first (DesignId, PropertyValue).
+        /// </summary>
+        public System.ComponentModel.ICollectionView FieldList { get; set; }
+
+        public ReportViewModel(SearchCriteria s)
+        {
+            objSearch = s;
+            FieldList = new DEntry().GetCardFields(DataEntryViewModel.dataentrycardId, true);
+        }
+
+        public ICommand Search
+        {
+            get { return new RelayCommand(param => onSearch()); }
+        }
+
+        private void onSearch()
+        {
+            DataEntryViewModel.lstSearch = GetCriteria((bool)objSearch.SelectByCriteriaAcc.IsChecked,
+                new[] { objSearch.cbFields1Acc, objSearch.cbFields2Acc, objSearch.cbFields3Acc },
+                new[] { objSearch.cbOperator1Acc, objSearch.cbOperator2Acc, objSearch.cbOperator3Acc },
+                new[] { objSearch.valueTextbox1ACC, objSearch.valueTextbox2Acc, objSearch.valueTextbox3Acc },
+                new[] { objSearch.rdoOr1Acc, objSearch.rdOr2Acc }, new[] { objSearch.rdoAnd1Acc, objSearch.rdAnd2Acc },
+                (bool)objSearch.PrimarySortVisibleACC.IsChecked, objSearch.psFieldAcc, objSearch.rdPSDescAcc,
+                (bool)objSearch.SecondarySortVisibleAcc.IsChecked, objSearch.ssFieldAcc, objSearch.rdSSDescAcc);
+            DataEntryViewModel.searchCriteria = GetCriteriaText(DataEntryViewModel.lstSearch);
+            GlobalServices.ModalService.GoBackward(true);
+        }
+
+        /// <summary>
+        /// Drops the search, so data entry lists every record again.
+        /// </summary>
+        public ICommand ClearSearch
+        {
+            get { return new RelayCommand(param => onClearSearch()); }
+        }
+
+        private void onClearSearch()
+        {
+            DataEntryViewModel.lstSearch = new List<searchcriteria>();
+            DataEntryViewModel.searchCriteria = "";
+            GlobalServices.ModalService.GoBackward(true);
+        }
+
+        public ICommand CloseSearch
+        {
+            get { return new RelayCommand(param => GlobalServices.ModalService.GoBackward(false)); }
+        }
+
+        /// <summary>
+        /// The rows in use (a field chosen; row 2 and 3 only when the row above is joined by OR or
+        /// AND) and the chosen sorts, as searchcriteria items.
+        /// </summary>
+        private static List<searchcriteria> GetCriteria(bool byCriteria, ComboBox[] fields, ComboBox[] operators, TextBox[] values, RadioButton[] ors, RadioButton[] ands,
+            bool byPrimary, ComboBox primary, RadioButton primaryDesc, bool bySecond, ComboBox second, RadioButton secondDesc)
+        {
+            List<searchcriteria> lst = new List<searchcriteria>();
+            for (int i = 0; byCriteria && i < 3 && fields[i].SelectedIndex > 0; i++)
+            {
+                lst.Add(new searchcriteria()
+                {
+                    ConditionString = values[i].Text,
+                    DbFld = "Field_" + fields[i].SelectedValue.ToString(),
+                    DesignId = fields[i].SelectedValue.ToString(),
+                    Operator = i == 0 ? "" : ((bool)ors[i - 1].IsChecked ? "OR" : "AND"),
+                    OperatorString = GetOperatorText(operators[i].Text),
+                    Search = operators[i].Text
+                });
+                if (i == 2 || !((bool)ors[i].IsChecked || (bool)ands[i].IsChecked))
+                    break;
+            }
+            if (byPrimary && primary.SelectedIndex > 0)
+                lst.Add(new searchcriteria() { DbFld = "Primary Sort", DesignId = primary.SelectedValue.ToString(), Operator = (bool)primaryDesc.IsChecked ? "DESC" : "ASC" });
+            if (bySecond && second.SelectedIndex > 0)
+                lst.Add(new searchcriteria() { DbFld = "Second Sort", DesignId = second.SelectedValue.ToString(), Operator = (bool)secondDesc.IsChecked ? "DESC" : "ASC" });
+            return lst;
+        }
+    }
+}

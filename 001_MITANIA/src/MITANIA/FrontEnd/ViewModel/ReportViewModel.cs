@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using MITANIA.FrontEnd.DataAccess;
+
+namespace MITANIA.FrontEnd.ViewModel
+{
+    /// <summary>
+    /// Serves the custom report (Report) and the data-entry advanced search (SearchCriteria): both
+    /// screens pick up to three conditions and two sorts, kept as searchcriteria items.
+    /// </summary>
+    public partial class ReportViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// The operator captions of the criteria rows, as the quick search names them.
+        /// </summary>
+        public List<string> Operators
+        {
+            get { return new List<string> { "Equal to", "Starts With", "End With", "Contains", "Greater than or equal to", "Less than or equal to" }; }
+        }
+
+        public ReportViewModel()
+        {
+        }
+
+        /// <summary>
+        /// The value compared against, with the LIKE wildcards its operator caption asks for.
+        /// </summary>
+        public static string FormatString(string search, string value)
+        {
+            if (search == "Starts With")
+                return value + "%";
+            else if (search == "End With")
+                return "%" + value;
+            else if (search == "Contains")
+                return "%" + value + "%";
+            return value;
+        }
+
+        /// <summary>
+        /// The SQL operator of a caption; an operator already turned to SQL (the quick search
+        /// keeps " LIKE ", "&gt;=" or "&lt;=") stays as it is.
+        /// </summary>
+        public static string GetOperatorText(string text)
+        {
+            text = (text ?? "").Trim();
+            if (text == "Greater than or equal to" || text == ">=")
+                return ">=";
+            else if (text == "Less than or equal to" || text == "<=")
+                return "<=";
+            return "LIKE";
+        }
+
+        /// <summary>
+        /// The filter of a Card_ table for the conditions and sorts: "( cond OR cond ) Order By ...",
+        /// or " Order By ..." alone, as DEntry.LoadCardRecords reads it.
+        /// </summary>
+        public static string GetCriteriaText(List<searchcriteria> lst)
+        {
+            string strWhere = "";
+            string strSort = "";
+            foreach (searchcriteria sc in lst)
+            {
+                if (sc.DbFld == "Primary Sort" || sc.DbFld == "Second Sort")
+                    strSort += (strSort == "" ? " Order By " : ", ") + "Field_" + sc.DesignId + " " + sc.Operator;
+                else
+                    strWhere += (strWhere == "" ? " ( " : " " + sc.Operator + " ") + sc.DbFld + " " + GetOperatorText(sc.OperatorString) + " '" + FormatString(sc.Search, sc.ConditionString).Replace("'", "''") + "'";
+            }
+            return (strWhere == "" ? "" : strWhere + " )") + strSort;
+        }
+
+        /// <summary>
+        /// The user activity report: the Activities rows of a user ("" for all), a card ("" or
+        /// "All" for all) and a day range (dd/MM/yyyy as Cards.WriteCardLog writes DateValue; ""
+        /// for open).
+        /// </summary>
+        public static DataTable GetActivities(string username, string cardname, string fromdate, string todate)
+        {
+            SQLiteCommand cmd = ConnectionHelper.NewSqlLiteCommand("select UserName, CardName, Action, DateAndTime from Activities where (@user = '' or UserName = @user) and (@card = '' or @card = 'All' or CardName = @card)"
+                + " and (@from = '' or substr(DateValue,7,4) || substr(DateValue,4,2) || substr(DateValue,1,2) >= @from) and (@to = '' or substr(DateValue,7,4) || substr(DateValue,4,2) || substr(DateValue,1,2) <= @to)");
+            cmd.Parameters.AddWithValue("@user", username ?? "");
+            cmd.Parameters.AddWithValue("@card", cardname ?? "");
+            cmd.Parameters.AddWithValue("@from", DayKey(fromdate));
+            cmd.Parameters.AddWithValue("@to", DayKey(todate));
+            return ConnectionHelper.ExecuteDataSet(cmd).Tables[0];
+        }
+
+        /// <summary>
+        /// dd/MM/yyyy (any separator) as yyyyMMdd, so days compare in order.
+        /// </summary>
+        private static string DayKey(string date)
+        {
+            return string.IsNullOrEmpty(date) ? "" : date.Substring(6, 4) + date.Substring(3, 2) + date.Substring(0, 2);
+        }
+    }
+}
