@@ -14,7 +14,7 @@ namespace MITANIA.FrontEnd.ViewModel
     /// </summary>
     public partial class ReportViewModel
     {
-        Report objReport;
+        Report objReport { get { return (Report)objView; } }
 
         /// <summary>
         /// The cards of the open project ("All" first); the report lists the chosen one.
@@ -23,7 +23,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public ReportViewModel(Report r)
         {
-            objReport = r;
+            objView = r;
             CardList = new DEntry().DataEntryCardTemplatesRept(ProjectViewModel.projectID.ToString());
             objReport.ListCardsAcc.SelectionChanged += new SelectionChangedEventHandler(CardSelection);
         }

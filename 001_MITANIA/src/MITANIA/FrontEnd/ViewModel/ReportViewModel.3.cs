@@ -13,7 +13,7 @@ namespace MITANIA.FrontEnd.ViewModel
     /// </summary>
     public partial class ReportViewModel
     {
-        SearchCriteria objSearch;
+        SearchCriteria objSearch { get { return (SearchCriteria)objView; } }
 
         /// <summary>
         /// The fields of the card shown in data entry, "--Select--" first (DesignId, PropertyValue).
@@ -22,7 +22,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public ReportViewModel(SearchCriteria s)
         {
-            objSearch = s;
+            objView = s;
             FieldList = new DEntry().GetCardFields(DataEntryViewModel.dataentrycardId, true);
         }
 

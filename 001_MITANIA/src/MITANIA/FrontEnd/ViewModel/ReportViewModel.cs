@@ -12,6 +12,12 @@ namespace MITANIA.FrontEnd.ViewModel
     public partial class ReportViewModel : ViewModelBase
     {
         /// <summary>
+        /// The Report or SearchCriteria view; kept as object so the class loads where WPF is
+        /// absent (the static members below serve DEntry and the tests).
+        /// </summary>
+        object objView;
+
+        /// <summary>
         /// The operator captions of the criteria rows, as the quick search names them.
         /// </summary>
         public List<string> Operators
