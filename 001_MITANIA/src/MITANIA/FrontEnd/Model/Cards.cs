@@ -397,7 +397,7 @@ namespace MITANIA.FrontEnd.Model
                         // Comma list of the DesignIds already stored for elements on the canvas,
                         // for example "12,15". Those Design_Master rows are deleted and then
                         // inserted again by AddChildControls.
-                        string str3 = string.Join(",", ((IEnumerable<FrameworkElement>)((IEnumerable<FrameworkElement>)DragDropViewModel.ObjCollection.Cast<FrameworkElement>()).Where<FrameworkElement>((Func<FrameworkElement, bool>)(x => Convert.ToInt64(x.GetValue(DragDropViewModel.DesignId)) > 0L)).Select<FrameworkElement, string>((Func<FrameworkElement, string>)(x => x.GetValue(DragDropViewModel.DesignId).ToString()))).ToArray<string>());
+                        string str3 = string.Join(",", (((IEnumerable<FrameworkElement>)DragDropViewModel.ObjCollection.Cast<FrameworkElement>()).Where<FrameworkElement>((Func<FrameworkElement, bool>)(x => Convert.ToInt64(x.GetValue(DragDropViewModel.DesignId)) > 0L)).Select<FrameworkElement, string>((Func<FrameworkElement, string>)(x => x.GetValue(DragDropViewModel.DesignId).ToString()))).ToArray<string>());
                         ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = " + (object)canFront.CardID + ")");
                         // When no element has a stored id, the list is empty. The delete is
                         // skipped, because "in ( )" is not valid SQL.
@@ -1003,6 +1003,15 @@ namespace MITANIA.FrontEnd.Model
         public static DataTable GetControlPropertiesByID(long CtrId)
         {
             return ConnectionHelper.ExecuteDataTable("select cm.Category, dp.DesignPropId,fd.TypeDetId, fd.ControlType, fd.DataType, fd.ActualPropertyName, fd.PropertyName, fd.PropertyValues, dp.PropertyValue, dp.extras from Design_Property dp inner join FieldType_Details fd on dp.TypeDetId = fd.TypeDetId inner join Category_Master cm on fd.CategoryId = cm.CategoryId  Where dp.DesignId = '" + CtrId + "' order by fd.CategoryId, fd.displayorder");
+        }
+        /// <summary>
+        /// The saved controls of one card with their type, in the order they were saved.
+        /// </summary>
+        public static DataTable GetDesignControls(long cardId)
+        {
+            SQLiteCommand cmd = ConnectionHelper.NewSqlLiteCommand("select dm.DesignId, dm.ControlUniqueName, ftm.TypeName, dm.Place, dm.NonPrintEntry, dm.Zindex from Design_Master dm inner join FieldType_Master ftm on dm.TypeId = ftm.TypeId where dm.CardId = @CardId order by dm.DesignId");
+            cmd.Parameters.AddWithValue("@CardId", cardId);
+            return ConnectionHelper.ExecuteDataSet(cmd).Tables[0];
         }
         public static DataTable GetControlPropertiesByType(string ControlType)
         {

@@ -572,13 +572,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                 // The "Custom" offset row shows the resulting position, Top for a
                                 // wide stripe and Left for a tall one, so switching to CUSTOM
                                 // later starts from where the stripe is now.
-                                ControlViewModel tempControl = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Custom"));
-                                if (tempControl != null)
+                                ControlViewModel customControl = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Custom"));
+                                if (customControl != null)
                                 {
                                     if (CurrentControl.ActualHeight < CurrentControl.ActualWidth)
-                                        ((TextItem)tempControl).TextValue = Canvas.GetTop(CurrentControl).ToString();
+                                        ((TextItem)customControl).TextValue = Canvas.GetTop(CurrentControl).ToString();
                                     else
-                                        ((TextItem)tempControl).TextValue = Canvas.GetLeft(CurrentControl).ToString();
+                                        ((TextItem)customControl).TextValue = Canvas.GetLeft(CurrentControl).ToString();
                                 }
                             }
                         }
