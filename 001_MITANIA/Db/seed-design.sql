@@ -4,21 +4,21 @@
 -- TypeDetId 124 is the LOGO picture (data entry and printing read it by that id).
 INSERT INTO Category_Master (CategoryId, Category) VALUES (1, 'General'), (2, 'Position'), (3, 'Appearance'), (4, 'Data'), (5, 'Condition');
 INSERT INTO FieldType_Master (TypeId, TypeName, FieldImage, ThumpImg, Seperator, DisplyOrder, AllowInput) VALUES
-(1, 'TEXT', 'text.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/text.png', '0', 1, '1'),
-(2, 'LOGO', 'logo.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/logo.png', '0', 2, '0'),
-(3, 'PHOTO', 'photo.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/photo.png', '0', 3, '1'),
-(4, 'DATE', 'date.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/date.png', '0', 4, '1'),
-(5, 'STATIC TEXT', 'statictext.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/statictext.png', '0', 5, '0'),
-(6, 'SIGNATURE', 'signature.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/signature.png', '0', 6, '1'),
-(7, 'AUTO NUMBER', 'autonumber.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/autonumber.png', '0', 7, '1'),
-(8, 'LIST', 'list.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/list.png', '1', 8, '1'),
-(9, 'BARCODE', 'barcode.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/barcode.png', '0', 9, '0'),
-(10, '2D BARCODE', '2dbarcode.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/2dbarcode.png', '1', 10, '0'),
-(11, 'MAGNETIC STRIPE', 'magneticstripe.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/magneticstripe.png', '0', 11, '0'),
-(12, 'SMART CARD', 'smartcard.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/smartcard.png', '0', 12, '0'),
-(13, 'RECTANGLE', 'rectangle.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/rectangle.png', '0', 1300, '0'),
-(14, 'ELLIPSE', 'ellipse.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/ellipse.png', '0', 1400, '0'),
-(15, 'LINE', 'line.png', '/MITANIA;component/src/MITANIA/Images/Toolbox/line.png', '0', 1500, '0');
+(1, 'TEXT', 'text.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/text.png', '0', 1, '1'),
+(2, 'LOGO', 'logo.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/logo.png', '0', 2, '0'),
+(3, 'PHOTO', 'photo.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/photo.png', '0', 3, '1'),
+(4, 'DATE', 'date.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/date.png', '0', 4, '1'),
+(5, 'STATIC TEXT', 'statictext.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/statictext.png', '0', 5, '0'),
+(6, 'SIGNATURE', 'signature.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/signature.png', '0', 6, '1'),
+(7, 'AUTO NUMBER', 'autonumber.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/autonumber.png', '0', 7, '1'),
+(8, 'LIST', 'list.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/list.png', '1', 8, '1'),
+(9, 'BARCODE', 'barcode.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/barcode.png', '0', 9, '0'),
+(10, '2D BARCODE', '2dbarcode.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/2dbarcode.png', '1', 10, '0'),
+(11, 'MAGNETIC STRIPE', 'magneticstripe.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/magneticstripe.png', '0', 11, '0'),
+(12, 'SMART CARD', 'smartcard.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/smartcard.png', '0', 12, '0'),
+(13, 'RECTANGLE', 'rectangle.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/rectangle.png', '0', 1300, '0'),
+(14, 'ELLIPSE', 'ellipse.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/ellipse.png', '0', 1400, '0'),
+(15, 'LINE', 'line.png', 'pack://application:,,,/MITANIA;component/src/MITANIA/Images/Toolbox/line.png', '0', 1500, '0');
 INSERT INTO FieldType_Details (TypeDetId, TypeId, CategoryId, ControlType, DataType, ActualPropertyName, PropertyName, PropertyValues, DisplayOrder) VALUES
 (1, 1, 1, 'Combo', 'text', 'Visibility', 'Visible', 'YES|NO', 1),
 (2, 1, 2, 'Text', 'int', 'Left', 'Left', '', 2),
