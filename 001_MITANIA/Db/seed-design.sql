@@ -174,7 +174,7 @@ INSERT INTO FieldType_Details (TypeDetId, TypeId, CategoryId, ControlType, DataT
 (806, 9, 2, 'Text', 'int', 'Rotation', 'Rotation', '0', 6),
 (807, 9, 4, 'Text', 'text', 'Field Name', 'Field Name', 'Barcode', 7),
 (808, 9, 4, 'Data', 'text', 'Data', 'Data', '', 8),
-(809, 9, 1, 'Combo', 'text', 'BarCodeFontFamily', 'Barcode Type', 'Code 128 Auto|Code 128 A|Code 128 B|Code 128 C|Code 39|Code 93|EAN 13|EAN 8|UPC A|UPC E|Codabar|Interleaved 2 of 5', 9),
+(809, 9, 1, 'Combo', 'text', 'BarCodeFontFamily', 'Barcode Type', 'Code 128 Auto|Code 128 A|Code 128 B|Code 128 C|Code 39|Code 39 ASCII|Code 93|Codabar|EAN13|EAN8|EXT2|EXT5|I2of5|Industrial 2of5|ITF14|Modified Plessy|POSTNET|UCCEAN|UPCA|UPCE|GS1 Databar 14|GS1 Databar Truncated|GS1 Databar Limited|GS1 Databar Expanded', 9),
 (810, 9, 1, 'Combo', 'text', 'HumanText', 'Human Readable Text', 'Yes|No', 10),
 (811, 9, 1, 'Combo', 'text', 'CheckDigit', 'Check Digit', 'No|Yes', 11),
 (812, 9, 1, 'Combo', 'text', 'EAN', 'EAN Standard', 'None|ISBN|ISBN13|ISSN', 12),
