@@ -229,9 +229,11 @@ namespace MITANIA.FrontEnd.ViewModel
             if (string.IsNullOrEmpty(name))
                 return;
             Mouse.OverrideCursor = Cursors.Wait;
-            Cards.SaveCardTemplate(canFront, canBack, lstNonPrint, name);
+            bool saved = Cards.SaveCardTemplate(canFront, canBack, lstNonPrint, name);
             Mouse.OverrideCursor = null;
-            saveFlag = 0;
+            if (!saved)
+                return;
+            // The copy is a new card; it is the one shown from now on.
             LoadCard(Cards.GetCardID());
             AfterSave();
         }
