@@ -246,9 +246,8 @@ namespace MITANIA.Card.FrontEnd
         // The routed command handler
         private void SaveCommandExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            //doing the paste operation of selected controls
-            DragDropViewModel dragDropViewMode = new DragDropViewModel();
-            dragDropViewMode.onControlPaste();
+            //save Template
+            ((CardDesignViewModel)DataContext).onSaveCardTemplate((Grid)grdMain);
         }//ENDSaveCommandExecuted()
 
         private void KeyDownCommandExecuted(object sender, ExecutedRoutedEventArgs e)

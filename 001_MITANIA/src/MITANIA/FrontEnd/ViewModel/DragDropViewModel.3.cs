@@ -380,7 +380,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             {
                                 //ControlProperty - Gets the original value of particular property
 
-                                DragDropViewModel.ActiveControl.CurrentControl = UIElem;
+                                ActiveControl.CurrentControl = UIElem;
                                 var converter = CollectionViewSource.GetDefaultView(UIElem.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
                                 // The property is matched by ActualPropertyName against
                                 // ControlProperty. If nothing matches, the step is dropped but
@@ -502,7 +502,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             if (UIElem != null)
                             {
                                 //ControlProperty - Gets the original value of particular property
-                                DragDropViewModel.ActiveControl.CurrentControl = UIElem;
+                                ActiveControl.CurrentControl = UIElem;
                                 var converter = CollectionViewSource.GetDefaultView(UIElem.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
                                 var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.ToString() == actUndo.ControlProperty.ToString());
                                 //property collection of item
