@@ -32,7 +32,7 @@ CREATE TABLE Card_LiveLink_Detail (LiveLinkDetId INTEGER PRIMARY KEY AUTOINCREME
 CREATE TABLE LiveLink_Print_Details (LiveLinkId INTEGER, FieldValue TEXT);
 CREATE TABLE Last_Import (ID INTEGER PRIMARY KEY AUTOINCREMENT, ProjectId INTEGER, CardId INTEGER, MSAccessFileName TEXT, MSAccessUserName TEXT, MSAccesPassword TEXT, MSAccessCondition TEXT, MSAccessUniqueFld TEXT, AccessTableName TEXT, AccessPrimaryFld TEXT, MSExcelFileName TEXT, MSExcelSheetIndex TEXT, MSExcelUniqueFld TEXT, MSSExcelCondition TEXT, SQLServerName TEXT, SQLDBName TEXT, SQLUSerName TEXT, SQLPassword TEXT, SqlTableName TEXT, SqlCondition TEXT, SqlUniqueFld TEXT, SqlPrimaryFld TEXT, ActDirServerName TEXT, ActDirCondition TEXT, ActDirUniqueFld TEXT, ActDirlPrimaryFld TEXT);
 CREATE TABLE Last_Import_Dtls (ID INTEGER PRIMARY KEY AUTOINCREMENT, FieldName TEXT, DesignID INTEGER, ParentID INTEGER, type INTEGER);
-CREATE TABLE Encoding (EncodingTypeID INTEGER PRIMARY KEY, EncodingName TEXT);
-CREATE TABLE Encoding_CardType (CardTypeId INTEGER PRIMARY KEY, EncodingTypeID INTEGER, CardType_Name TEXT);
-CREATE TABLE Encoding_Sectors (SectorID INTEGER PRIMARY KEY, CardTypeID INTEGER, EncodingByeID INTEGER, MemoryBlockID INTEGER, SectorName TEXT);
-CREATE TABLE Encoding_Memory_Blocks (MemoryBlockID INTEGER PRIMARY KEY, CardTypeID INTEGER, SectorID INTEGER, BlockName TEXT);
+CREATE TABLE Encoding (EncodingName TEXT, ID INTEGER PRIMARY KEY);
+CREATE TABLE Encoding_CardType (CardType_Name TEXT, CardTypeId INTEGER PRIMARY KEY, EncodingTypeID INTEGER);
+CREATE TABLE Encoding_Sectors (MemoryBlockID TEXT, EncodingByeID INTEGER PRIMARY KEY, CardTypeID INTEGER);
+CREATE TABLE Encoding_Memory_Blocks (BlockName TEXT, SectorID INTEGER, CardTypeID INTEGER);

@@ -54,8 +54,7 @@ namespace MITANIA.Card.FrontEnd
         }
 
         /// <summary>
-        /// In the XAML this handler is attached to button1. Closes the top dialog and passes true
-        /// to its callback.
+        /// Closes the top dialog and passes true to its callback.
         /// </summary>
         private void okButton_Click(object sender, RoutedEventArgs e)
         {

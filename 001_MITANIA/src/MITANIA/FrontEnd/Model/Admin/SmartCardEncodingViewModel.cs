@@ -26,12 +26,9 @@ namespace MITANIA.FrontEnd.Model.Admin
         public DataRowView EncodingView
         {
             get { return _EncodingView; }
-            // The setter assigns the property to itself, so each set calls the setter again
-            // without end and overflows the stack. Only the field should be assigned here.
             set
             {
                 _EncodingView = value;
-                EncodingView = (DataRowView)_Encoding.CurrentItem;
                 OnPropertyChanged("EncodingView");
             }
         }
@@ -55,7 +52,6 @@ namespace MITANIA.FrontEnd.Model.Admin
             set
             {
                 _CardTypeView = value;
-                CardTypeView = (DataRowView)_CardType.CurrentItem;
                 OnPropertyChanged("CardTypeView");
             }
         }
