@@ -107,6 +107,7 @@ namespace MITANIA.Card.FrontEnd
                 // directly.
                 logo.UriSource = new Uri(AppDomain.CurrentDomain.BaseDirectory + "printed.png");
                 logo.EndInit();
+                img_printed.Source = logo;
 
             }
             catch { }

@@ -1,5 +1,6 @@
 using AC.AvalonControlsLibrary.Controls;
 using MITANIA.FrontEnd.Common;
+using DalnoTia.Utilities;
 using MITANIA.FrontEnd.Controls;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;

@@ -330,7 +330,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             // Each cast throws when the Condition, ConditionField or ConditionValue entry is
             // missing or of another item type, so all three must be present.
-            string ctrName = ((MITANIA.FrontEnd.Controls.ComboItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Condition"))).ComboValue.ToString();
+            string ctrName = ((ComboItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Condition"))).ComboValue.ToString();
             string ctrName1 = ((CListItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("ConditionField"))).ComboValue.ToString();
             string ctrName2 = ((TextItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("ConditionValue"))).TextValue.ToString();
             string ctrNameAply = ((DependencyObject)sender).GetValue(UniqueNameProperty).ToString();

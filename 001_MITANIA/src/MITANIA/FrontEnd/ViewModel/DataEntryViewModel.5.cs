@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using MITANIA.FrontEnd.Model;
 using MITANIA.FrontEnd.Common;
+using DalnoTia.Utilities;
 using MITANIA.FrontEnd.Controls;
 using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.MessageBox;

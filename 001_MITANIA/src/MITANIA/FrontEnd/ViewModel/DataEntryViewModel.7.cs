@@ -13,6 +13,8 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using MITANIA.FrontEnd.Common;
+using DalnoTia.Utilities;
+using Net.ConnectCode;
 using MITANIA.FrontEnd.Controls;
 using MITANIA.FrontEnd.Model;
 using WpfCap;

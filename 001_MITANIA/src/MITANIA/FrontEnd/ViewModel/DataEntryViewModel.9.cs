@@ -22,7 +22,7 @@ using System.Drawing.Drawing2D;
 
 namespace MITANIA.FrontEnd.ViewModel
 {
-    public class DataEntryViewModel : ViewModelBase
+    public partial class DataEntryViewModel : ViewModelBase
     {
         private System.Drawing.Color color;
         DEntry DataEntryModel;

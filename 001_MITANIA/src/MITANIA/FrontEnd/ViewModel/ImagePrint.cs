@@ -11,7 +11,6 @@ using System.Windows.Media;
 using MITANIA.FrontEnd.DataAccess;
 using System.Drawing.Text;
 using System.Drawing.Printing;
-using ConnectCodeBarcodeLibrary;
 
 namespace MITANIA.FrontEnd.ViewModel
 {
