@@ -185,29 +185,7 @@ namespace MITANIA.FrontEnd.Model
                         foreach (DataRow dr in Project.SelectCropImages(Int32.Parse(CardId)).Tables[0].Rows)
                         {
                             Scmd.CommandText = "insert into CTemplate.ImageSrcs(RecId, DesignId, imageval, FileName)values(" + dr["RecId"].ToString() + "," + dr["DesignId"].ToString() + ",@imageval, @FileName)";
-                            System.Windows.Controls.Image image = new System.Windows.Controls.Image();
-                            System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
-                            bitmapImage.BeginInit();
-                            bitmapImage.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
-                            bitmapImage.UriSource = new Uri(dr["FileName"].ToString());
-                            bitmapImage.EndInit();
-                            image.Source = bitmapImage;
-                            image.Width = bitmapImage.PixelWidth;
-                            image.Height = bitmapImage.PixelHeight;
-                            string img = "";
-                            string imgext = image.Source.ToString().Split('.')[image.Source.ToString().Split('.').Length - 1].ToLower();
-                            if (imgext.Contains("jpg"))
-                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Jpeg);
-                            else if (imgext.Contains("png"))
-                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Png);
-                            else if (imgext.Contains("gif"))
-                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Gif);
-                            else if (imgext.Contains("bmp"))
-                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Bmp);
-                            else if (imgext.Contains("tif"))
-                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Tiff);
-                            else
-                                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            string img = ImageSrc(dr["FileName"].ToString());
                             Scmd.Parameters.Add("@imageval", System.Data.DbType.String).Value = img;
                             Scmd.Parameters.Add("@FileName", System.Data.DbType.String).Value = dr["FileName"].ToString();
                             Scmd.ExecuteNonQuery();
@@ -273,8 +251,40 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                System.Windows.Forms.MessageBox.Show(e.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
+        }
+
+        /// <summary>
+        /// The image file as base64 for the ImageSrcs table (kept apart so that the export itself
+        /// touches no WPF type).
+        /// </summary>
+        private static string ImageSrc(string fileName)
+        {
+            System.Windows.Controls.Image image = new System.Windows.Controls.Image();
+            System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
+            bitmapImage.BeginInit();
+            bitmapImage.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+            bitmapImage.UriSource = new Uri(fileName);
+            bitmapImage.EndInit();
+            image.Source = bitmapImage;
+            image.Width = bitmapImage.PixelWidth;
+            image.Height = bitmapImage.PixelHeight;
+            string img = "";
+            string imgext = image.Source.ToString().Split('.')[image.Source.ToString().Split('.').Length - 1].ToLower();
+            if (imgext.Contains("jpg"))
+                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Jpeg);
+            else if (imgext.Contains("png"))
+                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Png);
+            else if (imgext.Contains("gif"))
+                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Gif);
+            else if (imgext.Contains("bmp"))
+                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Bmp);
+            else if (imgext.Contains("tif"))
+                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Tiff);
+            else
+                img = DataEntryViewModel.ImageToBase64(image, System.Drawing.Imaging.ImageFormat.Jpeg);
+            return img;
         }
 
         public void ExportProject(string Projectid, string projectname, bool ImportData, string SavePath)

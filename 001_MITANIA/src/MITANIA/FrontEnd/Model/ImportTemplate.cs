@@ -14,7 +14,6 @@ using System.Data.OleDb;
 using System.Data.OracleClient;
 using System.Data.SqlClient;
 using System.Globalization;
-using MITANIA.FrontEnd.DataAccess.ENUM_FIELDS;
 
 namespace MITANIA.FrontEnd.Model
 {
@@ -94,7 +93,7 @@ namespace MITANIA.FrontEnd.Model
                 SQLiteConnection dbCon = ConnectionHelper.sqlCon();
 
                 SQLiteCommand cmd = new SQLiteCommand(dbCon);
-                cmd.CommandText = "ATTACH DATABASE @templatePath AS CTemplate KEY 'TEMPLATE_DB_KEY_PLACEHOLDER';";
+                cmd.CommandText = "ATTACH DATABASE @templatePath AS CTemplate KEY 'EXPORT_DB_PASSWORD';";
                 cmd.Parameters.AddWithValue("@templatePath", filePath);
                 cmd.ExecuteNonQuery();
                 cmd.Parameters.Clear();
@@ -310,20 +309,7 @@ namespace MITANIA.FrontEnd.Model
                                         {
                                             if (ConnectionHelper.ActiveConnection == "Default")
                                             {
-                                                System.Windows.Controls.Image control = new System.Windows.Controls.Image();
-                                                BitmapImage bi = DataEntryViewModel.Base64ToImage(dt.Rows[0]["imageval"].ToString());
-                                                control.Source = bi;
-                                                control.Width = bi.Width;
-                                                control.Height = bi.Height;
-
-                                                PngBitmapEncoder encoder = new PngBitmapEncoder();
-                                                encoder.Frames.Add(BitmapFrame.Create(MITANIA.FrontEnd.ViewModel.ControlToImage.GetImageOfControl(control) as BitmapSource));
-                                                MemoryStream memoryStream = new MemoryStream();
-                                                encoder.Save(memoryStream);
-
-                                                System.Drawing.Bitmap bmap = new System.Drawing.Bitmap(memoryStream);
-                                                string fileName = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + GetRandomString() + "-" + GetRandomString() + "-" + dt.Rows[0]["FileName"].ToString().Split('\\')[dt.Rows[0]["FileName"].ToString().Split('\\').Length - 1];
-                                                bmap.Save(fileName);
+                                                string fileName = SaveImage(dt.Rows[0]["imageval"].ToString(), dt.Rows[0]["FileName"].ToString());
                                                 string a = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                 cmd.CommandText = "UPDATE Card_" + newCardId + " SET Field_" + designId + "='" + fileName.Replace("'", "''").ToString() + "', Field_ImgType_" + designId + "='" + a.Replace("'", "''") + "'  WHERE RecId = " + SqlNumber(dr1["RecId"]);
                                                 ConnectionHelper.ExecuteNonQuery(cmd.CommandText);
@@ -399,12 +385,36 @@ namespace MITANIA.FrontEnd.Model
                         }
                     }
                 }
+                dbCon.Close();
                 return true;
             }
             catch (Exception ex)
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Writes a template image into the Photos folder and gives its file name (kept apart so
+        /// that the import itself touches no WPF type).
+        /// </summary>
+        private string SaveImage(string imageval, string templateFileName)
+        {
+            System.Windows.Controls.Image control = new System.Windows.Controls.Image();
+            BitmapImage bi = DataEntryViewModel.Base64ToImage(imageval);
+            control.Source = bi;
+            control.Width = bi.Width;
+            control.Height = bi.Height;
+
+            PngBitmapEncoder encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(MITANIA.FrontEnd.ViewModel.ControlToImage.GetImageOfControl(control) as BitmapSource));
+            MemoryStream memoryStream = new MemoryStream();
+            encoder.Save(memoryStream);
+
+            System.Drawing.Bitmap bmap = new System.Drawing.Bitmap(memoryStream);
+            string fileName = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + GetRandomString() + "-" + GetRandomString() + "-" + templateFileName.Split('\\')[templateFileName.Split('\\').Length - 1];
+            bmap.Save(fileName);
+            return fileName;
         }
 
         private static string SqlNumber(object value)

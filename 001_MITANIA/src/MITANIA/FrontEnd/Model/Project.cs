@@ -222,8 +222,7 @@ namespace MITANIA.FrontEnd.Model
                     // Cards.GetCardID must return the card just inserted, so these lines must keep
                     // this order.
                     ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic) values(" + Cards.GetCardID().ToString() + ",'#ffffff','#ffffff','" + string.Empty + "','" + string.Empty + "')");
-                    // Uses this.ProjectID, not the new projectID set above.
-                    this.UpdateDefaultModuleInfo((int)this.ProjectID, Cards.GetCardID());
+                    this.UpdateDefaultModuleInfo((int)ProjectViewModel.projectID, Cards.GetCardID());
                 }
             }
             catch (Exception)
@@ -332,14 +331,12 @@ namespace MITANIA.FrontEnd.Model
         }
 
         /// <summary>
-        /// The connection returned by sqlCon is disposed when this block exits.
+        /// Runs on the shared connection, which stays open: the template export calls this while its
+        /// file is ATTACHed there.
         /// </summary>
         public static System.Data.DataSet SelectCropImages(int cardid)
         {
-            using (ConnectionHelper.sqlCon())
-            {
-                return ConnectionHelper.ExecuteDataSet("SELECT * FROM ImageSave WHERE CardId=" + cardid.ToString());
-            }
+            return ConnectionHelper.ExecuteDataSet("SELECT * FROM ImageSave WHERE CardId=" + cardid.ToString());
         }
     }
 }
