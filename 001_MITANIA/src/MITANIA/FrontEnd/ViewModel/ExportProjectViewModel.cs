@@ -120,9 +120,10 @@ namespace MITANIA.FrontEnd.ViewModel
 
         private void onExportData(object param)
         {
-            // With SavePath "", the file name becomes "\Staff.lorvoto" for project Staff, which is a
-            // path at the root of the current drive.
-            ExportProject(SelectedProject["ProjectId"].ToString(), SelectedProject["ProjectName"].ToString(), true, "");
+            // The file goes into the folder picked here, for example "C:\Out\Staff.lorvoto".
+            System.Windows.Forms.FolderBrowserDialog fbd = new System.Windows.Forms.FolderBrowserDialog();
+            if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                ExportProject(SelectedProject["ProjectId"].ToString(), SelectedProject["ProjectName"].ToString(), true, fbd.SelectedPath);
         }
 
         private void onSelectAll(object param)
@@ -179,9 +180,9 @@ namespace MITANIA.FrontEnd.ViewModel
 
 
                 // Both parameters stay in the collection until Clear. PROJECT_MASTER takes the
-                // card_master rows whose cardid equals the project id.
+                // project's own row.
                 SqlCmd.Parameters.AddWithValue("@ProjectId", Projectid);
-                SqlCmd.CommandText = "create table CTemplate.PROJECT_MASTER as select * from card_master where cardid = @ProjectId";
+                SqlCmd.CommandText = "create table CTemplate.PROJECT_MASTER as select * from project_master where ProjectId = @ProjectId";
                 SqlCmd.ExecuteNonQuery();
                 SqlCmd.CommandText = "SELECT * FROM CARD_MASTER WHERE ProjectId = @ProjectId";
                 DataSet cards = new DataSet();
@@ -194,33 +195,33 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     string SaveId = card["cardid"].ToString();
 
-                    SqlCmd.CommandText = "create table CTemplate.Card_Master as select * from card_master where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Master as select * from card_master where 0; insert into CTemplate.Card_Master select * from card_master where cardid = " + SaveId.ToString();
                     SqlCmd.ExecuteNonQuery();
 
-                    SqlCmd.CommandText = "create table CTemplate.Card_Graphic as select * from Card_Graphic where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Graphic as select * from Card_Graphic where 0; insert into CTemplate.Card_Graphic select * from Card_Graphic where cardid = " + SaveId.ToString();
                     SqlCmd.ExecuteNonQuery();
-                    SqlCmd.CommandText = "create table CTemplate.Card_Laminate as select * from Card_Laminate where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Laminate as select * from Card_Laminate where 0; insert into CTemplate.Card_Laminate select * from Card_Laminate where cardid = " + SaveId.ToString();
                     SqlCmd.ExecuteNonQuery();
-                    SqlCmd.CommandText = "create table CTemplate.Card_Print as select * from Card_Print where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Print as select * from Card_Print where 0; insert into CTemplate.Card_Print select * from Card_Print where cardid = " + SaveId.ToString();
                     SqlCmd.ExecuteNonQuery();
-                    SqlCmd.CommandText = "create table CTemplate.Design_Master as select * from Design_Master where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Design_Master as select * from Design_Master where 0; insert into CTemplate.Design_Master select * from Design_Master where cardid = " + SaveId.ToString();
                     SqlCmd.ExecuteNonQuery();
                     // Properties are picked through the designs that belong to this card.
-                    SqlCmd.CommandText = "create table CTemplate.Design_Property as select * from Design_Property where designid in (select designid from Design_Master where cardid = " + SaveId.ToString() + ")";
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Design_Property as select * from Design_Property where 0; insert into CTemplate.Design_Property select * from Design_Property where designid in (select designid from Design_Master where cardid = " + SaveId.ToString() + ")";
                     SqlCmd.ExecuteNonQuery();
 
                     // When ImportData is true, the card's own data table and images are copied
-                    // too. For example, card id 7 copies Card_7.
-                    if (ImportData)
+                    // too. For example, card id 7 copies Card_7. A card with no records yet has no
+                    // TableName and no table.
+                    if (ImportData && card["TableName"].ToString() != "")
                     {
                         SqlCmd.CommandText = "create table CTemplate.Card_" + SaveId.ToString() + " as select * from Card_" + SaveId.ToString();
                         SqlCmd.ExecuteNonQuery();
-                        SqlCmd.CommandText = "create table CTemplate.ImageSave as select * from ImageSave where cardid = " + SaveId.ToString();
+                        SqlCmd.CommandText = "create table if not exists CTemplate.ImageSave as select * from ImageSave where 0; insert into CTemplate.ImageSave select * from ImageSave where cardid = " + SaveId.ToString();
                         SqlCmd.ExecuteNonQuery();
                     }
-
-                    conn.Close();
                 }
+                conn.Close();
             }
             catch
             { }

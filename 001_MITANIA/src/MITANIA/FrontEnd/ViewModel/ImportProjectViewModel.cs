@@ -55,7 +55,7 @@ namespace MITANIA.FrontEnd.ViewModel
         private void onclose(object param)
         {
 
-            GlobalServices.ModalService.GoBackward();
+            GlobalServices.ModalService.GoBackward(false);
             // Removes the element passed as the command parameter from grdMain after the modal
             // service steps back.
             if (grdMain != null)
@@ -72,7 +72,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {  
            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog();
             op.FileName = "Document";
-            op.DefaultExt = ".txt";
+            op.DefaultExt = ".lorvoto";
             // ShowDialog returns a nullable bool, and only true means a file was confirmed.
             Nullable<bool> result = op.ShowDialog();
             if(result==true)
@@ -105,7 +105,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 System.Data.SQLite.SQLiteCommand cmd = new System.Data.SQLite.SQLiteCommand(conn);
                 // ATTACH makes the template's tables readable under the CTemplate prefix on this
                 // connection. Single quotes in the path are doubled so it stays one SQL literal.
-                cmd.CommandText = "ATTACH DATABASE '" + filePath.Replace("'", "''") + "' AS CTemplate KEY 'TEMPLATE_DB_KEY_PLACEHOLDER';";
+                cmd.CommandText = "ATTACH DATABASE '" + filePath.Replace("'", "''") + "' AS CTemplate KEY 'TEMPLATE_DB_PASSWORD';";
                 cmd.ExecuteNonQuery();
 
                 System.Data.SQLite.SQLiteCommand sqlCommand = conn.CreateCommand();
@@ -132,19 +132,19 @@ namespace MITANIA.FrontEnd.ViewModel
                     string CardId = "";
                     if(ConnectionHelper.ActiveConnection=="Oracle")
                     {
-                        ConnectionHelper.ExecuteNonQuery("insert into Card_Master (CardName,ProjectId,CardWidth,CardHeight, Orientation) select '" + dr["CardName"].ToString().Replace("'", "''") + "','" + ProjectId + "', CardWidth, CardHeight, Orientation from CTemplate.Card_Master;");
+                        ConnectionHelper.ExecuteNonQuery("insert into Card_Master (CardName,ProjectId,CardWidth,CardHeight, Orientation) select '" + dr["CardName"].ToString().Replace("'", "''") + "','" + ProjectId + "', CardWidth, CardHeight, Orientation from CTemplate.Card_Master where CardId = " + dr["CardId"].ToString() + ";");
                         // Same MAX-after-insert pattern as for ProjectId, so no other Card_Master
                         // insert may happen in between.
                         CardId = ConnectionHelper.ExecuteDataTable("SELECT Max(CardId) FROM Card_Master").Rows[0][0].ToString();
                     }
                     else
-                        CardId = ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,CardWidth,CardHeight, Orientation) select '" + dr["CardName"].ToString().Replace("'", "''") + "','" + ProjectId + "', CardWidth, CardHeight, Orientation from CTemplate.Card_Master; " + ConnectionHelper.GetLastInsertRowID).Rows[0][0].ToString();
+                        CardId = ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,CardWidth,CardHeight, Orientation) select '" + dr["CardName"].ToString().Replace("'", "''") + "','" + ProjectId + "', CardWidth, CardHeight, Orientation from CTemplate.Card_Master where CardId = " + dr["CardId"].ToString() + "; " + ConnectionHelper.GetLastInsertRowID).Rows[0][0].ToString();
 
-                    cmd.CommandText = "insert into Card_Graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic) select " + CardId + ",FrontBgColor,BackBgColor,FrontBgPic,BackBgPic from CTemplate.Card_Graphic";
+                    cmd.CommandText = "insert into Card_Graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic) select " + CardId + ",FrontBgColor,BackBgColor,FrontBgPic,BackBgPic from CTemplate.Card_Graphic where CardId = " + dr["CardId"].ToString();
                     ConnectionHelper.ExecuteNonQuery(cmd);
 
                     dt = new DataTable();
-                    DataTable dtDesignList = ConnectionHelper.ExecuteDataTable("select * from CTemplate.Design_Master");
+                    DataTable dtDesignList = ConnectionHelper.ExecuteDataTable("select * from CTemplate.Design_Master where CardId = " + dr["CardId"].ToString());
                     string columnNames = "";
                     foreach (DataRow drDesignList in dtDesignList.Rows)
                     {
@@ -168,7 +168,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         cmd.CommandText = "insert into Design_Property (DesignId, TypeDetId, PropertyValue) select " + DesignId + ",TypeDetId, PropertyValue from CTemplate.Design_Property where DesignId = '" + drDesignList["DesignId"].ToString().Replace("'", "''") + "'";
                         ConnectionHelper.ExecuteNonQuery(cmd);
                     }
-                    string TableName = ConnectionHelper.ExecuteDataTable("select TableName from CTemplate.Card_Master").Rows[0][0].ToString();
+                    string TableName = ConnectionHelper.ExecuteDataTable("select TableName from CTemplate.Card_Master where CardId = " + dr["CardId"].ToString()).Rows[0][0].ToString();
                     // Drops the trailing comma, so "Field_41 TEXT,Field_42 TEXT," becomes
                     // "Field_41 TEXT,Field_42 TEXT". With no template designs the string is empty,
                     // Remove(-1) throws ArgumentOutOfRangeException, and the catch below absorbs
@@ -189,11 +189,12 @@ namespace MITANIA.FrontEnd.ViewModel
                         // Copies by column position, not by name. The template table's columns
                         // must line up with RecId, the five audit columns and then the Field_
                         // columns in design order.
-                        cmd.CommandText = "insert into Card_" + CardId + " select * from \"" + TableName.Replace("\"", "\"\"") + "\"";
+                        cmd.CommandText = "insert into Card_" + CardId + " select * from CTemplate.\"" + TableName.Replace("\"", "\"\"") + "\"";
                         ConnectionHelper.ExecuteNonQuery(cmd);
                     }
                 }
 
+                conn.Close();
                 System.Windows.Forms.MessageBox.Show("Project Imported Successfully");
             }
             catch (Exception ex)
