@@ -129,20 +129,18 @@ namespace MITANIA.FrontEnd.ViewModel
 
         #region Button Events
         /// <summary>
-        /// Success is reported when ImportTemplate returns false; any other outcome, including a
-        /// failed ValidateCtrl, goes back to the previous screen instead.
+        /// On success the message is shown and the form goes back to the design screen; otherwise
+        /// it stays open.
         /// </summary>
         private void onImportTemplate(object param)
         {
             if (!AllPropertiesValid)
                 return;
-            if (ValidateCtrl() && !importTemplateModel.ImportTemplate(_importPath, _templateName, ImportTemplateCDC.projectID))
+            if (ValidateCtrl() && importTemplateModel.ImportTemplate(_importPath, _templateName, ImportTemplateCDC.projectID))
             {
                 System.Windows.Forms.MessageBox.Show("Template Imported Successfully");
-
-            }
-            else
                 GlobalServices.ModalService.GoBackward(true);
+            }
         }
         private void onSelectTemplate(object param)
         {
