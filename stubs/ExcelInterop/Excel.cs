@@ -276,7 +276,7 @@ namespace Microsoft.Office.Interop.Excel
         public object Value2 { get { return Value; } set { Value = value; } }
 
         /// <summary>The value as shown in the cell.</summary>
-        public object Text { get { return range.FirstCell().GetFormattedString(); } }
+        public dynamic Text { get { return range.FirstCell().GetFormattedString(); } }
 
         public Font Font { get { return new Font(range.Style.Font); } }
 

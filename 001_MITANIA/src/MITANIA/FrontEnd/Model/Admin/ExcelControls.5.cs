@@ -435,7 +435,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                             image.Save(appPath);
                                                             foreach (DataRow r in Cards.SelectRecs(Convert.ToInt32(SelectedViewACC[0]), int.Parse(AccessLinkFieldsView[1].ToString()), uniqueVal).Rows)
                                                             {
-                                                                ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), int.Parse(r["recid"].ToString()), fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                                                ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), int.Parse(r["recid"].ToString()), fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                                 im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                                 ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), int.Parse(r["recid"].ToString()));
                                                             }
@@ -568,7 +568,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                             image.Save(appPath);
                                                             foreach (DataRow r in Cards.SelectRecs(Convert.ToInt32(SelectedViewACC[0]), int.Parse(AccessLinkFieldsView[1].ToString()), uniqueVal).Rows)
                                                             {
-                                                                ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), int.Parse(r["recid"].ToString()), fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                                                ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), int.Parse(r["recid"].ToString()), fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                                 im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                                 ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), int.Parse(r["recid"].ToString()));
                                                             }
@@ -599,7 +599,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                     val = appPath;
                                                     foreach (DataRow r in Cards.SelectRecs(Convert.ToInt32(SelectedViewACC[0]), int.Parse(AccessLinkFieldsView[1].ToString()), uniqueVal).Rows)
                                                     {
-                                                        ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), int.Parse(r["recid"].ToString()), fileName.Split('.')[fileName.Split('.').Length - 1]);
+                                                        ImageProcess.InsertImagePath(appPath, CardDbFieldLink[field_count].CardId.ToString(), int.Parse(SelectedViewACC[0].ToString()), int.Parse(r["recid"].ToString()), fileName.Split('.')[fileName.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                         im = fileName.Split('.')[fileName.Split('.').Length - 1];
                                                         ImageProcess.DefaultImageSave(appPath, im, int.Parse(SelectedViewACC[0].ToString()), int.Parse(CardDbFieldLink[field_count].CardId), int.Parse(r["recid"].ToString()));
                                                     }
