@@ -129,7 +129,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             }
             else if (MITANIA.Card.FrontEnd.Admin.ImportFromExcel.ActiveTab == 3)
             {
-                ShowImportProgress("ActString");
+                ActDirImport("");
             }
             
             else

@@ -343,11 +343,61 @@ namespace MITANIA.FrontEnd.Model.Admin
         }
 
         /// <summary>
-        /// Access and SQL Server imports run in the progress view, as the Excel one does.
+        /// Access, SQL Server and Active Directory imports run in the progress view, as the Excel
+        /// one does. Access and Active Directory save their settings and field mappings first, in
+        /// the form SelectLastImportAccess and SelectLastImportAccDir read back (the SQL Server
+        /// import saves its own).
         /// </summary>
         private void onImportFromAccess(object parameter)
         {
+            int id = UpdateLastImportAccess(int.Parse(PrjSelectedViewACC["ProjectId"].ToString()), int.Parse(SelectedViewACC[0].ToString()));
+            foreach (ExcelColumnValue1 field in CardDbFieldLink.FindAll(c => c.Type != "AUTO NUMBER" && c.CardSelectionACC != null))
+            {
+                string column = field.CardSelectionACC[0].ToString();
+                if ((field.Type == "PHOTO" || field.Type == "SIGNATURE") && field.ImageFolder)
+                    column = ImageColumn(field, column);
+                InsertAccessChild(id, int.Parse(field.CardId), column);
+            }
             ShowImportProgress("access");
+        }
+
+        private void ActDirImport(object parameter)
+        {
+            int projid = int.Parse(PrjSelectedViewActDir["ProjectId"].ToString()), cardid = int.Parse(SelectedViewAccDir[0].ToString());
+            DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT ID FROM Last_Import WHERE ProjectId = " + projid + " and CardId = " + cardid);
+            SQLiteCommand cmd = new SQLiteCommand(dt.Rows.Count > 0 ?
+                "UPDATE Last_Import SET ActDirServerName = @Server, ActDirCondition = @Condition, ActDirUniqueFld = @UniqueFld, ActDirlPrimaryFld = @PrimaryFld WHERE ID = " + dt.Rows[0][0] :
+                "INSERT INTO Last_Import(ProjectId, CardId, ActDirServerName, ActDirCondition, ActDirUniqueFld, ActDirlPrimaryFld) VALUES(" + projid + "," + cardid + ", @Server, @Condition, @UniqueFld, @PrimaryFld)", ConnectionHelper.sqlCon());
+            cmd.Parameters.AddWithValue("@Server", ActDirServerPath ?? "");
+            cmd.Parameters.AddWithValue("@Condition", ActDirOverritesView[0].ToString());
+            cmd.Parameters.AddWithValue("@UniqueFld", ActDirFieldsView[0].ToString());
+            cmd.Parameters.AddWithValue("@PrimaryFld", ActDirUniqueFieldsView[0].ToString());
+            int id = SaveLastImport(cmd, dt, 4);
+            foreach (ExcelColumnValue1 field in tControl2)
+            {
+                int index = GetIndexActDir(field);
+                if (index == -1 || field.Type == "AUTO NUMBER")
+                    continue;
+                string column = lstActDirColsdb.Columns[index].ColumnName;
+                if (field.Type == "DATE")
+                    column += "#############@@@@@@@@@@@@" + (field.dateformat == null ? "" : field.dateformat[0].ToString());
+                else if (field.Type == "PHOTO" || field.Type == "SIGNATURE")
+                    column = ImageColumn(field, column);
+                InsertActChild(id, int.Parse(field.CardId), column);
+            }
+            ShowImportProgress("ActString");
+        }
+
+        /// <summary>
+        /// An image mapping: folder, column and image type joined by the separator.
+        /// </summary>
+        private static string ImageColumn(ExcelColumnValue1 field, string column)
+        {
+            string path = field.FolderString ?? "";
+            if (path != "" && !path.EndsWith("\\")) path += "\\";
+            column = path + "#############@@@@@@@@@@@@" + column;
+            if (field.imgformat != null) column += "#############@@@@@@@@@@@@" + field.imgformat[0].ToString();
+            return column;
         }
 
         private void SqlImport(object parameter)
