@@ -25,7 +25,7 @@ namespace MITANIA.Tests
         [Fact]
         public void UnknownProductGivesError()
         {
-            Assert.Equal("Error", ModTimepaq.ReturnProdKey("LORVOTO", "ELITE"));
+            Assert.Equal("Error", ModTimepaq.ReturnProdKey("UNKNOWN", "ELITE"));
         }
 
         [Fact]
