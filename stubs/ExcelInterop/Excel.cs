@@ -90,8 +90,6 @@ namespace Microsoft.Office.Interop.Excel
             this.app = app;
         }
 
-        public int Count { get { return app.Books.Count; } }
-
         public Workbook Add(object Template = null)
         {
             XLWorkbook book = new XLWorkbook();
@@ -156,7 +154,6 @@ namespace Microsoft.Office.Interop.Excel
         public string Name { get; private set; }
         public string FullName { get; private set; }
         public Sheets Sheets { get; private set; }
-        public Sheets Worksheets { get { return Sheets; } }
         public object ActiveSheet { get { return Sheets[1]; } }
 
         public void SaveAs(object Filename)
@@ -208,10 +205,8 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public string Name { get { return Sheet.Name; } set { Sheet.Name = value; } }
-        public int Index { get { return Sheet.Position; } }
         public Range Cells { get { return new Range(Sheet.Range(1, 1, XLHelper.MaxRowNumber, XLHelper.MaxColumnNumber)); } }
         public Range Rows { get { return Cells.Rows; } }
-        public Range Columns { get { return Cells.Columns; } }
 
         /// <summary>The block from the first to the last cell holding a value (A1 on an empty sheet).</summary>
         public Range UsedRange
@@ -251,8 +246,6 @@ namespace Microsoft.Office.Interop.Excel
         public Range Cells { get { return new Range(range); } }
         public Range Rows { get { return new Range(range, 1); } }
         public Range Columns { get { return new Range(range, 2); } }
-        public int Row { get { return range.RangeAddress.FirstAddress.RowNumber; } }
-        public int Column { get { return range.RangeAddress.FirstAddress.ColumnNumber; } }
 
         public int Count
         {
@@ -272,8 +265,6 @@ namespace Microsoft.Office.Interop.Excel
             }
             set { range.Value = XLCellValue.FromObject(value); }
         }
-
-        public object Value2 { get { return Value; } set { Value = value; } }
 
         /// <summary>The value as shown in the cell.</summary>
         public dynamic Text { get { return range.FirstCell().GetFormattedString(); } }
