@@ -201,7 +201,7 @@ namespace MITANIA.FrontEnd.Model.Admin
         /// </summary>
         private void onGetSqlColumns(DataRowView card)
         {
-            if (TableSelectedItem == null || string.IsNullOrEmpty(SqlConStr))
+            if (TableSelectedItem == null || ConnectedDatabaseName != "Sql Server")
                 return;
             ExcelColumnValue1.strDbType = "sql";
             ExcelColumnValue1.constr = SqlConStr;
