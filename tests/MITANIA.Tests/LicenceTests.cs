@@ -1,10 +1,25 @@
 using DalnoTia.Utilities;
+using MITANIA.FrontEnd.DataAccess;
+using MITANIA.FrontEnd.Model;
+using ObviRel;
 using Xunit;
 
 namespace MITANIA.Tests
 {
     public class LicenceTests : TestDatabase
     {
+        [Fact]
+        public void GeneratedProductKeyIsStoredInLocalUser()
+        {
+            // The steps of RegisterFunctions.onGenerateProductKey, whose window parameter keeps it off Mono.
+            string prodKey = ModTimepaq.ReturnProdKey("LORVOTO", "ELITE");
+            Registration.CreateProductKey(prodKey);
+            UtilityFunctions.UpdateClientValues(6, prodKey);
+            UtilityFunctions.UpdateClientValues(9, "YES");
+            Assert.Equal(prodKey, ConnectionHelper.ExecuteDataTable("select productKey from LocalUser").Rows[0][0]);
+            Assert.Equal("YES", UtilityFunctions.GetClientValues(9));
+        }
+
         [Fact]
         public void PrintCounterCountsUpOnAnUnregisteredCopy()
         {
