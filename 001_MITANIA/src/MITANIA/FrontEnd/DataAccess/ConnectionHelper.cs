@@ -28,6 +28,16 @@ namespace MITANIA.FrontEnd.DataAccess
             return string.IsNullOrEmpty(value) ? fallback : value;
         }
 
+        /// <summary>Keeps a setting in the program's config file, where Setting reads it at the next start.</summary>
+        public static void SaveSetting(string name, string value)
+        {
+            Configuration config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove(name);
+            config.AppSettings.Settings.Add(name, value);
+            config.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
+        }
+
         public static string SqlServerConnectionString { get { return Setting("SqlServerConnection", ""); } }
         public static string OracleConnectionString { get { return Setting("OracleConnection", ""); } }
         public static string AccessConnectionString { get { return Setting("AccessConnection", ""); } }

@@ -4,7 +4,6 @@ using System.Linq;
 using MITANIA.FrontEnd.ViewModel;
 using System.Windows;
 using MITANIA.FrontEnd.DataAccess;
-using static MITANIA.Card.FrontEnd.GlobalServices;
 
 namespace MITANIA.FrontEnd.Model
 {

@@ -30,7 +30,7 @@ namespace MITANIA.FrontEnd.ViewModel
             get { return _server; }
             set
             {
-                _server = value;
+                _server = SetDatabaseModel.Server = value;
                 OnPropertyChanged("Server");
             }
         }
@@ -40,7 +40,7 @@ namespace MITANIA.FrontEnd.ViewModel
             get { return _database; }
             set
             {
-                _database = value;
+                _database = SetDatabaseModel.Database = value;
                 OnPropertyChanged("Database");
             }
         }
@@ -50,7 +50,7 @@ namespace MITANIA.FrontEnd.ViewModel
             get { return _username; }
             set
             {
-                _username = value;
+                _username = SetDatabaseModel.UserName = value;
                 OnPropertyChanged("UserName");
             }
         }
@@ -60,7 +60,7 @@ namespace MITANIA.FrontEnd.ViewModel
             get { return _password; }
             set 
             {
-                _password = value;
+                _password = SetDatabaseModel.Password = value;
                 OnPropertyChanged("Password");
             }
         }
@@ -116,9 +116,8 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 try
                 {
-                    // Opening the connection is the only check made, and the connection is not
-                    // closed here.
-                    setDatabaseModel.sCon().Open();
+                    // The choice is kept only when the connection opens.
+                    setDatabaseModel.Save();
                     System.Windows.MessageBox.Show("Database Set to Sql Server");
                 }
                 catch (Exception exp)
