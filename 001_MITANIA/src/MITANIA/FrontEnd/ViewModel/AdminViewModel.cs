@@ -155,7 +155,8 @@ namespace MITANIA.FrontEnd.ViewModel
             PrinterPlug_ins printerplugins = new PrinterPlug_ins();
             Grid MainView = (Grid)param;
             MainView.Children.Clear();
-            MainView.Children.Add(printerplugins);
+            // Shown through the modal service, whose GoBackward its OK and Apply call.
+            GlobalServices.ModalService.NavigateTo(printerplugins, null);
         }
 
         #endregion
@@ -174,7 +175,8 @@ namespace MITANIA.FrontEnd.ViewModel
             MITANIA.Card.FrontEnd.PrinterConfiguration printercon = new MITANIA.Card.FrontEnd.PrinterConfiguration();
             Grid MainView = (Grid)param;
             MainView.Children.Clear();
-            MainView.Children.Add(printercon);
+            // Shown through the modal service, whose GoBackward its OK and Apply call.
+            GlobalServices.ModalService.NavigateTo(printercon, null);
         }
         #endregion
 
