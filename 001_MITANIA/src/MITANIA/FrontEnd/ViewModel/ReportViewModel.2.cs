@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -15,6 +17,7 @@ namespace MITANIA.FrontEnd.ViewModel
     public partial class ReportViewModel
     {
         Report objReport { get { return (Report)objView; } }
+        DataTable dtReport;
 
         /// <summary>
         /// The cards of the open project ("All" first); the report lists the chosen one.
@@ -59,20 +62,51 @@ namespace MITANIA.FrontEnd.ViewModel
                 new[] { objReport.rdoOr1Acc, objReport.rdOr2Acc }, new[] { objReport.rdoAnd1Acc, objReport.rdAnd2Acc },
                 (bool)objReport.PrimarySortVisibleACC.IsChecked, objReport.psFieldAcc, objReport.rdPSDescAcc,
                 (bool)objReport.SecondarySortVisibleAcc.IsChecked, objReport.ssFieldAcc, objReport.rdSSDescAcc));
-            DataTable dt = ConnectionHelper.ExecuteDataTable("select * from Card_" + objReport.ListCardsAcc.SelectedValue + (filter.IndexOf("Order") == 1 || filter == "" ? "" : " where") + filter, false);
+            DataTable dt = dtReport = ConnectionHelper.ExecuteDataTable("select * from Card_" + objReport.ListCardsAcc.SelectedValue + (filter.IndexOf("Order") == 1 || filter == "" ? "" : " where") + filter, false);
             StackPanel header = new StackPanel() { Orientation = Orientation.Horizontal };
-            foreach (DataRowView field in FieldList)
-                if (field.Row["DesignId"] != System.DBNull.Value && dt.Columns.Contains("Field_" + field.Row["DesignId"]))
-                    header.Children.Add(new TextBlock() { Width = 100, Foreground = Brushes.White, Background = Brushes.DarkBlue, TextWrapping = System.Windows.TextWrapping.Wrap, Text = "  " + field.Row["PropertyValue"] + "  " });
+            foreach (DataRow field in ReportFields())
+                header.Children.Add(new TextBlock() { Width = 100, Foreground = Brushes.White, Background = Brushes.DarkBlue, TextWrapping = System.Windows.TextWrapping.Wrap, Text = "  " + field["PropertyValue"] + "  " });
             objReport.wpanelTextAcc.Children.Add(header);
             foreach (DataRow row in dt.Rows)
             {
                 StackPanel spanel = new StackPanel() { Orientation = Orientation.Horizontal };
-                foreach (DataRowView field in FieldList)
-                    if (field.Row["DesignId"] != System.DBNull.Value && dt.Columns.Contains("Field_" + field.Row["DesignId"]))
-                        spanel.Children.Add(new TextBlock() { Width = 100, Background = Brushes.Silver, TextWrapping = System.Windows.TextWrapping.Wrap, Text = "  " + row["Field_" + field.Row["DesignId"]] + " " });
+                foreach (DataRow field in ReportFields())
+                    spanel.Children.Add(new TextBlock() { Width = 100, Background = Brushes.Silver, TextWrapping = System.Windows.TextWrapping.Wrap, Text = "  " + row["Field_" + field["DesignId"]] + " " });
                 objReport.wpanelTextAcc.Children.Add(spanel);
             }
+        }
+
+        public ICommand SaveReport
+        {
+            get { return new RelayCommand(param => onSaveReport()); }
+        }
+
+        /// <summary>
+        /// Writes the listed records to a CSV file, the field names first.
+        /// </summary>
+        private void onSaveReport()
+        {
+            Microsoft.Win32.SaveFileDialog dlg = new Microsoft.Win32.SaveFileDialog() { Filter = "CSV (*.csv)|*.csv" };
+            if (dtReport == null || dlg.ShowDialog() != true)
+                return;
+            List<DataRow> fields = ReportFields();
+            List<string> lines = new List<string>() { string.Join(",", fields.Select(f => Quote(f["PropertyValue"]))) };
+            foreach (DataRow row in dtReport.Rows)
+                lines.Add(string.Join(",", fields.Select(f => Quote(row["Field_" + f["DesignId"]]))));
+            System.IO.File.WriteAllLines(dlg.FileName, lines);
+        }
+
+        /// <summary>
+        /// The card's fields that the listed table holds, in the card's order.
+        /// </summary>
+        private List<DataRow> ReportFields()
+        {
+            return FieldList.Cast<DataRowView>().Select(v => v.Row).Where(f => f["DesignId"] != System.DBNull.Value && dtReport.Columns.Contains("Field_" + f["DesignId"])).ToList();
+        }
+
+        private static string Quote(object value)
+        {
+            return "\"" + value.ToString().Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>
