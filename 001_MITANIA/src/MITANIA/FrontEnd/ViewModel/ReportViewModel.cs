@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
+using System.Windows.Controls;
 using MITANIA.FrontEnd.DataAccess;
 
 namespace MITANIA.FrontEnd.ViewModel
@@ -73,6 +74,35 @@ namespace MITANIA.FrontEnd.ViewModel
                     strWhere += (strWhere == "" ? " ( " : " " + sc.Operator + " ") + sc.DbFld + " " + GetOperatorText(sc.OperatorString) + " '" + FormatString(sc.Search, sc.ConditionString).Replace("'", "''") + "'";
             }
             return (strWhere == "" ? "" : strWhere + " )") + strSort;
+        }
+
+        /// <summary>
+        /// The rows in use (a field chosen; row 2 and 3 only when the row above is joined by OR or
+        /// AND) and the chosen sorts, as searchcriteria items.
+        /// </summary>
+        private static List<searchcriteria> GetCriteria(bool byCriteria, ComboBox[] fields, ComboBox[] operators, TextBox[] values, RadioButton[] ors, RadioButton[] ands,
+            bool byPrimary, ComboBox primary, RadioButton primaryDesc, bool bySecond, ComboBox second, RadioButton secondDesc)
+        {
+            List<searchcriteria> lst = new List<searchcriteria>();
+            for (int i = 0; byCriteria && i < 3 && fields[i].SelectedIndex > 0; i++)
+            {
+                lst.Add(new searchcriteria()
+                {
+                    ConditionString = values[i].Text,
+                    DbFld = "Field_" + fields[i].SelectedValue.ToString(),
+                    DesignId = fields[i].SelectedValue.ToString(),
+                    Operator = i == 0 ? "" : ((bool)ors[i - 1].IsChecked ? "OR" : "AND"),
+                    OperatorString = GetOperatorText(operators[i].Text),
+                    Search = operators[i].Text
+                });
+                if (i == 2 || !((bool)ors[i].IsChecked || (bool)ands[i].IsChecked))
+                    break;
+            }
+            if (byPrimary && primary.SelectedIndex > 0)
+                lst.Add(new searchcriteria() { DbFld = "Primary Sort", DesignId = primary.SelectedValue.ToString(), Operator = (bool)primaryDesc.IsChecked ? "DESC" : "ASC" });
+            if (bySecond && second.SelectedIndex > 0)
+                lst.Add(new searchcriteria() { DbFld = "Second Sort", DesignId = second.SelectedValue.ToString(), Operator = (bool)secondDesc.IsChecked ? "DESC" : "ASC" });
+            return lst;
         }
 
         /// <summary>
