@@ -147,16 +147,16 @@ namespace MITANIA.FrontEnd.ViewModel
                 char splitter = '\0';
                 // Establishes a fresh PC/SC context on every read of this property; the handle is
                 // kept in hContext and the return code in retval, which are not checked here.
-                retval = global::ViewModel.Base.HID.SCardEstablishContext(dwscope, System.IntPtr.Zero,
+                retval = HiDWinscard.HID.SCardEstablishContext(dwscope, System.IntPtr.Zero,
                                                            System.IntPtr.Zero, out hContext);
 
                 // First call passes a null buffer so winscard only reports the size needed for the
                 // multi-string of reader names.
-                retval = global::ViewModel.Base.HID.SCardListReaders(hContext, null, null, ref ReaderNameLength);
+                retval = HiDWinscard.HID.SCardListReaders(hContext, null, null, ref ReaderNameLength);
                 byte[] readerNames = new byte[ReaderNameLength];
                 // Second call fills the buffer sized by the first call; the result is a list of
                 // names each ending in '\0', with one more '\0' after the last.
-                retval = global::ViewModel.Base.HID.SCardListReaders(hContext, null, readerNames, ref ReaderNameLength);
+                retval = HiDWinscard.HID.SCardListReaders(hContext, null, readerNames, ref ReaderNameLength);
 
                 //For the sake of displaying the names, we need to transfer the readerNames array to a string value.
                 string readerNamesStr = System.Text.Encoding.ASCII.GetString(readerNames);

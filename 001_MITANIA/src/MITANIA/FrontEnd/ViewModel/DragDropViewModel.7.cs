@@ -73,6 +73,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 c1.StrokeThickness = 1;
                 Canvas.SetLeft(c1, pos.X);
                 Canvas.SetTop(c1, pos.Y);
+                ActiveControl.CurrentControl = c1;
                 c1.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType, 0));
                 c1.SetValue(ControlType, objType);
                 c1.SetValue(ControlPlace, place);
@@ -83,7 +84,6 @@ namespace MITANIA.FrontEnd.ViewModel
                 c1.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
                 c1.PreviewKeyDown += Shape_PreviewKeyDown;
                 SetControlPosition(CollectionViewSource.GetDefaultView(c1.GetValue(CtrPCollection)), c1);
-                ActiveControl.CurrentControl = c1;
 
                 canDrop.Children.Add(c1);
                 c1.PreviewDrop += Cntr_Drop;

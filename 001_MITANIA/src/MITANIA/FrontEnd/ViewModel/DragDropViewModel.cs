@@ -10,6 +10,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using MITANIA.FrontEnd.Common;
+using DalnoTia.Utilities;
 using static MITANIA.FrontEnd.Model.Cards;
 namespace MITANIA.FrontEnd.ViewModel
 {

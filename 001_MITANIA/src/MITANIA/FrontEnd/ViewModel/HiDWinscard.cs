@@ -22,10 +22,7 @@ namespace HiDWinscard
         public uint dwProtocol;
         public uint cbPciLength;
     }
-}
 
-namespace ViewModel.Base
-{
     public class HID
     {
         [DllImport("winscard.dll")]
