@@ -36,6 +36,12 @@ namespace MITANIA.FrontEnd.ViewModel
 
         private void onBrowse()
         {
+            // The capture sources: the TWAIN scanner (1) and the web cameras (3) among the photo
+            // sources, the signature pad (1) among the signature sources.
+            Action<ImageSource> take = src => { form.imageCrop1Acc.Source = src; form.imgCroppedAcc.Source = src; };
+            if (form.TypeImg != 1 && form.cbPhotoSourceAcc.SelectedIndex == 1) { CaptureDevices.Scan(take); return; }
+            if (form.TypeImg != 1 && form.cbPhotoSourceAcc.SelectedIndex == 3) { CaptureDevices.TakePhoto(take); return; }
+            if (form.TypeImg == 1 && form.cbPhotoSourceAcc.SelectedIndex == 1) { CaptureDevices.Sign(take); return; }
             OpenFileDialog dlg = new OpenFileDialog();
             dlg.Filter = "Image Files|*.jpg;*.jpeg;*.png;*.gif;*.bmp;*.tif;*.tiff";
             // Index 2 of the photo sources is "Refer Path": the folder set for this photo in the
