@@ -35,7 +35,10 @@ namespace MITANIA.FrontEnd.DataAccess
         /// <summary>The one shared SQLite connection: ATTACHed files stay on it; it is reopened when a caller disposed it.</summary>
         public static SQLiteConnection sqlCon()
         {
-            if (shared == null || shared.State != ConnectionState.Open || shared.FileName != Path.GetFullPath(DatabasePath))
+            bool reuse;
+            try { reuse = shared != null && shared.State == ConnectionState.Open && shared.FileName == Path.GetFullPath(DatabasePath); }
+            catch (ObjectDisposedException) { reuse = false; }
+            if (!reuse)
             {
                 bool isNew = !File.Exists(DatabasePath);
                 shared = new SQLiteConnection("Data Source=" + DatabasePath);

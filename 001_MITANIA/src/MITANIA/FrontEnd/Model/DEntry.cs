@@ -1692,9 +1692,9 @@ namespace MITANIA.FrontEnd.Model
         {
             if (TryParseInt(RecId))
             {
-                ConnectionHelper.ExecuteNonQuery("Delete from imagesource where recid=" + RecId + " and CardID =" + CardId);
-                ConnectionHelper.ExecuteNonQuery("Delete from ImageSave where CardID =" + CardId + " and RecId=" + RecId);
-                ConnectionHelper.ExecuteNonQuery("Delete from Card_" + CardId + " where RecId=" + RecId);
+                ConnectionHelper.ExecuteNonQuery("Delete from imagesource where recid=" + RecId + " and CardID =" + CardID);
+                ConnectionHelper.ExecuteNonQuery("Delete from ImageSave where CardID =" + CardID + " and RecId=" + RecId);
+                ConnectionHelper.ExecuteNonQuery("Delete from Card_" + CardID + " where RecId=" + RecId);
             }
             return true;
         }
@@ -1707,9 +1707,9 @@ namespace MITANIA.FrontEnd.Model
         //Method to remove all the records in the table
         public bool RemoveAllCardRecords(long CardID)
         {
-            ConnectionHelper.ExecuteNonQuery("Delete from Card_" + CardId);
-            ConnectionHelper.ExecuteNonQuery("Delete from ImageSave where CardID =" + CardId);
-            ConnectionHelper.ExecuteNonQuery("Delete from imagesource where CardID =" + CardId);
+            ConnectionHelper.ExecuteNonQuery("Delete from Card_" + CardID);
+            ConnectionHelper.ExecuteNonQuery("Delete from ImageSave where CardID =" + CardID);
+            ConnectionHelper.ExecuteNonQuery("Delete from imagesource where CardID =" + CardID);
             return true;
         }
 

@@ -1,19 +1,16 @@
 using System;
 using System.Data;
-using System.Data.SQLite;
-using System.Windows;
-using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
 using MITANIA.Card.FrontEnd;
-using MITANIA.FrontEnd.DataAccess;
+using MITANIA.FrontEnd.Model;
 
 namespace MITANIA.FrontEnd.ViewModel
 {
     /// <summary>
-    /// The crop dialog's buttons: Browse loads a picture (from a file, or from the field's refer
-    /// path), Reset clears the adjustments, Crop hands the cropped picture back to data entry and
-    /// Cancel closes without a change.
+    /// The crop dialog's buttons: Browse loads a picture from a file (for the refer path source
+    /// it opens the refer path settings), Reset clears the adjustments, Crop hands the cropped
+    /// picture back to data entry and Cancel closes without a change.
     /// </summary>
     public class CropViewModel : ViewModelBase
     {
@@ -36,27 +33,19 @@ namespace MITANIA.FrontEnd.ViewModel
 
         private void onBrowse()
         {
+            // Index 2 of the photo sources is "Refer Path": the photo then comes from a folder
+            // named in the data entry settings, by the text typed in one of the card's fields.
+            if (form.TypeImg != 1 && form.cbPhotoSourceAcc.SelectedIndex == 2)
+            {
+                GlobalServices.ModalService.NavigateTo(new DataentrySettings(), new BackNavigationEventHandler((returnValue) => { }));
+                return;
+            }
             OpenFileDialog dlg = new OpenFileDialog();
             dlg.Filter = "Image Files|*.jpg;*.jpeg;*.png;*.gif;*.bmp;*.tif;*.tiff";
-            // Index 2 of the photo sources is "Refer Path": the folder set for this photo in the
-            // data entry settings.
-            if (form.TypeImg != 1 && form.cbPhotoSourceAcc.SelectedIndex == 2)
-                dlg.InitialDirectory = GetReferPath(DataEntryViewModel.photoid);
             if (dlg.ShowDialog() == true)
             {
                 form.imageCrop1Acc.Source = new BitmapImage(new Uri(dlg.FileName));
                 form.imgCroppedAcc.Source = form.imageCrop1Acc.Source;
-            }
-        }
-
-        public static string GetReferPath(string photoId)
-        {
-            using (SQLiteCommand cmd = ConnectionHelper.NewSqlLiteCommand("select Path from DataEntry_Settings where CardId = @CardId and PhotoId = @PhotoId"))
-            {
-                cmd.Parameters.AddWithValue("@CardId", DataEntryViewModel.getcardid);
-                cmd.Parameters.AddWithValue("@PhotoId", photoId);
-                DataTable dt = ConnectionHelper.ExecuteDataSet(cmd).Tables[0];
-                return dt.Rows.Count > 0 ? dt.Rows[0]["Path"].ToString() : "";
             }
         }
 

@@ -227,13 +227,13 @@ namespace MITANIA.FrontEnd.ViewModel
             }
         }
 
+        /// <summary>A field left: a photo set to follow this field loads from its refer path.</summary>
         private void txt_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
-                TextBox tx = ((FrameworkElement)sender).Tag as TextBox;
-                if (tx != null)
-                    tx.Text = sender is TextBox ? ((TextBox)sender).Text : tx.Text;
+                if (sender is TextBox)
+                    SetReferalPath((TextBox)sender);
             }
             catch (Exception)
             {

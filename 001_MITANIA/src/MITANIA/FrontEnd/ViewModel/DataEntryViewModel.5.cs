@@ -547,9 +547,10 @@ namespace MITANIA.FrontEnd.ViewModel
                             // value, and it is raised by one. For example, a third field of "5"
                             // becomes "6".
                             string lkValue = UtilityFunctions.GetPrintCount();
-                            string Value_split = lkValue.Split('-')[2];
+                            string[] Value_split = lkValue.Split('-');
                             int spliValue = int.Parse(lkValue.Split('-')[2]) + 1;
-                            UtilityFunctions.UpdatePrintCount(lkValue.Replace(Value_split, spliValue.ToString()));
+                            Value_split[2] = spliValue.ToString();
+                            UtilityFunctions.UpdatePrintCount(string.Join("-", Value_split));
                         }
 
                         long Cardid = CardId;

@@ -26,7 +26,7 @@ namespace MITANIA.FrontEnd.ViewModel
     {
         private System.Drawing.Color color;
         DEntry DataEntryModel;
-        private List<string> lstCtrName;
+        private List<string> lstCtrName = new List<string>();
 
         /// <summary>
         /// Keys the field-settings lookup on the text after the last '_' in the box's name; a name

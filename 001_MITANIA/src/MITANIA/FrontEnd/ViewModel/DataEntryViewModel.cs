@@ -628,7 +628,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 if (!returnValue)
                     return;
-                DataRow dt = DataEntryModel.LoadCardRecords(cid, DataEntryViewModel.searchCriteria, livelinks, "Quick", 1);
+                DataRow dt = DataEntryModel.LoadCardRecords(cid, DataEntryViewModel.searchCriteria, livelinks, string.Empty, 1);
 
                 if (dt == null)
                 {
