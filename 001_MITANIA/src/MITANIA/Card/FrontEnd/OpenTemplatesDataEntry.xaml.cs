@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Data;
-using ViewModel = MITANIA.FrontEnd.ViewModel;
+using MITANIA.FrontEnd.ViewModel;
 
 namespace MITANIA.Card.FrontEnd
 {
@@ -30,7 +30,7 @@ namespace MITANIA.Card.FrontEnd
         {
             // Unlike the card design panels, this needs a DataEntryViewModel as DataContext; any
             // other type throws here.
-            drView = ((ViewModel.DataEntryViewModel)this.DataContext).SelectedView;
+            drView = ((DataEntryViewModel)this.DataContext).SelectedView;
         }
         private void lstvw_TemplateSummary_Selected(object sender, RoutedEventArgs e)
         {

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Interop;
-using ViewModel = MITANIA.FrontEnd.ViewModel;
+using MITANIA.FrontEnd.ViewModel;
 
 namespace MITANIA.Card.FrontEnd
 {
@@ -56,7 +56,7 @@ namespace MITANIA.Card.FrontEnd
             InitializeComponent();
             // The view model receives this control, so it can use the accessors above;
             // InitializeComponent must come first so those fields are set.
-            this.DataContext = new ViewModel.DataEntrySettingViewModel(this);
+            this.DataContext = new DataEntrySettingViewModel(this);
         }
 
         #endregion

@@ -70,8 +70,8 @@ namespace MITANIA.FrontEnd.Controls
                     adorner.ImgHeight = value;
                 // Seeds the shared frame height only while it is still 0, so a frame kept in
                 // settings is not replaced.
-                if (Card.FrontEnd.CropImage.ImgHeight == 0)
-                    Card.FrontEnd.CropImage.ImgHeight = value;
+                if (MITANIA.Card.FrontEnd.CropImage.ImgHeight == 0)
+                    MITANIA.Card.FrontEnd.CropImage.ImgHeight = value;
             }
         }
 
@@ -87,8 +87,8 @@ namespace MITANIA.FrontEnd.Controls
                 imgWidth = value;
                 if (adorner != null)
                     adorner.ImgWidth = value;
-                if (Card.FrontEnd.CropImage.ImgWidth == 0)
-                    Card.FrontEnd.CropImage.ImgWidth = value;
+                if (MITANIA.Card.FrontEnd.CropImage.ImgWidth == 0)
+                    MITANIA.Card.FrontEnd.CropImage.ImgWidth = value;
             }
         }
 
@@ -169,8 +169,8 @@ namespace MITANIA.FrontEnd.Controls
             adorner.RecalculateBorder();
             SetCropFullSize();
 
-            if (image.Height < Card.FrontEnd.CropImage.ImgHeight)
-                Card.FrontEnd.CropImage.ImgHeight = image.Height;
+            if (image.Height < MITANIA.Card.FrontEnd.CropImage.ImgHeight)
+                MITANIA.Card.FrontEnd.CropImage.ImgHeight = image.Height;
 
             Point p3 = Mouse.GetPosition(rectangle);
             Point point = image.TransformToVisual(this).Transform(new Point(0, 0));
@@ -281,8 +281,8 @@ namespace MITANIA.FrontEnd.Controls
         {
             RaiseCropRegionChanged();
             // Every resize done through the adorner becomes the saved frame size.
-            Card.FrontEnd.CropImage.ImgHeight = e.NewSize.Height;
-            Card.FrontEnd.CropImage.ImgWidth = e.NewSize.Width;
+            MITANIA.Card.FrontEnd.CropImage.ImgHeight = e.NewSize.Height;
+            MITANIA.Card.FrontEnd.CropImage.ImgWidth = e.NewSize.Width;
         }
 
         private void Canvas_MouseLeave(object sender, MouseEventArgs e)
@@ -340,10 +340,10 @@ namespace MITANIA.FrontEnd.Controls
 
             // The saved position holds _x and _y as clamped to the left and top only; the right
             // and bottom clamps apply only to the rectangle.
-            Card.FrontEnd.CropImage.ImgLeft = _x;
-            Card.FrontEnd.CropImage.ImgTop = _y;
-            Card.FrontEnd.CropImage.ImgWidth = rectangle.Width;
-            Card.FrontEnd.CropImage.ImgHeight = rectangle.Height;
+            MITANIA.Card.FrontEnd.CropImage.ImgLeft = _x;
+            MITANIA.Card.FrontEnd.CropImage.ImgTop = _y;
+            MITANIA.Card.FrontEnd.CropImage.ImgWidth = rectangle.Width;
+            MITANIA.Card.FrontEnd.CropImage.ImgHeight = rectangle.Height;
 
 
             RaiseCropRegionChanged();

@@ -51,7 +51,7 @@ namespace MITANIA.FrontEnd.ViewModel
             grdDataEntry = form.grdDataEntryAcc;
             FrontCanvas = form.canFrontAcc;
             BackCanvas = form.canBackACC;
-            CardTemplates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID);
+            CardTemplates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
             // Saving, deleting and importing start the timer; its tick reloads the record list on
             // the UI thread once the change is written.
             dispatcherTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
