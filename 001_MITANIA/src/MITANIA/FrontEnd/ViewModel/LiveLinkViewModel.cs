@@ -306,8 +306,8 @@ namespace MITANIA.FrontEnd.ViewModel
                 Microsoft.Office.Interop.Excel.Workbook wb = oXL.Workbooks.Open(ExcelFile);
                 DataTable dt = new DataTable();
                 dt.Columns.Add("TableName");
-                foreach (Microsoft.Office.Interop.Excel.Worksheet ws in wb.Sheets)
-                    dt.Rows.Add(ws.Name);
+                for (int i = 1; i <= wb.Sheets.Count; i++)
+                    dt.Rows.Add(((Microsoft.Office.Interop.Excel.Worksheet)wb.Sheets[i]).Name);
                 SetTables(dt, 2, ExcelFile);
             }
             catch (Exception ex)
@@ -327,10 +327,9 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 oXL = new Microsoft.Office.Interop.Excel.ApplicationClass();
                 Microsoft.Office.Interop.Excel.Workbook wb = oXL.Workbooks.Open(ExcelFile);
-                foreach (Microsoft.Office.Interop.Excel.Worksheet ws in wb.Sheets)
-                    if (ws.Name == sheet)
-                        for (int k = 1; k <= ws.UsedRange.Cells.Columns.Count; k++)
-                            excelColumns.Rows.Add(((Microsoft.Office.Interop.Excel.Range)ws.Cells[1, k]).Text.ToString());
+                Microsoft.Office.Interop.Excel.Worksheet ws = (Microsoft.Office.Interop.Excel.Worksheet)wb.Sheets[sheet];
+                for (int k = 1; k <= ws.UsedRange.Cells.Columns.Count; k++)
+                    excelColumns.Rows.Add(((Microsoft.Office.Interop.Excel.Range)ws.Cells[1, k]).Text.ToString());
             }
             catch (Exception ex)
             {
