@@ -313,7 +313,7 @@ namespace MITANIA.FrontEnd.Model
             // Parsing to long rejects non-numeric ids with an exception and normalizes the text,
             // for example "007" becomes "7".
             ProjectId = IdText(ProjectId);
-            DataTable dataTable = ConnectionHelper.ExecuteDataTable("select CardId, Cardname from Card_Master where ProjectId=" + ProjectId);
+            DataTable dataTable = ConnectionHelper.ExecuteDataTable("select CardId, Cardname, TableName from Card_Master where ProjectId=" + ProjectId);
             foreach (DataRow row in dataTable.Rows)
                 WriteCardLog(row["Cardname"].ToString(), "Card Deleted");
             // Comma list of the project's card ids, for example "3,5". It is empty when the
@@ -338,9 +338,11 @@ namespace MITANIA.FrontEnd.Model
             stringBuilder.Append("Delete from Default_CardTemplate where ProjectId = " + ProjectId + ";");
             // All deletes are sent as one semicolon-separated command.
             ConnectionHelper.ExecuteNonQuery(stringBuilder.ToString());
-            // The per-card tables are dropped only after the batch has run.
+            // The per-card tables are dropped only after the batch has run; a card with no
+            // records yet has no TableName and no table.
             foreach (DataRow row in dataTable.Rows)
-                ConnectionHelper.ExecuteNonQuery("drop table Card_" + row["CardId"].ToString() + ";");
+                if (row["TableName"].ToString() != "")
+                    ConnectionHelper.ExecuteNonQuery("drop table Card_" + row["CardId"].ToString() + ";");
         }
 
         public static bool SaveCardTemplate(MITANIA.FrontEnd.Controls.Card.CardTemplate canFront, MITANIA.FrontEnd.Controls.Card.CardTemplate canBack, System.Windows.Controls.ListView lstNonPrint)

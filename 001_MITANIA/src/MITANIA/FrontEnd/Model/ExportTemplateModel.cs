@@ -96,8 +96,8 @@ namespace MITANIA.FrontEnd.Model
         {
             try
             {
-                string savepath = SavePath + "\\" + CardName + ".lorvoto";
-                if (ImportData) savepath = SavePath + "\\" + CardName + "_data.lorvoto";
+                string savepath = System.IO.Path.Combine(SavePath, CardName + ".lorvoto");
+                if (ImportData) savepath = System.IO.Path.Combine(SavePath, CardName + "_data.lorvoto");
                 SQLiteConnection.CreateFile(savepath);
                 SQLiteConnection exportdb = new SQLiteConnection("Data Source=" + savepath + ";Version=3;New=False;Compress=True;Password=EXPORT_DB_PASSWORD;");
                 exportdb.Open();
