@@ -130,7 +130,14 @@ namespace MITANIA.FrontEnd.ViewModel
         public bool UseLiveLink
         {
             get { return _useLiveLink; }
-            set { _useLiveLink = value; OnPropertyChanged("UseLiveLink"); }
+            set
+            {
+                bool changed = _useLiveLink != value;
+                _useLiveLink = value;
+                OnPropertyChanged("UseLiveLink");
+                if (changed)
+                    onUseLiveLink();
+            }
         }
 
         private bool _canEnableUseLiveLink;

@@ -23,6 +23,9 @@ namespace MITANIA.FrontEnd.ViewModel
                     return;
                 DEntry.SearchType = string.Empty;
                 moverecord = 0;
+                // A live link's record list is rebuilt with the new criteria.
+                if (LiveLinkId != null)
+                    UpdateLiveLinkDT();
                 OnViewData();
             }));
         }
