@@ -263,6 +263,7 @@ namespace MITANIA.FrontEnd.ViewModel
             Grid MainView = (Grid)param;
             MainView.Children.Clear();
             MainView.Children.Add(importproject);
+            ((ImportProjectViewModel)importproject.DataContext).grdMain = MainView;
         }
         #endregion
 
