@@ -318,7 +318,9 @@ namespace MITANIA.FrontEnd.Model
                 WriteCardLog(row["Cardname"].ToString(), "Card Deleted");
             // Comma list of the project's card ids, for example "3,5". It is empty when the
             // project has no cards.
-            string str1 = string.Join(",", dataTable.Rows.Cast<DataRow>().Select<DataRow, string>((Func<DataRow, string>)(x => x["CardId"].ToString())).ToArray<string>());
+            string str1 = string.Empty;
+            foreach (DataRow row in dataTable.Rows)
+                str1 += (str1.Equals(string.Empty) ? "" : ",") + row["CardId"].ToString();
             StringBuilder stringBuilder = new StringBuilder();
             // With no cards, the IN-list deletes are skipped, because "in ()" is not valid SQL.
             // The project row and its default-template rows are still deleted.

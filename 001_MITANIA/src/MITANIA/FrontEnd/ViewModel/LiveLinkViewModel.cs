@@ -190,15 +190,15 @@ namespace MITANIA.FrontEnd.ViewModel
                 string table = value["TableName"].ToString();
                 if (ConType == "Excel")
                     ReadExcelColumns(table);
-                foreach (LinkDbFields field in CardDbFieldLink)
+                foreach (LinkDbFields link in CardDbFieldLink)
                 {
-                    field.contype = ConType;
-                    field.TableName = table;
-                    field.ConStr = ConnectionString;
+                    link.contype = ConType;
+                    link.TableName = table;
+                    link.ConStr = ConnectionString;
                     if (ConType == "Excel")
-                        field.DisplayTableFields = CollectionViewSource.GetDefaultView(excelColumns);
+                        link.DisplayTableFields = CollectionViewSource.GetDefaultView(excelColumns);
                     else
-                        field.ImageFolder = false;
+                        link.ImageFolder = false;
                 }
                 if (ConType == "Sql")
                     UniqueFields = liveLinkModel.GetDbFieldsUniqueFltr(table, ConnectionString);
