@@ -170,10 +170,9 @@ namespace MITANIA.FrontEnd.ViewModel
                     }
                     string TableName = ConnectionHelper.ExecuteDataTable("select TableName from CTemplate.Card_Master where CardId = " + dr["CardId"].ToString()).Rows[0][0].ToString();
                     // Drops the trailing comma, so "Field_41 TEXT,Field_42 TEXT," becomes
-                    // "Field_41 TEXT,Field_42 TEXT". With no template designs the string is empty,
-                    // Remove(-1) throws ArgumentOutOfRangeException, and the catch below absorbs
-                    // it.
-                    string columnsToCreate = columnNames.Remove(columnNames.Length - 1).ToString();
+                    // "Field_41 TEXT,Field_42 TEXT". A card with no designs (a new project's
+                    // Default card) gives an empty string.
+                    string columnsToCreate = columnNames.TrimEnd(',');
                     // Record data is copied only when the template's Card_Master names a table and
                     // that table exists in the attached file.
                     if (TableName != "" && ConnectionHelper.ExecuteDataTable("SELECT name FROM CTemplate.sqlite_master WHERE type='table' AND name='" + TableName.Replace("'", "''") + "'").Rows.Count > 0)
