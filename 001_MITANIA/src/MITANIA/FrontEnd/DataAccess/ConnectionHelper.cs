@@ -159,11 +159,17 @@ namespace MITANIA.FrontEnd.DataAccess
             }
         }
 
-        /// <summary>Runs the statements and gives the last result set (e.g. "insert ...; " + GetLastInsertRowID).</summary>
+        /// <summary>Runs the statements and gives the last result set (e.g. "insert ...; " + GetLastInsertRowID),
+        /// unnamed and free of any DataSet, so a caller can add several to its own.</summary>
         public static DataTable ExecuteDataTable(string sql)
         {
             DataSet ds = ExecuteDataSet(sql);
-            return ds.Tables.Count == 0 ? new DataTable() : ds.Tables[ds.Tables.Count - 1];
+            if (ds.Tables.Count == 0)
+                return new DataTable();
+            DataTable dt = ds.Tables[ds.Tables.Count - 1];
+            ds.Tables.Remove(dt);
+            dt.TableName = "";
+            return dt;
         }
 
         /// <summary>As ExecuteDataTable(sql); with throwOnError false, a failing query gives an empty table.</summary>

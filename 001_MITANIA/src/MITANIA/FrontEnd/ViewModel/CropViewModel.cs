@@ -35,7 +35,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             // The capture sources: the TWAIN scanner (1) and the web cameras (3) among the photo
             // sources, the signature pad (1) among the signature sources.
-            Action<ImageSource> take = src => { form.imageCrop1Acc.Source = src; form.imgCroppedAcc.Source = src; };
+            Action<System.Windows.Media.ImageSource> take = src => { form.imageCrop1Acc.Source = src; form.imgCroppedAcc.Source = src; };
             if (form.TypeImg != 1 && form.cbPhotoSourceAcc.SelectedIndex == 1) { CaptureDevices.Scan(take); return; }
             if (form.TypeImg != 1 && form.cbPhotoSourceAcc.SelectedIndex == 3) { CaptureDevices.TakePhoto(take); return; }
             if (form.TypeImg == 1 && form.cbPhotoSourceAcc.SelectedIndex == 1) { CaptureDevices.Sign(take); return; }
