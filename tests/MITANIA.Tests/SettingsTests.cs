@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;
 using Xunit;
@@ -32,14 +33,48 @@ namespace MITANIA.Tests
         }
 
         [Fact]
-        public void FailedServerOpenLeavesTheDefaultDatabase()
+        public void DatabaseChoiceIsKeptForTheNextStartOnlyWhenTheServerOpens()
+        {
+            // Each AppDomain stands for one start of the program on a copy of its config file.
+            string config = Path.GetTempFileName();
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MITANIA.dll.config"), config, true);
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => InProgram(config, SaveUnreachableServer));
+                Assert.Equal("Default", InProgram(config, ReadActiveConnection).GetData("ActiveConnection"));
+
+                InProgram(config, KeepSqlServer);
+                Assert.Equal("Sql Server", InProgram(config, ReadActiveConnection).GetData("ActiveConnection"));
+            }
+            finally
+            {
+                File.Delete(config);
+            }
+        }
+
+        private static AppDomain InProgram(string config, CrossAppDomainDelegate run)
+        {
+            AppDomain start = AppDomain.CreateDomain("start", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            start.DoCallBack(run);
+            return start;
+        }
+
+        private static void SaveUnreachableServer()
         {
             // Nothing listens on port 1 here; the short timeout keeps the failing open quick.
             SetDatabaseModel.Server = "127.0.0.1,1;Connect Timeout=1";
             SetDatabaseModel.Database = "MITANIA";
+            new SetDatabaseModel().Save();
+        }
 
-            Assert.ThrowsAny<System.Data.SqlClient.SqlException>(() => new SetDatabaseModel().Save());
-            Assert.Equal("Default", ConnectionHelper.Setting("ActiveConnection", "Default"));
+        private static void KeepSqlServer()
+        {
+            ConnectionHelper.SaveSetting("ActiveConnection", "Sql Server");
+        }
+
+        private static void ReadActiveConnection()
+        {
+            AppDomain.CurrentDomain.SetData("ActiveConnection", ConnectionHelper.ActiveConnection);
         }
     }
 }
