@@ -51,7 +51,7 @@ namespace MITANIA.FrontEnd.ViewModel
             grdDataEntry = form.grdDataEntryAcc;
             FrontCanvas = form.canFrontAcc;
             BackCanvas = form.canBackACC;
-            CardTemplates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID);
+            CardTemplates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
             // Saving, deleting and importing start the timer; its tick reloads the record list on
             // the UI thread once the change is written.
             dispatcherTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
@@ -227,13 +227,13 @@ namespace MITANIA.FrontEnd.ViewModel
             }
         }
 
+        /// <summary>A field left: a photo set to follow this field loads from its refer path.</summary>
         private void txt_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
-                TextBox tx = ((FrameworkElement)sender).Tag as TextBox;
-                if (tx != null)
-                    tx.Text = sender is TextBox ? ((TextBox)sender).Text : tx.Text;
+                if (sender is TextBox)
+                    SetReferalPath((TextBox)sender);
             }
             catch (Exception)
             {
