@@ -30,7 +30,7 @@ namespace MITANIA.Card.FrontEnd
         {
             // Throws if DataContext is not a CardDesignViewModel, so the view model must be set
             // before the panel loads.
-            drView = ((ViewModel.CardDesignViewModel)this.DataContext).SelectedView;
+            drView = ((MITANIA.FrontEnd.ViewModel.CardDesignViewModel)this.DataContext).SelectedView;
         }
         private void lstvw_TemplateSummary_Selected(object sender, RoutedEventArgs e)
         {
