@@ -28,6 +28,16 @@ namespace MITANIA.FrontEnd.DataAccess
             return string.IsNullOrEmpty(value) ? fallback : value;
         }
 
+        /// <summary>Keeps a setting in the program's config file, where Setting reads it at the next start.</summary>
+        public static void SaveSetting(string name, string value)
+        {
+            Configuration config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove(name);
+            config.AppSettings.Settings.Add(name, value);
+            config.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
+        }
+
         public static string SqlServerConnectionString { get { return Setting("SqlServerConnection", ""); } }
         public static string OracleConnectionString { get { return Setting("OracleConnection", ""); } }
         public static string AccessConnectionString { get { return Setting("AccessConnection", ""); } }
@@ -35,7 +45,10 @@ namespace MITANIA.FrontEnd.DataAccess
         /// <summary>The one shared SQLite connection: ATTACHed files stay on it; it is reopened when a caller disposed it.</summary>
         public static SQLiteConnection sqlCon()
         {
-            if (shared == null || shared.State != ConnectionState.Open || shared.FileName != Path.GetFullPath(DatabasePath))
+            bool reuse;
+            try { reuse = shared != null && shared.State == ConnectionState.Open && shared.FileName == Path.GetFullPath(DatabasePath); }
+            catch (ObjectDisposedException) { reuse = false; }
+            if (!reuse)
             {
                 bool isNew = !File.Exists(DatabasePath);
                 shared = new SQLiteConnection("Data Source=" + DatabasePath);
