@@ -352,10 +352,10 @@ namespace MITANIA.FrontEnd.ViewModel
         public void LoadCard(long cardId)
         {
             ClearCard();
-            DragDropViewModel.isPropHandlerInvoked = false;
             if (cardId > 0)
             {
-                Cards card = Cards.LoadCardPropertiesByID(cardId).FirstOrDefault();
+                // Only a card of the current project is found.
+                Cards card = Cards.LoadCardPropertiesByID(cardId)?.FirstOrDefault();
                 if (card == null)
                     return;
                 CardProperty.CardName = card.CardName;
@@ -363,6 +363,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 CardProperty.CardWidth = card.CardWidth;
                 CardProperty.CardHeight = card.CardHeight;
             }
+            DragDropViewModel.isPropHandlerInvoked = false;
             CardName = CardProperty.CardName;
             CardOrientation = CardProperty.CardOrientation;
             canFront.CardID = cardId;
