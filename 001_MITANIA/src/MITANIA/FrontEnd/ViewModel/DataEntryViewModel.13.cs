@@ -39,18 +39,21 @@ namespace MITANIA.FrontEnd.ViewModel
         private Canvas BackCanvas;
         private DispatcherTimer dispatcherTimer;
 
+        /// <summary>
+        /// The quick search's view model: it works on the data entry screen shown.
+        /// </summary>
         public DataEntryViewModel()
         {
             DataEntryModel = new DEntry();
+            if (DataEntryForm != null)
+                SetForm(DataEntryForm);
         }
 
         public DataEntryViewModel(DataEntry form)
             : this()
         {
             DataEntryForm = form;
-            grdDataEntry = form.grdDataEntryAcc;
-            FrontCanvas = form.canFrontAcc;
-            BackCanvas = form.canBackACC;
+            SetForm(form);
             CardTemplates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
             // Saving, deleting and importing start the timer; its tick reloads the record list on
             // the UI thread once the change is written.
@@ -60,6 +63,13 @@ namespace MITANIA.FrontEnd.ViewModel
                 dispatcherTimer.Stop();
                 OnViewData();
             };
+        }
+
+        private void SetForm(DataEntry form)
+        {
+            grdDataEntry = form.grdDataEntryAcc;
+            FrontCanvas = form.canFrontAcc;
+            BackCanvas = form.canBackACC;
         }
 
         /// <summary>The project's card templates listed in lstCard.</summary>

@@ -500,6 +500,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 UseLiveLink = false;
                 DataEntryForm.grdDataEntryAcc.Visibility = Visibility.Visible;
                 DataEntryModel.InsertDefaultCardTemplate(CardId.ToString());
+                dispatcherTimer.Start();
             }
             else
             {
