@@ -55,6 +55,7 @@ namespace MITANIA.FrontEnd.ViewModel
             DataEntryForm = form;
             SetForm(form);
             CardTemplates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
+            checkprivileges();
             // Saving, deleting and importing start the timer; its tick reloads the record list on
             // the UI thread once the change is written.
             dispatcherTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
