@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
 using MITANIA.Card.FrontEnd;
