@@ -54,6 +54,14 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             DataEntryForm = form;
             SetForm(form);
+            // The menus build a second view model on the screen shown to save its record before
+            // leaving: it goes on with the card and record of the one already there.
+            DataEntryViewModel shown = form.DataContext as DataEntryViewModel;
+            if (shown != null)
+            {
+                CardId = shown.CardId;
+                RecordId = shown.RecordId;
+            }
             CardTemplates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
             checkprivileges();
             // Saving, deleting and importing start the timer; its tick reloads the record list on
