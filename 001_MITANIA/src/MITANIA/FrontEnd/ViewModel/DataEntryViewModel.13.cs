@@ -39,19 +39,31 @@ namespace MITANIA.FrontEnd.ViewModel
         private Canvas BackCanvas;
         private DispatcherTimer dispatcherTimer;
 
+        /// <summary>
+        /// The quick search's view model: it works on the data entry screen shown.
+        /// </summary>
         public DataEntryViewModel()
         {
             DataEntryModel = new DEntry();
+            if (DataEntryForm != null)
+                SetForm(DataEntryForm);
         }
 
         public DataEntryViewModel(DataEntry form)
             : this()
         {
             DataEntryForm = form;
-            grdDataEntry = form.grdDataEntryAcc;
-            FrontCanvas = form.canFrontAcc;
-            BackCanvas = form.canBackACC;
+            SetForm(form);
+            // The menus build a second view model on the screen shown to save its record before
+            // leaving: it goes on with the card and record of the one already there.
+            DataEntryViewModel shown = form.DataContext as DataEntryViewModel;
+            if (shown != null)
+            {
+                CardId = shown.CardId;
+                RecordId = shown.RecordId;
+            }
             CardTemplates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
+            checkprivileges();
             // Saving, deleting and importing start the timer; its tick reloads the record list on
             // the UI thread once the change is written.
             dispatcherTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
@@ -60,6 +72,13 @@ namespace MITANIA.FrontEnd.ViewModel
                 dispatcherTimer.Stop();
                 OnViewData();
             };
+        }
+
+        private void SetForm(DataEntry form)
+        {
+            grdDataEntry = form.grdDataEntryAcc;
+            FrontCanvas = form.canFrontAcc;
+            BackCanvas = form.canBackACC;
         }
 
         /// <summary>The project's card templates listed in lstCard.</summary>
