@@ -37,7 +37,7 @@ namespace MITANIA.Tests
         {
             // Each AppDomain stands for one start of the program on a copy of its config file.
             string config = Path.GetTempFileName();
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MITANIA.dll.config"), config, true);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MITANIA.exe.config"), config, true);
             try
             {
                 Assert.ThrowsAny<Exception>(() => InProgram(config, SaveUnreachableServer));

@@ -1,4 +1,7 @@
 using System;
+using System.Windows.Controls;
+using System.Windows.Input;
+using MITANIA.Card.FrontEnd;
 
 namespace MITANIA.FrontEnd.ViewModel
 {
@@ -11,5 +14,15 @@ namespace MITANIA.FrontEnd.ViewModel
     {
         public static long projectID;
         public static string rept = "";
+
+        /// <summary>ShowReports: the report double-clicked becomes rept, and the list goes back with true.</summary>
+        public void LstReportsMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            ListBox lst = sender as ListBox;
+            if (lst == null || lst.SelectedItem == null)
+                return;
+            rept = lst.SelectedItem.ToString();
+            GlobalServices.ModalService.GoBackward(true);
+        }
     }
 }
