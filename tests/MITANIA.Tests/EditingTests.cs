@@ -1,6 +1,7 @@
 using System.Data;
 using System.Linq;
 using MITANIA.FrontEnd.DataAccess;
+using MITANIA.FrontEnd.Model;
 using Xunit;
 
 namespace MITANIA.Tests
@@ -19,9 +20,8 @@ namespace MITANIA.Tests
             DataTable cardTypes = ConnectionHelper.ExecuteDataTable("SELECT * FROM Encoding_CardType WHERE EncodingTypeID=" + encoding["ID"]);
             Assert.Equal(new[] { "Mifare 1K", "Mifare 4K" }, cardTypes.Rows.Cast<DataRow>().Select(r => r[0].ToString()));
 
-            int oneK = int.Parse(cardTypes.Rows[0][1].ToString());
-            DataTable sectors = ConnectionHelper.ExecuteDataTable("SELECT * FROM Encoding_Sectors WHERE CardTypeID = " + oneK);
-            DataTable blocks = ConnectionHelper.ExecuteDataTable("SELECT * FROM Encoding_Memory_Blocks WHERE CardTypeID = " + oneK);
+            DataSet mapping = DEntry.SelectCardMapping(int.Parse(cardTypes.Rows[0][1].ToString()));
+            DataTable sectors = mapping.Tables[0], blocks = mapping.Tables[1];
             Assert.Equal(15, sectors.Rows.Count);
             Assert.Equal("Sector 1", sectors.Rows[0]["MemoryBlockID"]);
             Assert.Equal(new[] { "Block 0", "Block 1", "Block 2" },
