@@ -10,6 +10,7 @@ using System.ComponentModel;
 using Microsoft.Win32;
 using MITANIA.FrontEnd.Model;
 using ObviRel;
+using System.Data.Linq;
 using KeyGenerator;
 using System.Management;
 using System.Windows.Threading;
