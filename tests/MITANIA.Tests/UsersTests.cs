@@ -6,8 +6,8 @@ using Xunit;
 
 namespace MITANIA.Tests
 {
-    // EditUserModel, the view models and their refusals (policy, deleting Uid 1 or oneself) hold WPF fields and
-    // can't load under Mono; a user is added here as EditUserModel.insertvalue adds it.
+    // The user screens' view models (password policy check, refusing to delete Uid 1 or oneself) hold WPF fields and
+    // can't load under Mono, nor can EditUserModel.insertvalue, which reads one; a user is added here as insertvalue adds it.
     public class UsersTests : TestDatabase
     {
         private static int AddUser(string name, string password)
