@@ -23,10 +23,10 @@ namespace DalnoTia.View.Base
     public partial class Report : System.Windows.Window
     {
         /// <summary>
-        /// Set only in Window_Loaded; SetTableHeader and the row loop both read it and assume the
-        /// query has already filled it.
+        /// The rows to list: given by the opener, or else filled from Qry in Window_Loaded;
+        /// SetTableHeader and the row loop both read it.
         /// </summary>
-        private DataTable cardRecordsTable = null;
+        public DataTable cardRecordsTable = null;
         DEntry DataEntryModel = new DEntry();
         /// <summary>
         /// Must be set before the window is shown, because Window_Loaded runs it once and never
@@ -132,7 +132,8 @@ namespace DalnoTia.View.Base
 
                 // Any exception from the query or the layout is swallowed below, leaving the
                 // window blank or only partly filled.
-                cardRecordsTable = ConnectionHelper.ExecuteDataTable(Qry);
+                if (cardRecordsTable == null)
+                    cardRecordsTable = ConnectionHelper.ExecuteDataTable(Qry);
                 // SetTableHeader also renames the columns, so it has to run before the AddCells
                 // lookups by mixed-case name.
                 SetTableHeader(0);

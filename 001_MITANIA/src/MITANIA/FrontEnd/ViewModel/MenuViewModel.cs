@@ -155,6 +155,8 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                         });
                     }
+                    else if (ProjectViewModel.rept == "User Report")
+                        ReportViewModel.ShowUserReport();
                 }
             });
 

@@ -122,6 +122,21 @@ namespace MITANIA.FrontEnd.ViewModel
         }
 
         /// <summary>
+        /// The user activity report from the menu: the user, card and days picked in
+        /// UserReptCriteria, then their rows in the report window.
+        /// </summary>
+        public static void ShowUserReport()
+        {
+            MITANIA.Card.FrontEnd.UserReptCriteria criteria = new MITANIA.Card.FrontEnd.UserReptCriteria();
+            criteria.ShowDialog();
+            if (criteria.username == "")
+                return;
+            DalnoTia.View.Base.Report report = new DalnoTia.View.Base.Report();
+            report.cardRecordsTable = GetActivities(criteria.username, criteria.cardname, criteria.fromdate, criteria.todate);
+            report.ShowDialog();
+        }
+
+        /// <summary>
         /// dd/MM/yyyy (any separator) as yyyyMMdd, so days compare in order.
         /// </summary>
         private static string DayKey(string date)
