@@ -26,10 +26,6 @@ namespace MITANIA.FrontEnd.ViewModel
             get { return new List<string> { "Equal to", "Starts With", "End With", "Contains", "Greater than or equal to", "Less than or equal to" }; }
         }
 
-        public ReportViewModel()
-        {
-        }
-
         /// <summary>
         /// The value compared against, with the LIKE wildcards its operator caption asks for.
         /// </summary>
