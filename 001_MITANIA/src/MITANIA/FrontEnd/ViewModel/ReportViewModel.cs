@@ -26,10 +26,6 @@ namespace MITANIA.FrontEnd.ViewModel
             get { return new List<string> { "Equal to", "Starts With", "End With", "Contains", "Greater than or equal to", "Less than or equal to" }; }
         }
 
-        public ReportViewModel()
-        {
-        }
-
         /// <summary>
         /// The value compared against, with the LIKE wildcards its operator caption asks for.
         /// </summary>
@@ -119,6 +115,21 @@ namespace MITANIA.FrontEnd.ViewModel
             cmd.Parameters.AddWithValue("@from", DayKey(fromdate));
             cmd.Parameters.AddWithValue("@to", DayKey(todate));
             return ConnectionHelper.ExecuteDataSet(cmd).Tables[0];
+        }
+
+        /// <summary>
+        /// The user activity report from the menu: the user, card and days picked in
+        /// UserReptCriteria, then their rows in the report window.
+        /// </summary>
+        public static void ShowUserReport()
+        {
+            MITANIA.Card.FrontEnd.UserReptCriteria criteria = new MITANIA.Card.FrontEnd.UserReptCriteria();
+            criteria.ShowDialog();
+            if (criteria.username == "")
+                return;
+            DalnoTia.View.Base.Report report = new DalnoTia.View.Base.Report();
+            report.cardRecordsTable = GetActivities(criteria.username, criteria.cardname, criteria.fromdate, criteria.todate);
+            report.ShowDialog();
         }
 
         /// <summary>
