@@ -285,9 +285,8 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public void onImportTemplate(Grid grdMain)
         {
-            ImportTemplateViewModel.IsDEntry = true;
-            MITANIA.Card.FrontEnd.Admin.ImportTemplate importTemplate = new MITANIA.Card.FrontEnd.Admin.ImportTemplate();
-            GlobalServices.ModalService.NavigateTo(importTemplate, delegate (bool returnValue)
+            // The design screen's import takes the template into the project being designed.
+            GlobalServices.ModalService.NavigateTo(new MITANIA.Card.FrontEnd.ImportTemplateCDC(ProjectViewModel.projectID), delegate (bool returnValue)
             {
                 TemplateList = new Cards().DesignCardTemplates(ProjectViewModel.projectID.ToString());
             });

@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using MITANIA.Card.FrontEnd;
-using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;
 
 namespace MITANIA.FrontEnd.ViewModel
@@ -93,39 +90,6 @@ namespace MITANIA.FrontEnd.ViewModel
                 return;
             Cards.RemoveProject(SelectedProject["ProjectId"].ToString());
             ProjectTemplates = Project.GetProjectTemplates;
-        }
-
-        #endregion
-
-        #region Reports
-
-        /// <summary>
-        /// The reports ShowReports lists; MenuViewModel opens the Report screen for "Custom Report".
-        /// </summary>
-        public List<string> Reports
-        {
-            get { return new List<string> { "Custom Report" }; }
-        }
-
-        public void LstReportsMouseDoubleClick(object sender, MouseButtonEventArgs e)
-        {
-            if (((ListBox)sender).SelectedItem == null)
-                return;
-            rept = ((ListBox)sender).SelectedItem.ToString();
-            GlobalServices.ModalService.GoBackward(true);
-        }
-
-        /// <summary>
-        /// The users and cards UserReptCriteria picks from.
-        /// </summary>
-        public DataTable UserList
-        {
-            get { return ConnectionHelper.ExecuteDataTable("select Uname from User_List"); }
-        }
-
-        public DataTable CardList
-        {
-            get { return Cards.ListOfCard(); }
         }
 
         #endregion
