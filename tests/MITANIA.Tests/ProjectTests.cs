@@ -39,6 +39,18 @@ namespace MITANIA.Tests
         }
 
         [Fact]
+        public void FirstStartMakesTheDefaultProjectAndLaterStartsOpenIt()
+        {
+            DefaultModule.CreateDefaultProject();
+            int projectId = Cards.SelectProjectIdByCardID(Cards.GetDefaultTemplateID());
+            Assert.Equal("Default Project", ConnectionHelper.ExecuteDataTable("select ProjectName from Project_Master where ProjectId = " + projectId).Rows[0][0]);
+
+            DefaultModule.CreateDefaultProject();
+            Assert.Equal(1L, Count("select count(*) from Project_Master"));
+            Assert.Equal(projectId, Cards.SelectProjectIdByCardID(Cards.GetDefaultTemplateID()));
+        }
+
+        [Fact]
         public void TemplateExportedWithDataImportsIntoAFreshDatabase()
         {
             new Project().SaveProject("Staff");

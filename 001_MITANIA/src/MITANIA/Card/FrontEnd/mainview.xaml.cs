@@ -141,6 +141,11 @@ namespace MITANIA.Card.FrontEnd
             // CheckVersions returns.
             new Thread(new ThreadStart(dbVersions.CheckVersions)).Start();
 
+            // The screens work in the default template's project; the first start makes the
+            // Default Project with its Default card.
+            DefaultModule.CreateDefaultProject();
+            ProjectViewModel.projectID = Cards.SelectProjectIdByCardID(Cards.GetDefaultTemplateID());
+
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
             // The interval is left at its default of zero, so the first tick comes once the
             // dispatcher is free after loading.
