@@ -1,6 +1,8 @@
+using System;
 using DalnoTia.Utilities;
 using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;
+using MITANIA.FrontEnd.ViewModel;
 using ObviRel;
 using Xunit;
 
@@ -8,6 +10,23 @@ namespace MITANIA.Tests
 {
     public class LicenceTests : TestDatabase
     {
+        [Fact]
+        public void FreshDatabaseIsNotRegistered()
+        {
+            Assert.Equal("Not Registered", RegisterFunctions.SelectVersions());
+        }
+
+        [Fact]
+        public void ActivationKeyNotMatchingThisMachineIsRefusedAndNothingSaved()
+        {
+            RegisterFunctions funs = new RegisterFunctions { Name = "N", CompanyName = "C", Contact = "1", ProdKey = "P", RegistrationType = "Offline" };
+            funs.ActKey = "00000000000000000000" + "OTHERPC";
+            // The refusal's message box needs a display, which Mono has not.
+            Assert.IsType<TypeInitializationException>(Record.Exception(() => funs.RegisterOfflineApplication.Execute(null)));
+            Assert.Equal(0L, ConnectionHelper.ExecuteDataTable("select count(*) from Registration").Rows[0][0]);
+            Assert.False(UtilityFunctions.CheckRegisteredOrNot());
+        }
+
         [Fact]
         public void GeneratedProductKeyIsStoredInLocalUser()
         {

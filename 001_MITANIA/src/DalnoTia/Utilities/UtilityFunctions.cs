@@ -19,8 +19,7 @@ namespace DalnoTia.Utilities
 
         public static bool CheckRegisteredOrNot()
         {
-            return false; // TEMP until RegisterFunctions builds (ObviRel, Login): unregistered
-            // return RegisterFunctions.SelectVersions() != "Not Registered";
+            return RegisterFunctions.SelectVersions() != "Not Registered";
         }
 
         /// <summary>
