@@ -114,7 +114,9 @@ namespace MITANIA.Card.FrontEnd
                     }
                 }
             }
-            else
+            // With no dialog open (an admin form shown in the admin grid also goes back, as the
+            // live link does after saving) grdMain and the toolbar stay.
+            else if (modalGrid.Children.Count > 2)
             {
                 //remove the content
                 this.modalGrid.Children.RemoveAt(this.modalGrid.Children.Count - 1);
