@@ -57,6 +57,8 @@ namespace MITANIA.Tests
             long cardId = Cards.GetCardID();
             long designId = (long)ConnectionHelper.ExecuteDataTable("insert into Design_Master (CardId, TypeId, ControlUniqueName, Place, NonPrintEntry, Zindex) values (" + cardId + ", 1, 'dc_1', 'Front', '0', '2'); " + ConnectionHelper.GetLastInsertRowID).Rows[0][0];
             ConnectionHelper.ExecuteNonQuery("insert into Design_Property (DesignId, TypeDetId, PropertyValue, extras) values (" + designId + ", 1, 'Name', ''); insert into Design_Property (DesignId, TypeDetId, PropertyValue, extras) values (" + designId + ", 7, 'Arial', 'bg')");
+            // A static text takes no input, so the record table has no column for it.
+            ConnectionHelper.ExecuteNonQuery("insert into Design_Master (CardId, TypeId, ControlUniqueName, Place, NonPrintEntry, Zindex) values (" + cardId + ", 5, 'dc_2', 'Front', '0', '3')");
             new DEntry().CreateTable(cardId, "AddedDate TEXT, AddedBy TEXT, ModifiedDate TEXT, ModifiedBy TEXT, Printed NUMERIC, Field_" + designId + " TEXT");
             ConnectionHelper.ExecuteNonQuery("insert into Card_" + cardId + " (AddedBy, Printed, Field_" + designId + ") values ('admin', 1, 'Ann Lee')");
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -76,7 +78,8 @@ namespace MITANIA.Tests
             Assert.NotEqual(cardId, newCardId);
             Assert.Equal("338", card.Rows[0]["CardWidth"].ToString());
             Assert.Equal("Landscape", card.Rows[0]["Orientation"]);
-            DataTable design = ConnectionHelper.ExecuteDataTable("select * from Design_Master where CardId = " + newCardId);
+            DataTable design = ConnectionHelper.ExecuteDataTable("select * from Design_Master where CardId = " + newCardId + " order by DesignId");
+            Assert.Equal(2, design.Rows.Count);
             Assert.Equal("dc_1", design.Rows[0]["ControlUniqueName"]);
             long newDesignId = (long)design.Rows[0]["DesignId"];
             DataTable props = ConnectionHelper.ExecuteDataTable("select TypeDetId, PropertyValue, extras from Design_Property where DesignId = " + newDesignId + " order by TypeDetId");

@@ -151,18 +151,24 @@ namespace MITANIA.FrontEnd.Model
                             datacols += "Field_ImgType_" + drqry["DesignId"].ToString() + " TEXT,";
                     }
                     string creatcols = datacols.Remove(datacols.LastIndexOf(','));
+                    // The record table has columns for the fields that take input only; the copy
+                    // names those, and the template's other field columns stay empty.
+                    string reccols = "";
+                    foreach (DataColumn column in ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId.ToString() + " where 1=0").Columns)
+                        if (datacols.ToLower().Contains(column.ColumnName.ToLower() + " text,"))
+                            reccols += "," + column.ColumnName;
                     Scmd.CommandText = "create table CTemplate.Card_" + CardId.ToString() + " (RecId INTEGER PRIMARY KEY  AUTOINCREMENT  NOT NULL , AddedDate TEXT, AddedBy TEXT, ModifiedDate TEXT, ModifiedBy TEXT, Printed NUMERIC, " + creatcols + ")";
                     Scmd.ExecuteNonQuery();
                     if (ConnectionHelper.ActiveConnection == "Default")
                     {
-                        Scmd.CommandText = "insert into CTemplate.Card_" + CardId.ToString() + " select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed," + creatcols + " from Card_" + CardId.ToString();
+                        Scmd.CommandText = "insert into CTemplate.Card_" + CardId.ToString() + " (RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + ") select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + " from Card_" + CardId.ToString();
                         Scmd.ExecuteNonQuery();
                     }
                     else
                     {
-                        using (DataTable dt = ConnectionHelper.ExecuteDataTable("select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed," + creatcols.Replace(" TEXT", "") + " from Card_" + CardId.ToString()))
+                        using (DataTable dt = ConnectionHelper.ExecuteDataTable("select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + " from Card_" + CardId.ToString()))
                         {
-                            String cols = "insert into CTemplate.Card_" + CardId.ToString() + "(RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed," + creatcols + ")VALUES(";
+                            String cols = "insert into CTemplate.Card_" + CardId.ToString() + "(RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + ")VALUES(";
                             foreach (DataRow row in dt.Rows)
                             {
                                 String Values = "";
