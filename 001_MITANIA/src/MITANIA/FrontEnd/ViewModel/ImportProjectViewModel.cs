@@ -146,6 +146,8 @@ namespace MITANIA.FrontEnd.ViewModel
                     dt = new DataTable();
                     DataTable dtDesignList = ConnectionHelper.ExecuteDataTable("select * from CTemplate.Design_Master where CardId = " + dr["CardId"].ToString());
                     string columnNames = "";
+                    // The template's field column of each design and the new card's one.
+                    Dictionary<string, string> fieldColumns = new Dictionary<string, string>();
                     foreach (DataRow drDesignList in dtDesignList.Rows)
                     {
                         string DesignId = "";
@@ -162,6 +164,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         // Each copied design gets one TEXT column named after its new DesignId.
                         // For example, new ids 41 and 42 build "Field_41 TEXT,Field_42 TEXT,".
                         columnNames += "Field_" + DesignId + " TEXT,";
+                        fieldColumns["Field_" + drDesignList["DesignId"].ToString()] = "Field_" + DesignId;
 
                         // Properties are looked up by the template's own DesignId and stored under
                         // the newly issued DesignId.
@@ -185,10 +188,16 @@ namespace MITANIA.FrontEnd.ViewModel
                         cmd.CommandText = "update Card_Master set TableName = 'Card_" + CardId + "' where CardId = " + CardId;
                         ConnectionHelper.ExecuteNonQuery(cmd);
 
-                        // Copies by column position, not by name. The template table's columns
-                        // must line up with RecId, the five audit columns and then the Field_
-                        // columns in design order.
-                        cmd.CommandText = "insert into Card_" + CardId + " select * from CTemplate.\"" + TableName.Replace("\"", "\"\"") + "\"";
+                        // Copies by name: the template table's Field_ columns (those of the fields
+                        // that take input) go to the new designs' columns.
+                        string oldColumns = "", newColumns = "";
+                        foreach (DataColumn column in ConnectionHelper.ExecuteDataTable("select * from CTemplate.\"" + TableName.Replace("\"", "\"\"") + "\" where 1=0").Columns)
+                            if (fieldColumns.ContainsKey(column.ColumnName))
+                            {
+                                oldColumns += "," + column.ColumnName;
+                                newColumns += "," + fieldColumns[column.ColumnName];
+                            }
+                        cmd.CommandText = "insert into Card_" + CardId + " (RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + newColumns + ") select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + oldColumns + " from CTemplate.\"" + TableName.Replace("\"", "\"\"") + "\"";
                         ConnectionHelper.ExecuteNonQuery(cmd);
                     }
                 }
