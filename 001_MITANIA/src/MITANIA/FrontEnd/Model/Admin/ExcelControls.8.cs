@@ -296,10 +296,10 @@ namespace MITANIA.FrontEnd.Model.Admin
         /// </summary>
         public static int UpdateLastImportExcel(int projid, int cardid, string fileName, string condition, string uniqueFld, int sheetIndex)
         {
-            DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT ID FROM Last_Import WHERE ProjectId = " + projid + " and CardId = " + cardid);
-            SQLiteCommand cmd = new SQLiteCommand(dt.Rows.Count > 0 ?
-                "UPDATE Last_Import SET MSExcelFileName = @FileName, MSExcelSheetIndex = @SheetIndex, MSExcelUniqueFld = @UniqueFld, MSSExcelCondition = @Condition WHERE ID = " + dt.Rows[0][0] :
-                "INSERT INTO Last_Import(ProjectId, CardId, MSExcelFileName, MSExcelSheetIndex, MSExcelUniqueFld, MSSExcelCondition) VALUES(" + projid + "," + cardid + ", @FileName, @SheetIndex, @UniqueFld, @Condition)", ConnectionHelper.sqlCon());
+            DataTable dt = ConnectionHelper.ExecuteDataSet(LastImportCommand("SELECT ID FROM Last_Import WHERE ProjectId = @ProjectId and CardId = @CardId", projid, cardid)).Tables[0];
+            SQLiteCommand cmd = LastImportCommand(dt.Rows.Count > 0 ?
+                "UPDATE Last_Import SET MSExcelFileName = @FileName, MSExcelSheetIndex = @SheetIndex, MSExcelUniqueFld = @UniqueFld, MSSExcelCondition = @Condition WHERE ProjectId = @ProjectId and CardId = @CardId" :
+                "INSERT INTO Last_Import(ProjectId, CardId, MSExcelFileName, MSExcelSheetIndex, MSExcelUniqueFld, MSSExcelCondition) VALUES(@ProjectId, @CardId, @FileName, @SheetIndex, @UniqueFld, @Condition)", projid, cardid);
             cmd.Parameters.AddWithValue("@FileName", fileName ?? "");
             cmd.Parameters.AddWithValue("@SheetIndex", sheetIndex.ToString());
             cmd.Parameters.AddWithValue("@UniqueFld", uniqueFld ?? "");
@@ -313,10 +313,10 @@ namespace MITANIA.FrontEnd.Model.Admin
         /// </summary>
         public int UpdateLastImportSql(int projid, int cardid)
         {
-            DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT ID FROM Last_Import WHERE ProjectId = " + projid + " and CardId = " + cardid);
-            SQLiteCommand cmd = new SQLiteCommand(dt.Rows.Count > 0 ?
-                "UPDATE Last_Import SET SQLServerName = @Server, SQLDBName = @Db, SQLUSerName = @User, SQLPassword = @Password, SqlTableName = @Table, SqlCondition = @Condition, SqlUniqueFld = @UniqueFld, SqlPrimaryFld = @PrimaryFld WHERE ID = " + dt.Rows[0][0] :
-                "INSERT INTO Last_Import(ProjectId, CardId, SQLServerName, SQLDBName, SQLUSerName, SQLPassword, SqlTableName, SqlCondition, SqlUniqueFld, SqlPrimaryFld) VALUES(" + projid + "," + cardid + ", @Server, @Db, @User, @Password, @Table, @Condition, @UniqueFld, @PrimaryFld)", ConnectionHelper.sqlCon());
+            DataTable dt = ConnectionHelper.ExecuteDataSet(LastImportCommand("SELECT ID FROM Last_Import WHERE ProjectId = @ProjectId and CardId = @CardId", projid, cardid)).Tables[0];
+            SQLiteCommand cmd = LastImportCommand(dt.Rows.Count > 0 ?
+                "UPDATE Last_Import SET SQLServerName = @Server, SQLDBName = @Db, SQLUSerName = @User, SQLPassword = @Password, SqlTableName = @Table, SqlCondition = @Condition, SqlUniqueFld = @UniqueFld, SqlPrimaryFld = @PrimaryFld WHERE ProjectId = @ProjectId and CardId = @CardId" :
+                "INSERT INTO Last_Import(ProjectId, CardId, SQLServerName, SQLDBName, SQLUSerName, SQLPassword, SqlTableName, SqlCondition, SqlUniqueFld, SqlPrimaryFld) VALUES(@ProjectId, @CardId, @Server, @Db, @User, @Password, @Table, @Condition, @UniqueFld, @PrimaryFld)", projid, cardid);
             cmd.Parameters.AddWithValue("@Server", sqlservername ?? "");
             cmd.Parameters.AddWithValue("@Db", sqlserverdbname ?? "");
             cmd.Parameters.AddWithValue("@User", sqlusername ?? "");
@@ -329,6 +329,17 @@ namespace MITANIA.FrontEnd.Model.Admin
         }
 
         /// <summary>
+        /// A command on the Last_Import row of a project/card pair (@ProjectId, @CardId).
+        /// </summary>
+        private static SQLiteCommand LastImportCommand(string sql, int projid, int cardid)
+        {
+            SQLiteCommand cmd = new SQLiteCommand(sql, ConnectionHelper.sqlCon());
+            cmd.Parameters.AddWithValue("@ProjectId", projid);
+            cmd.Parameters.AddWithValue("@CardId", cardid);
+            return cmd;
+        }
+
+        /// <summary>
         /// Runs the insert or update; an updated row drops its old mappings of that type, which
         /// the caller then inserts anew.
         /// </summary>
@@ -338,7 +349,10 @@ namespace MITANIA.FrontEnd.Model.Admin
             if (cmd.Connection.State == ConnectionState.Open) cmd.Connection.Close();
             if (existing.Rows.Count == 0)
                 return int.Parse(ConnectionHelper.ExecuteDataSet("Select max(ID) FROM Last_Import").Tables[0].Rows[0][0].ToString());
-            ConnectionHelper.ExecuteNonQuery("Delete from Last_Import_Dtls WHERE type=" + type + " and ParentID = " + existing.Rows[0][0]);
+            cmd = new SQLiteCommand("Delete from Last_Import_Dtls WHERE type = @Type and ParentID = @ParentID", ConnectionHelper.sqlCon());
+            cmd.Parameters.AddWithValue("@Type", type);
+            cmd.Parameters.AddWithValue("@ParentID", existing.Rows[0][0]);
+            ConnectionHelper.ExecuteNonQuery(cmd);
             return int.Parse(existing.Rows[0][0].ToString());
         }
 
@@ -364,10 +378,10 @@ namespace MITANIA.FrontEnd.Model.Admin
         private void ActDirImport(object parameter)
         {
             int projid = int.Parse(PrjSelectedViewActDir["ProjectId"].ToString()), cardid = int.Parse(SelectedViewAccDir[0].ToString());
-            DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT ID FROM Last_Import WHERE ProjectId = " + projid + " and CardId = " + cardid);
-            SQLiteCommand cmd = new SQLiteCommand(dt.Rows.Count > 0 ?
-                "UPDATE Last_Import SET ActDirServerName = @Server, ActDirCondition = @Condition, ActDirUniqueFld = @UniqueFld, ActDirlPrimaryFld = @PrimaryFld WHERE ID = " + dt.Rows[0][0] :
-                "INSERT INTO Last_Import(ProjectId, CardId, ActDirServerName, ActDirCondition, ActDirUniqueFld, ActDirlPrimaryFld) VALUES(" + projid + "," + cardid + ", @Server, @Condition, @UniqueFld, @PrimaryFld)", ConnectionHelper.sqlCon());
+            DataTable dt = ConnectionHelper.ExecuteDataSet(LastImportCommand("SELECT ID FROM Last_Import WHERE ProjectId = @ProjectId and CardId = @CardId", projid, cardid)).Tables[0];
+            SQLiteCommand cmd = LastImportCommand(dt.Rows.Count > 0 ?
+                "UPDATE Last_Import SET ActDirServerName = @Server, ActDirCondition = @Condition, ActDirUniqueFld = @UniqueFld, ActDirlPrimaryFld = @PrimaryFld WHERE ProjectId = @ProjectId and CardId = @CardId" :
+                "INSERT INTO Last_Import(ProjectId, CardId, ActDirServerName, ActDirCondition, ActDirUniqueFld, ActDirlPrimaryFld) VALUES(@ProjectId, @CardId, @Server, @Condition, @UniqueFld, @PrimaryFld)", projid, cardid);
             cmd.Parameters.AddWithValue("@Server", ActDirServerPath ?? "");
             cmd.Parameters.AddWithValue("@Condition", ActDirOverritesView[0].ToString());
             cmd.Parameters.AddWithValue("@UniqueFld", ActDirFieldsView[0].ToString());
