@@ -13,13 +13,11 @@ namespace MITANIA.FrontEnd.ViewModel
     /// </summary>
     public class LanguageViewModel : ViewModelBase
     {
-        public Grid grdMain = new Grid();
-        public language objlang;
+        public Grid grdMain;
         string _defaultlanguage;
 
         public LanguageViewModel(language l)
         {
-            objlang = l;
             Languages = LanguageModel.getalllanguages();
             DefaultLanguage = LanguageModel.getdefaultlanguage();
         }
