@@ -19,58 +19,26 @@ namespace MITANIA.FrontEnd.ViewModel
     {
         public static void DrawRectangle(string objType, Canvas canDrop, Point pos, string place)
         {
-            try
-            {
-                RectangleControl c1 = new RectangleControl();
-                c1.Name = "dc_" + CardDesignViewModel.GetMaxID;
-                c1.Cursor = Cursors.SizeAll;
-                c1.Height = 150;
-                c1.Width = 150;
-                c1.RectangleStroke = new SolidColorBrush(Colors.Black);
-                c1.StrokeThickness = 1;
-                c1.AllowDrop = true;
-                Canvas.SetLeft(c1, pos.X);
-                Canvas.SetTop(c1, pos.Y);
-                ActiveControl.CurrentControl = c1;
-                c1.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType, 0));
-                c1.SetValue(ControlType, objType);
-                c1.SetValue(ControlPlace, place);
-                c1.SetValue(DesignId, Convert.ToInt64(0));
-                c1.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
-                c1.PreviewMouseMove += txt_PreviewMouseMove;
-                c1.SizeChanged += txt_SizeChanged;
-                c1.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
-                c1.PreviewKeyDown += Shape_PreviewKeyDown;
-                SetControlPosition(CollectionViewSource.GetDefaultView(c1.GetValue(CtrPCollection)), c1);
-
-                canDrop.Children.Add(c1);
-                c1.PreviewDrop += Cntr_Drop;
-                c1.DragEnter += Cntr_DragEnter;
-
-                actionUndoList.Add(new ActionUndo
-                {
-                    FElement = c1, ActionUndoId = ControlViewModel.NewActId(),
-                    CardControl = c1.Name, CardSide = place, ElementBool = true, PropertyValue = "Add"
-                });
-                UpdateZOrder(c1, true);
-                propertyNameHead = objType;
-                ControlDropped(c1);
-            }
-            catch (Exception) { }
+            DrawShape(new RectangleControl { RectangleStroke = new SolidColorBrush(Colors.Black), StrokeThickness = 1 }, objType, canDrop, pos, place);
         }
 
         public static void DrawEllipse(string objType, Canvas canDrop, Point pos, string place)
         {
+            DrawShape(new EllipseControl { EllipseStroke = new SolidColorBrush(Colors.Black), StrokeThickness = 1 }, objType, canDrop, pos, place);
+        }
+
+        /// <summary>
+        /// Puts a new 150 x 150 shape on the canvas at the drop point, with its handlers and its undo entry.
+        /// </summary>
+        private static void DrawShape(RichTextBox c1, string objType, Canvas canDrop, Point pos, string place)
+        {
             try
             {
-                EllipseControl c1 = new EllipseControl();
-                c1.AllowDrop = true;
                 c1.Name = "dc_" + CardDesignViewModel.GetMaxID;
                 c1.Cursor = Cursors.SizeAll;
                 c1.Height = 150;
                 c1.Width = 150;
-                c1.EllipseStroke = new SolidColorBrush(Colors.Black);
-                c1.StrokeThickness = 1;
+                c1.AllowDrop = true;
                 Canvas.SetLeft(c1, pos.X);
                 Canvas.SetTop(c1, pos.Y);
                 ActiveControl.CurrentControl = c1;
