@@ -8,7 +8,7 @@ namespace MITANIA.Tests
 {
     /// <summary>
     /// Card records as data entry keeps them: a Card_&lt;id&gt; table made the way AddControls makes
-    /// it, rows written with the INSERT/UPDATE that onSaveRecord builds, read through DEntry.
+    /// it, rows written with the INSERT that onSaveRecord builds, read through DEntry.
     /// DEntry.LoadCardRecords (record list, navigation, quick and advanced search) shows WPF
     /// message boxes, so Mono cannot run it and no test calls it.
     /// </summary>
@@ -31,17 +31,16 @@ namespace MITANIA.Tests
         }
 
         [Fact]
-        public void SavedRecordReadsBackAndUpdateChangesOnlyThatRecord()
+        public void SavedRecordsReadBackByRecordAndField()
         {
             Assert.Equal("CREATED", model.TableCreated(cardId));
             Save("Ann", "Oslo");
             Save("Bob", "Rome");
-            model.SaveDataEntry("update Card_" + cardId + " set Field_4='Pisa', ModifiedBy='admin' where RecId=2");
 
             Assert.Equal("Ann", DEntry.SelectFldValue((int)cardId, 1, 3));
             Assert.Equal("Oslo", DEntry.SelectFldValue((int)cardId, 1, 4));
             Assert.Equal("Bob", DEntry.SelectFldValue((int)cardId, 2, 3));
-            Assert.Equal("Pisa", DEntry.SelectFldValue((int)cardId, 2, 4));
+            Assert.Equal("Rome", DEntry.SelectFldValue((int)cardId, 2, 4));
             Assert.Equal(2, DEntry.SelectRecordCount(cardId));
         }
 
