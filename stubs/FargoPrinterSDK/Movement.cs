@@ -12,11 +12,8 @@ namespace Fargo.PrinterSDK
 
     public class Movement
     {
-        private readonly string printerName;
-
         public Movement(string printerName)
         {
-            this.printerName = printerName;
         }
 
         public void MoveTo(Station station, int timeout)
