@@ -24,6 +24,19 @@ namespace MITANIA.Tests
             Assert.Single(ReportViewModel.GetActivities("bob", "Visitor", "", "").Rows);
         }
 
+        [Theory]
+        [InlineData("Equal to", "ab", "LIKE 'ab'")]
+        [InlineData("Starts With", "ab", "LIKE 'ab%'")]
+        [InlineData("End With", "ab", "LIKE '%ab'")]
+        [InlineData("Contains", "ab", "LIKE '%ab%'")]
+        [InlineData("Greater than or equal to", "5", ">= '5'")]
+        [InlineData("Less than or equal to", "5", "<= '5'")]
+        [InlineData(" LIKE ", "ab", "LIKE 'ab'")]
+        public void EachOperatorGivesItsCondition(string caption, string value, string condition)
+        {
+            Assert.Equal(condition, ReportViewModel.GetOperatorText(caption) + " '" + ReportViewModel.FormatString(caption, value) + "'");
+        }
+
         [Fact]
         public void CriteriaAndSortTextSelectsTheRecordsInOrder()
         {
