@@ -62,6 +62,9 @@ namespace MITANIA.FrontEnd.ViewModel
                 CardDesignViewModel.saveFlag = 1;
                 object o = null;
                 PropertyInfo pi = CurrentControl.GetType().GetProperty(ti.ActualPropertyName.ToString());
+                // The card's name is saved from the design view model.
+                if (CurrentControl.GetType() == typeof(Controls.Card.CardTemplate) && ti.ActualPropertyName == "Name")
+                    ((CardDesignViewModel)CurrentControl.DataContext).CardName = ti.TextValue;
                 if (pi != null)
                 {
                     System.ComponentModel.TypeConverter tc = TypeDescriptor.GetConverter(pi.PropertyType);
@@ -121,6 +124,8 @@ namespace MITANIA.FrontEnd.ViewModel
                             pi.SetValue(CurrentBrControl, d, null);
                             object x = tc.ConvertFromString(ti.TextValue);
                             pi.SetValue(CurrentControl, x, null);
+                            if (CurrentBackCard != null)
+                                pi.SetValue(CurrentBackCard, x, null);
                             ((CardDesignViewModel)CurrentControl.DataContext).ZoomWidth = CurrentBrControl.Width + (CurrentBrControl.Width * (((CardDesignViewModel)CurrentControl.DataContext).Zoom *10) / 100);
                             ((CardDesignViewModel)CurrentControl.DataContext).ZoomHeight = CurrentBrControl.Height + (CurrentBrControl.Height * (((CardDesignViewModel)CurrentControl.DataContext).Zoom *10) / 100);
                         }
