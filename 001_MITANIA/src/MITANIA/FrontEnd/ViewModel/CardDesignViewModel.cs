@@ -285,6 +285,11 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public void onImportTemplate(Grid grdMain)
         {
+            if (!DalnoTia.Utilities.UtilityFunctions.CheckRegisteredOrNot())
+            {
+                MessageBox.Show("To use Export/Import template you have to register the software.");
+                return;
+            }
             ImportTemplateViewModel.IsDEntry = true;
             MITANIA.Card.FrontEnd.Admin.ImportTemplate importTemplate = new MITANIA.Card.FrontEnd.Admin.ImportTemplate();
             GlobalServices.ModalService.NavigateTo(importTemplate, delegate (bool returnValue)
@@ -295,6 +300,11 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public void onExportTemplate(Grid grdMain)
         {
+            if (!DalnoTia.Utilities.UtilityFunctions.CheckRegisteredOrNot())
+            {
+                MessageBox.Show("To use Export/Import template you have to register the software.");
+                return;
+            }
             ExportTemplateViewModel.IsDEntry = true;
             GlobalServices.ModalService.NavigateTo(new ExportTemplate(), delegate (bool returnValue) { });
         }
