@@ -114,7 +114,9 @@ namespace MITANIA.Card.FrontEnd
                     }
                 }
             }
-            else
+            // With no dialog open (an admin form shown in the admin grid also goes back, as the
+            // live link does after saving) grdMain and the toolbar stay.
+            else if (modalGrid.Children.Count > 2)
             {
                 //remove the content
                 this.modalGrid.Children.RemoveAt(this.modalGrid.Children.Count - 1);
@@ -140,6 +142,11 @@ namespace MITANIA.Card.FrontEnd
             // This is a foreground thread and is not awaited, so it keeps the process alive until
             // CheckVersions returns.
             new Thread(new ThreadStart(dbVersions.CheckVersions)).Start();
+
+            // The screens work in the default template's project; the first start makes the
+            // Default Project with its Default card.
+            DefaultModule.CreateDefaultProject();
+            ProjectViewModel.projectID = Cards.SelectProjectIdByCardID(Cards.GetDefaultTemplateID());
 
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
             // The interval is left at its default of zero, so the first tick comes once the
