@@ -285,6 +285,11 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public void onImportTemplate(Grid grdMain)
         {
+            if (!DalnoTia.Utilities.UtilityFunctions.CheckRegisteredOrNot())
+            {
+                MessageBox.Show("To use Export/Import template you have to register the software.");
+                return;
+            }
             // The design screen's import takes the template into the project being designed.
             GlobalServices.ModalService.NavigateTo(new MITANIA.Card.FrontEnd.ImportTemplateCDC(ProjectViewModel.projectID), delegate (bool returnValue)
             {
@@ -294,6 +299,11 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public void onExportTemplate(Grid grdMain)
         {
+            if (!DalnoTia.Utilities.UtilityFunctions.CheckRegisteredOrNot())
+            {
+                MessageBox.Show("To use Export/Import template you have to register the software.");
+                return;
+            }
             ExportTemplateViewModel.IsDEntry = true;
             GlobalServices.ModalService.NavigateTo(new ExportTemplate(), delegate (bool returnValue) { });
         }
