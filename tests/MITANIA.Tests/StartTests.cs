@@ -25,6 +25,7 @@ namespace MITANIA.Tests
         public void WrongPasswordFindsNoUser()
         {
             Assert.Equal(0, new LoginModel().Validity("admin", "wrong"));
+            Assert.Equal(0, new LoginModel().Validity("nobody", "admin"));
             Assert.Equal(1, new LoginModel().Validity("admin", "admin"));
         }
 
