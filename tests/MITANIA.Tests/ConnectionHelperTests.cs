@@ -26,9 +26,10 @@ namespace MITANIA.Tests
         }
 
         [Fact]
-        public void NonQuerySucceedsWhenNoRowChanges()
+        public void NonQuerySucceedsWhenNoRowChangesAndFailsOnABadStatement()
         {
             Assert.True(ConnectionHelper.ExecuteNonQuery("Delete FROM Registration"));
+            Assert.False(ConnectionHelper.ExecuteNonQuery("drop table Card_999"));
         }
 
         [Fact]

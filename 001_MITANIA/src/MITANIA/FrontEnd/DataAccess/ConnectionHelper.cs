@@ -187,29 +187,36 @@ namespace MITANIA.FrontEnd.DataAccess
             }
         }
 
-        /// <summary>True when the statements ran, whether or not a row changed.</summary>
+        /// <summary>True when the statements ran, whether or not a row changed; false when one failed.</summary>
         public static bool ExecuteNonQuery(string sql)
         {
-            switch (ActiveConnection)
+            try
             {
-                case "Sql Server":
-                    using (var con = sqlServerCon())
-                        new SqlCommand(sql, con).ExecuteNonQuery();
-                    break;
-                case "Oracle":
-                    using (var con = OracleCon())
-                        new OracleCommand(sql, con).ExecuteNonQuery();
-                    break;
-                case "Access":
-                    using (var con = AccessCon())
-                        new OleDbCommand(sql, con).ExecuteNonQuery();
-                    break;
-                default:
-                    using (var cmd = new SQLiteCommand(sql, sqlCon()))
-                        cmd.ExecuteNonQuery();
-                    break;
+                switch (ActiveConnection)
+                {
+                    case "Sql Server":
+                        using (var con = sqlServerCon())
+                            new SqlCommand(sql, con).ExecuteNonQuery();
+                        break;
+                    case "Oracle":
+                        using (var con = OracleCon())
+                            new OracleCommand(sql, con).ExecuteNonQuery();
+                        break;
+                    case "Access":
+                        using (var con = AccessCon())
+                            new OleDbCommand(sql, con).ExecuteNonQuery();
+                        break;
+                    default:
+                        using (var cmd = new SQLiteCommand(sql, sqlCon()))
+                            cmd.ExecuteNonQuery();
+                        break;
+                }
+                return true;
             }
-            return true;
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>Runs the command on its own connection, so that what was ATTACHed there stays.</summary>
