@@ -103,8 +103,8 @@ namespace MITANIA.Card.FrontEnd
                 for (int i = modalGrid.Children.Count - 1; i >= 2; i--)
                 {
                     modalGrid.Children.RemoveAt(i);
-                    // Re-enables the new top after each removal, so the base content ends up
-                    // enabled.
+                    // Re-enables the new top after each removal; grdMain, under the toolbar, is
+                    // enabled again below.
                     modalGrid.Children[modalGrid.Children.Count - 1].IsEnabled = true;
                     if (_backFunctions.Count > 0)
                     {
@@ -131,6 +131,10 @@ namespace MITANIA.Card.FrontEnd
                         function(dialogReturnValue);
                 }
             }
+
+            // NavigateTo disabled grdMain and the toolbar alike; with no dialog left both are enabled.
+            if (modalGrid.Children.Count == 2)
+                modalGrid.Children[0].IsEnabled = true;
 
             // Reset on every path so that the next close removes only one dialog.
             Privilege2viewmodel.finishFlag = false;
