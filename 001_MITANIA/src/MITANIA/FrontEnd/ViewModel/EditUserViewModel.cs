@@ -248,6 +248,12 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             if (validity() != 1)
                 return;
+            // As under Privileges: Uid 1 is saved by Uid 1 alone.
+            if (uid == 1 && Project.CurrentUId != 1)
+            {
+                MessageBox.Show("Please Login as SuperAdmin to edit this account", "Invalid Login", MessageBoxButton.OKCancel, MessageBoxImage.Warning);
+                return;
+            }
             ed = new EditUserModel(this);
             uname = objedu.txt_unameAcc.Text.Trim();
             description = objedu.txt_descriptionAcc.Text.Trim();

@@ -82,6 +82,8 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             ModalService.NavigateTo(new EditUser(0,"new"), (returnValue) =>
             {
+                // EditUserViewModel reloads only AdminForm's list; this one is reloaded on the way back.
+                Objusers = MainWindowModel.GetUserlist;
             });
         }
 
@@ -103,6 +105,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 DataRow row = SelectedView.Row;
                 ModalService.NavigateTo(new EditUser((ConnectionHelper.ActiveConnection == "Access")?Convert.ToInt32(row[0]):Convert.ToInt32(row[2]), str), (returnValue) =>
                 {
+                    Objusers = MainWindowModel.GetUserlist;
                 });
             }
             catch
