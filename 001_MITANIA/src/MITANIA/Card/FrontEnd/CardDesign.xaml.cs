@@ -354,7 +354,7 @@ namespace MITANIA.Card.FrontEnd
         }//ENDButton_Click_1().
 
         /// <summary>
-        /// Only the toolbar Open button uses this; the Open menu item has no Click handler.
+        /// Shared by the File &gt; Open menu item and the toolbar Open button.
         /// </summary>
         private void Button_Click_2(object sender, RoutedEventArgs e)
         {
