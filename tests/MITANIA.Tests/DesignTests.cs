@@ -13,6 +13,12 @@ namespace MITANIA.Tests
             return System.Convert.ToInt64(ConnectionHelper.ExecuteDataTable(sql).Rows[0][0]);
         }
 
+        /// <summary>The saved controls as the design screen reads them to draw a card again.</summary>
+        private static DataTable SavedControls(long cardId)
+        {
+            return new DEntry { CardId = cardId }.DataEntryLoadControls.Tables[0];
+        }
+
         /// <summary>A card as Cards.SaveCardTemplate leaves it: one TEXT control on the back with two properties.</summary>
         private static long SaveCard(string name)
         {
@@ -28,7 +34,7 @@ namespace MITANIA.Tests
         public void SavedTemplateReadsBackAsSaved()
         {
             long cardId = SaveCard("Staff");
-            DataTable controls = Cards.GetDesignControls(cardId);
+            DataTable controls = SavedControls(cardId);
             Assert.Equal(1, controls.Rows.Count);
             Assert.Equal("TEXT", controls.Rows[0]["TypeName"]);
             Assert.Equal("dc_3", controls.Rows[0]["ControlUniqueName"]);
@@ -50,7 +56,7 @@ namespace MITANIA.Tests
             Assert.Equal(0L, Scalar("select count(*) from Design_Master where CardId = " + cardId));
             Assert.Equal(2L, Scalar("select count(*) from Design_Property"));
             Assert.Equal(0L, Scalar("select count(*) from sqlite_master where name = 'Card_" + cardId + "'"));
-            Assert.Equal(1, Cards.GetDesignControls(keep).Rows.Count);
+            Assert.Equal(1, SavedControls(keep).Rows.Count);
             Assert.Equal("Card Deleted", ConnectionHelper.ExecuteDataTable("select Action from Activities where CardName = 'Staff'").Rows[0][0]);
         }
 

@@ -1008,15 +1008,6 @@ namespace MITANIA.FrontEnd.Model
         {
             return ConnectionHelper.ExecuteDataTable("select cm.Category, dp.DesignPropId,fd.TypeDetId, fd.ControlType, fd.DataType, fd.ActualPropertyName, fd.PropertyName, fd.PropertyValues, dp.PropertyValue, dp.extras from Design_Property dp inner join FieldType_Details fd on dp.TypeDetId = fd.TypeDetId inner join Category_Master cm on fd.CategoryId = cm.CategoryId  Where dp.DesignId = '" + CtrId + "' order by fd.CategoryId, fd.displayorder");
         }
-        /// <summary>
-        /// The saved controls of one card with their type, in the order they were saved.
-        /// </summary>
-        public static DataTable GetDesignControls(long cardId)
-        {
-            SQLiteCommand cmd = ConnectionHelper.NewSqlLiteCommand("select dm.DesignId, dm.ControlUniqueName, ftm.TypeName, dm.Place, dm.NonPrintEntry, dm.Zindex from Design_Master dm inner join FieldType_Master ftm on dm.TypeId = ftm.TypeId where dm.CardId = @CardId order by dm.DesignId");
-            cmd.Parameters.AddWithValue("@CardId", cardId);
-            return ConnectionHelper.ExecuteDataSet(cmd).Tables[0];
-        }
         public static DataTable GetControlPropertiesByType(string ControlType)
         {
             return ConnectionHelper.ExecuteDataTable("select cm.Category, ftd.DataType, ftd.TypeDetId, ftd.TypeId, ftd.ControlType, ftd.ActualPropertyName, ftd.PropertyName, ftd.PropertyValues from FieldType_Details ftd inner join FieldType_Master ftm on ftd.TypeId = ftm.TypeId inner join Category_Master cm on ftd.CategoryId = cm.CategoryId where ftm.TypeName = '" + QuoteText(ControlType) + "' order by ftd.CategoryId, ftd.DisplayOrder");

@@ -390,7 +390,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
             if (cardId > 0)
             {
-                foreach (DataRow dr in Cards.GetDesignControls(cardId).Rows)
+                foreach (DataRow dr in new DEntry { CardId = cardId }.DataEntryLoadControls.Tables[0].Rows)
                     DrawSavedControl(dr);
             }
             DragDropViewModel.RemoveAdornerLayer();
