@@ -13,7 +13,7 @@ CREATE TABLE LocalUser (AutoId INTEGER PRIMARY KEY AUTOINCREMENT, Name TEXT, Com
 CREATE TABLE ApplicationKeys (KeyId INTEGER PRIMARY KEY, Keyvalue TEXT);
 CREATE TABLE CardHistory (HistoryId INTEGER PRIMARY KEY, CardId INTEGER);
 CREATE TABLE Project_Master (ProjectId INTEGER PRIMARY KEY AUTOINCREMENT, ProjectName TEXT);
-CREATE TABLE Card_Master (CardId INTEGER PRIMARY KEY AUTOINCREMENT, CardName TEXT, ProjectId INTEGER, Orientation TEXT, CardWidth TEXT, CardHeight TEXT, CreatedOn TEXT, CreatedBy TEXT, UpdatedOn TEXT, UpdatedBy TEXT, Updated TEXT, TableName TEXT);
+CREATE TABLE Card_Master (CardId INTEGER PRIMARY KEY AUTOINCREMENT, CardName TEXT, ProjectId INTEGER, Orientation TEXT, CardWidth NUMERIC, CardHeight NUMERIC, CreatedOn TEXT, CreatedBy TEXT, UpdatedOn TEXT, UpdatedBy TEXT, Updated TEXT, TableName TEXT);
 CREATE TABLE Card_Graphic (CardId INTEGER, FrontBgColor TEXT, BackBgColor TEXT, FrontBgPic TEXT, BackBgPic TEXT, Print_Sides TEXT, PrinterSettings TEXT);
 CREATE TABLE Card_Laminate (CardId INTEGER, Laminate TEXT);
 CREATE TABLE Card_Print (CardId INTEGER, PrintSettings TEXT);

@@ -34,6 +34,11 @@ namespace MITANIA.Tests
         public void SavedTemplateReadsBackAsSaved()
         {
             long cardId = SaveCard("Staff");
+            // Cards.LoadCardPropertiesByID (File > Open) holds WPF types, so its query and typed reads are run here.
+            DataRow card = ConnectionHelper.ExecuteDataTable("select * from Card_Master cm left outer join Card_Graphic cg on cm.CardId = cg.CardId where ProjectId=1 and cm.CardId=" + cardId).Rows[0];
+            Assert.Equal("Staff", card.Field<string>("CardName"));
+            Assert.Equal(338m, card.Field<decimal?>("CardWidth"));
+            Assert.Equal(213m, card.Field<decimal?>("CardHeight"));
             DataTable controls = SavedControls(cardId);
             Assert.Equal(1, controls.Rows.Count);
             Assert.Equal("TEXT", controls.Rows[0]["TypeName"]);
