@@ -7,7 +7,7 @@ namespace KeyGenerator
 {
     /// <summary>
     /// This machine's serial: the volume serial number of the system drive (on Windows), else the
-    /// first eight hex digits of /etc/machine-id.
+    /// first eight hex digits of /etc/machine-id, cut to the eight digits that the System Key carries.
     /// </summary>
     public class SecurityManager
     {
@@ -17,10 +17,13 @@ namespace KeyGenerator
 
         public long GetSerial()
         {
-            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
-                return System.Convert.ToUInt32(File.ReadAllText("/etc/machine-id").Substring(0, 8), 16);
             uint serial, maxLength, flags;
-            GetVolumeInformation(Path.GetPathRoot(Environment.SystemDirectory), null, 0, out serial, out maxLength, out flags, null, 0);
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                serial = System.Convert.ToUInt32(File.ReadAllText("/etc/machine-id").Substring(0, 8), 16);
+            else
+                GetVolumeInformation(Path.GetPathRoot(Environment.SystemDirectory), null, 0, out serial, out maxLength, out flags, null, 0);
+            while (serial > 99999999)
+                serial = serial / 10;
             return serial;
         }
     }
