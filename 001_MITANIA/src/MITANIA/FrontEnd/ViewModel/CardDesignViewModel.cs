@@ -242,21 +242,27 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             if (!AskToSave(grdMain))
                 return;
-            CardSettings cardSettings = new CardSettings();
-            GlobalServices.ModalService.NavigateTo(cardSettings, delegate (bool returnValue)
+            // The new card goes into the project made or chosen first (ProjectViewModel.projectID).
+            GlobalServices.ModalService.NavigateTo(new ProjectSettings(), delegate (bool projectChosen)
             {
-                if (!returnValue)
+                if (!projectChosen)
                     return;
-                CardSettingsViewModel settings = (CardSettingsViewModel)cardSettings.DataContext;
-                double first = double.Parse(settings.TextHeight);
-                double second = double.Parse(settings.TextWidth);
-                CardProperty.CardName = settings.CardName;
-                CardProperty.CardOrientation = settings.PortraitChecked ? "Portrait" : "Landscape";
-                // A landscape card is wider than high, a portrait card higher than wide.
-                CardProperty.CardWidth = settings.PortraitChecked ? Math.Min(first, second) : Math.Max(first, second);
-                CardProperty.CardHeight = settings.PortraitChecked ? Math.Max(first, second) : Math.Min(first, second);
-                LoadCard(0);
-                saveFlag = 1;
+                CardSettings cardSettings = new CardSettings();
+                GlobalServices.ModalService.NavigateTo(cardSettings, delegate (bool returnValue)
+                {
+                    if (!returnValue)
+                        return;
+                    CardSettingsViewModel settings = (CardSettingsViewModel)cardSettings.DataContext;
+                    double first = double.Parse(settings.TextHeight);
+                    double second = double.Parse(settings.TextWidth);
+                    CardProperty.CardName = settings.CardName;
+                    CardProperty.CardOrientation = settings.PortraitChecked ? "Portrait" : "Landscape";
+                    // A landscape card is wider than high, a portrait card higher than wide.
+                    CardProperty.CardWidth = settings.PortraitChecked ? Math.Min(first, second) : Math.Max(first, second);
+                    CardProperty.CardHeight = settings.PortraitChecked ? Math.Max(first, second) : Math.Min(first, second);
+                    LoadCard(0);
+                    saveFlag = 1;
+                });
             });
         }
 
