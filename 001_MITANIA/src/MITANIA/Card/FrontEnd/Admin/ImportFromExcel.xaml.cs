@@ -91,6 +91,12 @@ namespace MITANIA.Card.FrontEnd.Admin
             catch { }
         }
 
+        /// <summary>Cancel, shown when the screen is opened as a dialog (from data entry).</summary>
+        private void button2_Click(object sender, RoutedEventArgs e)
+        {
+            GlobalServices.ModalService.GoBackward(false);
+        }
+
         private void lstControls_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
 
