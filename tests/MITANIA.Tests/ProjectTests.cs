@@ -70,6 +70,9 @@ namespace MITANIA.Tests
             ConnectionHelper.DatabasePath = source + ".fresh.db";
             File.Delete(source);
             new Project().SaveProject("Imported");
+            // An empty file attaches but holds no template: that import fails, and the next one still works.
+            File.WriteAllBytes(Path.Combine(folder, "empty.lorvoto"), new byte[0]);
+            Assert.False(new ImportTemplateModel().ImportTemplate(Path.Combine(folder, "empty.lorvoto"), "Badge", ProjectViewModel.projectID.ToString()));
             Assert.True(new ImportTemplateModel().ImportTemplate(Path.Combine(folder, "Default_data.lorvoto"), "Badge", ProjectViewModel.projectID.ToString()));
             Directory.Delete(folder, true);
 

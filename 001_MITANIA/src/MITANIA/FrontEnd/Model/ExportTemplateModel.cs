@@ -257,6 +257,8 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception e)
             {
+                // Closing lets go of the attached file, so that the next export can attach one.
+                ConnectionHelper.sqlCon().Close();
                 System.Windows.Forms.MessageBox.Show(e.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
         }
@@ -347,6 +349,8 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception e)
             {
+                // Closing lets go of the attached file, so that the next export can attach one.
+                ConnectionHelper.sqlCon().Close();
                 MessageBox.Show(e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }

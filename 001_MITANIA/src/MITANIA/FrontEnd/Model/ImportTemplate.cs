@@ -390,6 +390,8 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception ex)
             {
+                // Closing lets go of the attached file, so that the next import can attach one.
+                ConnectionHelper.sqlCon().Close();
                 return false;
             }
         }

@@ -224,7 +224,10 @@ namespace MITANIA.FrontEnd.ViewModel
                 conn.Close();
             }
             catch
-            { }
+            {
+                // Closing lets go of the attached file, so that the next export can attach one.
+                DataAccess.ConnectionHelper.sqlCon().Close();
+            }
 
         }
 

@@ -207,6 +207,8 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             catch (Exception ex)
             {
+                // Closing lets go of the attached file, so that the next import can attach one.
+                ConnectionHelper.sqlCon().Close();
 
             }
             return true;
