@@ -44,11 +44,6 @@ namespace DalnoTia.View
             funs.register = this;
             SecurityManager  sm = new SecurityManager();
              long sysSerial = sm.GetSerial();
-
-            while (sysSerial > 99999999)
-            {
-                sysSerial = sysSerial / 10;
-            }
             AES aes = new AES(System.Text.Encoding.UTF8);
 
             System.Security.Cryptography.RNGCryptoServiceProvider rng = new System.Security.Cryptography.RNGCryptoServiceProvider();
