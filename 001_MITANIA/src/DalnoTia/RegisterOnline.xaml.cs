@@ -150,7 +150,7 @@ namespace DalnoTia
 
         private void btn_cancel_Click_1(object sender, RoutedEventArgs e)
         {
-
+            this.Close();
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)

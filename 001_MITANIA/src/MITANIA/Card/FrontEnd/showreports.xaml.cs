@@ -26,7 +26,7 @@ namespace MITANIA.Card.FrontEnd
 
         private void okButton_Click(object sender, RoutedEventArgs e)
         {
-
+            ((ProjectViewModel)this.DataContext).LstReportsMouseDoubleClick(lstCards, null);
         }
         
 

@@ -15,7 +15,7 @@ namespace MITANIA.FrontEnd.ViewModel
         public static long projectID;
         public static string rept = "";
 
-        /// <summary>ShowReports: the report double-clicked becomes rept, and the list goes back with true.</summary>
+        /// <summary>ShowReports: the report double-clicked (or selected when OK is pressed) becomes rept, and the list goes back with true.</summary>
         public void LstReportsMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             ListBox lst = sender as ListBox;
