@@ -26,7 +26,7 @@ namespace magneticencoder
         /// and IGNORE_INSERTS leaves %1-style placeholders as they are, so no argument array has to
         /// be supplied.
         /// </summary>
-        public const int FORMAT_MESSAGE_FROM_SYSTEM = 0x10000;
+        public const int FORMAT_MESSAGE_FROM_SYSTEM = 0x1000;
         public const int FORMAT_MESSAGE_IGNORE_INSERTS = 0x200;
         /// <summary>
         /// Bit 29 marks a code as application-defined rather than a system code. OR it with one of
@@ -168,7 +168,7 @@ namespace magneticencoder
         /// </summary>
         public const int PRINTER_ACCESS_ADMINISTER = 4;
         public const int PRINTER_ACCESS_USE = 8;
-        public const int PRINTER_ALL_ACCESS = 4;
+        public const int PRINTER_ALL_ACCESS = STANDARD_RIGHTS_REQUIRED | PRINTER_ACCESS_ADMINISTER | PRINTER_ACCESS_USE;
         /// <summary>
         /// GetDeviceCaps indices. LOGPIXELSX/Y give dots per inch, HORZRES/VERTRES give the
         /// printable area in pixels, and HORZSIZE/VERTSIZE give it in millimetres. For example,
@@ -506,15 +506,15 @@ namespace magneticencoder
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long FormatMessage(long dwFlags, long dwLanguageId, long nSize, long Arguments);
 
-        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "FormatMessageA",
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "GetComputerName",
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long GetComputerName(string lpBuffer, long nSize);
 
-        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "FormatMessageA",
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "GetSystemDirectory",
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long GetSystemDirectory(string lpBuffer, long nSize);
 
-        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "FormatMessageA",
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "GetWindowsDirectory",
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long GetWindowsDirectory(string lpBuffer, long nSize);
 
@@ -546,14 +546,14 @@ namespace magneticencoder
         /// Returns a DC for the named printer. Release it with DeleteDC, not ReleaseDC.
         /// </summary>
         [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "CreateDCA",
-            SetLastError = true, CharSet = CharSet.Auto)]
+            SetLastError = true, CharSet = CharSet.Ansi)]
         public static extern long CreateDC(string lpDriverName, string lpDeviceName, string lpOutput, long lpInitData);
 
-        [System.Runtime.InteropServices.DllImport("winspool.drv.dll", EntryPoint = "EnumPrinterDriversA",
+        [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "EnumPrinterDriversA",
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long EnumPrinterDrivers(string pName, string pEnvironment, long level, long pDriverInfo, long cdBuf, long pcbNeeded, long pcReturned);
 
-        [System.Runtime.InteropServices.DllImport("winspool.drv.dll", EntryPoint = "EnumPrintersA",
+        [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "EnumPrintersA",
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long EnumPrinterDrivers(long flags, string name, long level, long pPrinterEnum, long cdBuf, long pcbNeeded, long pcReturned);
 
@@ -569,7 +569,7 @@ namespace magneticencoder
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long StartDoc(long hdc, DOCINFO lpdi);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartPage",
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long StartPage(long hdc);
 
@@ -637,27 +637,27 @@ namespace magneticencoder
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern void Sleep(long dwMilliseconds);
 
-        [System.Runtime.InteropServices.DllImport("winspool.drv.dll", EntryPoint = "AdvancedDocumentPropertiesA",
-            SetLastError = true, CharSet = CharSet.Auto)]
+        [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "AdvancedDocumentPropertiesA",
+            SetLastError = true, CharSet = CharSet.Ansi)]
         public static extern long AdvancedDocumentProperties(long hwnd, long hPrinter, string pDeviceName, long pDevModeOutput, long pDevModeInput);
 
-        [System.Runtime.InteropServices.DllImport("winspool.drv.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "DocumentProperties",
             SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long DocumentProperties(long hwnd, long hPrinter, string pDeviceName, long pDevModeOutput, long pDevModeInput, long fMode);
 
-        [System.Runtime.InteropServices.DllImport("winspool.drv.dll", EntryPoint = "OpenPrinterA",
-        SetLastError = true, CharSet = CharSet.Auto)]
+        [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "OpenPrinterA",
+        SetLastError = true, CharSet = CharSet.Ansi)]
         public static extern long OpenPrinter(string pPrinterName, long phPrinter, PRINTER_DEFAULTS pDefault);
 
-        [System.Runtime.InteropServices.DllImport("winspool.drv.dll", EntryPoint = "ClosePrinter",
+        [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "ClosePrinter",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long ClosePrinter(long hPrinter);
 
-        [System.Runtime.InteropServices.DllImport("winspool.drv.dll", EntryPoint = "GetPrinterDataA",
+        [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "GetPrinterDataA",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long GetPrinterData(long hPrinter, string pValueName, long pType, byte pData, long nSize, long pcbNeeded);
 
-        [System.Runtime.InteropServices.DllImport("winspool.drv.dll", EntryPoint = "SetPrinterDataA",
+        [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "SetPrinterDataA",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long SetPrinterData(long hPrinter, string pValueName, long pType, byte pData, long nSize);
 
@@ -685,39 +685,39 @@ namespace magneticencoder
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long MoveToExNull(long hdc, long x, long y, long lpPointNull);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "LineTo",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long LineTo(long hdc, long x, long y);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "Arc",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long Arc(long hdc, long X1, long Y1, long X2, long Y2, long X3, long Y3, long X4, long Y4);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "DeleteObject",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long DeleteObject(long hObject);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "GetStockObject",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long GetStockObject(long nIndex);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "SelectObject",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long SelectObject(long hdc, long hObject);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "SaveDC",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long SaveDC(long hdc);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "RestoreDC",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long RestoreDC(long hdc, long nSavedDC);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("User32.dll", EntryPoint = "GetDC",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long GetDC(long hwnd);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "ReleaseDC",
+        [System.Runtime.InteropServices.DllImport("User32.dll", EntryPoint = "ReleaseDC",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long ReleaseDC(long hwnd, long hdc);
 
@@ -769,7 +769,7 @@ namespace magneticencoder
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long GetShortPathName(string lpszLongPath, string lpszShortPath, long cchBuffer);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "PathToRegion",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long PathToRegion(long hdc);
 
@@ -805,7 +805,7 @@ namespace magneticencoder
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long CreatePolygonRgn(POINTAPI lpPoint, long nCount, long nPolyFillMode);
 
-        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "StartDocA",
+        [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "CreatePolyPolygonRgn",
         SetLastError = true, CharSet = CharSet.Auto)]
         public static extern long CreatePolyPolygonRgn(POINTAPI lpPoint, long lpPolyCounts, long nCount, long nPolyFillMode);
 
