@@ -199,7 +199,7 @@ namespace ObviRel
             {
                 ProjectData.SetProjectError(ex);
                 Exception e = ex;
-                WriteToLogFile("Error while writing to text file Error:" + e.Message);
+                System.Diagnostics.Debug.WriteLine("Error while writing to text file Error:" + e.Message);
                 ProjectData.ClearProjectError();
             }
         }
@@ -441,7 +441,7 @@ namespace ObviRel
                 if (DT.Rows[i][0].ToString().ToUpper() == defaultItem.ToUpper())
                 {
                     found = true;
-                    index = i;
+                    index = (short)(cmb.Items.Count - 1);
                 }
             }
             if ((found)){
@@ -595,7 +595,7 @@ namespace ObviRel
                         counter = 0;
                         foreach (char item in record)
                         {
-                            if ((record.Length > 5 & !isFirst))
+                            if (counter >= dt.Columns.Count)
                             {
                                 dc = new DataColumn();
                                 dc.ColumnName = counter.ToString();
@@ -690,17 +690,17 @@ namespace ObviRel
             {
                 for (k = 0; k <= DGV.Columns.Count - 1; k++)
                 {
-                    if (DGV[k, j].Value.ToString().ToUpper() == "TRUE")
+                    if (Convert.ToString(DGV[k, j].Value).ToUpper() == "TRUE")
                     {
                         WS.Cells[j + 2, k + 1].value = "YES";
                     }
-                    else if (DGV[k, j].Value.ToString().ToUpper() == "FALSE")
+                    else if (Convert.ToString(DGV[k, j].Value).ToUpper() == "FALSE")
                     {
                         WS.Cells[j + 2, k + 1].value = "NO";
                     }
                     else
                     {
-                        WS.Cells[j + 2, k + 1].value = DGV[k, j].Value.ToString();
+                        WS.Cells[j + 2, k + 1].value = Convert.ToString(DGV[k, j].Value);
                     }
                 }
             }

@@ -44,7 +44,13 @@ namespace MITANIA.Tests
             string line = "ObviRel test " + Guid.NewGuid().ToString("N");
             GlobalVariablesFunctions.WriteToLogFile(line);
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LogFiles");
-            Assert.Contains(line + " - ", File.ReadAllText(Path.Combine(folder, "Template Management " + DateTime.Now.ToString("dd-MMM-yyyy") + ".txt")));
+            string file = Path.Combine(folder, "Template Management " + DateTime.Now.ToString("dd-MMM-yyyy") + ".txt");
+            Assert.Contains(line + " - ", File.ReadAllText(file));
+
+            // A log file that is held open elsewhere: the line is lost, the call comes back.
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                GlobalVariablesFunctions.WriteToLogFile(line + " locked");
+            Assert.DoesNotContain(line + " locked", File.ReadAllText(file));
         }
 
         [Fact]
