@@ -571,7 +571,6 @@ namespace ObviRel
 
         static public void FillDataGridViewRowbyRowFromTextFile(DataGridView DGV, string TextFilePath)
         {
-            bool isFirst;
             char[] record;
             DataRow DR;
             System.Data.DataTable dt = new System.Data.DataTable();
@@ -580,7 +579,6 @@ namespace ObviRel
             DGV.DataSource = dt;
 
             string[] ListOfFiles = System.IO.Directory.GetFiles(TextFilePath);
-            isFirst = false;
 
             if (ListOfFiles.Length > 0)
             {
@@ -605,7 +603,6 @@ namespace ObviRel
                             counter++;
                         }
                         dt.Rows.Add(DR);
-                        isFirst = true;
                     }
                 }
 
