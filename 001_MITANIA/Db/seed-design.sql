@@ -1,4 +1,4 @@
--- Card design reference rows (issue 8): the property categories, the control types of the toolbox
+-- Card design reference rows: the property categories, the control types of the toolbox
 -- and, for each control type, the properties the design and data entry code read by name.
 -- PropertyValues: the default first, then for a Combo the other choices, for an UpDown "default|min|max".
 -- TypeDetId 124 is the LOGO picture (data entry and printing read it by that id). TypeIds follow the code:
