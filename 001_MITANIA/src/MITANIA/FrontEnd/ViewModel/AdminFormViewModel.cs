@@ -69,7 +69,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 _selectedView = value;
                 // Raised so the bound list and any edit command see the newly selected row.
-                OnPropertyChanged23("SelectedView");
+                OnPropertyChanged("SelectedView");
             }
         }
 
@@ -81,7 +81,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // Writes the static field, so the change is visible to every instance, but only
                 // this instance raises the notification.
                 AdminFormViewModel._getuser = value;
-                OnPropertyChanged23("Objusers");
+                OnPropertyChanged("Objusers");
             }
         }
         //Command to delete the user

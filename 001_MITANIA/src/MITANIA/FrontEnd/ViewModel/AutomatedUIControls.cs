@@ -40,7 +40,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // colours equal.
                 if (!ItemColor.Equals(c))
                     ItemColor = c;
-                OnPropertyChanged23("ItemSolidColor");
+                OnPropertyChanged("ItemSolidColor");
             }
         }
         public Color ItemColor
@@ -62,7 +62,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // ItemSolidColor.
                 if (!ItemSolidColor.Equals(new SolidColorBrush(value)))
                     ItemSolidColor = new SolidColorBrush(value);
-                OnPropertyChanged23("ItemColor");
+                OnPropertyChanged("ItemColor");
 
                 // Changes are pushed to the design only while an element is selected. Without a
                 // selection the value is stored but no control is updated.
@@ -96,7 +96,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 _brightness = value;
 
-                OnPropertyChanged23("Brightness");
+                OnPropertyChanged("Brightness");
                 if (ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -113,7 +113,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     AddToActionUndo(NewActId(), ActualPropertyName, _contrast);
 
                 _contrast = value;
-                OnPropertyChanged23("Contrast");
+                OnPropertyChanged("Contrast");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -130,7 +130,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (_Hue.ToString() != value.ToString())
                     AddToActionUndo(NewActId(), ActualPropertyName, _Hue);
                 _Hue = value;
-                OnPropertyChanged23("Hue");
+                OnPropertyChanged("Hue");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -146,7 +146,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (value.ToString() != _Saturation.ToString())
                     AddToActionUndo(NewActId(), ActualPropertyName, _Saturation);
                 _Saturation = value;
-                OnPropertyChanged23("Saturation");
+                OnPropertyChanged("Saturation");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -164,7 +164,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (_Transparency != value)
                     AddToActionUndo(NewActId(), ActualPropertyName, _Transparency);
                 _Transparency = value;
-                OnPropertyChanged23("Transparency");
+                OnPropertyChanged("Transparency");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -180,7 +180,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (_Chroma != value)
                     AddToActionUndo(NewActId(), ActualPropertyName, _Chroma);
                 _Chroma = value;
-                OnPropertyChanged23("Chroma");
+                OnPropertyChanged("Chroma");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -196,7 +196,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (value != _Sharpness)
                     AddToActionUndo(NewActId(), ActualPropertyName, _Sharpness);
                 _Sharpness = value;
-                OnPropertyChanged23("Sharpness");
+                OnPropertyChanged("Sharpness");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -238,7 +238,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _Printersettings = value;
-                OnPropertyChanged23("Printersettings");
+                OnPropertyChanged("Printersettings");
                 if (ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -368,7 +368,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     if (_selectedPath != value)
                         AddToActionUndo(NewActId(), this.ActualPropertyName, _selectedPath);
                     _selectedPath = value;
-                    OnPropertyChanged23("SelectedPath");
+                    OnPropertyChanged("SelectedPath");
                     if(ActiveControl.CurrentControl != null)
                         ActiveControl.AssignControlProperty(this);
                 }
@@ -431,7 +431,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (_textvalue != value)
                     AddToActionUndo(NewActId(), this.ActualPropertyName, _textvalue);
                 _textvalue = value;
-                OnPropertyChanged23("TextValue");
+                OnPropertyChanged("TextValue");
                 if(ActiveControl.CurrentControl!=null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -483,7 +483,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (_textvalue != value)
                     AddToActionUndo(NewActId(), this.ActualPropertyName, _textvalue);
                 _textvalue = value;
-                OnPropertyChanged23("TextValue");
+                OnPropertyChanged("TextValue");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -750,7 +750,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // IntVal is updated on every assignment. Text that is not a whole number gives 0.
                 // For example, "42" gives 42, while "4x", "" and null give 0.
                 IntVal = TryParseInt(_textvalue);
-                OnPropertyChanged23("TextValue");
+                OnPropertyChanged("TextValue");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -791,7 +791,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // change.
                 AddToActionUndo(NewActId(), this.ActualPropertyName, _datevalue.ToString());
                 _datevalue = value;
-                OnPropertyChanged23("DateValue");
+                OnPropertyChanged("DateValue");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -815,7 +815,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     AddToActionUndo(NewActId(), this.ActualPropertyName, _textvalue);
 
                 _textvalue = value;
-                OnPropertyChanged23("TextValue");
+                OnPropertyChanged("TextValue");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -865,7 +865,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (_combovalue != value)
                     AddToActionUndo(NewActId(), this.ActualPropertyName, _combovalue);
                 _combovalue = value;
-                OnPropertyChanged23("ComboValue");
+                OnPropertyChanged("ComboValue");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -961,7 +961,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (_combovalue != value)
                     AddToActionUndo(NewActId(), this.ActualPropertyName, _combovalue);
                 _combovalue = value;
-                OnPropertyChanged23("ComboValue");
+                OnPropertyChanged("ComboValue");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -1069,7 +1069,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (_fontvalue != value)
                     AddToActionUndo(NewActId(), this.ActualPropertyName, _fontvalue);
                 _fontvalue = value;
-                OnPropertyChanged23("FontValue");
+                OnPropertyChanged("FontValue");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }
@@ -1091,7 +1091,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (_fontvalue != value)
                     AddToActionUndo(NewActId(), this.ActualPropertyName, _fontvalue);
                 _fontvalue = value;
-                OnPropertyChanged23("FontValue");
+                OnPropertyChanged("FontValue");
                 if(ActiveControl.CurrentControl != null)
                     ActiveControl.AssignControlProperty(this);
             }

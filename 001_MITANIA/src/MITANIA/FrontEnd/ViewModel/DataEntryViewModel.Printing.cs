@@ -37,7 +37,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 _printFront = value;
                 SetPrinitType();
 
-                OnPropertyChanged23("PrintFront");
+                OnPropertyChanged("PrintFront");
             }
         }
 
@@ -48,7 +48,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 _printBack = value;
                 SetPrinitType();
-                OnPropertyChanged23("PrintBack");
+                OnPropertyChanged("PrintBack");
             }
         }
 
@@ -81,7 +81,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _PrintType = value;
-                OnPropertyChanged23("PrintType");
+                OnPropertyChanged("PrintType");
             }
         }
 
@@ -91,7 +91,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _showPrint = value;
-                OnPropertyChanged23("ShowPrint");
+                OnPropertyChanged("ShowPrint");
             }
         }
         public bool PrintAll
@@ -104,7 +104,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 _PrintAll = value;
                 SetPrintDataValues();
-                OnPropertyChanged23("PrintAll");
+                OnPropertyChanged("PrintAll");
             }
         }
 
@@ -117,7 +117,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _recordFromTextEnable = value;
-                OnPropertyChanged23("recordFromTextEnable");
+                OnPropertyChanged("recordFromTextEnable");
             }
         }
         public bool recordToTextEnable
@@ -129,7 +129,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _recordToTextEnable = value;
-                OnPropertyChanged23("recordToTextEnable");
+                OnPropertyChanged("recordToTextEnable");
             }
         }
         /// <summary>
@@ -167,7 +167,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _recordFromTextbox = value;
-                OnPropertyChanged23("recordFromTextbox");
+                OnPropertyChanged("recordFromTextbox");
             }
         }
         public string recordToTextbox
@@ -179,7 +179,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _recordToTextbox = value;
-                OnPropertyChanged23("recordToTextbox");
+                OnPropertyChanged("recordToTextbox");
             }
         }
         public ICommand PrintDataBatch
@@ -333,7 +333,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _CurrentPrinterSettings = value;
-                OnPropertyChanged23("CurrentPrinterSettings");
+                OnPropertyChanged("CurrentPrinterSettings");
             }
         }
 
@@ -347,7 +347,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _IsBatchPrint = value;
-                OnPropertyChanged23("CurrentPrinterSettings");
+                OnPropertyChanged("CurrentPrinterSettings");
             }
         }
 

@@ -621,7 +621,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 _ShowList = value;
                 // Notifies bindings that the list was replaced, so the dialog shows the new rows.
-                OnPropertyChanged23("ShowList");
+                OnPropertyChanged("ShowList");
             }
         }
 
@@ -631,7 +631,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _SelectedShowAllObjects = value;
-                OnPropertyChanged23("SelectedShowAllObjects");
+                OnPropertyChanged("SelectedShowAllObjects");
             }
         }
 

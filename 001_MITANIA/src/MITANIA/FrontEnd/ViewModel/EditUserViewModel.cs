@@ -68,7 +68,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 _txtusrname = value;
                 AllPropertiesValid = (_txtusrname != "" && CheckAlphaNumeric(_txtusrname)&&char.IsLetter(_txtusrname,0));
-                OnPropertyChanged23("txtusrname");
+                OnPropertyChanged("txtusrname");
             }
         }
         public string _txtdescripion;
@@ -82,7 +82,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 _txtdescripion = value;
                 AllPropertiesValid = (_txtdescripion != "" && CheckAlphaNumericwitpoutspace(_txtdescripion)&&char.IsLetter(_txtdescripion,0));
-                OnPropertyChanged23("txtdescripion");
+                OnPropertyChanged("txtdescripion");
             }
         }
 
@@ -137,7 +137,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
                 _allPropertiesValid = value;
-                OnPropertyChanged23("AllPropertiesValid");
+                OnPropertyChanged("AllPropertiesValid");
             }
         }
 

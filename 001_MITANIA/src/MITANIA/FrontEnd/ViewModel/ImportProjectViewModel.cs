@@ -42,7 +42,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 _path = value;
                 // Raises the change notice so the bound path field shows the chosen file.
-                this.OnPropertyChanged23("path");
+                this.OnPropertyChanged("path");
             }
         }
         public ICommand Close

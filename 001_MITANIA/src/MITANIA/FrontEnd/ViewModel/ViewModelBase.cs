@@ -74,22 +74,6 @@ namespace MITANIA.FrontEnd.ViewModel
             }
         }
 
-        /// <summary>
-        /// Does exactly the same as OnPropertyChanged; AdminFormViewModel calls this version.
-        /// </summary>
-        protected virtual void OnPropertyChanged23(string propertyName)
-        {
-            VerifyPropertyName(propertyName);
-
-            PropertyChangedEventHandler handler = PropertyChanged;
-            if (handler != null)
-            {
-                var e = new PropertyChangedEventArgs(propertyName);
-                handler(this, e);
-            }
-        }
-
-
         #endregion
 
         #region IDisposable Members

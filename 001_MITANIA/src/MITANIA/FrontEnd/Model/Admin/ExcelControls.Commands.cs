@@ -73,7 +73,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     else if (ConnectedDatabaseName == "Access")
                         onGetAccessColumns(SelectedViewACC);
                 }
-                OnPropertyChanged23("TableSelectedItem");
+                OnPropertyChanged("TableSelectedItem");
             }
         }
 

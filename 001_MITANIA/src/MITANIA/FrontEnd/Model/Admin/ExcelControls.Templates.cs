@@ -37,7 +37,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             set
             {
                 _ActDirServerPath = value;
-                OnPropertyChanged23("ActDirServerPath");
+                OnPropertyChanged("ActDirServerPath");
             }
         }
         /// <summary>
@@ -132,22 +132,22 @@ namespace MITANIA.FrontEnd.Model.Admin
             // Choosing a project reloads its card templates. The CardTemplates setter then selects
             // the current template, which restores the last import, so this one assignment sets
             // off the whole chain.
-            set { _prjSelectedView = value; CardTemplates = GetCardTemplate(); OnPropertyChanged23("PrjSelectedView"); }
+            set { _prjSelectedView = value; CardTemplates = GetCardTemplate(); OnPropertyChanged("PrjSelectedView"); }
         }
         public System.Data.DataRowView PrjSelectedViewACC
         {
             get { return _prjSelectedViewACC; }
-            set { _prjSelectedViewACC = value; CardTemplatesACC = GetCardTemplateACC(); OnPropertyChanged23("PrjSelectedViewACC"); }
+            set { _prjSelectedViewACC = value; CardTemplatesACC = GetCardTemplateACC(); OnPropertyChanged("PrjSelectedViewACC"); }
         }
         public System.Data.DataRowView PrjSelectedViewSql
         {
             get { return _prjSelectedViewSql; }
-            set { _prjSelectedViewSql = value; CardTemplatesSql = GetCardTemplateSql(); OnPropertyChanged23("PrjSelectedViewSql"); }
+            set { _prjSelectedViewSql = value; CardTemplatesSql = GetCardTemplateSql(); OnPropertyChanged("PrjSelectedViewSql"); }
         }
         public System.Data.DataRowView PrjSelectedViewActDir
         {
             get { return _PrjSelectedViewActDir; }
-            set { _PrjSelectedViewActDir = value; CardTemplatesACtDir = GetCardTemplateAccDir(); OnPropertyChanged23("PrjSelectedViewActDir"); }
+            set { _PrjSelectedViewActDir = value; CardTemplatesACtDir = GetCardTemplateAccDir(); OnPropertyChanged("PrjSelectedViewActDir"); }
         }
 
         public System.ComponentModel.ICollectionView ProjectAccTemplates
@@ -210,7 +210,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         string errMsg = e.Message;
                     }
                 }
-                OnPropertyChanged23("SelectedView");
+                OnPropertyChanged("SelectedView");
             }
         }
 
@@ -236,7 +236,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         string errMsg = e.Message;
                     }
                 }
-                OnPropertyChanged23("SelectedViewAccDir");
+                OnPropertyChanged("SelectedViewAccDir");
             }
         }
 
@@ -266,7 +266,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             set
             {
                 _ExcelFilePath = value;
-                OnPropertyChanged23("ExcelFilePath");
+                OnPropertyChanged("ExcelFilePath");
             }
         }
 
@@ -316,7 +316,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                 }
                 // GetSqlTableNames is raised here because it was replaced above without a
                 // notification of its own.
-                OnPropertyChanged23("SelectedViewACC"); OnPropertyChanged23("GetSqlTableNames");
+                OnPropertyChanged("SelectedViewACC"); OnPropertyChanged("GetSqlTableNames");
             }
         }
         public System.Data.DataRowView SelectedViewSql
@@ -341,7 +341,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                 // not done twice.
                 if (!IsSqlExists)
                     onGetSqlColumns(SelectedViewSql);
-                OnPropertyChanged23("SelectedViewSql");
+                OnPropertyChanged("SelectedViewSql");
             }
         }
         /// <summary>
@@ -499,7 +499,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             {
                 // Assigning the templates selects their current item right away, which starts the
                 // restore for that template.
-                _CardTemplates = value; SelectedView = (System.Data.DataRowView)_CardTemplates.CurrentItem; OnPropertyChanged23("CardTemplates");
+                _CardTemplates = value; SelectedView = (System.Data.DataRowView)_CardTemplates.CurrentItem; OnPropertyChanged("CardTemplates");
             }
         }
         public System.ComponentModel.ICollectionView CardTemplatesACtDir
@@ -511,7 +511,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             }
             set
             {
-                _CardTemplatesACtDir = value; SelectedViewAccDir = (System.Data.DataRowView)_CardTemplatesACtDir.CurrentItem; OnPropertyChanged23("CardTemplatesACtDir");
+                _CardTemplatesACtDir = value; SelectedViewAccDir = (System.Data.DataRowView)_CardTemplatesACtDir.CurrentItem; OnPropertyChanged("CardTemplatesACtDir");
             }
         }
         public System.ComponentModel.ICollectionView CardTemplatesACC
@@ -530,7 +530,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         SelectedViewACC = (System.Data.DataRowView)_CardTemplatesACC.CurrentItem;
                 }
                 catch { }
-                OnPropertyChanged23("CardTemplatesACC");
+                OnPropertyChanged("CardTemplatesACC");
             }
         }
 
@@ -545,7 +545,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             }
             set
             {
-                _CardTemplatesSql = value; OnPropertyChanged23("CardTemplatesSql");
+                _CardTemplatesSql = value; OnPropertyChanged("CardTemplatesSql");
             }
         }
 
@@ -594,7 +594,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                 long cardID = System.Convert.ToInt64(SelectedView.Row[0]);
                 return DataEntryModel.GetCardFields(cardID);
             }
-            set { _CardFields = value; OnPropertyChanged23("CardFields"); }
+            set { _CardFields = value; OnPropertyChanged("CardFields"); }
         }
         public System.ComponentModel.ICollectionView CardFieldsActDir
         {
@@ -603,7 +603,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                 long cardID = System.Convert.ToInt64(SelectedViewAccDir.Row[0]);
                 return DataEntryModel.GetCardFields(cardID);
             }
-            set { _CardFieldsActDir = value; OnPropertyChanged23("CardFieldsActDir"); }
+            set { _CardFieldsActDir = value; OnPropertyChanged("CardFieldsActDir"); }
         }
         public System.ComponentModel.ICollectionView CardFieldsACC
         {
@@ -612,7 +612,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                 long cardID = System.Convert.ToInt64(SelectedViewACC.Row[0]);
                 return DataEntryModel.GetCardFields(cardID);
             }
-            set { _CardFieldsACC = value; OnPropertyChanged23("CardFieldsACC"); }
+            set { _CardFieldsACC = value; OnPropertyChanged("CardFieldsACC"); }
         }
         public System.ComponentModel.ICollectionView CardFieldsSql
         {
@@ -621,23 +621,23 @@ namespace MITANIA.FrontEnd.Model.Admin
                 long cardID = System.Convert.ToInt64(SelectedViewSql.Row[0]);
                 return DataEntryModel.GetCardFields(cardID);
             }
-            set { _CardFieldsSql = value; OnPropertyChanged23("CardFieldsSql"); }
+            set { _CardFieldsSql = value; OnPropertyChanged("CardFieldsSql"); }
         }
 
         public List<ExcelColumnValue1> ExcelColumns
         {
             get { return _ExcelColumns; }
-            set { _ExcelColumns = value; OnPropertyChanged23("ExcelColumns"); }
+            set { _ExcelColumns = value; OnPropertyChanged("ExcelColumns"); }
         }
         public List<ExcelColumnValue1> ExcelColumns1
         {
             get { return _ExcelColumns1; }
-            set { _ExcelColumns1 = value; OnPropertyChanged23("ExcelColumns1"); }
+            set { _ExcelColumns1 = value; OnPropertyChanged("ExcelColumns1"); }
         }
         public List<ExcelColumnValue1> CardDbFieldLink1ActiveDir
         {
             get { return _CardDbFieldLink1ActiveDir; }
-            set { _CardDbFieldLink1ActiveDir = value; OnPropertyChanged23("CardDbFieldLink1ActiveDir"); }
+            set { _CardDbFieldLink1ActiveDir = value; OnPropertyChanged("CardDbFieldLink1ActiveDir"); }
         }
 
         #endregion
