@@ -553,7 +553,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[ext].ToString().ToString();
+                                            Designvalue = _dr[ext].ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
@@ -728,7 +728,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[ext].ToString().ToString();
+                                            Designvalue = _dr[ext].ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +

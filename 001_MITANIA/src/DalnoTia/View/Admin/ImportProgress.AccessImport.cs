@@ -790,7 +790,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            value = dr[idx1].ToString().ToString();
+                                            value = dr[idx1].ToString();
                                         }
                                         catch
                                         {
@@ -1030,7 +1030,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            value = dr[idx1].ToString().ToString();
+                                            value = dr[idx1].ToString();
                                         }
                                         catch
                                         {

@@ -479,7 +479,7 @@ namespace DalnoTia.View.Admin
                                         {
                                             try
                                             {
-                                                strval = row[index].ToString().ToString();
+                                                strval = row[index].ToString();
                                             }
                                             catch { }
                                             str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
@@ -624,7 +624,7 @@ namespace DalnoTia.View.Admin
                                         {
                                             try
                                             {
-                                                strval = row[index].ToString().ToString();
+                                                strval = row[index].ToString();
                                             }
                                             catch { }
                                             str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));

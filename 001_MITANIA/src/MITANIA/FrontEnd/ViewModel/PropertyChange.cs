@@ -61,7 +61,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     else
                     {
                         if (property.Equals("BorderThickness") && valuetoset.ToString().Contains(','))
-                            valuetoset = valuetoset.ToString().ToString().Split(',')[0];
+                            valuetoset = valuetoset.ToString().Split(',')[0];
                         ((TextItem)modelview).TextValue = valuetoset.ToString();
                     }
                 }
