@@ -289,10 +289,10 @@ namespace SCardDemo
         ~SCard()
         {
             // The card handle is disconnected before the context is released, because the handle
-            // was obtained under that context. Disposition 0 leaves the card as it is.
+            // was obtained under that context. SCARD_LEAVE_CARD leaves the card as it is.
             if (mhCard != 0)
             {
-                SCardDisconnect(mhCard, 0);
+                SCardDisconnect(mhCard, SCARD_LEAVE_CARD);
                 mhCard = 0;
             }
 
@@ -412,7 +412,7 @@ namespace SCardDemo
         public static int SCard_Connect(IntPtr r, IntPtr hcard, UInt32 mdwCurrentProtocol, string readername)
         {
 
-           return SCard.SCardConnect(r, readername, 2u, 3u, out hcard, out mdwCurrentProtocol);
+           return SCard.SCardConnect(r, readername, SCARD_SHARE_SHARED, SCARD_PROTOCOL_T0 | SCARD_PROTOCOL_T1, out hcard, out mdwCurrentProtocol);
 
         }
 
@@ -443,9 +443,9 @@ namespace SCardDemo
                 // Five header bytes, then Lc 6 and six key bytes: 11 bytes in all.
                 byte[] password = new byte[] { 255, 130, MAX_ATR_LEN, (byte)block, 6, 255,255,255,255,255,255 };
 
-                m_pioSendPci.dwProtocol = (uint)1;
+                m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                 m_pioSendPci.cbPciLength = 8;
-                m_pioRecvPci.dwProtocol = (uint)1;
+                m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                 m_pioRecvPci.cbPciLength = 8;
                 // The length is passed both ways: on input it is the buffer capacity, on output
                 // the number of bytes received. It must be reset before every transmit, or a short
@@ -472,9 +472,9 @@ namespace SCardDemo
                         // The block number travels as one byte, so numbers above 255 wrap, for
                         // example 260 becomes 4.
                         byte[] readcommond = new byte[] { 255, 134, 0, 0, 5, 0x01, 0x00, (byte)sectorno, 0x60,(byte) block};
-                        m_pioSendPci.dwProtocol = (uint)1;
+                        m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                         m_pioSendPci.cbPciLength = 8;
-                        m_pioRecvPci.dwProtocol = (uint)1;
+                        m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                         m_pioRecvPci.cbPciLength = 8;
                         System.Int64 length1 = (int)outpandm.Length;
 
@@ -533,7 +533,7 @@ namespace SCardDemo
                     }
 
 
-                    m_pioSendPci.dwProtocol = (uint)1;
+                    m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioSendPci.cbPciLength = (uint)8;
 
                     length = (int)outpandm.Length;
@@ -556,7 +556,7 @@ namespace SCardDemo
                 password = new byte[] { 255, 176, 0,  6, 16 };
 
 
-                m_pioSendPci.dwProtocol = (uint)1;
+                m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                 m_pioSendPci.cbPciLength = (uint)8;
                 length = (int)outpandm.Length;
 
@@ -673,9 +673,9 @@ namespace SCardDemo
 
                 byte[] password = new byte[] { 255, 130, 0,  96, 6,255,255,255,255,255, 255 };
 
-                m_pioSendPci.dwProtocol = (uint)1;
+                m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                 m_pioSendPci.cbPciLength = 8;
-                m_pioRecvPci.dwProtocol = (uint)1;
+                m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                 m_pioRecvPci.cbPciLength = 8;
                 System.Int64 length = (int)outpandm.Length;
 
@@ -694,9 +694,9 @@ namespace SCardDemo
                 {
                     // Authenticates block 6 with key number 1, once for all rows.
                     byte[] readcommond = new byte[] { 255, 134, 0, 0, 5, 0x01, 0x00, 0x06, 0x60, 0x01 };
-                    m_pioSendPci.dwProtocol = (uint)1;
+                    m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioSendPci.cbPciLength = 8;
-                    m_pioRecvPci.dwProtocol = (uint)1;
+                    m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioRecvPci.cbPciLength = 8;
                     System.Int64 length1 = (int)outpandm.Length;
 
@@ -751,7 +751,7 @@ namespace SCardDemo
                     }
 
 
-                    m_pioSendPci.dwProtocol = (uint)1;
+                    m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioSendPci.cbPciLength = (uint)8;
 
                     length = (int)outpandm.Length;
@@ -772,9 +772,9 @@ namespace SCardDemo
                     // row shows two message boxes.
                     byte[] password1 = new byte[] { 255, 176, (byte)int.Parse(dr["Sector"].ToString()), (byte)int.Parse(dr["BlockNo"].ToString()), 16 };
 
-                    m_pioSendPci.dwProtocol = (uint)1;
+                    m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioSendPci.cbPciLength = 8;
-                    m_pioRecvPci.dwProtocol = (uint)1;
+                    m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioRecvPci.cbPciLength = 8;
                     length = (int)outpandm.Length;
 
@@ -798,7 +798,7 @@ namespace SCardDemo
                 password = new byte[] { 255, 176, 0,  6, 16 };
 
                                 
-                    m_pioSendPci.dwProtocol = (uint)1;
+                    m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioSendPci.cbPciLength = (uint)8;
                     length = (int)outpandm.Length;
 
@@ -845,9 +845,9 @@ namespace SCardDemo
 
 
             byte[] apdu = new byte[] { 255, 130, 0,  96, 6, 255, 255, 255, 255, 255, 255 };
-            m_pioSendPci.dwProtocol = (uint)1;
+            m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioSendPci.cbPciLength = 8;
-            m_pioRecvPci.dwProtocol = (uint)1;
+            m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioRecvPci.cbPciLength = 8;
             System.Int64 length = (int)outpandm.Length;
 
@@ -866,9 +866,9 @@ namespace SCardDemo
             MessageBox.Show("m_Track1: " + m_Track1);
 
             byte[] apdu2 = new byte[] { 255, 134, 0,  0, 5, 1, 0, 6, 96, 1 };
-            m_pioSendPci.dwProtocol = (uint)1;
+            m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioSendPci.cbPciLength = 8;
-            m_pioRecvPci.dwProtocol = (uint)1;
+            m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioRecvPci.cbPciLength = 8;
             System.Int64 length1 = (int)outpandm.Length;
 
@@ -888,9 +888,9 @@ namespace SCardDemo
 
             //write 6
             byte[] apdu1 = new byte[] { 255, 214, 0,  6, 16, 221, 221, 221, 221, 221, 221, 221, 221, 221, 221, 221, 221, 221, 221, 221, 221 };
-            m_pioSendPci.dwProtocol = (uint)1;
+            m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioSendPci.cbPciLength = 8;
-            m_pioRecvPci.dwProtocol = (uint)1;
+            m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioRecvPci.cbPciLength = 8;
             System.Int64 length2 = (int)outpandm.Length;
 
@@ -909,9 +909,9 @@ namespace SCardDemo
 
            //read 6
             byte[] apdu4 = new byte[] { 255, 176, 0,  6, 16 };
-            m_pioSendPci.dwProtocol = (uint)1;
+            m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioSendPci.cbPciLength = 8;
-            m_pioRecvPci.dwProtocol = (uint)1;
+            m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioRecvPci.cbPciLength = 8;
             System.Int64 length4 = (int)outpandm.Length;
 
@@ -951,9 +951,9 @@ namespace SCardDemo
             command[3] = 0x00;
             command[4] = 0x00;
 
-                    m_pioSendPci.dwProtocol = (uint)1;
+                    m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioSendPci.cbPciLength = 8;
-                    m_pioRecvPci.dwProtocol = (uint)1;
+                    m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioRecvPci.cbPciLength = 8;
                     System.Int64 length = (int)outpandm.Length;
 

@@ -80,9 +80,9 @@ namespace MITANIA.FrontEnd.ViewModel
                         System.Threading.Thread.Sleep(500);
                         uint ActiveProtocol = 0;
                         int retu;
-                        // Share mode 2 and preferred protocol 2 must agree with the dwProtocol of
-                        // 2 set in every IO request below.
-                        if ((SCardConnect(hContext, Reader, (UInt32)2, (UInt32)2, out hCard, out ActiveProtocol)) == 0)
+                        // The preferred protocol T1 must agree with the dwProtocol set in every
+                        // IO request below.
+                        if ((SCardConnect(hContext, Reader, SCardDemo.SCard.SCARD_SHARE_SHARED, SCardDemo.SCard.SCARD_PROTOCOL_T1, out hCard, out ActiveProtocol)) == 0)
                         {
                             System.Threading.Thread.Sleep(500);
                             int discardedChars;
@@ -120,10 +120,10 @@ namespace MITANIA.FrontEnd.ViewModel
                                         HiDWinscard.SCARD_IO_REQUEST sendRequest = new HiDWinscard.SCARD_IO_REQUEST();
                                         HiDWinscard.SCARD_IO_REQUEST recvRequest = new HiDWinscard.SCARD_IO_REQUEST();
 
-                                        sendRequest.dwProtocol = 2;
+                                        sendRequest.dwProtocol = SCardDemo.SCard.SCARD_PROTOCOL_T1;
                                         sendRequest.cbPciLength = 8;
                                         recvRequest.cbPciLength = 8;
-                                        recvRequest.dwProtocol = 2;
+                                        recvRequest.dwProtocol = SCardDemo.SCard.SCARD_PROTOCOL_T1;
 
                                         // The field text becomes hex character codes and then raw
                                         // bytes, so "AB" becomes "4142" and then the bytes 0x41
@@ -215,7 +215,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 // are released before the card is sent to the
                                                 // encoder station and false is returned.
                                                 System.Windows.Forms.MessageBox.Show("Error in encode");
-                                                SCardDisconnect(hCard, (UInt32)2);
+                                                SCardDisconnect(hCard, SCardDemo.SCard.SCARD_UNPOWER_CARD);
                                                 System.Threading.Thread.Sleep(500);
                                                 SCardReleaseContext(hContext);
                                                 System.Threading.Thread.Sleep(500);
@@ -231,7 +231,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         else
                                         {
                                             System.Windows.Forms.MessageBox.Show("Error in encode");
-                                            SCardDisconnect(hCard, (UInt32)2);
+                                            SCardDisconnect(hCard, SCardDemo.SCard.SCARD_UNPOWER_CARD);
                                             System.Threading.Thread.Sleep(500);
                                             SCardReleaseContext(hContext);
                                             System.Threading.Thread.Sleep(500);
@@ -314,10 +314,10 @@ namespace MITANIA.FrontEnd.ViewModel
             HiDWinscard.SCARD_IO_REQUEST sendRequest = new HiDWinscard.SCARD_IO_REQUEST();
             HiDWinscard.SCARD_IO_REQUEST recvRequest = new HiDWinscard.SCARD_IO_REQUEST();
 
-            sendRequest.dwProtocol = 2;
+            sendRequest.dwProtocol = SCardDemo.SCard.SCARD_PROTOCOL_T1;
             sendRequest.cbPciLength = 8;
             recvRequest.cbPciLength = 8;
-            recvRequest.dwProtocol = 2;
+            recvRequest.dwProtocol = SCardDemo.SCard.SCARD_PROTOCOL_T1;
 
 
             // sendBuffer, the receive buffer and their lengths are shared fields, so these calls
@@ -372,10 +372,10 @@ namespace MITANIA.FrontEnd.ViewModel
             HiDWinscard.SCARD_IO_REQUEST sendRequest = new HiDWinscard.SCARD_IO_REQUEST();
             HiDWinscard.SCARD_IO_REQUEST recvRequest = new HiDWinscard.SCARD_IO_REQUEST();
 
-            sendRequest.dwProtocol = 2;
+            sendRequest.dwProtocol = SCardDemo.SCard.SCARD_PROTOCOL_T1;
             sendRequest.cbPciLength = 8;
             recvRequest.cbPciLength = 8;
-            recvRequest.dwProtocol = 2;
+            recvRequest.dwProtocol = SCardDemo.SCard.SCARD_PROTOCOL_T1;
 
             int keyStructure;
 
