@@ -44,7 +44,6 @@ namespace DalnoTia.View.Admin
                 
                 ImageProcess IProcess = new ImageProcess();
                 string cId;
-                int counter;
                 if (DataEntryViewModel.ec.ExcelOverritesView[0].ToString().Equals("Import All Records As New Records"))
                 {
                     string strJpgFileName;
@@ -88,7 +87,6 @@ namespace DalnoTia.View.Admin
                         {
                             if (DataEntryViewModel.ec.tControl2[j].Type == "AUTO NUMBER")
                             {
-                                counter = 1;
                                 if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
                                 int stepSize = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
@@ -277,7 +275,6 @@ namespace DalnoTia.View.Admin
                             {
                                 if (DataEntryViewModel.ec.tControl2[j].Type == "AUTO NUMBER")
                                 {
-                                    counter = 1;
                                     if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
                                         DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
                                     int stepSize = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
@@ -770,7 +767,6 @@ namespace DalnoTia.View.Admin
                             {
                                 if (DataEntryViewModel.ec.tControl2[j].Type == "AUTO NUMBER")
                                 {
-                                    counter = 1;
                                     if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
                                         DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
                                     int stepSize = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));

@@ -74,7 +74,6 @@ namespace DalnoTia.View.Admin
                         {
                             if (DataEntryViewModel.ec.tControl2[k].Type == "AUTO NUMBER")
                             {
-                                int recId = 1;
                                 if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
                                 int step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
@@ -235,7 +234,6 @@ namespace DalnoTia.View.Admin
                             {
                                 if (DataEntryViewModel.ec.tControl2[k].Type == "AUTO NUMBER")
                                 {
-                                    int recId = 1;
                                     if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
                                         DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
                                     int step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
@@ -666,7 +664,6 @@ namespace DalnoTia.View.Admin
                             {
                                 if (DataEntryViewModel.ec.tControl2[k].Type == "AUTO NUMBER")
                                 {
-                                    int recId = 1;
                                     if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
                                         DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
                                     int step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));

@@ -331,7 +331,6 @@ namespace MITANIA.FrontEnd.Model
                 {
                     if (type.Equals(string.Empty))
                     {
-                        string strQuery;
                         string strDbQuery;
                         if (LiveLinkId == null)
                         {
@@ -430,7 +429,6 @@ namespace MITANIA.FrontEnd.Model
                             string strLiveLinkId = LiveLinkId["LiveLinkId"].ToString();
                             string strTable = LiveLinkId["TableName"].ToString();
 
-                            strQuery = "";
 
                             string z = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
                             if (ConnectionHelper.ActiveConnection == "Sql Server")
@@ -1199,7 +1197,6 @@ namespace MITANIA.FrontEnd.Model
                 {
                     if (type.Equals(string.Empty))
                     {
-                        string strQuery;
                         string strDbQuery;
                         if (LiveLinkId == null)
                         {
@@ -1225,7 +1222,6 @@ namespace MITANIA.FrontEnd.Model
                             string strLiveLinkId = LiveLinkId["LiveLinkId"].ToString();
                             string strTable = LiveLinkId["TableName"].ToString();
 
-                            strQuery = "";
 
                             string z = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
 

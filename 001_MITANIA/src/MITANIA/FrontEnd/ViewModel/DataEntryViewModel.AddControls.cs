@@ -240,7 +240,6 @@ namespace MITANIA.FrontEnd.ViewModel
                         // names grow downward and inputs stay aligned.
                         lbl.Width = 80;
                         stp.Children.Add(lbl);
-                        DataRow drfr=null;
                         DesignControl txt = null;
                         Design_Combo cmb = null;
                         Design_Date dp = null;

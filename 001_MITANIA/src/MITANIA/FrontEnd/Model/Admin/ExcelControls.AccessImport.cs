@@ -114,7 +114,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                     {
                         if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                         {
-                            int resetNumber = 1;
                             if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
                             int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                             try
@@ -255,7 +254,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                             {
-                                int resetNumber = 1;
                                 if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
                                 int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                 try
@@ -384,7 +382,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                             {
                                 if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                                 {
-                                    int resetNumber = 1;
                                     if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
                                     int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                     try
@@ -517,7 +514,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                             {
                                 if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                                 {
-                                    int resetNumber = 1;
                                     if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
                                     int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                     try
@@ -653,7 +649,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                             {
-                                int resetNumber = 1;
                                 if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
                                 int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                 try
