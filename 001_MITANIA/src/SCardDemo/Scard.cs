@@ -450,14 +450,14 @@ namespace SCardDemo
                 // The length is passed both ways: on input it is the buffer capacity, on output
                 // the number of bytes received. It must be reset before every transmit, or a short
                 // reply would shrink the next one.
-                System.Int64 length = (int)outpandm.Length;
+                System.Int64 length = outpandm.Length;
 
                 result = SCardTransmit(
                             hcard,
-                            (uint)0,
+                            0,
                             password,
-                            (int)password.Length,
-                            (IntPtr)System.IntPtr.Zero,
+                            password.Length,
+                            IntPtr.Zero,
                             outpandm,
                             ref length);
                 String mt = BitConverter.ToString(outpandm, 0, (int)length);
@@ -476,14 +476,14 @@ namespace SCardDemo
                         m_pioSendPci.cbPciLength = 8;
                         m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                         m_pioRecvPci.cbPciLength = 8;
-                        System.Int64 length1 = (int)outpandm.Length;
+                        System.Int64 length1 = outpandm.Length;
 
                         result = SCard.SCardTransmit(
                             hcard,
-                            (uint)0,
+                            0,
                             readcommond,
-                            (int)readcommond.Length,
-                            (IntPtr)System.IntPtr.Zero,
+                            readcommond.Length,
+                            IntPtr.Zero,
                             outpandm,
                             ref length1);
 
@@ -498,12 +498,12 @@ namespace SCardDemo
 
                     // 21 bytes: a 5-byte header ending with Lc 16, then 16 data bytes.
                     byte[] mfgCode4Datawriting = new byte[21];
-                    mfgCode4Datawriting[0] = (byte)255;
+                    mfgCode4Datawriting[0] = 255;
                     mfgCode4Datawriting[1] = 0xD6;
                     mfgCode4Datawriting[2] = 0x00;
                     // P1 stays 0 and the mapped block number goes in P2.
                     mfgCode4Datawriting[3] = (byte)sectorno;
-                    mfgCode4Datawriting[4] = (byte)16;
+                    mfgCode4Datawriting[4] = 16;
 
                     int mLen;
                     // A value of up to 16 bytes is copied and padded. For a longer value, mLen 21
@@ -534,16 +534,16 @@ namespace SCardDemo
 
 
                     m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
-                    m_pioSendPci.cbPciLength = (uint)8;
+                    m_pioSendPci.cbPciLength = 8;
 
-                    length = (int)outpandm.Length;
+                    length = outpandm.Length;
 
                     result = SCardTransmit(
                         hcard,
-                        (uint)0,
+                        0,
                         mfgCode4Datawriting,
-                        (int)mfgCode4Datawriting.Length,
-                        (IntPtr)System.IntPtr.Zero,
+                        mfgCode4Datawriting.Length,
+                        IntPtr.Zero,
                         outpandm,
                         ref length);
 
@@ -557,15 +557,15 @@ namespace SCardDemo
 
 
                 m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
-                m_pioSendPci.cbPciLength = (uint)8;
-                length = (int)outpandm.Length;
+                m_pioSendPci.cbPciLength = 8;
+                length = outpandm.Length;
 
                 result = SCardTransmit(
                     hcard,
-                    (uint)0,
+                    0,
                     password,
-                    (int)password.Length,
-                    (IntPtr)System.IntPtr.Zero,
+                    password.Length,
+                    IntPtr.Zero,
                     outpandm,
                     ref length);
 
@@ -677,14 +677,14 @@ namespace SCardDemo
                 m_pioSendPci.cbPciLength = 8;
                 m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                 m_pioRecvPci.cbPciLength = 8;
-                System.Int64 length = (int)outpandm.Length;
+                System.Int64 length = outpandm.Length;
 
                 result = SCardTransmit(
                             hcard,
-                            (uint)0,
+                            0,
                             password,
-                            (int)password.Length,
-                            (IntPtr)System.IntPtr.Zero,
+                            password.Length,
+                            IntPtr.Zero,
                             outpandm,
                             ref length);
 
@@ -698,14 +698,14 @@ namespace SCardDemo
                     m_pioSendPci.cbPciLength = 8;
                     m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioRecvPci.cbPciLength = 8;
-                    System.Int64 length1 = (int)outpandm.Length;
+                    System.Int64 length1 = outpandm.Length;
 
                     result = SCard.SCardTransmit(
                         hcard,
-                        (uint)0,
+                        0,
                         readcommond,
-                        (int)readcommond.Length,
-                        (IntPtr)System.IntPtr.Zero,
+                        readcommond.Length,
+                        IntPtr.Zero,
                         outpandm,
                         ref length1);
                     m_Track1 = BitConverter.ToString(outpandm, 0, (int)length1);
@@ -720,13 +720,13 @@ namespace SCardDemo
 
 
                     byte[] mfgCode4Datawriting = new byte[21];
-                    mfgCode4Datawriting[0] = (byte)255;
+                    mfgCode4Datawriting[0] = 255;
                     mfgCode4Datawriting[1] = 0xD6;
                     // Values above 255 wrap when cast to a byte, for example 260 becomes 4.
                     // Non-numeric text throws FormatException, which ends the method with false.
                     mfgCode4Datawriting[2] = (byte)int.Parse(dr["Sector"].ToString());
                     mfgCode4Datawriting[3] = (byte)int.Parse(dr["BlockNo"].ToString());
-                    mfgCode4Datawriting[4] = (byte)16;
+                    mfgCode4Datawriting[4] = 16;
 
                     int mLen;
                     // Uses the same padding and truncation rule as WriteBinaryDataFargo.
@@ -752,16 +752,16 @@ namespace SCardDemo
 
 
                     m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
-                    m_pioSendPci.cbPciLength = (uint)8;
+                    m_pioSendPci.cbPciLength = 8;
 
-                    length = (int)outpandm.Length;
+                    length = outpandm.Length;
 
                     result = SCardTransmit(
                         hcard,
-                        (uint)0,
+                        0,
                         mfgCode4Datawriting,
-                        (int)mfgCode4Datawriting.Length,
-                        (IntPtr)System.IntPtr.Zero,
+                        mfgCode4Datawriting.Length,
+                        IntPtr.Zero,
                         outpandm,
                         ref length);
 
@@ -776,14 +776,14 @@ namespace SCardDemo
                     m_pioSendPci.cbPciLength = 8;
                     m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioRecvPci.cbPciLength = 8;
-                    length = (int)outpandm.Length;
+                    length = outpandm.Length;
 
                     result = SCardTransmit(
                         hcard,
-                        (uint)0,
+                        0,
                         password1,
-                        (int)password1.Length,
-                        (IntPtr)System.IntPtr.Zero,
+                        password1.Length,
+                        IntPtr.Zero,
                         outpandm,
                         ref length);
 
@@ -799,15 +799,15 @@ namespace SCardDemo
 
                                 
                     m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
-                    m_pioSendPci.cbPciLength = (uint)8;
-                    length = (int)outpandm.Length;
+                    m_pioSendPci.cbPciLength = 8;
+                    length = outpandm.Length;
 
                     result = SCardTransmit(
                         hcard,
-                        (uint)0,
+                        0,
                         password,
-                        (int)password.Length,
-                        (IntPtr)System.IntPtr.Zero,
+                        password.Length,
+                        IntPtr.Zero,
                         outpandm,
                         ref length);
 
@@ -837,7 +837,7 @@ namespace SCardDemo
             SCard.SCARD_IO_REQUEST m_pioSendPci = new SCard.SCARD_IO_REQUEST();
             SCard.SCARD_IO_REQUEST m_pioRecvPci = new SCard.SCARD_IO_REQUEST();
 
-            command[0] = (byte)255;
+            command[0] = 255;
             command[1] = 0xCA;
             command[2] = 0x00;
             command[3] = 0x00;
@@ -849,14 +849,14 @@ namespace SCardDemo
             m_pioSendPci.cbPciLength = 8;
             m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioRecvPci.cbPciLength = 8;
-            System.Int64 length = (int)outpandm.Length;
+            System.Int64 length = outpandm.Length;
 
             int result = SCardTransmit(
                         hcard,
-                        (uint)0,
+                        0,
                         apdu,
-                        (int)apdu.Length,
-                        (IntPtr)System.IntPtr.Zero,
+                        apdu.Length,
+                        IntPtr.Zero,
                         outpandm,
                         ref length);
 
@@ -870,14 +870,14 @@ namespace SCardDemo
             m_pioSendPci.cbPciLength = 8;
             m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioRecvPci.cbPciLength = 8;
-            System.Int64 length1 = (int)outpandm.Length;
+            System.Int64 length1 = outpandm.Length;
 
             int result1 = SCard.SCardTransmit(
                 hcard,
-                (uint)0,
+                0,
                 apdu2,
-                (int)apdu2.Length,
-                (IntPtr)System.IntPtr.Zero,
+                apdu2.Length,
+                IntPtr.Zero,
                 outpandm,
                 ref length1);
 
@@ -892,14 +892,14 @@ namespace SCardDemo
             m_pioSendPci.cbPciLength = 8;
             m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioRecvPci.cbPciLength = 8;
-            System.Int64 length2 = (int)outpandm.Length;
+            System.Int64 length2 = outpandm.Length;
 
             int result2 = SCard.SCardTransmit(
                 hcard,
-                (uint)0,
+                0,
                 apdu1,
-                (int)apdu1.Length,
-                (IntPtr)System.IntPtr.Zero,
+                apdu1.Length,
+                IntPtr.Zero,
                 outpandm,
                 ref length2);
            MessageBox.Show("result: " + result2);
@@ -913,14 +913,14 @@ namespace SCardDemo
             m_pioSendPci.cbPciLength = 8;
             m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
             m_pioRecvPci.cbPciLength = 8;
-            System.Int64 length4 = (int)outpandm.Length;
+            System.Int64 length4 = outpandm.Length;
 
             int result4 = SCard.SCardTransmit(
                 hcard,
-                (uint)0,
+                0,
                 apdu4,
-                (int)apdu4.Length,
-                (IntPtr)System.IntPtr.Zero,
+                apdu4.Length,
+                IntPtr.Zero,
                 outpandm,
                 ref length4);
             MessageBox.Show("result: " + result4);
@@ -945,7 +945,7 @@ namespace SCardDemo
             SCard.SCARD_IO_REQUEST m_pioSendPci = new SCard.SCARD_IO_REQUEST();
             SCard.SCARD_IO_REQUEST m_pioRecvPci = new SCard.SCARD_IO_REQUEST();
 
-            command[0] = (byte)255;
+            command[0] = 255;
             command[1] = 0xCA;
             command[2] = 0x00;
             command[3] = 0x00;
@@ -955,14 +955,14 @@ namespace SCardDemo
                     m_pioSendPci.cbPciLength = 8;
                     m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioRecvPci.cbPciLength = 8;
-                    System.Int64 length = (int)outpandm.Length;
+                    System.Int64 length = outpandm.Length;
 
                     int result = SCardTransmit(
                                 hcard,
-                                (uint)0,
+                                0,
                                 command,
-                                (int)command.Length,
-                                (IntPtr)System.IntPtr.Zero,
+                                command.Length,
+                                IntPtr.Zero,
                                 outpandm,
                                 ref length);
 

@@ -247,7 +247,7 @@ namespace MITANIA.Card.FrontEnd
         private void SaveCommandExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             //save Template
-            ((CardDesignViewModel)DataContext).onSaveCardTemplate((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onSaveCardTemplate(grdMain);
         }//ENDSaveCommandExecuted()
 
         private void KeyDownCommandExecuted(object sender, ExecutedRoutedEventArgs e)
@@ -341,7 +341,7 @@ namespace MITANIA.Card.FrontEnd
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             //save Template
-            ((CardDesignViewModel)DataContext).onSaveCardTemplate((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onSaveCardTemplate(grdMain);
         }//ENDButton_Click().
 
         /// <summary>
@@ -350,7 +350,7 @@ namespace MITANIA.Card.FrontEnd
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
             //Create new Template
-            ((CardDesignViewModel)DataContext).onShowNewCardCreation((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onShowNewCardCreation(grdMain);
         }//ENDButton_Click_1().
 
         /// <summary>
@@ -358,7 +358,7 @@ namespace MITANIA.Card.FrontEnd
         /// </summary>
         private void Button_Click_2(object sender, RoutedEventArgs e)
         {
-            ((CardDesignViewModel)DataContext).onOpenCardTemplate((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onOpenCardTemplate(grdMain);
         }//ENDButton_Click_2().
 
         /// <summary>
@@ -367,37 +367,37 @@ namespace MITANIA.Card.FrontEnd
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
             // show grid on the card design
-            ((CardDesignViewModel)DataContext).onShowGrid((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onShowGrid(grdMain);
         }//ENDMenuItem_Click().
 
         private void MenuItem_Click_1(object sender, RoutedEventArgs e)
         {
             // import the card design template from other location to show on the design card
-            ((CardDesignViewModel)DataContext).onImportTemplate((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onImportTemplate(grdMain);
         }//ENDMenuItem_Click_1().
 
         private void MenuItem_Click_2(object sender, RoutedEventArgs e)
         {
             // export the current card design to other location
-            ((CardDesignViewModel)DataContext).onExportTemplate((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onExportTemplate(grdMain);
         }//ENDMenuItem_Click_2().
 
         private void MenuItem_Click_3(object sender, RoutedEventArgs e)
         {
             // show all objects on the card design
-            ((CardDesignViewModel)DataContext).onShowAllObjects((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onShowAllObjects(grdMain);
         }//ENDMenuItem_Click_3().
 
         private void Button_Click_3(object sender, RoutedEventArgs e)
         {
             // remove current layer
-            ((CardDesignViewModel)DataContext).onRemoveCard((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onRemoveCard(grdMain);
         }//ENDButton_Click_3().
 
         private void Button_Click_4(object sender, RoutedEventArgs e)
         {
             //Save the current card to other location and name
-            ((CardDesignViewModel)DataContext).onSaveCardTemplateAs((Grid)grdMain);
+            ((CardDesignViewModel)DataContext).onSaveCardTemplateAs(grdMain);
         }//ENDButton_Click_4()
     }//ENDclass CardDesign.
 }

@@ -187,18 +187,18 @@ namespace MITANIA.FrontEnd.Controls
             if (_y < point.Y) _y = point.Y;
 
             if ((point.X + size.Width) - _x - rectangle.Width > 0)
-                rectangle.SetValue(Canvas.LeftProperty, ((double)_x));
+                rectangle.SetValue(Canvas.LeftProperty, _x);
             else
-                rectangle.SetValue(Canvas.LeftProperty, ((double)(point.X + size.Width - rectangle.Width)));
+                rectangle.SetValue(Canvas.LeftProperty, point.X + size.Width - rectangle.Width);
 
             if ((point.Y + size.Height) - (_y + rectangle.Height) > 0)
             {
-                rectangle.SetValue(Canvas.TopProperty, ((double)_y));
+                rectangle.SetValue(Canvas.TopProperty, _y);
             }
             else {
                 // This works out to the image bottom minus the frame height. A frame taller than
                 // the image is then cut to the image height.
-                rectangle.SetValue(Canvas.TopProperty, ((double)(_y + (point.Y + size.Height) - (_y + rectangle.Height))));
+                rectangle.SetValue(Canvas.TopProperty, _y + (point.Y + size.Height) - (_y + rectangle.Height));
 
                 if (rectangle.Height > size.Height)
                     rectangle.Height = size.Height;
@@ -248,8 +248,8 @@ namespace MITANIA.FrontEnd.Controls
             // Treats the saved offset as relative to the image's top-left corner.
             Point point = image.TransformToVisual(this).Transform(new Point(CropImage.ImgLeft, CropImage.ImgTop));
             Size size = new Size(image.ActualWidth, image.ActualHeight);
-            rectangle.SetValue(Canvas.LeftProperty, ((double)point.X));
-            rectangle.SetValue(Canvas.TopProperty, ((double)point.Y));
+            rectangle.SetValue(Canvas.LeftProperty, point.X);
+            rectangle.SetValue(Canvas.TopProperty, point.Y);
 
             // Writes the fields directly, so the setters do not push these values to the adorner
             // or to the shared settings.
@@ -327,15 +327,15 @@ namespace MITANIA.FrontEnd.Controls
             if (_y < point.Y) _y = point.Y;
 
             if ((point.X + size.Width) - _x - rectangle.Width > 0)
-                rectangle.SetValue(Canvas.LeftProperty, ((double)_x));
+                rectangle.SetValue(Canvas.LeftProperty, _x);
             else
-                rectangle.SetValue(Canvas.LeftProperty, ((double)(point.X + size.Width - rectangle.Width)));
+                rectangle.SetValue(Canvas.LeftProperty, point.X + size.Width - rectangle.Width);
 
             if ((point.Y + size.Height) - _y - rectangle.Height > 0)
 
-                rectangle.SetValue(Canvas.TopProperty, ((double)_y));
+                rectangle.SetValue(Canvas.TopProperty, _y);
             else
-                rectangle.SetValue(Canvas.TopProperty, ((double)(point.Y + size.Height - rectangle.Height)));
+                rectangle.SetValue(Canvas.TopProperty, point.Y + size.Height - rectangle.Height);
 
 
             // The saved position holds _x and _y as clamped to the left and top only; the right

@@ -133,7 +133,7 @@ namespace MITANIA.FrontEnd.Model
             {
                 int num = (int)MessageBox.Show(ex.Message);
                 // Returns null after showing the error, so callers must handle a null list.
-                return (List<SubMenuItems>)null;
+                return null;
             }
         }
 
@@ -146,7 +146,7 @@ namespace MITANIA.FrontEnd.Model
                 // Every other database, and any non-empty text on Oracle, uses a plain equality
                 // test. Any failure, such as a missing Card_<id> table, is reported as "not
                 // found".
-                return ConnectionHelper.ActiveConnection.Equals("Oracle") ? (fieldText.Equals("") ? ConnectionHelper.ExecuteDataTable("SELECT * FROM Card_" + (object)cardid + " WHERE Field_" + (object)designid + " IS NULL").Rows.Count != 0 : ConnectionHelper.ExecuteDataTable("SELECT * FROM Card_" + (object)cardid + " WHERE Field_" + (object)designid + "='" + fieldText.Replace("'", "''") + "'").Rows.Count != 0) : ConnectionHelper.ExecuteDataTable("SELECT * FROM Card_" + (object)cardid + " WHERE Field_" + (object)designid + "='" + fieldText.Replace("'", "''") + "'").Rows.Count != 0;
+                return ConnectionHelper.ActiveConnection.Equals("Oracle") ? (fieldText.Equals("") ? ConnectionHelper.ExecuteDataTable("SELECT * FROM Card_" + cardid + " WHERE Field_" + designid + " IS NULL").Rows.Count != 0 : ConnectionHelper.ExecuteDataTable("SELECT * FROM Card_" + cardid + " WHERE Field_" + designid + "='" + fieldText.Replace("'", "''") + "'").Rows.Count != 0) : ConnectionHelper.ExecuteDataTable("SELECT * FROM Card_" + cardid + " WHERE Field_" + designid + "='" + fieldText.Replace("'", "''") + "'").Rows.Count != 0;
             }
             catch (Exception ex)
             {
@@ -158,11 +158,11 @@ namespace MITANIA.FrontEnd.Model
         {
             try
             {
-                return ConnectionHelper.ExecuteDataTable("SELECT * FROM Card_" + (object)cardid + " WHERE Field_" + (object)designid + "='" + fieldText.Replace("'", "''") + "'");
+                return ConnectionHelper.ExecuteDataTable("SELECT * FROM Card_" + cardid + " WHERE Field_" + designid + "='" + fieldText.Replace("'", "''") + "'");
             }
             catch (Exception ex)
             {
-                return (DataTable)null;
+                return null;
             }
         }
         string IDataErrorInfo.this[string propertyName]
@@ -205,14 +205,14 @@ namespace MITANIA.FrontEnd.Model
         {
             // Insert-or-update keyed on CardId and ImageType, which keeps one row per card and
             // image type.
-            if (ConnectionHelper.ExecuteDataTable("SELECT * FROM ImageTypeIndex WHERE CardId = " + (object)cardid + " and ImageType='" + QuoteText(imgtype) + "'").Rows.Count != 0)
-                ConnectionHelper.ExecuteNonQuery("UPDATE ImageTypeIndex SET IndexSelected=" + (object)indexselected + " WHERE CardId = " + (object)cardid + " and ImageType='" + QuoteText(imgtype) + "'");
+            if (ConnectionHelper.ExecuteDataTable("SELECT * FROM ImageTypeIndex WHERE CardId = " + cardid + " and ImageType='" + QuoteText(imgtype) + "'").Rows.Count != 0)
+                ConnectionHelper.ExecuteNonQuery("UPDATE ImageTypeIndex SET IndexSelected=" + indexselected + " WHERE CardId = " + cardid + " and ImageType='" + QuoteText(imgtype) + "'");
             else
-                ConnectionHelper.ExecuteNonQuery("INSERT INTO ImageTypeIndex(CardId, ImageType, IndexSelected)VALUES(" + (object)cardid + ", '" + QuoteText(imgtype) + "', " + (object)indexselected + ")");
+                ConnectionHelper.ExecuteNonQuery("INSERT INTO ImageTypeIndex(CardId, ImageType, IndexSelected)VALUES(" + cardid + ", '" + QuoteText(imgtype) + "', " + indexselected + ")");
         }
         public static int SelectImageSrcIndex(int cardid, string imgtype)
         {
-            var ds = ConnectionHelper.ExecuteDataSet("SELECT * FROM ImageTypeIndex WHERE CardId = " + (object)cardid + " and ImageType='" + QuoteText(imgtype) + "'");
+            var ds = ConnectionHelper.ExecuteDataSet("SELECT * FROM ImageTypeIndex WHERE CardId = " + cardid + " and ImageType='" + QuoteText(imgtype) + "'");
             if (ds.Tables[0].Rows.Count == 0)
             {
                 // -1 means no index has been stored for this card and image type.
@@ -269,7 +269,7 @@ namespace MITANIA.FrontEnd.Model
             }
             // Marks the rows as unchanged, so the view starts with no pending edits.
             dataTable.AcceptChanges();
-            return CollectionViewSource.GetDefaultView((object)dataTable);
+            return CollectionViewSource.GetDefaultView(dataTable);
         }
         public static bool RemoveCardTemplate(long CardID)
         {
@@ -277,21 +277,21 @@ namespace MITANIA.FrontEnd.Model
             // needs the Card_Master row. Rows[0] throws if the card does not exist, and then
             // nothing is deleted.
             WriteCardLog(ConnectionHelper.ExecuteDataTable("select  Cardname from Card_Master where CardId=" + CardID.ToString()).Rows[0]["Cardname"].ToString(), "Card Deleted");
-            ConnectionHelper.ExecuteNonQuery("delete from Default_CardTemplate where CardId=" + (object)CardID);
+            ConnectionHelper.ExecuteNonQuery("delete from Default_CardTemplate where CardId=" + CardID);
             // Child rows are deleted before their parents, because each subquery needs the
             // Design_Master or Card_LiveLink rows that are deleted next.
-            ConnectionHelper.ExecuteNonQuery("delete from Design_property where DesignId in (select DesignId from Design_Master where cardId=" + (object)CardID + ")");
-            ConnectionHelper.ExecuteNonQuery("Delete from Design_master where CardId=" + (object)CardID);
-            ConnectionHelper.ExecuteNonQuery("delete from Card_LiveLink_Detail where LiveLinkId in (select LiveLinkId from Card_LiveLink where cardId=" + (object)CardID + ")");
-            ConnectionHelper.ExecuteNonQuery("delete from Card_LiveLink where CardId=" + (object)CardID);
-            ConnectionHelper.ExecuteNonQuery("Delete from Card_Master where CardId=" + (object)CardID);
-            ConnectionHelper.ExecuteNonQuery("Delete from Card_Graphic where CardId=" + (object)CardID);
-            ConnectionHelper.ExecuteNonQuery("Delete from Default_CardTemplate where CardId=" + (object)CardID);
-            ConnectionHelper.ExecuteNonQuery("Delete from ImageSource where CardId=" + (object)CardID);
-            ConnectionHelper.ExecuteNonQuery("Delete from ImageSave where CardId=" + (object)CardID);
+            ConnectionHelper.ExecuteNonQuery("delete from Design_property where DesignId in (select DesignId from Design_Master where cardId=" + CardID + ")");
+            ConnectionHelper.ExecuteNonQuery("Delete from Design_master where CardId=" + CardID);
+            ConnectionHelper.ExecuteNonQuery("delete from Card_LiveLink_Detail where LiveLinkId in (select LiveLinkId from Card_LiveLink where cardId=" + CardID + ")");
+            ConnectionHelper.ExecuteNonQuery("delete from Card_LiveLink where CardId=" + CardID);
+            ConnectionHelper.ExecuteNonQuery("Delete from Card_Master where CardId=" + CardID);
+            ConnectionHelper.ExecuteNonQuery("Delete from Card_Graphic where CardId=" + CardID);
+            ConnectionHelper.ExecuteNonQuery("Delete from Default_CardTemplate where CardId=" + CardID);
+            ConnectionHelper.ExecuteNonQuery("Delete from ImageSource where CardId=" + CardID);
+            ConnectionHelper.ExecuteNonQuery("Delete from ImageSave where CardId=" + CardID);
             // The card's own data table Card_<id> is dropped last, after all references to the
             // card are gone.
-            ConnectionHelper.ExecuteNonQuery("drop table Card_" + (object)CardID);
+            ConnectionHelper.ExecuteNonQuery("drop table Card_" + CardID);
             return true;
         }
 
@@ -351,8 +351,8 @@ namespace MITANIA.FrontEnd.Model
         {
             // When NewCardId is set, it takes precedence over the template's own CardID and
             // decides between update and insert.
-            if ((long)DragDropViewModel.NewCardId > 0L)
-                canFront.CardID = (long)DragDropViewModel.NewCardId;
+            if (DragDropViewModel.NewCardId > 0L)
+                canFront.CardID = DragDropViewModel.NewCardId;
             bool flag = false;
             // Recreates the staging table for this save. Oracle takes its column layout from the
             // real table (1=2 returns no rows). The other databases get four untyped columns whose
@@ -380,8 +380,8 @@ namespace MITANIA.FrontEnd.Model
                     if (MessageBox.Show("The template name already exists do you wants to replace?", "Template already exists", MessageBoxButton.YesNo) == MessageBoxResult.No)
                         return false;
                     canFront.CardID = long.Parse(dataSet.Tables[0].Rows[0]["CardId"].ToString());
-                    ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = '" + (object)canFront.CardID + "');");
-                    ConnectionHelper.ExecuteNonQuery("Delete from Design_Master where cardid=" + (object)canFront.CardID);
+                    ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = '" + canFront.CardID + "');");
+                    ConnectionHelper.ExecuteNonQuery("Delete from Design_Master where cardid=" + canFront.CardID);
                 }
                 try
                 {
@@ -396,13 +396,13 @@ namespace MITANIA.FrontEnd.Model
                         string str2 = canBack.BackgroundColor;
                         // UpdatedOn is stored as text in dd/MM/yyyy hh:mm:ss tt form, with a
                         // 12-hour clock and an AM/PM marker.
-                        ConnectionHelper.ExecuteNonQuery("update Card_Master  set CardName='" + ((CardDesignViewModel)canFront.DataContext).CardName.Replace("'", "''") + "',ProjectId='" + QuoteText(ProjectViewModel.projectID) + "',Orientation='" + QuoteText(canFront.CardOrientation) + "',CardWidth=" + (object)canFront.Width + ",CardHeight=" + (object)canFront.Height + ",UpdatedOn='" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "',UpdatedBy='" + QuoteText(Project.CurrentUser) + "', Updated = '1' where CardId=" + (object)canFront.CardID);
-                        ConnectionHelper.ExecuteNonQuery("update card_graphic set CardId=" + (object)canFront.CardID + ",FrontBgColor='" + QuoteText(str1) + "',BackBgColor='" + QuoteText(str2) + "',FrontBgPic='" + QuoteText(canFront.BackgroundImage) + "',Print_Sides='" + QuoteText(canFront.PrintSides) + "',PrinterSettings='" + QuoteText(canFront.PrinterSettings) + "',BackBgPic='" + QuoteText(canBack.BackgroundImage) + "' where CardID=" + (object)canFront.CardID);
+                        ConnectionHelper.ExecuteNonQuery("update Card_Master  set CardName='" + ((CardDesignViewModel)canFront.DataContext).CardName.Replace("'", "''") + "',ProjectId='" + QuoteText(ProjectViewModel.projectID) + "',Orientation='" + QuoteText(canFront.CardOrientation) + "',CardWidth=" + canFront.Width + ",CardHeight=" + canFront.Height + ",UpdatedOn='" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "',UpdatedBy='" + QuoteText(Project.CurrentUser) + "', Updated = '1' where CardId=" + canFront.CardID);
+                        ConnectionHelper.ExecuteNonQuery("update card_graphic set CardId=" + canFront.CardID + ",FrontBgColor='" + QuoteText(str1) + "',BackBgColor='" + QuoteText(str2) + "',FrontBgPic='" + QuoteText(canFront.BackgroundImage) + "',Print_Sides='" + QuoteText(canFront.PrintSides) + "',PrinterSettings='" + QuoteText(canFront.PrinterSettings) + "',BackBgPic='" + QuoteText(canBack.BackgroundImage) + "' where CardID=" + canFront.CardID);
                         // Comma list of the DesignIds already stored for elements on the canvas,
                         // for example "12,15". Those Design_Master rows are deleted and then
                         // inserted again by AddChildControls.
-                        string str3 = string.Join(",", (((IEnumerable<FrameworkElement>)DragDropViewModel.ObjCollection.Cast<FrameworkElement>()).Where<FrameworkElement>((Func<FrameworkElement, bool>)(x => Convert.ToInt64(x.GetValue(DragDropViewModel.DesignId)) > 0L)).Select<FrameworkElement, string>((Func<FrameworkElement, string>)(x => x.GetValue(DragDropViewModel.DesignId).ToString()))).ToArray<string>());
-                        ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = " + (object)canFront.CardID + ")");
+                        string str3 = string.Join(",", (DragDropViewModel.ObjCollection.Cast<FrameworkElement>().Where<FrameworkElement>(x => Convert.ToInt64(x.GetValue(DragDropViewModel.DesignId)) > 0L).Select<FrameworkElement, string>(x => x.GetValue(DragDropViewModel.DesignId).ToString())).ToArray<string>());
+                        ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = " + canFront.CardID + ")");
                         // When no element has a stored id, the list is empty. The delete is
                         // skipped, because "in ( )" is not valid SQL.
                         if (!str3.Equals(string.Empty))
@@ -419,17 +419,17 @@ namespace MITANIA.FrontEnd.Model
                         // assumes no other insert happens between the two statements.
                         if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
                         {
-                            ConnectionHelper.ExecuteNonQuery("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + ((CardDesignViewModel)ActiveControl.CurrentControl.DataContext).CardName.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + (object)canFront.Width + "," + (object)canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "')");
+                            ConnectionHelper.ExecuteNonQuery("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + ((CardDesignViewModel)ActiveControl.CurrentControl.DataContext).CardName.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "')");
                             num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("SELECT MAX(CardID) FROM Card_Master").Rows[0][0].ToString());
                         }
                         else
-                            num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + ((CardDesignViewModel)ActiveControl.CurrentControl.DataContext).CardName.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + (object)canFront.Width + "," + (object)canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
+                            num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + ((CardDesignViewModel)ActiveControl.CurrentControl.DataContext).CardName.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
                         // A background painted with an image brush has no single color, so white
                         // is stored as its color, and the image path goes in the FrontBgPic or
                         // BackBgPic column.
                         string str1 = canFront.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canFront.Background.ToString();
                         string str2 = canBack.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canBack.Background.ToString();
-                        ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + (object)num + ",'" + QuoteText(str1) + "','" + QuoteText(str2) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
+                        ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + num + ",'" + QuoteText(str1) + "','" + QuoteText(str2) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
                         Cards.AddChildControls(num, canFront, canBack, lstNonPrint);
                         flag = true;
                         canFront.CardID = num;
@@ -459,8 +459,8 @@ namespace MITANIA.FrontEnd.Model
         /// </summary>
         public static bool SaveCardTemplate(MITANIA.FrontEnd.Controls.Card.CardTemplate canFront, MITANIA.FrontEnd.Controls.Card.CardTemplate canBack, System.Windows.Controls.ListView lstNonPrint, string cardname)
         {
-            if ((long)DragDropViewModel.NewCardId > 0L)
-                canFront.CardID = (long)DragDropViewModel.NewCardId;
+            if (DragDropViewModel.NewCardId > 0L)
+                canFront.CardID = DragDropViewModel.NewCardId;
             bool flag = false;
             Cards.dt1 = new DataTable();
             if (ConnectionHelper.ActiveConnection == "Oracle")
@@ -482,8 +482,8 @@ namespace MITANIA.FrontEnd.Model
                     if (MessageBox.Show("The template name already exists do you wants to replace?", "Template already exists", MessageBoxButton.YesNo) == MessageBoxResult.No)
                         return false;
                     canFront.CardID = long.Parse(dataSet.Tables[0].Rows[0]["CardId"].ToString());
-                    ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = '" + (object)canFront.CardID + "');");
-                    ConnectionHelper.ExecuteNonQuery("Delete from Design_Master where cardid=" + (object)canFront.CardID);
+                    ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = '" + canFront.CardID + "');");
+                    ConnectionHelper.ExecuteNonQuery("Delete from Design_Master where cardid=" + canFront.CardID);
                 }
                 try
                 {
@@ -494,14 +494,14 @@ namespace MITANIA.FrontEnd.Model
                     long num;
                     if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
                     {
-                        ConnectionHelper.ExecuteNonQuery("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + cardname.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + (object)canFront.Width + "," + (object)canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "')");
+                        ConnectionHelper.ExecuteNonQuery("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + cardname.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "')");
                         num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("SELECT MAX(CardID) FROM Card_Master").Rows[0][0].ToString());
                     }
                     else
-                        num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + cardname.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + (object)canFront.Width + "," + (object)canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
+                        num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + cardname.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
                     string str1 = canFront.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canFront.Background.ToString();
                     string str2 = canBack.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canBack.Background.ToString();
-                    ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + (object)num + ",'" + QuoteText(str1) + "','" + QuoteText(str2) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
+                    ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + num + ",'" + QuoteText(str1) + "','" + QuoteText(str2) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
                     Cards.AddChildControlsSaveAs(num, canFront, canBack, lstNonPrint);
                     flag = true;
                     DragDropViewModel.ObjCollection.Clear();
@@ -534,8 +534,8 @@ namespace MITANIA.FrontEnd.Model
                     string SelectedItem = canFront.Children.Contains(item) ? "Front" : "Back";
                     string str1 = item.GetValue(DragDropViewModel.ControlType).ToString();
                     ICollectionView collectionView = (ICollectionView)item.GetValue(DragDropViewModel.CtrPCollection);
-                    ControlViewModel controlViewModel = (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>((Func<ControlViewModel, bool>)(m => m.ActualPropertyName.Equals("Visibility")));
-                    (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>((Func<ControlViewModel, bool>)(m => m.ActualPropertyName.Equals("ApplyCondition")));
+                    ControlViewModel controlViewModel = (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>(m => m.ActualPropertyName.Equals("Visibility"));
+                    (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>(m => m.ActualPropertyName.Equals("ApplyCondition"));
                     string str2 = "0";
                     // NonPrintEntry is "1" only when the element's Visibility combo reads "NO". A
                     // missing Visibility property leaves it at "0".
@@ -555,24 +555,24 @@ namespace MITANIA.FrontEnd.Model
                             // in. Oracle uses an inline subquery. Rows[0] throws when the type
                             // name is unknown.
                             if (ConnectionHelper.ActiveConnection == "Access")
-                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + (object)newCardId + "'," + ConnectionHelper.ExecuteDataTable("select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'").Rows[0][0].ToString() + ",'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + (object)zindex + "')");
+                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "'," + ConnectionHelper.ExecuteDataTable("select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'").Rows[0][0].ToString() + ",'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "')");
                             else
-                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + (object)newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + (object)zindex + "')");
+                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "')");
                             // New DesignId read back as MAX(DesignId), which relies on no other
                             // insert happening in between.
                             int64 = long.Parse(ConnectionHelper.ExecuteDataTable("SELECT MAX(DesignId) FROM Design_Master").Rows[0][0].ToString());
                             // Writes the new id back onto the element, so a later save takes the
                             // update branch for it.
-                            item.SetValue(DragDropViewModel.DesignId, (object)int64);
+                            item.SetValue(DragDropViewModel.DesignId, int64);
                         }
                         else
                         {
-                            int64 = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + (object)newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + (object)zindex + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
-                            item.SetValue(DragDropViewModel.DesignId, (object)int64);
+                            int64 = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
+                            item.SetValue(DragDropViewModel.DesignId, int64);
                         }
                     }
                     else
-                        ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + SelectedItem + "', Zindex='" + (object)zindex + "', NonPrintEntry ='" + str2 + "' where DesignId =" + (object)int64 + " and CardId =" + (object)newCardId);
+                        ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + SelectedItem + "', Zindex='" + zindex + "', NonPrintEntry ='" + str2 + "' where DesignId =" + int64 + " and CardId =" + newCardId);
                     StringBuilder stringBuilder = new StringBuilder();
                     foreach (var data in collectionView)
                     {
@@ -668,9 +668,9 @@ namespace MITANIA.FrontEnd.Model
                                         bitmap.BeginInit();
                                         bitmap.UriSource = new Uri(((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath, UriKind.Relative);
                                         bitmap.EndInit();
-                                        imgCtr.Source = (ImageSource)bitmap;
-                                        imgCtr.Height = (double)bitmap.PixelHeight;
-                                        imgCtr.Width = (double)bitmap.PixelWidth;
+                                        imgCtr.Source = bitmap;
+                                        imgCtr.Height = bitmap.PixelHeight;
+                                        imgCtr.Width = bitmap.PixelWidth;
                                         str4 = Cards.ImageToBase64(imgCtr, System.Drawing.Imaging.ImageFormat.Png);
                                     }
                                 }
@@ -684,18 +684,18 @@ namespace MITANIA.FrontEnd.Model
                         if (str4.Equals(""))
                         {
                             DataRow row = Cards.dt1.NewRow();
-                            row["DesignId"] = (object)int64.ToString();
-                            row["TypeDetId"] = (object)TypeDetId1.ToString();
-                            row["PropertyValue"] = (object)PropertyValue1.ToString();
-                            row["Extras"] = (object)"";
+                            row["DesignId"] = int64.ToString();
+                            row["TypeDetId"] = TypeDetId1.ToString();
+                            row["PropertyValue"] = PropertyValue1.ToString();
+                            row["Extras"] = "";
                             Cards.dt1.Rows.Add(row);
                         }
                         else
                         {
                             DataRow dataRow = Cards.dt1.NewRow();
-                            dataRow["DesignId"] = (object)int64.ToString();
-                            dataRow["TypeDetId"] = (object)TypeDetId1.ToString();
-                            dataRow["PropertyValue"] = (object)PropertyValue1.ToString();
+                            dataRow["DesignId"] = int64.ToString();
+                            dataRow["TypeDetId"] = TypeDetId1.ToString();
+                            dataRow["PropertyValue"] = PropertyValue1.ToString();
                             Cards.dt1.Rows.Add(dataRow);
                         }
                     }
@@ -759,8 +759,8 @@ namespace MITANIA.FrontEnd.Model
                     string SelectedItem = canFront.Children.Contains(item) ? "Front" : "Back";
                     string str1 = item.GetValue(DragDropViewModel.ControlType).ToString();
                     ICollectionView collectionView = (ICollectionView)item.GetValue(DragDropViewModel.CtrPCollection);
-                    ControlViewModel controlViewModel = (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>((Func<ControlViewModel, bool>)(m => m.ActualPropertyName.Equals("Visibility")));
-                    (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>((Func<ControlViewModel, bool>)(m => m.ActualPropertyName.Equals("ApplyCondition")));
+                    ControlViewModel controlViewModel = (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>(m => m.ActualPropertyName.Equals("Visibility"));
+                    (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>(m => m.ActualPropertyName.Equals("ApplyCondition"));
                     string str2 = "0";
                     if (controlViewModel != null && ((MITANIA.FrontEnd.ViewModel.ComboItem)controlViewModel).ComboValue == "NO")
                         str2 = "1";
@@ -774,20 +774,20 @@ namespace MITANIA.FrontEnd.Model
                         if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
                         {
                             if (ConnectionHelper.ActiveConnection == "Access")
-                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + (object)newCardId + "'," + ConnectionHelper.ExecuteDataTable("select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'").Rows[0][0].ToString() + ",'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + (object)zindex + "')");
+                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "'," + ConnectionHelper.ExecuteDataTable("select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'").Rows[0][0].ToString() + ",'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "')");
                             else
-                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + (object)newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + (object)zindex + "')");
+                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "')");
                             int64 = long.Parse(ConnectionHelper.ExecuteDataTable("SELECT MAX(DesignId) FROM Design_Master").Rows[0][0].ToString());
-                            item.SetValue(DragDropViewModel.DesignId, (object)int64);
+                            item.SetValue(DragDropViewModel.DesignId, int64);
                         }
                         else
                         {
-                            int64 = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + (object)newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + (object)zindex + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
-                            item.SetValue(DragDropViewModel.DesignId, (object)int64);
+                            int64 = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
+                            item.SetValue(DragDropViewModel.DesignId, int64);
                         }
                     }
                     else
-                        ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + SelectedItem + "', Zindex='" + (object)zindex + "', NonPrintEntry ='" + str2 + "' where DesignId =" + (object)int64 + " and CardId =" + (object)newCardId);
+                        ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + SelectedItem + "', Zindex='" + zindex + "', NonPrintEntry ='" + str2 + "' where DesignId =" + int64 + " and CardId =" + newCardId);
                     StringBuilder stringBuilder = new StringBuilder();
                     foreach (var data in collectionView)
                     {
@@ -870,9 +870,9 @@ namespace MITANIA.FrontEnd.Model
                                         bitmap.BeginInit();
                                         bitmap.UriSource = new Uri(((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath, UriKind.Relative);
                                         bitmap.EndInit();
-                                        imgCtr.Source = (ImageSource)bitmap;
-                                        imgCtr.Height = (double)bitmap.PixelHeight;
-                                        imgCtr.Width = (double)bitmap.PixelWidth;
+                                        imgCtr.Source = bitmap;
+                                        imgCtr.Height = bitmap.PixelHeight;
+                                        imgCtr.Width = bitmap.PixelWidth;
                                         str4 = Cards.ImageToBase64(imgCtr, System.Drawing.Imaging.ImageFormat.Png);
                                     }
                                 }
@@ -886,18 +886,18 @@ namespace MITANIA.FrontEnd.Model
                         if (str4.Equals(""))
                         {
                             DataRow row = Cards.dt1.NewRow();
-                            row["DesignId"] = (object)int64.ToString();
-                            row["TypeDetId"] = (object)TypeDetId1.ToString();
-                            row["PropertyValue"] = (object)PropertyValue1.ToString();
-                            row["Extras"] = (object)"";
+                            row["DesignId"] = int64.ToString();
+                            row["TypeDetId"] = TypeDetId1.ToString();
+                            row["PropertyValue"] = PropertyValue1.ToString();
+                            row["Extras"] = "";
                             Cards.dt1.Rows.Add(row);
                         }
                         else
                         {
                             DataRow dataRow = Cards.dt1.NewRow();
-                            dataRow["DesignId"] = (object)int64.ToString();
-                            dataRow["TypeDetId"] = (object)TypeDetId1.ToString();
-                            dataRow["PropertyValue"] = (object)PropertyValue1.ToString();
+                            dataRow["DesignId"] = int64.ToString();
+                            dataRow["TypeDetId"] = TypeDetId1.ToString();
+                            dataRow["PropertyValue"] = PropertyValue1.ToString();
                             Cards.dt1.Rows.Add(dataRow);
                         }
                     }
@@ -944,7 +944,7 @@ namespace MITANIA.FrontEnd.Model
                     // The image control is rendered to a bitmap and saved as PNG, whatever the
                     // format argument says. On any failure the empty string is returned.
                     pngBitmapEncoder.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(imgCtr) as System.Windows.Media.Imaging.BitmapSource));
-                    pngBitmapEncoder.Save((Stream)memoryStream);
+                    pngBitmapEncoder.Save(memoryStream);
                     str = Convert.ToBase64String(memoryStream.ToArray());
                     memoryStream.Dispose();
                     memoryStream.Close();
@@ -990,7 +990,7 @@ namespace MITANIA.FrontEnd.Model
         }
         public DataRow GetDefaultTemplate()
         {
-            DataRow dataRow = (DataRow)null;
+            DataRow dataRow = null;
             DataRow row;
             try
             {
@@ -1036,41 +1036,41 @@ namespace MITANIA.FrontEnd.Model
                             data.Columns["cm.CardId"].ColumnName = "CardId";
                         // Access returns the sizes in a form that is parsed from text. The other
                         // providers return them as decimals, where a NULL becomes 0.
-                        list = !(ConnectionHelper.ActiveConnection == "Access") ? ((IEnumerable<DataRow>)data.AsEnumerable()).Select<DataRow, Cards>((Func<DataRow, Cards>)(row => new Cards()
+                        list = !(ConnectionHelper.ActiveConnection == "Access") ? ((IEnumerable<DataRow>)data.AsEnumerable()).Select<DataRow, Cards>(row => new Cards()
                         {
                             CardID = long.Parse(row["CardId"].ToString()),
-                            CardName = row.Field<string>("CardName") == null ? (string)null : row.Field<string>("CardName"),
-                            CardOrientation = row.Field<string>("Orientation") == null ? (string)null : row.Field<string>("Orientation"),
+                            CardName = row.Field<string>("CardName") == null ? null : row.Field<string>("CardName"),
+                            CardOrientation = row.Field<string>("Orientation") == null ? null : row.Field<string>("Orientation"),
                             CardWidth = (double)row.Field<Decimal?>("CardWidth").GetValueOrDefault(),
                             CardHeight = (double)row.Field<Decimal?>("CardHeight").GetValueOrDefault(),
-                            FrontBgImage = row.Field<string>("FrontBgPic") == DBNull.Value.ToString() ? (string)null : row.Field<string>("FrontBgPic"),
+                            FrontBgImage = row.Field<string>("FrontBgPic") == DBNull.Value.ToString() ? null : row.Field<string>("FrontBgPic"),
                             FrontBgColor = row.Field<string>("FrontBgColor") != null ? row.Field<string>("FrontBgColor") : Colors.White.ToString(),
                             BackBgColor = row.Field<string>("BackBgColor") != null ? row.Field<string>("BackBgColor") : Colors.White.ToString(),
-                            BackBgImage = row.Field<string>("BackBgPic") == DBNull.Value.ToString() ? (string)null : row.Field<string>("BackBgPic"),
-                            PrinterSettings = row.Field<string>("PrinterSettings") == DBNull.Value.ToString() ? (string)null : row.Field<string>("PrinterSettings"),
-                            CreatedOn = row.Field<string>("CreatedOn") == DBNull.Value.ToString() ? (string)null : row.Field<string>("CreatedOn"),
-                            CreatedBy = row.Field<string>("CreatedBy") == DBNull.Value.ToString() ? (string)null : row.Field<string>("CreatedBy"),
-                            UpdatedBy = row.Field<string>("UpdatedBy") == DBNull.Value.ToString() ? (string)null : row.Field<string>("UpdatedBy"),
-                            UpdatedOn = row.Field<string>("UpdatedOn") == DBNull.Value.ToString() ? (string)null : row.Field<string>("UpdatedOn"),
-                            PrintSides = row.Field<string>("Print_Sides") == DBNull.Value.ToString() ? (string)null : row.Field<string>("Print_Sides")
-                        })).ToList<Cards>() : ((IEnumerable<DataRow>)data.AsEnumerable()).Select<DataRow, Cards>((Func<DataRow, Cards>)(row => new Cards()
+                            BackBgImage = row.Field<string>("BackBgPic") == DBNull.Value.ToString() ? null : row.Field<string>("BackBgPic"),
+                            PrinterSettings = row.Field<string>("PrinterSettings") == DBNull.Value.ToString() ? null : row.Field<string>("PrinterSettings"),
+                            CreatedOn = row.Field<string>("CreatedOn") == DBNull.Value.ToString() ? null : row.Field<string>("CreatedOn"),
+                            CreatedBy = row.Field<string>("CreatedBy") == DBNull.Value.ToString() ? null : row.Field<string>("CreatedBy"),
+                            UpdatedBy = row.Field<string>("UpdatedBy") == DBNull.Value.ToString() ? null : row.Field<string>("UpdatedBy"),
+                            UpdatedOn = row.Field<string>("UpdatedOn") == DBNull.Value.ToString() ? null : row.Field<string>("UpdatedOn"),
+                            PrintSides = row.Field<string>("Print_Sides") == DBNull.Value.ToString() ? null : row.Field<string>("Print_Sides")
+                        }).ToList<Cards>() : ((IEnumerable<DataRow>)data.AsEnumerable()).Select<DataRow, Cards>(row => new Cards()
                         {
                             CardID = long.Parse(row["CardId"].ToString()),
-                            CardName = row.Field<string>("CardName") == null ? (string)null : row.Field<string>("CardName"),
-                            CardOrientation = row.Field<string>("Orientation") == null ? (string)null : row.Field<string>("Orientation"),
+                            CardName = row.Field<string>("CardName") == null ? null : row.Field<string>("CardName"),
+                            CardOrientation = row.Field<string>("Orientation") == null ? null : row.Field<string>("Orientation"),
                             CardWidth = double.Parse(row["CardWidth"].ToString()),
                             CardHeight = double.Parse(row["CardHeight"].ToString()),
-                            FrontBgImage = row.Field<string>("FrontBgPic") == DBNull.Value.ToString() ? (string)null : row.Field<string>("FrontBgPic"),
+                            FrontBgImage = row.Field<string>("FrontBgPic") == DBNull.Value.ToString() ? null : row.Field<string>("FrontBgPic"),
                             FrontBgColor = row.Field<string>("FrontBgColor") != null ? row.Field<string>("FrontBgColor") : System.Windows.Media.Colors.White.ToString(),
                             BackBgColor = row.Field<string>("BackBgColor") != null ? row.Field<string>("BackBgColor") : System.Windows.Media.Colors.White.ToString(),
-                            BackBgImage = row.Field<string>("BackBgPic") == DBNull.Value.ToString() ? (string)null : row.Field<string>("BackBgPic"),
-                            PrinterSettings = row.Field<string>("PrinterSettings") == DBNull.Value.ToString() ? (string)null : row.Field<string>("PrinterSettings"),
-                            CreatedOn = row.Field<string>("CreatedOn") == DBNull.Value.ToString() ? (string)null : row.Field<string>("CreatedOn"),
-                            CreatedBy = row.Field<string>("CreatedBy") == DBNull.Value.ToString() ? (string)null : row.Field<string>("CreatedBy"),
-                            UpdatedBy = row.Field<string>("UpdatedBy") == DBNull.Value.ToString() ? (string)null : row.Field<string>("UpdatedBy"),
-                            UpdatedOn = row.Field<string>("UpdatedOn") == DBNull.Value.ToString() ? (string)null : row.Field<string>("UpdatedOn"),
-                            PrintSides = row.Field<string>("Print_Sides") == DBNull.Value.ToString() ? (string)null : row.Field<string>("Print_Sides")
-                        })).ToList<Cards>();
+                            BackBgImage = row.Field<string>("BackBgPic") == DBNull.Value.ToString() ? null : row.Field<string>("BackBgPic"),
+                            PrinterSettings = row.Field<string>("PrinterSettings") == DBNull.Value.ToString() ? null : row.Field<string>("PrinterSettings"),
+                            CreatedOn = row.Field<string>("CreatedOn") == DBNull.Value.ToString() ? null : row.Field<string>("CreatedOn"),
+                            CreatedBy = row.Field<string>("CreatedBy") == DBNull.Value.ToString() ? null : row.Field<string>("CreatedBy"),
+                            UpdatedBy = row.Field<string>("UpdatedBy") == DBNull.Value.ToString() ? null : row.Field<string>("UpdatedBy"),
+                            UpdatedOn = row.Field<string>("UpdatedOn") == DBNull.Value.ToString() ? null : row.Field<string>("UpdatedOn"),
+                            PrintSides = row.Field<string>("Print_Sides") == DBNull.Value.ToString() ? null : row.Field<string>("Print_Sides")
+                        }).ToList<Cards>();
                     }
                     catch (Exception ex)
                     {
@@ -1082,8 +1082,8 @@ namespace MITANIA.FrontEnd.Model
         public static DataTable getprivileges()
         {
             if (ConnectionHelper.ActiveConnection == "Oracle")
-                return ConnectionHelper.ExecuteDataTable("select * from User_roll where UID_USER='" + (object)Project.CurrentUId + "'");
-            return ConnectionHelper.ActiveConnection == "Access" ? ConnectionHelper.ExecuteDataTable("select * from User_roll where Uid=" + (object)Project.CurrentUId) : ConnectionHelper.ExecuteDataTable("select * from User_roll where Uid='" + (object)Project.CurrentUId + "'");
+                return ConnectionHelper.ExecuteDataTable("select * from User_roll where UID_USER='" + Project.CurrentUId + "'");
+            return ConnectionHelper.ActiveConnection == "Access" ? ConnectionHelper.ExecuteDataTable("select * from User_roll where Uid=" + Project.CurrentUId) : ConnectionHelper.ExecuteDataTable("select * from User_roll where Uid='" + Project.CurrentUId + "'");
         }
         public static void WriteCardLog(string cardname, string action)
         {

@@ -30,10 +30,10 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 // The brush colour is copied channel by channel into a fresh Color.
                 Color c = new Color();
-                c.A = (byte)value.Color.A;
-                c.R = (byte)value.Color.R;
-                c.G = (byte)value.Color.G;
-                c.B = (byte)value.Color.B;
+                c.A = value.Color.A;
+                c.R = value.Color.R;
+                c.G = value.Color.G;
+                c.B = value.Color.B;
                 // The two setters call each other. The cycle stops because ItemColor is reassigned
                 // only when the colour actually differs. For example, setting a red brush sets
                 // ItemColor to red once, and the inner call back into ItemSolidColor finds the

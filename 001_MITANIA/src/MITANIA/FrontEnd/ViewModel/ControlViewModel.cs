@@ -510,7 +510,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // makes Max return null on an empty list, so the first action gets 1 instead of
                 // throwing. For example, ids {1, 2, 5} give 6. All property changes recorded under
                 // one id form a single undoable step.
-                actId = DragDropViewModel.actionUndoList.Max(d => (int?)d.ActionUndoId + 1) ?? 1;
+                actId = DragDropViewModel.actionUndoList.Max(d => d.ActionUndoId + 1) ?? 1;
             }
             catch (Exception)
             {

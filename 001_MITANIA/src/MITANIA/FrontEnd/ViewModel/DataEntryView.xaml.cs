@@ -131,8 +131,8 @@ namespace MITANIA.FrontEnd.ViewModel
 									{
 										try
 										{
-											DEntry.totalrecords = (decimal)int.Parse(dataReader[0].ToString());
-											if (DEntry.totalrecords < (decimal)recordcount)
+											DEntry.totalrecords = int.Parse(dataReader[0].ToString());
+											if (DEntry.totalrecords < recordcount)
 											{
 												recordcount = (int)DEntry.totalrecords;
 											}

@@ -436,7 +436,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             ImportFromExcel usercontrol = new ImportFromExcel();
             ec = new ExcelControls();
-            usercontrol.DataContext = (object)ec;
+            usercontrol.DataContext = ec;
             usercontrol.button2Acc.Visibility = Visibility.Visible;
             MITANIA.Card.FrontEnd.GlobalServices.ModalService.NavigateTo(usercontrol, new BackNavigationEventHandler((returnValue) =>
             {

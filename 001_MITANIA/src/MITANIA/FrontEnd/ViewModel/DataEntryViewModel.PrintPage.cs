@@ -704,18 +704,18 @@ namespace MITANIA.FrontEnd.ViewModel
                                 // anything is drawn.
                                 barCodeControl1.ExtendedStyle = Net.ConnectCode.Barcode.Barcodes.YesNoEnum.Yes;
                                 var crlinstsnce =
-                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("CheckDigit"));
                                 if (crlinstsnce != null)
                                     barCodeControl1.CheckDigit = (((ComboItem) crlinstsnce).ComboValue.Equals("Yes")
                                         ? Net.ConnectCode.Barcode.Barcodes.YesNoEnum.Yes
                                         : Net.ConnectCode.Barcode.Barcodes.YesNoEnum.No);
                                 crlinstsnce =
-                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("BarCodeFontFamily"));
                                 if (crlinstsnce != null) barCodeControl1.FontName = ((ComboItem) crlinstsnce).ComboValue;
                                 crlinstsnce =
-                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("CheckDigit"));
                                 if (crlinstsnce != null)
                                     barCodeControl1.CheckDigit = (((ComboItem) crlinstsnce).ComboValue.Equals("Yes")
@@ -728,7 +728,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     using (var cb1 = new Bitmap((int) ctrWidth*3, (int) ctrHeight*3))
                                     {
                                         crlinstsnce =
-                                            ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                            rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                 .FirstOrDefault(m => m.ActualPropertyName.Equals("EAN"));
                                         // An unknown EAN value leaves the library default in
                                         // place.
@@ -759,13 +759,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                             {
                                                 barCodeControl1.HumanText = Net.ConnectCode.Barcode.Barcodes.YesNoEnum.Yes;
                                                 var ffinstance =
-                                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("FontFamily"));
                                                 if (ffinstance != null)
                                                 {
                                                     var fontfamily = ((DrawFontItem) ffinstance).FontValue;
                                                     var fsinstance =
-                                                        ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                                        rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                             .FirstOrDefault(
                                                                 m => m.ActualPropertyName.Equals("FontSize"));
                                                     if (fsinstance != null)
@@ -782,14 +782,14 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 // is dropped.
                                                 barCodeControl1.TextLocation =
                                                     ((((ComboItem)
-                                                        ((IEnumerable) rControlInstances.SourceCollection)
+                                                        rControlInstances.SourceCollection
                                                         .Cast<ControlViewModel>()
                                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("Location")))
                                                         .ComboValue == "Bottom"))
                                                         ? Net.ConnectCode.Barcode.Barcodes.TextLocationEnum.Bottom
                                                         : Net.ConnectCode.Barcode.Barcodes.TextLocationEnum.Top;
                                                 var crlInstance =
-                                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>
+                                                    rControlInstances.SourceCollection.Cast<ControlViewModel>
                                                         ()
                                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("Alignment"));
                                                 // Alignment values other than Left, Center and Right
@@ -814,7 +814,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         // HumanText is set after DrawBarcode, so it does not
                                         // change the bitmap already drawn into cb1.
                                         crlinstsnce =
-                                            ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                            rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                 .FirstOrDefault(m => m.ActualPropertyName.Equals("HumanText"));
                                         if (crlinstsnce != null)
                                             barCodeControl1.HumanText =
@@ -828,7 +828,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     }
 
                                     crlinstsnce =
-                                        ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                        rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                             .FirstOrDefault(m => m.ActualPropertyName.Equals("HumanText"));
                                     if (((crlinstsnce) != null))
                                     {
@@ -838,13 +838,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                              (((ComboItem) crlinstsnce).ComboValue.Equals("Yes"))))
                                         {
                                             var ffinstance =
-                                                ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                                rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                     .FirstOrDefault(m => m.ActualPropertyName.Equals("FontFamily"));
                                             if (ffinstance != null)
                                             {
                                                 var fontfamily = ((DrawFontItem) ffinstance).FontValue;
                                                 var fsinstance =
-                                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("FontSize"));
                                                 if (fsinstance != null)
                                                 {
@@ -859,7 +859,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                         // Graphics, not the printer Graphics.
                                                         var size = gg.MeasureString(BarcodeControl.humantext,
                                                             new Font(fontfamily, font_size));
-                                                        if (((ComboItem)((IEnumerable)rControlInstances.SourceCollection).Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("Location"))).ComboValue == "Bottom")
+                                                        if (((ComboItem)rControlInstances.SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("Location"))).ComboValue == "Bottom")
                                                         {
                                                             // ExtendedStyle is set to No right before the test
                                                             // below, which checks for Yes.
@@ -911,7 +911,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                                 // bars. Example: ctrHeight 60 and text height 15 put
                                                                 // the strip at ctrY + 45.
                                                                 var crlInstance =
-                                                                    ((IEnumerable)rControlInstances.SourceCollection).Cast<ControlViewModel>().
+                                                                    rControlInstances.SourceCollection.Cast<ControlViewModel>().
                                                                         FirstOrDefault(
                                                                             m => m.ActualPropertyName.Equals("Alignment"));
                                                                 if (((ComboItem) crlInstance).ComboValue == "Left")
@@ -972,7 +972,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                             // For any Location other than "Bottom", the text and
                                                             // its white strip go at the top of the barcode area.
                                                             var crlInstance =
-                                                                ((IEnumerable)rControlInstances.SourceCollection).Cast<ControlViewModel>().
+                                                                rControlInstances.SourceCollection.Cast<ControlViewModel>().
                                                                     FirstOrDefault(
                                                                         m => m.ActualPropertyName.Equals("Alignment"));
                                                             if (((ComboItem) crlInstance).ComboValue == "Left")
@@ -1917,18 +1917,18 @@ namespace MITANIA.FrontEnd.ViewModel
                                 barCodeControl1.Data = bcp.Data;
                                 barCodeControl1.ExtendedStyle = Net.ConnectCode.Barcode.Barcodes.YesNoEnum.Yes;
                                 var crlinstsnce =
-                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("CheckDigit"));
                                 if (crlinstsnce != null)
                                     barCodeControl1.CheckDigit = (((ComboItem) crlinstsnce).ComboValue.Equals("Yes")
                                         ? Net.ConnectCode.Barcode.Barcodes.YesNoEnum.Yes
                                         : Net.ConnectCode.Barcode.Barcodes.YesNoEnum.No);
                                 crlinstsnce =
-                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("BarCodeFontFamily"));
                                 if (crlinstsnce != null) barCodeControl1.FontName = ((ComboItem) crlinstsnce).ComboValue;
                                 crlinstsnce =
-                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("CheckDigit"));
                                 if (crlinstsnce != null)
                                     barCodeControl1.CheckDigit = (((ComboItem) crlinstsnce).ComboValue.Equals("Yes")
@@ -1938,7 +1938,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     using (var cb1 = new Bitmap((int) ctrWidth*3, (int) ctrHeight*3))
                                     {
                                         crlinstsnce =
-                                            ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                            rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                 .FirstOrDefault(m => m.ActualPropertyName.Equals("EAN"));
                                         if (crlinstsnce != null)
                                         {
@@ -1963,13 +1963,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                             {
                                                 barCodeControl1.HumanText = Net.ConnectCode.Barcode.Barcodes.YesNoEnum.Yes;
                                                 var ffinstance =
-                                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("FontFamily"));
                                                 if (ffinstance != null)
                                                 {
                                                     var fontfamily = ((DrawFontItem) ffinstance).FontValue;
                                                     var fsinstance =
-                                                        ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                                        rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                             .FirstOrDefault(
                                                                 m => m.ActualPropertyName.Equals("FontSize"));
                                                     if (fsinstance != null)
@@ -1981,14 +1981,14 @@ namespace MITANIA.FrontEnd.ViewModel
 
                                                 barCodeControl1.TextLocation =
                                                     ((((ComboItem)
-                                                        ((IEnumerable) rControlInstances.SourceCollection)
+                                                        rControlInstances.SourceCollection
                                                         .Cast<ControlViewModel>()
                                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("Location")))
                                                         .ComboValue == "Bottom"))
                                                         ? Net.ConnectCode.Barcode.Barcodes.TextLocationEnum.Bottom
                                                         : Net.ConnectCode.Barcode.Barcodes.TextLocationEnum.Top;
                                                 var crlInstance =
-                                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>
+                                                    rControlInstances.SourceCollection.Cast<ControlViewModel>
                                                         ()
                                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("Alignment"));
                                                 if (((ComboItem) crlInstance).ComboValue == "Left")
@@ -2009,7 +2009,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
 
                                         crlinstsnce =
-                                            ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                            rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                 .FirstOrDefault(m => m.ActualPropertyName.Equals("HumanText"));
                                         if (crlinstsnce != null)
                                             barCodeControl1.HumanText =
@@ -2021,7 +2021,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     }
 
                                     crlinstsnce =
-                                        ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                        rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                             .FirstOrDefault(m => m.ActualPropertyName.Equals("HumanText"));
                                     // Hand-drawn barcode text is limited to unrotated barcodes, as
                                     // on the front.
@@ -2030,13 +2030,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                         if (((ComboItem) crlinstsnce).ComboValue.Equals("Yes"))
                                         {
                                             var ffinstance =
-                                                ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                                rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                     .FirstOrDefault(m => m.ActualPropertyName.Equals("FontFamily"));
                                             if (ffinstance != null)
                                             {
                                                 var fontfamily = ((DrawFontItem) ffinstance).FontValue;
                                                 var fsinstance =
-                                                    ((IEnumerable) rControlInstances.SourceCollection).Cast<ControlViewModel>()
+                                                    rControlInstances.SourceCollection.Cast<ControlViewModel>()
                                                         .FirstOrDefault(m => m.ActualPropertyName.Equals("FontSize"));
                                                 if (fsinstance != null)
                                                 {
@@ -2046,7 +2046,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                     {
                                                         var size = gg.MeasureString(BarcodeControl.humantext,
                                                             new Font(fontfamily, font_size));
-                                                        if (((ComboItem)((IEnumerable)rControlInstances.SourceCollection).Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("Location"))).ComboValue == "Bottom")
+                                                        if (((ComboItem)rControlInstances.SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("Location"))).ComboValue == "Bottom")
                                                         {
                                                             barCodeControl1.ExtendedStyle =
                                                                 Net.ConnectCode.Barcode.Barcodes.YesNoEnum.No;
@@ -2092,8 +2092,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                             else
                                                             {
                                                                 var crlInstance =
-                                                                    ((IEnumerable)
-                                                                        rControlInstances.SourceCollection).Cast<ControlViewModel>().
+                                                                        rControlInstances.SourceCollection.Cast<ControlViewModel>().
                                                                         FirstOrDefault(
                                                                             m => m.ActualPropertyName.Equals(
                                                                                 "Alignment"));
@@ -2148,8 +2147,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                         else
                                                         {
                                                             var crlInstance =
-                                                                ((IEnumerable)
-                                                                    rControlInstances.SourceCollection).Cast<ControlViewModel>().
+                                                                    rControlInstances.SourceCollection.Cast<ControlViewModel>().
                                                                     FirstOrDefault(
                                                                         m =>
                                                                             m.ActualPropertyName.Equals("Alignment"));

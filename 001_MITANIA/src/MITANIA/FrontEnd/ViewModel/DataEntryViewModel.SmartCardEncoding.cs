@@ -431,7 +431,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             System.Drawing.RectangleF marginBounds = (System.Drawing.RectangleF)e.MarginBounds;
 
-            System.Drawing.RectangleF printableArea = (System.Drawing.RectangleF)e.PageSettings.PrintableArea;
+            System.Drawing.RectangleF printableArea = e.PageSettings.PrintableArea;
 
             // Get the page bounds for future use.
             System.Drawing.RectangleF pageBounds = (System.Drawing.RectangleF)e.PageBounds;

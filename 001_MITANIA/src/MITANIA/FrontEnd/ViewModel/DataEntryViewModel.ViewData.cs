@@ -395,7 +395,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // fewer children throws and ends the whole scan.
                 foreach (Panel o in DataEntryForm.wpanelTextAcc.Children.Cast<UIElement>().Union(DataEntryForm.wpanelImageACC.Children.Cast<UIElement>()))
                 {
-                    UIElement o1 = (UIElement)((System.Windows.Controls.Panel)o).Children[1];
+                    UIElement o1 = o.Children[1];
 
                     if (o1.GetType() == typeof(DesignControl) || o1.GetType() == typeof(Design_Date) || o1.GetType() == typeof(Design_Combo))
                     {

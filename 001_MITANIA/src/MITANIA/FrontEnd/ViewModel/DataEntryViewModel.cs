@@ -567,7 +567,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             var notexisting = existingdt.Except(existingexceldt).ToList();
                             foreach (var v in notexisting)
                             {
-                                DataRow[] drprint = dtExcelPrinted.Select("UFLDEXCELREFNEW_U='" + ((string)v).Replace("'", "''") + "'");
+                                DataRow[] drprint = dtExcelPrinted.Select("UFLDEXCELREFNEW_U='" + v.Replace("'", "''") + "'");
 
                                 foreach (DataRow dr in drprint)
                                 {
@@ -602,7 +602,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         var notexisting = existingdt.Except(existingexceldt).ToList();
                         foreach (var v in notexisting)
                         {
-                            DataRow[] drprint = dtExcelPrinted.Select("UFLDEXCELREFNEW_U='" + ((string)v).Replace("'", "''") + "'");
+                            DataRow[] drprint = dtExcelPrinted.Select("UFLDEXCELREFNEW_U='" + v.Replace("'", "''") + "'");
 
                             foreach (DataRow dr in drprint)
                             {

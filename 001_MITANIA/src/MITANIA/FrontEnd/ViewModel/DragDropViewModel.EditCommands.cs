@@ -381,24 +381,24 @@ namespace MITANIA.FrontEnd.ViewModel
                 strPropVal = "";
 
                 Barview = (ICollectionView)BarElem.GetValue(DragDropViewModel.CtrPCollection);
-                TmpCVM = ((System.ComponentModel.ICollectionView)Barview).SourceCollection.Cast<ControlViewModel>()
+                TmpCVM = Barview.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.PropertyName.Contains("MS Field1- Track1"));
                 if (TmpCVM != null) strPropVal = ((DataFieldItem)TmpCVM).TextValue;
 
-                TmpCVM = ((System.ComponentModel.ICollectionView)Barview).SourceCollection.Cast<ControlViewModel>()
+                TmpCVM = Barview.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.PropertyName.Contains("MS Field2- Track2"));
                 // Trim before appending removes a trailing separator or whitespace left by an
                 // empty earlier track.
                 if (TmpCVM != null) strPropVal = strPropVal.Trim() + "\r" + ((DataFieldItem)TmpCVM).TextValue;
 
-                TmpCVM = ((System.ComponentModel.ICollectionView)Barview).SourceCollection.Cast<ControlViewModel>()
+                TmpCVM = Barview.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.PropertyName.Contains("MS Field3- Track3"));
                 if (TmpCVM != null) strPropVal = strPropVal.Trim() + "\r" + ((TextItem)TmpCVM).TextValue;
 
                 System.ComponentModel.ICollectionView DataTextView = (ICollectionView)DragDropViewModel.currentAdornedElement.GetValue(DragDropViewModel.CtrPCollection);
                 ControlViewModel CVM_DataText = DragDropViewModel.currentAdornedElement.GetValue(DragDropViewModel.ControlType).ToString() == "STATIC TEXT" ?
-                                       ((System.ComponentModel.ICollectionView)DataTextView).SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Contains("Text")) :
-                                       ((System.ComponentModel.ICollectionView)DataTextView).SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Contains("Text"));
+                                       DataTextView.SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Contains("Text")) :
+                                       DataTextView.SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Contains("Text"));
 
                 string strDataText = strPropVal.Replace("<", "").Replace(">", "").Replace("\n", "");
                 // A string of only "\r" means every track was empty, so there is nothing to match.
@@ -434,14 +434,14 @@ namespace MITANIA.FrontEnd.ViewModel
                 strPropVal = "";
 
                 Barview = (ICollectionView)BarElem.GetValue(DragDropViewModel.CtrPCollection);
-                TmpCVM = ((System.ComponentModel.ICollectionView)Barview).SourceCollection.Cast<ControlViewModel>()
+                TmpCVM = Barview.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.PropertyName.Contains("DATA FIELD"));
                 if (TmpCVM != null) strPropVal = ((DataFieldItem)TmpCVM).TextValue;
 
                 System.ComponentModel.ICollectionView DataTextView = (ICollectionView)DragDropViewModel.currentAdornedElement.GetValue(DragDropViewModel.CtrPCollection);
                 ControlViewModel CVM_DataText = DragDropViewModel.currentAdornedElement.GetValue(DragDropViewModel.ControlType).ToString() == "STATIC TEXT" ?
-                                       ((System.ComponentModel.ICollectionView)DataTextView).SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.PropertyName.Contains("Text")) :
-                                       ((System.ComponentModel.ICollectionView)DataTextView).SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.PropertyName.Contains("Text"));
+                                       DataTextView.SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.PropertyName.Contains("Text")) :
+                                       DataTextView.SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.PropertyName.Contains("Text"));
 
                 string strDataText = strPropVal.Replace("<", "").Replace(">", "").Replace("\n", "");
                 // An empty data field cannot bind anything, so that barcode is skipped.

@@ -740,7 +740,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     isPropChanged = false;
                     ControlViewModel item = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
                     if (item != null)
-                        ((TextItem)(object)item).TextValue = Canvas.GetTop((FrameworkElement)ctr).ToString();
+                        ((TextItem)(object)item).TextValue = Canvas.GetTop(ctr).ToString();
                     isPropChanged = true;
                 }
             }

@@ -483,7 +483,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // The element is found by Name across the front and back canvases, and the first
                 // match wins. If nothing matches, currentAdornedElement becomes null before
                 // onControlDelete runs.
-                currentAdornedElement = CardDesignViewModel.canFront.Children.Cast<FrameworkElement>().Union(CardDesignViewModel.canBack.Children.Cast<FrameworkElement>()).Where(x => x.Name == SelectedShowAllObjects.ID).FirstOrDefault() as FrameworkElement;
+                currentAdornedElement = CardDesignViewModel.canFront.Children.Cast<FrameworkElement>().Union(CardDesignViewModel.canBack.Children.Cast<FrameworkElement>()).Where(x => x.Name == SelectedShowAllObjects.ID).FirstOrDefault();
                 onControlDelete();
                 List<AllObjects> showobj = new List<AllObjects>();
                 // Union removes duplicate references, so an element is listed once even if both
@@ -536,7 +536,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     }
 
                     // Top is stored as text. An element with no Canvas.Top set shows NaN.
-                    allob.Top = Canvas.GetTop(((FrameworkElement)children[i])).ToString();
+                    allob.Top = Canvas.GetTop(children[i]).ToString();
                     showobj.Add(allob);
                 }
                 // Replacing the view raises ShowList and makes the selection its current item.
@@ -577,7 +577,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                currentAdornedElement = CardDesignViewModel.canFront.Children.Cast<FrameworkElement>().Union(CardDesignViewModel.canBack.Children.Cast<FrameworkElement>()).Where(x => x.Name == SelectedShowAllObjects.ID).FirstOrDefault() as FrameworkElement;
+                currentAdornedElement = CardDesignViewModel.canFront.Children.Cast<FrameworkElement>().Union(CardDesignViewModel.canBack.Children.Cast<FrameworkElement>()).Where(x => x.Name == SelectedShowAllObjects.ID).FirstOrDefault();
                 // On the front side, the header becomes "CANVAS" for the card template and the
                 // element's control type for anything else, and it is left unchanged when no
                 // element was found.

@@ -303,7 +303,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     // CardSide picks the canvas: "Front" uses canFront and "Back" uses canBack.
                     // Any other side is skipped but still gets a redo entry and is still removed
                     // from the undo list.
-                    ActionUndo actUndo = (ActionUndo)ac;
+                    ActionUndo actUndo = ac;
                     if (actUndo.CardSide == Convert.ToString("Front"))
                     {
                         // The element is matched by its Name against CardControl. It can be null
@@ -343,7 +343,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                             // For a DATE control the list text is today's short
                                             // date in the current culture, not the control's
                                             // stored text.
-                                            if (((FrameworkElement)actUndo.FElement).GetValue(DragDropViewModel.ControlType).ToString() == "DATE")
+                                            if (actUndo.FElement.GetValue(DragDropViewModel.ControlType).ToString() == "DATE")
                                                 LiElemContent = DateTime.Now.ToShortDateString();
                                             else
                                                 LiElemContent = (actUndo.FElement as MITANIA.FrontEnd.Controls.DesignControl).Text;
@@ -471,7 +471,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         if (actUndo.FElement.Visibility.Equals(Visibility.Hidden))
                                         {
                                             ListViewItem li = new ListViewItem();
-                                            if (((FrameworkElement)actUndo.FElement).GetValue(DragDropViewModel.ControlType).ToString() == "DATE")
+                                            if (actUndo.FElement.GetValue(DragDropViewModel.ControlType).ToString() == "DATE")
                                                 LiElemContent = DateTime.Now.ToShortDateString();
                                             else
                                                 LiElemContent = (actUndo.FElement as MITANIA.FrontEnd.Controls.DesignControl).Text;

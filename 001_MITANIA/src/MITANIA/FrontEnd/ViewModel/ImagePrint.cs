@@ -136,7 +136,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // larger one, so the width is the axis that gets cropped. If
                                     // neither comparison matches exactly because of rounding, the
                                     // whole image is drawn stretched.
-                                    if ((float)myRectangle.Height == scaledHeight)
+                                    if (myRectangle.Height == scaledHeight)
                                     {
                                         float hvalue = myRectangle.Height;
                                         // per is source pixels per destination pixel. For example,
@@ -145,15 +145,15 @@ namespace MITANIA.FrontEnd.ViewModel
                                         // horizontally.
                                         float per = b.Height / hvalue;
 
-                                        int rightXvalue = (int)(b.Width / 2 - ((float)myRectangle.Width * per) / 2);
-                                        g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)((float)myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
+                                        int rightXvalue = (int)(b.Width / 2 - (myRectangle.Width * per) / 2);
+                                        g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)(myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
                                     }
-                                    else if ((float)myRectangle.Width == scaledWidth)
+                                    else if (myRectangle.Width == scaledWidth)
                                     {
                                         float wvalue = myRectangle.Width;
                                         float per = b.Width / wvalue;
 
-                                        Rectangle sourceRec = new Rectangle(0, (int)(b.Height / 2 - ((float)myRectangle.Height * per) / 2), b.Width, (int)((float)myRectangle.Height * per));
+                                        Rectangle sourceRec = new Rectangle(0, (int)(b.Height / 2 - (myRectangle.Height * per) / 2), b.Width, (int)(myRectangle.Height * per));
                                         g.DrawImage(b, myRectangle, sourceRec, GraphicsUnit.Pixel);
                                     }
                                     else
@@ -167,21 +167,21 @@ namespace MITANIA.FrontEnd.ViewModel
                                     float scaledHeight = b.Height * (float)scale;
                                     float scaledWidth = b.Width * (float)scale;
 
-                                    if ((float)myRectangle.Width == scaledWidth)
+                                    if (myRectangle.Width == scaledWidth)
                                     {
                                         float wvalue = myRectangle.Width;
                                         float per = b.Width / wvalue;
 
-                                        Rectangle sourceRec = new Rectangle(0, (int)(b.Height / 2 - ((float)myRectangle.Height * per) / 2), b.Width, (int)((float)myRectangle.Height * per));
+                                        Rectangle sourceRec = new Rectangle(0, (int)(b.Height / 2 - (myRectangle.Height * per) / 2), b.Width, (int)(myRectangle.Height * per));
                                         g.DrawImage(b, myRectangle, sourceRec, GraphicsUnit.Pixel);
                                     }
-                                    else if ((float)myRectangle.Height == scaledHeight)
+                                    else if (myRectangle.Height == scaledHeight)
                                     {
                                         float hvalue = myRectangle.Height;
                                         float per = b.Height / hvalue;
 
-                                        int rightXvalue = (int)(b.Width / 2 - ((float)myRectangle.Width * per) / 2);
-                                        g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)((float)myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
+                                        int rightXvalue = (int)(b.Width / 2 - (myRectangle.Width * per) / 2);
+                                        g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)(myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
                                     }
                                     else
                                         g.DrawImage(b, myRectangle, new RectangleF(0, 0, scaledWidth, scaledHeight), GraphicsUnit.Pixel);
@@ -312,20 +312,20 @@ namespace MITANIA.FrontEnd.ViewModel
                                     float scaledHeight = b.Height * (float)scale;
                                     float scaledWidth = b.Width * (float)scale;
 
-                                    if ((float)myRectangle.Height == scaledHeight)
+                                    if (myRectangle.Height == scaledHeight)
                                     {
                                         float hvalue = myRectangle.Height;
                                         float per = b.Height / hvalue;
 
-                                        int rightXvalue = (int)(b.Width / 2 - ((float)myRectangle.Width * per) / 2);
-                                        g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)((float)myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
+                                        int rightXvalue = (int)(b.Width / 2 - (myRectangle.Width * per) / 2);
+                                        g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)(myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
                                     }
-                                    else if ((float)myRectangle.Width == scaledWidth)
+                                    else if (myRectangle.Width == scaledWidth)
                                     {
                                         float wvalue = myRectangle.Width;
                                         float per = b.Width / wvalue;
 
-                                        Rectangle sourceRec = new Rectangle(0, (int)(b.Height / 2 - ((float)myRectangle.Height * per) / 2), b.Width, (int)((float)myRectangle.Height * per));
+                                        Rectangle sourceRec = new Rectangle(0, (int)(b.Height / 2 - (myRectangle.Height * per) / 2), b.Width, (int)(myRectangle.Height * per));
                                         g.DrawImage(b, myRectangle, sourceRec, GraphicsUnit.Pixel);
                                     }
                                     else
@@ -339,21 +339,21 @@ namespace MITANIA.FrontEnd.ViewModel
                                     float scaledHeight = b.Height * (float)scale;
                                     float scaledWidth = b.Width * (float)scale;
 
-                                    if ((float)myRectangle.Width == scaledWidth)
+                                    if (myRectangle.Width == scaledWidth)
                                     {
                                         float wvalue = myRectangle.Width;
                                         float per = b.Width / wvalue;
 
-                                        Rectangle sourceRec = new Rectangle(0, (int)(b.Height / 2 - ((float)myRectangle.Height * per) / 2), b.Width, (int)((float)myRectangle.Height * per));
+                                        Rectangle sourceRec = new Rectangle(0, (int)(b.Height / 2 - (myRectangle.Height * per) / 2), b.Width, (int)(myRectangle.Height * per));
                                         g.DrawImage(b, myRectangle, sourceRec, GraphicsUnit.Pixel);
                                     }
-                                    else if ((float)myRectangle.Height == scaledHeight)
+                                    else if (myRectangle.Height == scaledHeight)
                                     {
                                         float hvalue = myRectangle.Height;
                                         float per = b.Height / hvalue;
 
-                                        int rightXvalue = (int)(b.Width / 2 - ((float)myRectangle.Width * per) / 2);
-                                        g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)((float)myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
+                                        int rightXvalue = (int)(b.Width / 2 - (myRectangle.Width * per) / 2);
+                                        g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)(myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
                                     }
                                     else
                                         g.DrawImage(b, myRectangle, new RectangleF(0, 0, scaledWidth, scaledHeight), GraphicsUnit.Pixel);
@@ -436,8 +436,8 @@ namespace MITANIA.FrontEnd.ViewModel
                         // Zoom uses the smaller ratio, so the image fits inside. For example,
                         // bounds 200x100 with a 400x400 image give num 0.5 and num2 0.25, so the
                         // result is 100x100 with X = 50.
-                        float num = ((float)bounds.Width) / ((float)imageSize.Width);
-                        float num2 = ((float)bounds.Height) / ((float)imageSize.Height);
+                        float num = bounds.Width / ((float)imageSize.Width);
+                        float num2 = bounds.Height / ((float)imageSize.Height);
                         if (num >= num2)
                         {
                             result.Height = bounds.Height;
@@ -582,7 +582,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 if (myRectangle.Width > myRectangle.Height)
                                 {
                                     int Xper = (myRectangle.Width * 100) / img.Width;
-                                    int NewHeight = (int)((img.Height * Xper) / 100);
+                                    int NewHeight = (img.Height * Xper) / 100;
                                     int newHeightRangle = img.Height;
                                     // Cropping happens only when the scaled height overflows the
                                     // element. Otherwise the full image height is stretched to
@@ -592,7 +592,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         // NewHeight can be 0 for very small elements, which would
                                         // make this integer division throw; that is caught below.
                                         int ValToHeightPer = (myRectangle.Height * 100) / NewHeight;
-                                        newHeightRangle = (int)((img.Height * ValToHeightPer) / 100);
+                                        newHeightRangle = (img.Height * ValToHeightPer) / 100;
                                     }
 
                                     g.DrawImage(img, myRectangle, new Rectangle(0, (img.Height / 2) - (newHeightRangle / 2), img.Width, newHeightRangle), GraphicsUnit.Pixel);
@@ -600,12 +600,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                 else if (myRectangle.Width < myRectangle.Height)
                                 {
                                     int Yper = (myRectangle.Height * 100) / img.Height;
-                                    int NewWidth = (int)((img.Width * Yper) / 100);
+                                    int NewWidth = (img.Width * Yper) / 100;
                                     int newWidthRangle = img.Width;
                                     if (myRectangle.Width < NewWidth)
                                     {
                                         int ValToWidthPer = (myRectangle.Width * 100) / NewWidth;
-                                        newWidthRangle = (int)((img.Width * ValToWidthPer) / 100);
+                                        newWidthRangle = (img.Width * ValToWidthPer) / 100;
                                     }
                                     g.DrawImage(img, myRectangle, new Rectangle((img.Width / 2) - (newWidthRangle / 2), 0, newWidthRangle, img.Height), GraphicsUnit.Pixel);
                                 }

@@ -638,7 +638,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     lstExcelColsdb.Columns.Add("Name");
 
                     excelCreate = new ApplicationClass();
-                    Workbook workBook = (Workbook)excelCreate.Workbooks.Open(ExcelFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    Workbook workBook = excelCreate.Workbooks.Open(ExcelFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     DataTable sheets = new DataTable();
                     sheets.Columns.Add("SheetName");
                     sheets.Columns.Add("SheetIndex");
@@ -723,7 +723,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     lstExcelColsdb.Columns.Add("Name");
 
                     excelCreate = new ApplicationClass();
-                    Workbook workBook = (Workbook)excelCreate.Workbooks.Open(ExcelFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    Workbook workBook = excelCreate.Workbooks.Open(ExcelFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     DataTable sheets = new DataTable();
                     sheets.Columns.Add("SheetName");
                     sheets.Columns.Add("SheetIndex");

@@ -76,7 +76,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             int ProjectRecord = UpdateLastImportSql(int.Parse(PrjSelectedViewSql[0].ToString()), int.Parse(SelectedViewSql[0].ToString()));
             for (int j = 0; j < CardDbFieldLinkSql.Count; j++)
             {
-                ExcelColumnValue1 cardDBFieldLink = (ExcelColumnValue1)CardDbFieldLinkSql[j];
+                ExcelColumnValue1 cardDBFieldLink = CardDbFieldLinkSql[j];
 
                 if (cardDBFieldLink != null)
                 {

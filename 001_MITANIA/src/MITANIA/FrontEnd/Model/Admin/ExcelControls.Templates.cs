@@ -259,7 +259,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     dr["SheetIndex"] = "0";
                     res.Rows.Add(dr);
                     Sheets = System.Windows.Data.CollectionViewSource.GetDefaultView(res);
-                    SelectedViewSheets = (System.Data.DataRowView)((System.Data.DataView)Sheets.SourceCollection)[0];
+                    SelectedViewSheets = ((System.Data.DataView)Sheets.SourceCollection)[0];
                 }
                 return _ExcelFilePath;
             }
