@@ -130,7 +130,7 @@ namespace DalnoTia.View.Admin
         }
         private void GetFValue()
         {
-            // If anything fails before FValue is reset, it keeps the previous photo's text.
+            // If anything fails, FValue is left empty rather than keeping the previous photo's text.
             try
             {
                 img = new System.Windows.Controls.Image();
@@ -157,7 +157,7 @@ namespace DalnoTia.View.Admin
             }
             catch
             {
-
+                FValue = new System.Text.StringBuilder();
             }
         }
     }
