@@ -578,8 +578,8 @@ namespace DalnoTia.View.Admin
 
 
         /// <summary>
-        /// The file name and path are fixed here, but the bitmap is built later on the UI thread
-        /// through BeginInvoke.
+        /// The file name and path are fixed here, and the bitmap is built on the UI thread
+        /// through Invoke before the device is cleared.
         /// </summary>
         private void pressOkButton()
         {
@@ -588,7 +588,7 @@ namespace DalnoTia.View.Admin
             System.Reflection.Assembly.GetExecutingAssembly().Location.LastIndexOf("\\") + 1)
             + "Signature\\" + flname;
                
-            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
                new Action
                (
                delegate ()
