@@ -130,8 +130,8 @@ namespace DalnoTia.View.Base
             try
             {
 
-                // Any exception from the query or the layout is swallowed below, leaving the
-                // window blank or only partly filled.
+                // Any exception from the query or the layout is shown to the user below, and the
+                // window may be left blank or only partly filled.
                 if (cardRecordsTable == null)
                     cardRecordsTable = ConnectionHelper.ExecuteDataTable(Qry);
                 // SetTableHeader also renames the columns, so it has to run before the AddCells
@@ -159,7 +159,7 @@ namespace DalnoTia.View.Base
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show(this, ex.Message, "Report", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         /// <summary>
