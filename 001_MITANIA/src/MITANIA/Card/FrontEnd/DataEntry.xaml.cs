@@ -160,10 +160,9 @@ namespace MITANIA.Card.FrontEnd
 
         private void slZoom_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // The cast applies to the difference before the multiplication, so it truncates toward
-            // zero first. For example, 2.0 to 3.0 grows each viewbox by 16, but 2.0 to 2.6 gives 0
-            // and nothing changes.
-            int valueDiff = (int)(e.NewValue - e.OldValue) * 16;
+            // The difference is scaled without truncation. For example, 2.0 to 3.0 grows each
+            // viewbox by 16, and 2.0 to 2.6 grows it by 9.6.
+            double valueDiff = (e.NewValue - e.OldValue) * 16;
             viewbox1.Width += valueDiff;
             viewbox1.Height += valueDiff;
             viewbox2.Width += valueDiff;
