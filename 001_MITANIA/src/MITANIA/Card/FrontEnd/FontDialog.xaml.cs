@@ -43,7 +43,6 @@ namespace MITANIA.Card.FrontEnd
 
         void Current_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
-            e.Dispatcher.Thread.Abort();
             e.Handled = true;
         }
 
