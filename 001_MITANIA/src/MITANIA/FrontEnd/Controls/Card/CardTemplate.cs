@@ -110,10 +110,12 @@ namespace MITANIA.FrontEnd.Controls.Card
                         g.Clear(System.Drawing.ColorTranslator.FromHtml(BackgroundColor));
                         g.DrawImage(b1, new Rectangle(xx, yy, b1.Width, b1.Height), new Rectangle(0, 0, b1.Width, b1.Height), GraphicsUnit.Pixel);
                     }
+                    b1.Dispose();
                     // This stream is not disposed because the BitmapImage reads its pixels from
                     // it. Closing it early would leave the brush without data.
                     MemoryStream memoryStream = new MemoryStream();
                     b.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+                    b.Dispose();
                     BitmapImage bitmapImage = new BitmapImage();
                     bitmapImage.BeginInit();
                     bitmapImage.StreamSource = memoryStream;
