@@ -56,6 +56,7 @@ namespace MITANIA.FrontEnd.Controls
             this.AllowDrop = true;
             this.AcceptsReturn = true;
             TextWrapping = TextWrapping.Wrap;
+            base.TextWrapping = TextWrapping.Wrap;
             textBlock = new TextBlock();
         }
         public string BackgroundImage
