@@ -355,8 +355,11 @@ namespace MITANIA.FrontEnd.Controls
         /// </summary>
         public byte[] GetCroppedImage(BitmapEncoder encoder)
         {
+            CroppedBitmap cropped = CroppedImage;
+            if (cropped == null)
+                return null;
             MemoryStream stream = new MemoryStream();
-            encoder.Frames.Add(BitmapFrame.Create(CroppedImage));
+            encoder.Frames.Add(BitmapFrame.Create(cropped));
             encoder.Save(stream);
             Byte[] bArray;
             bArray = stream.ToArray();
