@@ -411,9 +411,9 @@ namespace MITANIA.FrontEnd.Controls
                 wherex = newheight / ratio;
                 wherey = newheight;
             }
-            // If the new top would rise above the image, the current size is kept, and the top
-            // then shifts by zero.
-            if (top - (wherey - height0) < minY)
+            // If the new top would rise above the image or the right edge would pass it, the
+            // current size is kept, and the top then shifts by zero.
+            if (top - (wherey - height0) < minY || left + wherex > maxX)
             {
                 wherey = adornedElement.Height;
                 wherex = adornedElement.Width;
