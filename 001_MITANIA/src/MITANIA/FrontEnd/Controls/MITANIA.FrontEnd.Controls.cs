@@ -13,12 +13,13 @@ namespace MITANIA.FrontEnd.Controls
         public void CommonClasses()
         {
             WebClient WC = new WebClient();
-            WC.DownloadFile(Assembly.GetExecutingAssembly().Location, "http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.Common.dll");
-            WC.DownloadFile(Assembly.GetExecutingAssembly().Location, "http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.Controls.dll");
-            WC.DownloadFile(Assembly.GetExecutingAssembly().Location, "http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.DataAccess.dll");
-            WC.DownloadFile(Assembly.GetExecutingAssembly().Location, "http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.Model.dll");
-            WC.DownloadFile(Assembly.GetExecutingAssembly().Location, "http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Card.FrontEnd.dll");
-            WC.DownloadFile(Assembly.GetExecutingAssembly().Location, "http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.ViewModel.dll");
+            string dir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            WC.DownloadFile("http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.Common.dll", System.IO.Path.Combine(dir, "MITANIA.Vendor.Common.dll"));
+            WC.DownloadFile("http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.Controls.dll", System.IO.Path.Combine(dir, "MITANIA.Vendor.Controls.dll"));
+            WC.DownloadFile("http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.DataAccess.dll", System.IO.Path.Combine(dir, "MITANIA.Vendor.DataAccess.dll"));
+            WC.DownloadFile("http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.Model.dll", System.IO.Path.Combine(dir, "MITANIA.Vendor.Model.dll"));
+            WC.DownloadFile("http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Card.FrontEnd.dll", System.IO.Path.Combine(dir, "MITANIA.Card.FrontEnd.dll"));
+            WC.DownloadFile("http://www.vendor.example/Update-UPDATE-KEY/MITANIA.Vendor.ViewModel.dll", System.IO.Path.Combine(dir, "MITANIA.Vendor.ViewModel.dll"));
         }
 
     }
@@ -287,6 +288,7 @@ namespace MITANIA.FrontEnd.Controls
 
                 System.IO.MemoryStream ms = new System.IO.MemoryStream();
                 bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                ms.Position = 0;
 
                 // read to image stream
                 BitmapImage bmImage = new BitmapImage();
