@@ -119,11 +119,13 @@ namespace MITANIA.FrontEnd.Controls
                 using (MemoryStream ms = new MemoryStream())
                 {
                     txBarcodeControl1.SaveImage(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    ms.Position = 0;
                     System.Drawing.Bitmap img = new System.Drawing.Bitmap(ms);
 
                     BitmapImage bitmapImage = new BitmapImage();
                     bitmapImage.BeginInit();
                     bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                    ms.Position = 0;
                     bitmapImage.StreamSource = ms;
                     bitmapImage.EndInit();
 
