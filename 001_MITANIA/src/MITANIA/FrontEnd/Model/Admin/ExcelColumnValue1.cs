@@ -758,6 +758,12 @@ namespace MITANIA.FrontEnd.Model.Admin
                 Validation = true;
                 // Same checks as the spreadsheet selection, but run against the first table of
                 // dsAccess.
+                if (value == null)
+                {
+                    _cardSelectionACC = null;
+                    OnPropertyChanged("CardSelectionACC");
+                    return;
+                }
                 for (int i = 0; i < ExcelControls.dsAccess.Tables[0].Rows.Count; i++)
                 {
                     string valu = ExcelControls.dsAccess.Tables[0].Rows[i][value.Row.ItemArray[0].ToString()].ToString();
