@@ -29,7 +29,7 @@ namespace MITANIA.FrontEnd.Model
             if (ConnectionHelper.ActiveConnection == "Oracle")
             {
 
-                query = "select * from User_List where UID_USER='" + SqlText(edvm.uname) + "'";
+                query = "select * from User_List where Uname='" + SqlText(edvm.uname) + "'";
                 return all(query);
             }
             else
@@ -124,7 +124,10 @@ namespace MITANIA.FrontEnd.Model
         public void deletevalue()
         {
 
-            ConnectionHelper.ExecuteNonQuery("delete from  User_List where Uid='" + edvm.uid.ToString() + "' ");
+            if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
+                ConnectionHelper.ExecuteNonQuery("delete from  User_List where UID_USER=" + edvm.uid.ToString());
+            else
+                ConnectionHelper.ExecuteNonQuery("delete from  User_List where Uid='" + edvm.uid.ToString() + "' ");
 
 
 
