@@ -314,38 +314,39 @@ namespace MITANIA.FrontEnd.Model
                 SQLiteCommand Scmd = new SQLiteCommand(mycontrl);
                 Scmd.CommandText = "ATTACH DATABASE '" + savepath.Replace("'", "''") + "' AS CTemplate KEY 'EXPORT_DB_PASSWORD';";
                 Scmd.ExecuteNonQuery();
-                Scmd.CommandText = "create table CTemplate.PROJECT_MASTER as select * from card_master where cardid = " + CardId.ToString();
+                Scmd.CommandText = "create table CTemplate.PROJECT_MASTER as select * from project_master where projectid = " + Projectid;
                 ConnectionHelper.ExecuteNonQuery(Scmd);
                 SQLiteCommand cmd = mycontrl.CreateCommand();
                 cmd.CommandText = "SELECT * FROM CARD_MASTER WHERE ProjectId =" + Projectid;
+                bool created = false;
                 foreach (DataRow row in ConnectionHelper.ExecuteDataSet(cmd).Tables[0].Rows)
                 {
                     CardId = row["CardId"].ToString();
-                    Scmd.CommandText = "create table CTemplate.Card_Master as select * from card_master where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Master " : "create table CTemplate.Card_Master as ") + "select * from card_master where cardid = " + CardId.ToString();
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = "create table CTemplate.Card_Graphic as select * from Card_Graphic where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Graphic " : "create table CTemplate.Card_Graphic as ") + "select * from Card_Graphic where cardid = " + CardId.ToString();
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = "create table CTemplate.Card_Laminate as select * from Card_Laminate where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Laminate " : "create table CTemplate.Card_Laminate as ") + "select * from Card_Laminate where cardid = " + CardId.ToString();
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = "create table CTemplate.Card_Print as select * from Card_Print where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Print " : "create table CTemplate.Card_Print as ") + "select * from Card_Print where cardid = " + CardId.ToString();
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = "create table CTemplate.Design_Master as select * from Design_Master where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Design_Master " : "create table CTemplate.Design_Master as ") + "select * from Design_Master where cardid = " + CardId.ToString();
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = "create table CTemplate.Design_Property as select * from Design_Property where designid in (select designid from Design_Master where cardid = " + CardId.ToString() + ")";
+                    Scmd.CommandText = (created ? "insert into CTemplate.Design_Property " : "create table CTemplate.Design_Property as ") + "select * from Design_Property where designid in (select designid from Design_Master where cardid = " + CardId.ToString() + ")";
                     ConnectionHelper.ExecuteNonQuery(Scmd);
+                    created = true;
                     if (ImportData)
                     {
                         Scmd.CommandText = "create table CTemplate.Card_" + CardId.ToString() + " as select * from Card_" + CardId.ToString();
                         ConnectionHelper.ExecuteNonQuery(Scmd);
                     }
-
-                    mycontrl.Close();
                 }
+                mycontrl.Close();
             }
             catch (Exception e)
             {
