@@ -102,15 +102,14 @@ namespace MITANIA.FrontEnd.Model
                 {
                     using (SqlConnection cn = ConnectionHelper.sqlServerCon())
                     {
-                        // The command is given a second, separate connection from sqlServerCon()
-                        // rather than cn. cn, which the using block owns, is the one closed below.
+                        // The command runs on cn, which the using block owns and which is closed below.
                         using (SqlCommand cmd = new SqlCommand("INSERT INTO ImageSource(FileName,DesignId,cardid,recid,ImageType,Width,Height,TopPoint,LeftPoint," +
                          "Brightness,Contrast,Saturation,Sharpness,ChromaKey,Transparency,CropLeft,CropTop,ImgWidth,ImgHeight)" +
                          "Values(@FileName,'" + imageid.Replace("'", "''") + "'," + cardid.ToString() + "," + recid.ToString() + "," +
                          "'" + imgtype.Replace("'", "''") + "','" + width.ToString() + "','" + height.ToString() + "','" + toppoint.ToString() + "','" + leftpoint.ToString() + "'," +
                          "'" + brightness.ToString() + "','" + contrast.ToString() + "','" + saturation.ToString() + "','" + sharpness.ToString() + "'," +
                          "'" + chromakey.ToString() + "','" + transparency.ToString() + "','" + ImgLeft.ToString() + "','" + ImgTop.ToString() + "'," +
-                         "'" + imgwidth.ToString() + "','" + imgheight.ToString() + "')", ConnectionHelper.sqlServerCon()))
+                         "'" + imgwidth.ToString() + "','" + imgheight.ToString() + "')", cn))
                         {
                             cmd.CommandType = CommandType.Text;
                             cmd.Parameters.Add("@FileName", SqlDbType.Image).Value = ViewModel.ControlToImage.Compress(Convert.FromBase64String(path));
@@ -591,7 +590,7 @@ namespace MITANIA.FrontEnd.Model
                 // same numbers. A path that does not exist stores zeros.
                 using (Image bmp = Image.FromFile(filename))
                 {
-                    str = (str + "'" + bmp.Width.ToString() + "','" + bmp.Height.ToString() + "','0','0'," + designid.ToString() + "," + cardid.ToString() + "," + recid.ToString() + ",'" + bmp.Height.ToString() + "','" + bmp.Width.ToString() + "')");
+                    str = (str + "'" + bmp.Height.ToString() + "','" + bmp.Width.ToString() + "','0','0'," + designid.ToString() + "," + cardid.ToString() + "," + recid.ToString() + ",'" + bmp.Height.ToString() + "','" + bmp.Width.ToString() + "')");
                 }
 
             }
@@ -722,9 +721,13 @@ namespace MITANIA.FrontEnd.Model
                     str = (str + "0,0,'0','0'," + designid.ToString() + "," + cardid.ToString() + "," + recid.ToString() + ",0,0)");
                 }
                 cmd = new SqlCommand(str, ConnectionHelper.sqlServerCon());
-                cmd.CommandType = CommandType.Text;
-                cmd.Parameters.Add("@FileName", SqlDbType.Image).Value = ViewModel.ControlToImage.Compress(Convert.FromBase64String(filename));
-                cmd.ExecuteNonQuery();
+                using (cmd.Connection)
+                using (cmd)
+                {
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.Add("@FileName", SqlDbType.Image).Value = ViewModel.ControlToImage.Compress(Convert.FromBase64String(filename));
+                    cmd.ExecuteNonQuery();
+                }
             }
         }
 
@@ -768,9 +771,8 @@ namespace MITANIA.FrontEnd.Model
 
                     using (OracleConnection cn = ConnectionHelper.OracleCon())
                     {
-                        // The command uses a separate OracleCommand connection instead of cn. Only
-                        // cn is closed here.
-                        using (OracleCommand cmd = new OracleCommand(str, ConnectionHelper.OracleCon()))
+                        // The command runs on cn, which is closed here.
+                        using (OracleCommand cmd = new OracleCommand(str, cn))
                         {
                             cmd.CommandType = CommandType.Text;
                             // An empty filename passes the size fallback above, decodes to zero
