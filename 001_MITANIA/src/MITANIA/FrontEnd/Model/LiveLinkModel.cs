@@ -236,8 +236,14 @@ namespace MITANIA.FrontEnd.Model
             try
             {
                 DataTable dt = new DataTable();
-                OleDbDataAdapter sda = new OleDbDataAdapter("select col.name as FieldName from syscolumns col inner join sysobjects obj on col.id = obj.id where obj.name='" + SqlEscape(TableName) + "'", ConStr); ;
-                sda.Fill(dt);
+                dt.Columns.Add(new DataColumn("FieldName", typeof(String)));
+                using (OleDbConnection con = new OleDbConnection(ConStr))
+                {
+                    con.Open();
+                    DataTable cols = con.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new object[] { null, null, TableName, null });
+                    foreach (DataRow dr in cols.Rows)
+                        dt.Rows.Add(dr["COLUMN_NAME"].ToString());
+                }
                 DataRow drnew = dt.NewRow();
                 drnew[0] = "Please select unique field";
                 dt.Rows.InsertAt(drnew, 0);
@@ -333,7 +339,10 @@ namespace MITANIA.FrontEnd.Model
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         public void DeleteLink(string LiveLinkId)
