@@ -83,7 +83,11 @@ namespace MITANIA.FrontEnd.Model
 
         public void ChangePassword(string UserName, string Password)
         {
-            ConnectionHelper.ExecuteNonQuery("update User_List set Password='" + SqlEscape(Password) + "' where Uname='" + SqlEscape(UserName) + "' ");
+            if (ConnectionHelper.ActiveConnection.Equals("Oracle") ||
+                ConnectionHelper.ActiveConnection.Equals("Access"))
+                ConnectionHelper.ExecuteNonQuery("update User_List set PASSWORD_USER='" + SqlEscape(Password) + "' where Uname='" + SqlEscape(UserName) + "' ");
+            else
+                ConnectionHelper.ExecuteNonQuery("update User_List set Password='" + SqlEscape(Password) + "' where Uname='" + SqlEscape(UserName) + "' ");
         }
         #endregion
     }
