@@ -142,8 +142,8 @@ namespace MITANIA.FrontEnd.Model
             catch (Exception)
             {     
             }
-            // On no match or error this returns the last static Uid, not zero.
-            return Uid;
+            // On no match or error this returns zero.
+            return 0;
         }
     }
 }
