@@ -119,7 +119,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         if (ti.PropertyName == "Width" || ti.PropertyName == "Height")
                         {
-                            double d = Convert.ToDouble(o);
+                            double d = Convert.ToDouble(o ?? tc.ConvertFromString(ti.TextValue));
 
                             pi.SetValue(CurrentBrControl, d, null);
                             object x = tc.ConvertFromString(ti.TextValue);
@@ -163,10 +163,10 @@ namespace MITANIA.FrontEnd.ViewModel
                             {
                                 TextBox txt = (TextBox)CurrentControl;
                                 DateTime tempDt = ((DateItem)(view1.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Text"))).DateValue;
-                                // This round-trips the date through en-US text before it is
-                                // formatted with the user's custom pattern. That only parses when
-                                // the date string matches the culture in use.
-                                tempDt = DateTime.Parse(tempDt.ToString(), System.Globalization.CultureInfo.GetCultureInfo("en-US"));
+                                // This round-trips the date through en-US text, written and read
+                                // in the same culture, before it is formatted with the user's
+                                // custom pattern.
+                                tempDt = DateTime.Parse(tempDt.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US")), System.Globalization.CultureInfo.GetCultureInfo("en-US"));
                                 txt.Text = tempDt.ToString(ti.TextValue);
                             }
 
@@ -480,7 +480,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                             if (customFormat != null && (customFormat as TextItem).TextValue != string.Empty)
                                             {
                                                 DateTime tempDt = DateTime.Parse(
-                                                    ((DateItem)(view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Text"))).DateValue.ToString(),
+                                                    ((DateItem)(view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Text"))).DateValue.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US")),
                                                     System.Globalization.CultureInfo.GetCultureInfo("en-US"));
                                                 temp.Text = tempDt.ToString((customFormat as TextItem).TextValue);
                                             }
