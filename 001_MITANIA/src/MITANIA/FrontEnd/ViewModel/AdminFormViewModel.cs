@@ -102,19 +102,19 @@ namespace MITANIA.FrontEnd.ViewModel
                 //username from datatable
                 string strName = row[3].ToString();
                 //Error when trying ot delete super admin
-                if (Convert.ToInt32(row[2]) == 1)
+                if (Convert.ToInt32(row["Uid"]) == 1)
                 {
-                    // A value of 1 in column 2 marks the super admin, and that row is refused
+                    // A user id of 1 marks the super admin, and that row is refused
                     // before any other check.
                     MessageBox.Show("Cannot delete super admin", "Deletion Error", MessageBoxButtons.OK,
                         MessageBoxIcon.Exclamation);
                     return;
                 }
                     // error msg if logged in used tried to delete it's account
-                else if (Convert.ToInt32(row[2]).Equals(Project.CurrentUId)  )
+                else if (Convert.ToInt32(row["Uid"]).Equals(Project.CurrentUId)  )
                 {
-                    // Column 2 is compared with the current user's id here, so this refusal
-                    // depends on column 2 holding that id.
+                    // The row's id, read from the backend's id column, is compared with the
+                    // current user's id here.
                     MessageBox.Show("Logged in user cannot be delete");
                 }
                 else // otherwise delete user
