@@ -91,7 +91,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 // The undo step stores the previous value before it is overwritten. The same
                 // pattern follows for each effect below.
-                if (_brightness.ToString() != value.ToString())
+                if (_brightness != value)
                     AddToActionUndo(NewActId(), ActualPropertyName, _brightness);
 
                 _brightness = value;
@@ -109,7 +109,7 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             set
             {
-                if (_contrast.ToString() != value.ToString())
+                if (_contrast != value)
                     AddToActionUndo(NewActId(), ActualPropertyName, _contrast);
 
                 _contrast = value;
@@ -127,7 +127,7 @@ namespace MITANIA.FrontEnd.ViewModel
             set
             {
 
-                if (_Hue.ToString() != value.ToString())
+                if (_Hue != value)
                     AddToActionUndo(NewActId(), ActualPropertyName, _Hue);
                 _Hue = value;
                 OnPropertyChanged("Hue");
@@ -143,7 +143,7 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             set
             {
-                if (value.ToString() != _Saturation.ToString())
+                if (value != _Saturation)
                     AddToActionUndo(NewActId(), ActualPropertyName, _Saturation);
                 _Saturation = value;
                 OnPropertyChanged("Saturation");
@@ -159,8 +159,8 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             set
             {
-                // From this property on, values are compared directly as strings, so null on
-                // either side does not throw here.
+                // Values are compared directly as strings, so null on either side does not throw
+                // here.
                 if (_Transparency != value)
                     AddToActionUndo(NewActId(), ActualPropertyName, _Transparency);
                 _Transparency = value;
