@@ -35,10 +35,21 @@ namespace MITANIA.FrontEnd.ViewModel.CollectionViewFilter
             // The single row is reused for every item. Each item's properties are copied in, then
             // "_filter" is evaluated. Items must have the same property names as the item used to
             // build the table.
+            if (_dt == null) _dt = CreateTable(obj);
             var row = _dt.Rows[0];
             var properties = obj.GetType().GetProperties();
             foreach (var propertyInfo in properties) row[propertyInfo.Name] = propertyInfo.GetValue(obj, null);
             return (bool)row["_filter"];
+        }
+
+        private DataTable CreateTable(object item)
+        {
+            var dt = new DataTable();
+            foreach (var propertyInfo in item.GetType().GetProperties())
+                dt.Columns.Add(propertyInfo.Name, propertyInfo.PropertyType);
+            dt.Columns.Add("_filter", typeof(bool), _filterExpression);
+            dt.Rows.Add(dt.NewRow());
+            return dt;
         }
 
         private void UpdateFilter()
