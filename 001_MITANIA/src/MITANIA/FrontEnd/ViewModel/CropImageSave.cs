@@ -248,8 +248,8 @@ namespace MITANIA.FrontEnd.ViewModel
                             // backslash of the assembly location.
                             FileStream signatureStream = new FileStream(location.Remove(location.LastIndexOf('\\') + 1) + "signature.png", FileMode.Open);
                             Bitmap signature = new Bitmap(signatureStream);
-                            signatureStream.Close();
                             g.DrawImage(signature, drawRect, new RectangleF(0f, 0f, signature.Width, signature.Height), GraphicsUnit.Pixel);
+                            signatureStream.Close();
                         }
                         else
                         {
@@ -359,9 +359,9 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 else
                 {
-                    // Here the source rectangle is the scaled size in bitmap pixels, not a crop of
-                    // the bitmap.
-                    g.DrawImage(bitmap, drawRect, new RectangleF(0f, 0f, scaledWidth, scaledHeight), GraphicsUnit.Pixel);
+                    // Here the source rectangle is the part of the bitmap, from the top-left, that
+                    // covers the target at this scale.
+                    g.DrawImage(bitmap, drawRect, new RectangleF(0f, 0f, (float)(targetWidth / scale), (float)(targetHeight / scale)), GraphicsUnit.Pixel);
                 }
             }
         }
