@@ -208,7 +208,7 @@ namespace MITANIA.FrontEnd.ViewModel
 									stringBuilder.Append(" from " + text4 + text6 + " ) as tbl " + text6 + " AND tbl.Row_Number = " + recordcount.ToString());
 									if (text7 != "")
 									{
-										stringBuilder.Append(" GROUP BY " + text11 + " " + text7);
+										stringBuilder.Append(" GROUP BY " + text11 + "," + text9 + " " + text7);
 									}
 									using (SqlCommand sqlCommand2 = new SqlCommand(stringBuilder.ToString(), sqlConnection))
 									{
@@ -222,8 +222,9 @@ namespace MITANIA.FrontEnd.ViewModel
 											dataReader2.Close();
 											sqlConnection.Close();
 										}
-										catch
+										catch (Exception ex3)
 										{
+											int num6 = (int)MessageBox.Show("Could not load records" + Environment.NewLine + ex3.Message.ToString());
 										}
 									}
 								}
@@ -274,6 +275,10 @@ namespace MITANIA.FrontEnd.ViewModel
 						catch (Exception ex2)
 						{
 							int num5 = (int)MessageBox.Show("Could not Connect to Access" + Environment.NewLine + ex2.Message.ToString());
+						}
+						finally
+						{
+							oleDbConnection.Dispose();
 						}
 					}
 				}
@@ -340,6 +345,10 @@ namespace MITANIA.FrontEnd.ViewModel
 								catch (Exception)
 								{
 								}
+								finally
+								{
+									sqlConnection2.Dispose();
+								}
 							}
 							else if (text16 == "Access")
 							{
@@ -372,6 +381,10 @@ namespace MITANIA.FrontEnd.ViewModel
 								}
 								catch (Exception)
 								{
+								}
+								finally
+								{
+									oleDbConnection2.Dispose();
 								}
 							}
 						}
