@@ -156,8 +156,16 @@ namespace MITANIA.FrontEnd.ViewModel
                                                     isSucceed = false;
                                                 }
                                                 catch
-                                                { }
+                                                {
+                                                    olecon.Close();
+                                                    throw;
+                                                }
                                             }
+                                        }
+                                        else
+                                        {
+                                            olecon.Close();
+                                            throw;
                                         }
 
 
