@@ -308,11 +308,12 @@ namespace MITANIA.FrontEnd.ViewModel
             ControlViewModel ctrlEncoder = col.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("Encoder"));
             if (ctrlEncoder != null)
             {
-                // Each ConnectedEncoders read re-lists the readers, so the table searched here and
-                // the one indexed below can be different instances with the same rows.
-                DataRow[] dr = ((DataView)ConnectedEncoders.SourceCollection).Table.Select("ReaderName='" + ((DataFieldItem)ctrlEncoder).TextValue.Replace("'", "''") + "'");
+                // Each ConnectedEncoders read re-lists the readers, so it is read once and the same
+                // table is both searched and indexed.
+                DataTable encoderTable = ((DataView)ConnectedEncoders.SourceCollection).Table;
+                DataRow[] dr = encoderTable.Select("ReaderName='" + ((DataFieldItem)ctrlEncoder).TextValue.Replace("'", "''") + "'");
                 if (dr.Length != 0)
-                    SelectedEncoderView = ((DataView)ConnectedEncoders.SourceCollection).Table.DefaultView[((DataView)ConnectedEncoders.SourceCollection).Table.Rows.IndexOf(dr[0])];
+                    SelectedEncoderView = encoderTable.DefaultView[encoderTable.Rows.IndexOf(dr[0])];
             }
             ControlViewModel ctrlDataField = col.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("DataField"));
             if (ctrlDataField != null)
