@@ -329,15 +329,14 @@ namespace MITANIA.FrontEnd.ViewModel
             ControlViewModel lNode = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
             if (lNode != null)
             {
-                // Left and Top are parsed as int here. A fractional value such as "12.5" throws,
-                // even though the second pass below would accept it.
-                int left = int.Parse(((TextItem)lNode).TextValue);
+                // Left and Top are parsed as double here, the same way as in the second pass below.
+                double left = double.Parse(((TextItem)lNode).TextValue);
                 Canvas.SetLeft(barCodePanel, left);
             }
             ControlViewModel topNode = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
             if (topNode != null)
             {
-                int top = int.Parse(((TextItem)topNode).TextValue);
+                double top = double.Parse(((TextItem)topNode).TextValue);
                 Canvas.SetTop(barCodePanel, top);
             }
             ControlViewModel hTxt = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("HumanText"));
@@ -424,13 +423,13 @@ namespace MITANIA.FrontEnd.ViewModel
             ControlViewModel lNode = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
             if (lNode != null)
             {
-                int left = int.Parse(((TextItem)lNode).TextValue);
+                double left = double.Parse(((TextItem)lNode).TextValue);
                 Canvas.SetLeft(stkpanel, left);
             }
             ControlViewModel topNode = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
             if (topNode != null)
             {
-                int top = int.Parse(((TextItem)topNode).TextValue);
+                double top = double.Parse(((TextItem)topNode).TextValue);
                 Canvas.SetTop(stkpanel, top);
             }
             ControlViewModel hTxt = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("HumanText"));
