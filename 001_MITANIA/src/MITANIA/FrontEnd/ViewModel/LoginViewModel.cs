@@ -105,9 +105,16 @@ namespace MITANIA.FrontEnd.ViewModel
                     onMoveFocus("CheckUserName");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Warning = "Login failed: " + ex.Message;
+                var loginWindow = CheckUserPassword as System.Windows.Window;
+                if (loginWindow != null && loginWindow.IsLoaded)
+                {
+                    // Shown again, so closing it must end the program as before the login.
+                    LoginViewModel.IsButtonClick = false;
+                    loginWindow.Visibility = Visibility.Visible;
+                }
             }
         }
 
