@@ -344,7 +344,7 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private void AddControls(Grid grdMain, string ctrType)
         {
-            MITANIA.Card.FrontEnd.CardDesign o = (MITANIA.Card.FrontEnd.CardDesign)grdMain.Children.Cast<Control>().FirstOrDefault(m => m.Name.Equals("CardDesignUserControl"));
+            MITANIA.Card.FrontEnd.CardDesign o = (MITANIA.Card.FrontEnd.CardDesign)grdMain.Children.OfType<Control>().FirstOrDefault(m => m.Name.Equals("CardDesignUserControl"));
             if (o == null)
                 return;
 
