@@ -36,15 +36,25 @@ namespace MITANIA.FrontEnd.ViewModel
             string mixedCharacters = "No";
             if (objpaswd.chk_passwdlengthAcc.IsChecked == true)
             {
-                // Convert.ToInt32 throws FormatException on empty or non-numeric text, and nothing
-                // here catches it, so the dialog stays open.
-                length = Convert.ToInt32(objpaswd.txt_passwordlengthAcc.Text);
+                // Empty or non-numeric text leaves the dialog open without saving.
+                if (!int.TryParse(objpaswd.txt_passwordlengthAcc.Text, out length))
+                    return;
                 if (objpaswd.chk_passwd_bt_numl_etAcc.IsChecked == true)
                     mixedCharacters = "Yes";
             }
-            if (objpaswd.chk_change_every_5daysAcc.IsChecked == true)
-                days = Convert.ToInt32(objpaswd.txt_daysAcc.Text);
-            PasswordSettingsModel.savepassword(mixedCharacters, days, length);
+            if (objpaswd.chk_change_every_5daysAcc.IsChecked == true
+                && !int.TryParse(objpaswd.txt_daysAcc.Text, out days))
+                return;
+            try
+            {
+                PasswordSettingsModel.savepassword(mixedCharacters, days, length);
+            }
+            catch (Exception ex)
+            {
+                // A failed save keeps the dialog open.
+                System.Windows.MessageBox.Show(ex.Message);
+                return;
+            }
             GlobalServices.ModalService.GoBackward(true);
         }
 
