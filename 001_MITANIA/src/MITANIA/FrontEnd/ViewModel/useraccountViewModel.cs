@@ -134,12 +134,12 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 DataRow row = SelectedView.Row;
                 string str = row[3].ToString();
-                if (Convert.ToInt32(row[2]) == 1)
+                if (Convert.ToInt32(row["Uid"]) == 1)
                 {
                         System.Windows.MessageBox.Show("Cannot delete super admin", "Deletion Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return;
                 }
-                else if (Convert.ToInt32(row[2]).Equals(Project.CurrentUId))
+                else if (Convert.ToInt32(row["Uid"]).Equals(Project.CurrentUId))
                 {
                     System.Windows.MessageBox.Show("Logged in user cannot be delete");
                     return;
