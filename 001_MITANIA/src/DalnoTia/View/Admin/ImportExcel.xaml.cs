@@ -80,16 +80,17 @@ namespace DalnoTia.View.Admin
                             }
                         }
                         SB.Remove(SB.ToString().LastIndexOf(","), 1);
-                        SB.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + EscapeText(Project.CurrentUser) + "', ");
+                        SB.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + EscapeText(Project.CurrentUser) + "', ");
                         if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
                             SB.Append(RId.ToString() + ",");
                         for (int j = 0; j < DataEntryViewModel.ec.tControl2.Count; j++)
                         {
                             if (DataEntryViewModel.ec.tControl2[j].Type == "AUTO NUMBER")
                             {
+                                DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
+                                int stepSize = 1;
                                 if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
-                                    DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
-                                int stepSize = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
+                                    stepSize = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
                                 try
                                 {
                                     if (icnt != 0)
@@ -268,16 +269,17 @@ namespace DalnoTia.View.Admin
                                 }
                             }
                             SB.Remove(SB.ToString().LastIndexOf(","), 1);
-                            SB.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + EscapeText(Project.CurrentUser) + "',");
+                            SB.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + EscapeText(Project.CurrentUser) + "',");
                             if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
                                 SB.Append(RId.ToString() + ",");
                             for (int j = 0; j < DataEntryViewModel.ec.tControl2.Count; j++)
                             {
                                 if (DataEntryViewModel.ec.tControl2[j].Type == "AUTO NUMBER")
                                 {
+                                    DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
+                                    int stepSize = 1;
                                     if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
-                                        DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
-                                    int stepSize = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
+                                        stepSize = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (icnt != 0)
@@ -418,7 +420,7 @@ namespace DalnoTia.View.Admin
                 }
                 else if (DataEntryViewModel.ec.ExcelOverritesView[0].ToString().Equals("Update Existing Records Only"))
                 {
-                    if (DataEntryViewModel.ec.tControl2[1].ToString() == "0")
+                    if (DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() == "0")
                     {
                         MessageBox.Show("Please select the unique field", "LORVOTO", MessageBoxButton.OK, MessageBoxImage.Stop);
                         return;
@@ -446,7 +448,7 @@ namespace DalnoTia.View.Admin
 
                             for (int j = 0; j < DataEntryViewModel.ec.tControl2.Count; j++)
                             {
-                                if (DataEntryViewModel.ec.tControl2[1].ToString() != DataEntryViewModel.ec.tControl2[j].CardId && DataEntryViewModel.ec.tControl2[j].Type != "AUTO NUMBER")
+                                if (DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() != DataEntryViewModel.ec.tControl2[j].CardId && DataEntryViewModel.ec.tControl2[j].Type != "AUTO NUMBER")
                                 {
                                     int ext = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
@@ -562,7 +564,7 @@ namespace DalnoTia.View.Admin
                             if (!SB.ToString().Equals(""))
                             {
                                 SB.Remove(SB.ToString().LastIndexOf(","), 1);
-                                SB.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "', ModifiedBy='" + EscapeText(Project.CurrentUser) + "' ");
+                                SB.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', ModifiedBy='" + EscapeText(Project.CurrentUser) + "' ");
                                 SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + _str.Replace("'", "''").ToString() + "'");
                             }
                         }
@@ -582,7 +584,7 @@ namespace DalnoTia.View.Admin
                 else if (DataEntryViewModel.ec.ExcelOverritesView[0].ToString().Equals("Import New Records And Update Existing Records"))
                 {
                     int icnt;
-                    if (DataEntryViewModel.ec.tControl2[1].ToString() == "0")
+                    if (DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() == "0")
                     {
                         MessageBox.Show("Please select the unique field", "LORVOTO", MessageBoxButton.OK, MessageBoxImage.Stop);
                         return;
@@ -612,7 +614,7 @@ namespace DalnoTia.View.Admin
 
                             for (int j = 0; j < DataEntryViewModel.ec.tControl2.Count; j++)
                             {
-                                if (DataEntryViewModel.ec.tControl2[1].ToString() != DataEntryViewModel.ec.tControl2[j].CardId
+                                if (DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() != DataEntryViewModel.ec.tControl2[j].CardId
                                     && DataEntryViewModel.ec.tControl2[j].Type != "AUTO NUMBER")
                                 {
                                     int ext = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
@@ -737,7 +739,7 @@ namespace DalnoTia.View.Admin
                             if (!SB.ToString().Equals(""))
                             {
                                 SB.Remove(SB.ToString().LastIndexOf(","), 1);
-                                SB.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "', ModifiedBy='" + EscapeText(Project.CurrentUser) + "' ");
+                                SB.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', ModifiedBy='" + EscapeText(Project.CurrentUser) + "' ");
                                 SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + _str.Replace("'", "''").ToString() + "'");
                             }
                         }
@@ -760,16 +762,17 @@ namespace DalnoTia.View.Admin
                                 }
                             }
                             SB.Remove(SB.ToString().LastIndexOf(","), 1);
-                            SB.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + EscapeText(Project.CurrentUser) + "', ");
+                            SB.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + EscapeText(Project.CurrentUser) + "', ");
                             if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
                                 SB.Append(RId.ToString() + ",");
                             for (int j = 0; j < DataEntryViewModel.ec.tControl2.Count; j++)
                             {
                                 if (DataEntryViewModel.ec.tControl2[j].Type == "AUTO NUMBER")
                                 {
+                                    DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
+                                    int stepSize = 1;
                                     if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
-                                        DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
-                                    int stepSize = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
+                                        stepSize = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (icnt != 0)
