@@ -67,16 +67,17 @@ namespace DalnoTia.View.Admin
                             }
                         }
                         str.Remove(str.ToString().LastIndexOf(","), 1);
-                        str.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + Project.CurrentUser + "', ");
+                        str.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + Project.CurrentUser + "', ");
                         if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
                             str.Append(Id.ToString() + ",");
                         for (int k = 0; k < DataEntryViewModel.ec.tControl2.Count; k++)
                         {
                             if (DataEntryViewModel.ec.tControl2[k].Type == "AUTO NUMBER")
                             {
+                                DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
+                                int step = 1;
                                 if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
-                                    DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
-                                int step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
+                                    step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
                                 try
                                 {
                                     if (j != 0)
@@ -132,7 +133,7 @@ namespace DalnoTia.View.Admin
                                                     {
                                                         wc.DownloadFile(val2d, finalphotoname);
                                                     }
-                                                    catch { }
+                                                    catch { finalphotoname = val2d; }
                                                 }
                                                 strval = finalphotoname;
                                                 ImageProcess.InsertImagePath(finalphotoname, DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
@@ -227,16 +228,17 @@ namespace DalnoTia.View.Admin
                                 }
                             }
                             str.Remove(str.ToString().LastIndexOf(","), 1);
-                            str.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + Project.CurrentUser + "', ");
+                            str.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + Project.CurrentUser + "', ");
                             if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
                                 str.Append(Id.ToString() + ",");
                             for (int k = 0; k < DataEntryViewModel.ec.tControl2.Count; k++)
                             {
                                 if (DataEntryViewModel.ec.tControl2[k].Type == "AUTO NUMBER")
                                 {
+                                    DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
+                                    int step = 1;
                                     if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
-                                        DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
-                                    int step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
+                                        step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (j != 0)
@@ -292,7 +294,7 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             wc.DownloadFile(val2d, finalphotoname);
                                                         }
-                                                        catch { }
+                                                        catch { finalphotoname = val2d; }
                                                     }
                                                     strval = finalphotoname;
                                                     ImageProcess.InsertImagePath(finalphotoname, DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
@@ -379,7 +381,7 @@ namespace DalnoTia.View.Admin
                             str.Append("UPDATE card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]).ToString() + " SET ");
                                 for (int k = 0; k < DataEntryViewModel.ec.tControl2.Count; k++)
                                 {
-                                    if (DataEntryViewModel.ec.tControl2[1].ToString() != DataEntryViewModel.ec.tControl2[k].CardId 
+                                    if (DataEntryViewModel.ec.ActDirFieldsView[1].ToString() != DataEntryViewModel.ec.tControl2[k].CardId 
                                         && DataEntryViewModel.ec.tControl2[k].Type != "AUTO NUMBER")
                                     {
                                         int index = DataEntryViewModel.ec.GetIndexActDir(DataEntryViewModel.ec.tControl2[k]);
@@ -426,7 +428,7 @@ namespace DalnoTia.View.Admin
                                                             {
                                                                 wc.DownloadFile(val2d, finalphotoname);
                                                             }
-                                                            catch { }
+                                                            catch { finalphotoname = val2d; }
                                                         }
                                                         strval = finalphotoname;
                                                         foreach (DataRow photoRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]), int.Parse(DataEntryViewModel.ec.ActDirFieldsView[1].ToString()), colValue).Rows)
@@ -488,7 +490,7 @@ namespace DalnoTia.View.Admin
                                 if (!str.ToString().Equals(""))
                                 {
                                     str.Remove(str.ToString().LastIndexOf(","), 1);
-                                    str.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
+                                    str.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
 
                                     str.Append(" WHERE Field_" + DataEntryViewModel.ec.ActDirFieldsView[1].ToString() + "='" + colValue.Replace("'", "''").ToString() + "'");
                                 }
@@ -517,7 +519,7 @@ namespace DalnoTia.View.Admin
                                 str.Append("UPDATE card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]).ToString() + " SET ");
                                 for (int k = 0; k < DataEntryViewModel.ec.tControl2.Count; k++)
                                 {
-                                    if (DataEntryViewModel.ec.tControl2[1].ToString() != DataEntryViewModel.ec.tControl2[k].CardId
+                                    if (DataEntryViewModel.ec.ActDirFieldsView[1].ToString() != DataEntryViewModel.ec.tControl2[k].CardId
                                         && DataEntryViewModel.ec.tControl2[k].Type != "AUTO NUMBER")
                                     {
                                         int index = DataEntryViewModel.ec.GetIndexActDir(DataEntryViewModel.ec.tControl2[k]);
@@ -565,7 +567,7 @@ namespace DalnoTia.View.Admin
                                                             {
                                                                 wc.DownloadFile(val2d, finalphotoname);
                                                             }
-                                                            catch { }
+                                                            catch { finalphotoname = val2d; }
                                                         }
                                                         strval = finalphotoname;
                                                         foreach (DataRow photoRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]), int.Parse(DataEntryViewModel.ec.ActDirFieldsView[1].ToString()), colValue).Rows)
@@ -634,7 +636,7 @@ namespace DalnoTia.View.Admin
                                 if (!str.ToString().Equals(""))
                                 {
                                     str.Remove(str.ToString().LastIndexOf(","), 1);
-                                    str.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
+                                    str.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
 
                                     str.Append(" WHERE Field_" + DataEntryViewModel.ec.ActDirFieldsView[1].ToString() + "='" + colValue.Replace("'", "''").ToString() + "'");
                                 }
@@ -657,16 +659,17 @@ namespace DalnoTia.View.Admin
                                 }
                             }
                             str.Remove(str.ToString().LastIndexOf(","), 1);
-                            str.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + Project.CurrentUser + "', ");
+                            str.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + Project.CurrentUser + "', ");
                             if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
                                 str.Append(Id.ToString() + ",");
                             for (int k = 0; k < DataEntryViewModel.ec.tControl2.Count; k++)
                             {
                                 if (DataEntryViewModel.ec.tControl2[k].Type == "AUTO NUMBER")
                                 {
+                                    DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
+                                    int step = 1;
                                     if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
-                                        DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
-                                    int step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
+                                        step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (j != 0)
@@ -722,7 +725,7 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             wc.DownloadFile(val2d, finalphotoname);
                                                         }
-                                                        catch { }
+                                                        catch { finalphotoname = val2d; }
                                                     }
                                                     strval = finalphotoname;
                                                     ImageProcess.InsertImagePath(finalphotoname, DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
