@@ -140,6 +140,8 @@ namespace MITANIA.FrontEnd.Model.Admin
                             }
                             catch
                             {
+                                conn.Close();
+                                throw;
                             }
                         }
                     }
@@ -167,17 +169,16 @@ namespace MITANIA.FrontEnd.Model.Admin
 
                     sql.Remove(sql.ToString().LastIndexOf(","), 1);
                     sql.Append(")Values(");
-                    sql.Append(@"'" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + @"','" + Project.CurrentUser + "',");
+                    sql.Append(@"'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + @"','" + Project.CurrentUser + "',");
                     var retVal = "";
                     for (var j = 0; j < CardDbFieldLinkSql.Count; j++)
                     {
                         if (CardDbFieldLinkSql[j].Type == "AUTO NUMBER")
                         {
                             int step = 1;
+                            DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
                             if (DEVM.GetControlProp("Step") != "")
-                                DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
-                            ;
-                            step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                             try
                             {
                                 if (i != 0)
@@ -264,7 +265,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             path = path + @"\";
                                     }
 
-                                    String sPath = path + dataRow[columnIndexSql].ToString();
+                                    String sPath = path + (columnIndexSql >= 0 ? dataRow[columnIndexSql].ToString() : "");
                                     if (CardDbFieldLinkSql[j].imgformat != null)
                                         sPath = sPath + CardDbFieldLinkSql[j].imgformat[0].ToString();
 
@@ -370,6 +371,8 @@ namespace MITANIA.FrontEnd.Model.Admin
                             }
                             catch
                             {
+                                conn.Close();
+                                throw;
                             }
                         }
                     }
@@ -398,16 +401,16 @@ namespace MITANIA.FrontEnd.Model.Admin
                         }
 
                         sql.Remove(sql.ToString().LastIndexOf(","), 1);
-                        sql.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + @"','" + Project.CurrentUser + "',");
+                        sql.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + @"','" + Project.CurrentUser + "',");
 
                         for (var j = 0; j < CardDbFieldLinkSql.Count; j++)
                         {
                             if (CardDbFieldLinkSql[j].Type == "AUTO NUMBER")
                             {
                                 int step = 1;
+                                DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
                                 if (DEVM.GetControlProp("Step") != "")
-                                    DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
-                                step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                    step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                 try
                                 {
                                     if (i != 0)
@@ -492,7 +495,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 path = path + @"\";
                                         }
 
-                                        String sPath = path + dataRow[columnIndexSql].ToString();
+                                        String sPath = path + (columnIndexSql >= 0 ? dataRow[columnIndexSql].ToString() : "");
                                         if (CardDbFieldLinkSql[j].imgformat != null)
                                             sPath = sPath + CardDbFieldLinkSql[j].imgformat[0].ToString();
 
@@ -596,6 +599,8 @@ namespace MITANIA.FrontEnd.Model.Admin
                             }
                             catch
                             {
+                                conn.Close();
+                                throw;
                             }
                         }
                     }
@@ -612,14 +617,14 @@ namespace MITANIA.FrontEnd.Model.Admin
 
                         for (var j = 0; j < CardDbFieldLinkSql.Count; j++)
                         {
-                            if (SqlLinkFieldsView[1].ToString() != CardDbFieldLinkSql[j].CardId)
+                            if (SqlLinkFieldsView[1].ToString() != CardDbFieldLinkSql[j].CardId && CardDbFieldLinkSql[j].Type != "AUTO NUMBER")
                             {
                                 if (CardDbFieldLinkSql[j].Type == "AUTO NUMBER")
                                 {
                                     int step = 1;
+                                    DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
                                     if (DEVM.GetControlProp("Step") != "")
-                                        DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
-                                    step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                        step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (i != 0)
@@ -708,7 +713,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 if (!path.EndsWith(@"\"))
                                                     path = path + @"\";
                                             }
-                                            String sPath = path + dataRow[columnIndexSql].ToString();
+                                            String sPath = path + (columnIndexSql >= 0 ? dataRow[columnIndexSql].ToString() : "");
                                             if (CardDbFieldLinkSql[j].imgformat != null)
                                                 sPath = sPath + CardDbFieldLinkSql[j].imgformat[0].ToString();
 
@@ -774,7 +779,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         if (!sql.ToString().Equals(""))
                         {
                             sql.Remove(sql.ToString().LastIndexOf(","), 1);
-                            sql.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + @"', ModifiedBy='" + Project.CurrentUser + @"' ");
+                            sql.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + @"', ModifiedBy='" + Project.CurrentUser + @"' ");
                             sql.Append(" WHERE Field_" + SqlLinkFieldsView[1].ToString() + "='" + dataRow[SqlLinkFieldsView[0].ToString().Substring(SqlLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString().Replace("'", "''") + "';");
                         }
                     }
@@ -820,6 +825,8 @@ namespace MITANIA.FrontEnd.Model.Admin
                             }
                             catch
                             {
+                                conn.Close();
+                                throw;
                             }
                         }
                     }
@@ -836,14 +843,14 @@ namespace MITANIA.FrontEnd.Model.Admin
 
                         for (var j = 0; j < CardDbFieldLinkSql.Count; j++)
                         {
-                            if (SqlLinkFieldsView[1].ToString() != CardDbFieldLinkSql[j].CardId)
+                            if (SqlLinkFieldsView[1].ToString() != CardDbFieldLinkSql[j].CardId && CardDbFieldLinkSql[j].Type != "AUTO NUMBER")
                             {
                                 if (CardDbFieldLinkSql[j].Type == "AUTO NUMBER")
                                 {
                                     int step = 1;
+                                    DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
                                     if (DEVM.GetControlProp("Step") != "")
-                                        DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
-                                    step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                        step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (i != 0)
@@ -932,7 +939,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 if (!path.EndsWith(@"\"))
                                                     path = path + @"\";
                                             }
-                                            String sPath = path + dataRow[columnIndexSql].ToString();
+                                            String sPath = path + (columnIndexSql >= 0 ? dataRow[columnIndexSql].ToString() : "");
                                             if (CardDbFieldLinkSql[j].imgformat != null)
                                                 sPath = sPath + CardDbFieldLinkSql[j].imgformat[0].ToString();
 
@@ -990,7 +997,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         if (!sql.ToString().Equals(""))
                         {
                             sql.Remove(sql.ToString().LastIndexOf(","), 1);
-                            sql.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + @"', ModifiedBy='" + Project.CurrentUser + @"' ");
+                            sql.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + @"', ModifiedBy='" + Project.CurrentUser + @"' ");
                             sql.Append(" WHERE Field_" + SqlLinkFieldsView[1].ToString() + "='" + dataRow[SqlLinkFieldsView[0].ToString().Substring(SqlLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString().Replace("'", "''") + "';");
                         }
                     }
@@ -1013,16 +1020,16 @@ namespace MITANIA.FrontEnd.Model.Admin
                         }
 
                         sql.Remove(sql.ToString().LastIndexOf(","), 1);
-                        sql.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + @"','" + Project.CurrentUser + "',");
+                        sql.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + @"','" + Project.CurrentUser + "',");
 
                         for (var j = 0; j < CardDbFieldLinkSql.Count; j++)
                         {
                             if (CardDbFieldLinkSql[j].Type == "AUTO NUMBER")
                             {
                                 int step = 1;
+                                DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
                                 if (DEVM.GetControlProp("Step") != "")
-                                    DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLinkSql[j].CardId);
-                                step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                    step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                 try
                                 {
                                     if (i != 0)
@@ -1105,7 +1112,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             if (!path.EndsWith(@"\"))
                                                 path = path + @"\";
                                         }
-                                        String sPath = path + dataRow[columnIndexSql].ToString();
+                                        String sPath = path + (columnIndexSql >= 0 ? dataRow[columnIndexSql].ToString() : "");
                                         if (CardDbFieldLinkSql[j].imgformat != null)
                                             sPath = sPath + CardDbFieldLinkSql[j].imgformat[0].ToString();
 
