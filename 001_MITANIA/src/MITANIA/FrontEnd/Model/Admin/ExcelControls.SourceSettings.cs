@@ -217,8 +217,8 @@ namespace MITANIA.FrontEnd.Model.Admin
                 AccDb = DtLastImprt.Rows[0]["MSAccessFileName"].ToString();
                 if (System.IO.File.Exists(AccDb))
                 {
-                    AccPass = DtLastImprt.Rows[0]["MSAccessUserName"].ToString();
-                    AccUser = DtLastImprt.Rows[0]["MSAccesPassword"].ToString();
+                    AccPass = DtLastImprt.Rows[0]["MSAccesPassword"].ToString();
+                    AccUser = DtLastImprt.Rows[0]["MSAccessUserName"].ToString();
                     DataRow[] dr = ((DataView)AccessOverrites.SourceCollection).Table.Select("Conditions='" + DtLastImprt.Rows[0]["MSAccessCondition"].ToString() + "'");
                     if (dr.Length != 0)
                         AccessOverritesView = ((DataView)AccessOverrites.SourceCollection).Table.DefaultView[((DataView)AccessOverrites.SourceCollection).Table.Rows.IndexOf(dr[0])];
@@ -235,7 +235,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     // Rows from Select are mapped back through Rows.IndexOf into DefaultView. This
                     // is valid only while the default view is unsorted and unfiltered, so that row
                     // order matches view order.
-                    DataRow[] dr3 = ((DataView)GetSqlTableNames.SourceCollection).Table.Select("TableName='" + DtLastImprt.Rows[0]["AccessTableName"].ToString() + "'");
+                    DataRow[] dr3 = ((DataView)GetSqlTableNames.SourceCollection).Table.Select("TableName='" + DtLastImprt.Rows[0]["AccessTableName"].ToString().Replace("'", "''") + "'");
                     if (dr3.Length != 0)
                         TableSelectedItem = ((DataView)GetSqlTableNames.SourceCollection).Table.DefaultView[((DataView)GetSqlTableNames.SourceCollection).Table.Rows.IndexOf(dr3[0])];
 
@@ -272,7 +272,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         // "JPG" gives ["Photos", "Pic", "JPG"]. A value with fewer
                                         // parts throws here, and the empty catch below skips the
                                         // rest of this field.
-                                        DataRow[] dr4 = CardDbFieldLink[i].GetExcelFieldACC.Select("FieldName='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[1] + "'");
+                                        DataRow[] dr4 = CardDbFieldLink[i].GetExcelFieldACC.Select("FieldName='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[1].Replace("'", "''") + "'");
                                         if (dr4.Length != 0)
                                         {
                                             CardDbFieldLink[i].CardSelectionACC = CardDbFieldLink[i].GetExcelFieldACC.DefaultView[CardDbFieldLink[i].GetExcelFieldACC.Rows.IndexOf(dr4[0])];
@@ -301,7 +301,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     try
                                     {
                                         CardDbFieldLink[i].isImport = true;
-                                        DataRow[] dr4 = CardDbFieldLink[i].GetExcelFieldACC.Select("FieldName='" + drcardfs["FieldName"].ToString() + "'");
+                                        DataRow[] dr4 = CardDbFieldLink[i].GetExcelFieldACC.Select("FieldName='" + drcardfs["FieldName"].ToString().Replace("'", "''") + "'");
                                         if (dr4.Length != 0)
                                             CardDbFieldLink[i].CardSelectionACC = CardDbFieldLink[i].GetExcelFieldACC.DefaultView[CardDbFieldLink[i].GetExcelFieldACC.Rows.IndexOf(dr4[0])];
                                     }
@@ -326,7 +326,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     if (dr9.Length != 0)
                         AccessLinkFieldsView = ((DataView)AccessLinkFields.SourceCollection).Table.DefaultView[((DataView)AccessLinkFields.SourceCollection).Table.Rows.IndexOf(dr9[0])];
 
-                    DataRow[] dr10 = ((DataView)AccessUniqueFields.SourceCollection).Table.Select("FieldName='" + DtLastImprt.Rows[0]["AccessPrimaryFld"].ToString() + "'");
+                    DataRow[] dr10 = ((DataView)AccessUniqueFields.SourceCollection).Table.Select("FieldName='" + DtLastImprt.Rows[0]["AccessPrimaryFld"].ToString().Replace("'", "''") + "'");
                     if (dr10.Length != 0)
                         AccessUniqueFieldsView = ((DataView)AccessUniqueFields.SourceCollection).Table.DefaultView[((DataView)AccessUniqueFields.SourceCollection).Table.Rows.IndexOf(dr10[0])];
 
@@ -373,7 +373,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     // index 1.
                                     if (!drcardfs["FieldName"].ToString().StartsWith("#############@@@@@@@@@@@@"))
                                     {
-                                        DataRow[] dr4 = tControl2[i].GetExcelFieldActDir.Select("FieldName='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[0] + "'");
+                                        DataRow[] dr4 = tControl2[i].GetExcelFieldActDir.Select("FieldName='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[0].Replace("'", "''") + "'");
 
                                         if (dr4.Length != 0)
                                             tControl2[i].cardSelectionActDir = tControl2[i].GetExcelFieldActDir.DefaultView[tControl2[i].GetExcelFieldActDir.Rows.IndexOf(dr4[0])];
@@ -403,7 +403,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     // the same three-part layout as the Access restore: folder,
                                     // column, image type. Index 2 is read even when the column
                                     // lookup fails.
-                                    DataRow[] dr4 = tControl2[i].GetExcelFieldActDir.Select("FieldName='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[1] + "'");
+                                    DataRow[] dr4 = tControl2[i].GetExcelFieldActDir.Select("FieldName='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[1].Replace("'", "''") + "'");
                                     if (dr4.Length != 0)
                                     {
                                         tControl2[i].cardSelectionActDir = tControl2[i].GetExcelFieldActDir.DefaultView[tControl2[i].GetExcelFieldActDir.Rows.IndexOf(dr4[0])];
@@ -419,7 +419,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                             }
                             else
                             {
-                                DataRow[] dr4 = tControl2[i].GetExcelFieldActDir.Select("FieldName='" + drcardfs["FieldName"].ToString() + "'");
+                                DataRow[] dr4 = tControl2[i].GetExcelFieldActDir.Select("FieldName='" + drcardfs["FieldName"].ToString().Replace("'", "''") + "'");
                                 if (dr4.Length != 0)
                                     tControl2[i].cardSelectionActDir = tControl2[i].GetExcelFieldActDir.DefaultView[tControl2[i].GetExcelFieldActDir.Rows.IndexOf(dr4[0])];
                             }
@@ -432,13 +432,13 @@ namespace MITANIA.FrontEnd.Model.Admin
                 if (dr.Length != 0)
                     ActDirOverritesView = ((DataView)ActDirOverrites.SourceCollection).Table.DefaultView[((DataView)ActDirOverrites.SourceCollection).Table.Rows.IndexOf(dr[0])];
 
-                DataRow[] dr2 = ((DataView)ActDirLinkFields.SourceCollection).Table.Select("SqlFieldName='" + DtLastImprt.Rows[0]["ActDirUniqueFld"].ToString() + "'");
+                DataRow[] dr2 = ((DataView)ActDirLinkFields.SourceCollection).Table.Select("SqlFieldName='" + DtLastImprt.Rows[0]["ActDirUniqueFld"].ToString().Replace("'", "''") + "'");
                 if (dr2.Length != 0)
                     ActDirFieldsView = ((DataView)ActDirLinkFields.SourceCollection).Table.DefaultView[((DataView)ActDirLinkFields.SourceCollection).Table.Rows.IndexOf(dr2[0])];
 
 
 
-                DataRow[] dr3 = ((DataView)ActDirUniqueFields.SourceCollection).Table.Select("FieldName='" + DtLastImprt.Rows[0]["ActDirlPrimaryFld"].ToString() + "'");
+                DataRow[] dr3 = ((DataView)ActDirUniqueFields.SourceCollection).Table.Select("FieldName='" + DtLastImprt.Rows[0]["ActDirlPrimaryFld"].ToString().Replace("'", "''") + "'");
                 if (dr3.Length != 0)
                     ActDirUniqueFieldsView = ((DataView)ActDirUniqueFields.SourceCollection).Table.DefaultView[((DataView)ActDirUniqueFields.SourceCollection).Table.Rows.IndexOf(dr3[0])];
 
@@ -485,7 +485,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     {
                                         // Excel columns are matched on "Name", the header text
                                         // collected from row 1 of the selected sheet.
-                                        DataRow[] dr4 = tControl2[i].GetExcelField.Select("Name='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[0] + "'");
+                                        DataRow[] dr4 = tControl2[i].GetExcelField.Select("Name='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[0].Replace("'", "''") + "'");
 
                                         if (dr4.Length != 0)
                                             tControl2[i].CardSelection = tControl2[i].GetExcelField.DefaultView[tControl2[i].GetExcelField.Rows.IndexOf(dr4[0])];
@@ -511,7 +511,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     // This is the Excel image field layout: folder at index 0,
                                     // header name at index 1, image type at index 2. Nothing
                                     // catches a short value here.
-                                    DataRow[] dr4 = tControl2[i].GetExcelField.Select("Name='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[1] + "'");
+                                    DataRow[] dr4 = tControl2[i].GetExcelField.Select("Name='" + drcardfs["FieldName"].ToString().Split(strarray, StringSplitOptions.RemoveEmptyEntries)[1].Replace("'", "''") + "'");
                                     if (dr4.Length != 0)
                                     {
                                         tControl2[i].CardSelection = tControl2[i].GetExcelField.DefaultView[tControl2[i].GetExcelField.Rows.IndexOf(dr4[0])];
@@ -527,7 +527,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                             }
                             else
                             {
-                                DataRow[] dr4 = tControl2[i].GetExcelField.Select("Name='" + drcardfs["FieldName"].ToString() + "'");
+                                DataRow[] dr4 = tControl2[i].GetExcelField.Select("Name='" + drcardfs["FieldName"].ToString().Replace("'", "''") + "'");
                                 if (dr4.Length != 0)
                                     tControl2[i].CardSelection = tControl2[i].GetExcelField.DefaultView[tControl2[i].GetExcelField.Rows.IndexOf(dr4[0])];
                             }
@@ -540,7 +540,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                 if (dr.Length != 0)
                     ExcelOverritesView = ((DataView)ExcelOverrites.SourceCollection).Table.DefaultView[((DataView)ExcelOverrites.SourceCollection).Table.Rows.IndexOf(dr[0])];
 
-                DataRow[] dr2 = ((DataView)ExcelLinkFields.SourceCollection).Table.Select("SqlFieldName='" + DtLastImprt.Rows[0]["MSExcelUniqueFld"].ToString() + "'");
+                DataRow[] dr2 = ((DataView)ExcelLinkFields.SourceCollection).Table.Select("SqlFieldName='" + DtLastImprt.Rows[0]["MSExcelUniqueFld"].ToString().Replace("'", "''") + "'");
                 if (dr2.Length != 0)
                     ExcelLinkFieldsView = ((DataView)ExcelLinkFields.SourceCollection).Table.DefaultView[((DataView)ExcelLinkFields.SourceCollection).Table.Rows.IndexOf(dr2[0])];
 
@@ -615,11 +615,12 @@ namespace MITANIA.FrontEnd.Model.Admin
                     MessageBox.Show("Required file is in use", "Access denied !", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Excel", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
             // Quit runs after the catch, so Excel is closed even when reading fails. Exceptions
-            // themselves are dropped silently.
+            // are reported to the user.
             if (excelCreate != null)
                 excelCreate.Quit();
         }
@@ -748,6 +749,7 @@ namespace MITANIA.FrontEnd.Model.Admin
 
                     if (excelCreate != null)
                         excelCreate.Quit();
+                    excelCreate = null;
                 }
                 else
                 {
@@ -757,6 +759,8 @@ namespace MITANIA.FrontEnd.Model.Admin
             catch (Exception)
             {
             }
+            if (excelCreate != null)
+                excelCreate.Quit();
         }
         #endregion
     }

@@ -92,7 +92,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                 // empty name.
                                 string ColumnName = ((Excel.Range)worksheet.Cells[1, j]).Text.ToString();
                                 // DataTable column names must be unique, so a repeated header
-                                // throws here. Reading then stops, the exception is swallowed
+                                // throws here. Reading then stops, the exception is reported
                                 // below, and the lists keep only the columns added before it.
                                 dtExcel.Columns.Add(ColumnName, System.Type.GetType("System.String"));
                                 lstExcelCols.Add(ColumnName);
@@ -113,6 +113,9 @@ namespace MITANIA.FrontEnd.Model.Admin
                 }
                 catch (Exception e1)
                 {
+                    // A null sheet only means the sheet list is being replaced.
+                    if (SelectedViewSheets != null)
+                        MessageBox.Show(e1.Message, "Excel", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 // Quit runs after the catch, so the Excel process is closed even when opening or
                 // reading the workbook failed.
