@@ -386,6 +386,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     SqlDataAdapter dtadapter = new SqlDataAdapter(SqlCmd1);
                     DataSet ds = new DataSet();
                     dtadapter.Fill(ds);
+                    dtadapter.Dispose(); SqlCmd1.Dispose(); SqlCon1.Close(); SqlCon1.Dispose();
                     GetSqlTableNames = System.Windows.Data.CollectionViewSource.GetDefaultView(ds.Tables[0]);
 
                     // The saved table is selected only if it still exists on the server; otherwise
@@ -561,7 +562,6 @@ namespace MITANIA.FrontEnd.Model.Admin
             ProjectViewModel.projectID = System.Convert.ToInt64(PrjSelectedView.Row[0]);
             System.ComponentModel.ICollectionView TagNote = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());            
 
-            SelectedViewACC = (System.Data.DataRowView)TagNote.CurrentItem;
             return TagNote;
         }
         private System.ComponentModel.ICollectionView GetCardTemplateACC()
@@ -728,8 +728,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     #region controltype Autonumber
                     else if (TypeName == "AUTO NUMBER")
                     {
-                            if (DEVM.GetControlProp("Step") != "")
-                                DEVM.PropertyDesignId = Convert.ToDecimal(item["DesignId"].ToString());
+                            DEVM.PropertyDesignId = Convert.ToDecimal(item["DesignId"].ToString());
                             // Step and Number must be numeric; Convert.ToInt32 throws on a blank
                             // or non-numeric value.
                             int TagCountIncrement = Convert.ToInt32(DEVM.GetControlProp("Step"));
