@@ -181,7 +181,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                 // left as it was.
                 if (dsExcel == null || dsExcel.Tables.Count < 1) return;
 
-                int lastimportId = UpdateLastImportExcel(int.Parse(PrjSelectedView["ProjectId"].ToString()), int.Parse(SelectedView[0].ToString()), ExcelFilePath, ExcelOverritesView[0].ToString(), ExcelLinkFieldsView[0].ToString(),int.Parse(SelectedViewSheets[1].ToString()));
+                int lastimportId = UpdateLastImportExcel(int.Parse(PrjSelectedView["ProjectId"].ToString()), int.Parse(SelectedView[0].ToString()), ExcelFilePath, ExcelOverritesView[0].ToString(), ExcelLinkFieldsView == null ? "" : ExcelLinkFieldsView[0].ToString(),int.Parse(SelectedViewSheets[1].ToString()));
 
                 for (int i = 0; i < tControl2.Count; i++)
                 {
