@@ -241,7 +241,7 @@ namespace MITANIA.FrontEnd.Model
 
         public static bool IsCardNameExists(string cardname)
         {
-            var ds = ConnectionHelper.ExecuteDataTable("select lower(cardname) from Card_Master where cardname = '" + cardname.ToLower().Replace("'", "''") + "'");
+            var ds = ConnectionHelper.ExecuteDataTable("select cardname from Card_Master where " + (ConnectionHelper.ActiveConnection == "Access" ? "lcase" : "lower") + "(cardname) = '" + cardname.ToLower().Replace("'", "''") + "'");
             if (ds.Rows.Count > 0)
                 return true;
             return false;
@@ -398,10 +398,11 @@ namespace MITANIA.FrontEnd.Model
                         // 12-hour clock and an AM/PM marker.
                         ConnectionHelper.ExecuteNonQuery("update Card_Master  set CardName='" + ((CardDesignViewModel)canFront.DataContext).CardName.Replace("'", "''") + "',ProjectId='" + QuoteText(ProjectViewModel.projectID) + "',Orientation='" + QuoteText(canFront.CardOrientation) + "',CardWidth=" + canFront.Width + ",CardHeight=" + canFront.Height + ",UpdatedOn='" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "',UpdatedBy='" + QuoteText(Project.CurrentUser) + "', Updated = '1' where CardId=" + canFront.CardID);
                         ConnectionHelper.ExecuteNonQuery("update card_graphic set CardId=" + canFront.CardID + ",FrontBgColor='" + QuoteText(str1) + "',BackBgColor='" + QuoteText(str2) + "',FrontBgPic='" + QuoteText(canFront.BackgroundImage) + "',Print_Sides='" + QuoteText(canFront.PrintSides) + "',PrinterSettings='" + QuoteText(canFront.PrinterSettings) + "',BackBgPic='" + QuoteText(canBack.BackgroundImage) + "' where CardID=" + canFront.CardID);
-                        // Comma list of the DesignIds already stored for elements on the canvas,
-                        // for example "12,15". Those Design_Master rows are deleted and then
-                        // inserted again by AddChildControls.
-                        string str3 = string.Join(",", (DragDropViewModel.ObjCollection.Cast<FrameworkElement>().Where<FrameworkElement>(x => Convert.ToInt64(x.GetValue(DragDropViewModel.DesignId)) > 0L).Select<FrameworkElement, string>(x => x.GetValue(DragDropViewModel.DesignId).ToString())).ToArray<string>());
+                        // Comma list of the stored DesignIds of elements deleted or cut from the
+                        // canvas (ObjCollection) and not put back on it, for example "12,15".
+                        // Those Design_Master rows are deleted; the rows of elements still on the
+                        // canvas are kept and updated by AddChildControls.
+                        string str3 = string.Join(",", (DragDropViewModel.ObjCollection.Cast<FrameworkElement>().Where<FrameworkElement>(x => Convert.ToInt64(x.GetValue(DragDropViewModel.DesignId)) > 0L && !canFront.Children.Contains(x) && !canBack.Children.Contains(x)).Select<FrameworkElement, string>(x => x.GetValue(DragDropViewModel.DesignId).ToString())).ToArray<string>());
                         ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = " + canFront.CardID + ")");
                         // When no element has a stored id, the list is empty. The delete is
                         // skipped, because "in ( )" is not valid SQL.
@@ -443,6 +444,7 @@ namespace MITANIA.FrontEnd.Model
                 }
                 catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
                 }
             }
             catch (Exception ex)
@@ -450,12 +452,13 @@ namespace MITANIA.FrontEnd.Model
                 string message = ex.Message;
             }
             // True only when a new card was inserted. Updating an existing card returns false, and
-            // so does any exception, because every exception is swallowed.
+            // so does any exception.
             return flag;
         }
         /// <summary>
-        /// Save As: always inserts a new Card_Master row under cardname, and AddChildControlsSaveAs
-        /// inserts every element as a new design. The existing card is never updated.
+        /// Save As: inserts a new Card_Master row under cardname, or rewrites the card of that name
+        /// when the user replaces it, and AddChildControlsSaveAs inserts every element as a new
+        /// design. The card being edited is never updated.
         /// </summary>
         public static bool SaveCardTemplate(MITANIA.FrontEnd.Controls.Card.CardTemplate canFront, MITANIA.FrontEnd.Controls.Card.CardTemplate canBack, System.Windows.Controls.ListView lstNonPrint, string cardname)
         {
@@ -474,6 +477,7 @@ namespace MITANIA.FrontEnd.Model
                 Cards.dt1.Columns.Add("PropertyValue");
                 Cards.dt1.Columns.Add("Extras");
             }
+            bool replace = false;
             try
             {
                 DataSet dataSet = ConnectionHelper.ExecuteDataSet("select * from card_master where cardname='" + cardname.Replace("'", "''") + "'");
@@ -484,6 +488,7 @@ namespace MITANIA.FrontEnd.Model
                     canFront.CardID = long.Parse(dataSet.Tables[0].Rows[0]["CardId"].ToString());
                     ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = '" + canFront.CardID + "');");
                     ConnectionHelper.ExecuteNonQuery("Delete from Design_Master where cardid=" + canFront.CardID);
+                    replace = true;
                 }
                 try
                 {
@@ -492,7 +497,15 @@ namespace MITANIA.FrontEnd.Model
                     // existing name.
                     Cards.WriteCardLog(cardname, "Card Created");
                     long num;
-                    if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
+                    // Replacing keeps the existing card row, its CardId and its Card_<id> records,
+                    // as the replace of a plain save does; its row and graphic are rewritten.
+                    if (replace)
+                    {
+                        num = canFront.CardID;
+                        ConnectionHelper.ExecuteNonQuery("update Card_Master  set ProjectId='" + QuoteText(ProjectViewModel.projectID) + "',Orientation='" + QuoteText(CardProperty.CardOrientation) + "',CardWidth=" + canFront.Width + ",CardHeight=" + canFront.Height + ",UpdatedOn='" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "',UpdatedBy='" + QuoteText(Project.CurrentUser) + "', Updated = '1' where CardId=" + num);
+                        ConnectionHelper.ExecuteNonQuery("delete from card_graphic where CardId=" + num);
+                    }
+                    else if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
                     {
                         ConnectionHelper.ExecuteNonQuery("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + cardname.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "')");
                         num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("SELECT MAX(CardID) FROM Card_Master").Rows[0][0].ToString());
@@ -504,12 +517,14 @@ namespace MITANIA.FrontEnd.Model
                     ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + num + ",'" + QuoteText(str1) + "','" + QuoteText(str2) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
                     Cards.AddChildControlsSaveAs(num, canFront, canBack, lstNonPrint);
                     flag = true;
+                    canFront.CardID = num;
                     DragDropViewModel.ObjCollection.Clear();
                     DragDropViewModel.actionUndoList.Clear();
                     DragDropViewModel.actionRedoList.Clear();
                 }
                 catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
                 }
             }
             catch (Exception ex)
@@ -696,6 +711,7 @@ namespace MITANIA.FrontEnd.Model
                             dataRow["DesignId"] = int64.ToString();
                             dataRow["TypeDetId"] = TypeDetId1.ToString();
                             dataRow["PropertyValue"] = PropertyValue1.ToString();
+                            dataRow["Extras"] = str4;
                             Cards.dt1.Rows.Add(dataRow);
                         }
                     }
@@ -740,7 +756,7 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
 
@@ -898,6 +914,7 @@ namespace MITANIA.FrontEnd.Model
                             dataRow["DesignId"] = int64.ToString();
                             dataRow["TypeDetId"] = TypeDetId1.ToString();
                             dataRow["PropertyValue"] = PropertyValue1.ToString();
+                            dataRow["Extras"] = str4;
                             Cards.dt1.Rows.Add(dataRow);
                         }
                     }
@@ -931,6 +948,7 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
         public static string ImageToBase64(System.Windows.Controls.Image imgCtr, System.Drawing.Imaging.ImageFormat format)
