@@ -164,7 +164,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     string fieldimagetype = string.Join(",", ds.Tables[0].Rows.Cast<DataRow>().Where(x => x["AllowInput"].ToString() == "1").
                         Where(x => x["TypeName"].ToString() == "PHOTO" || x["TypeName"].ToString() == "LOGO" || x["TypeName"].ToString() == "SIGNATURE")
                         .Select(x => ("Field_ImgType_" + x["DesignId"].ToString() + ConnectionHelper.DataTypeStringShort)).ToArray());
-                    if (!fieldimagetype.Equals(""))
+                    if (!fieldimagetype.Equals("") && !fieldimage.EndsWith(","))
                         fieldimagetype = "," + fieldimagetype;
                     string fieldall = fieldimage + fieldimagetype;
                     // This strips one trailing comma. When nothing at all allows entry, fieldall
