@@ -486,10 +486,10 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
 
 
-                // When the stored id list is shorter than the field list, the last field line is
+                // When the new id list is shorter than the field list, the last field line is
                 // added as literal text; GetBarcodeString later treats a final entry that is not a
                 // number as fixed barcode text.
-                if (valuefielsId.Split('\n').ToArray().Length < strprop.Length)
+                if (txtprop.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length < strprop.Length)
                     txtprop += string.Format(strprop[strprop.Length - 1].ToString());
 
                 valuefielsId = txtprop;
