@@ -241,7 +241,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // path of the crop source. Any other connection stores the
                                     // cropped accessory image as Base64 text in the same argument.
                                     if(ConnectionHelper.ActiveConnection== "Default")
-                                    ImageProcess.UpdateImagePath(((BitmapImage)CImage.imageCrop1.Source).UriSource.LocalPath, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
+                                    ImageProcess.UpdateImagePath(((BitmapImage)CImage.imageCrop1.Source).UriSource != null ? ((BitmapImage)CImage.imageCrop1.Source).UriSource.LocalPath : "", photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
                                         CImage.imageCrop1.Source.ToString().Split(new char[] { '.' })[CImage.imageCrop1.Source.ToString().Split(new char[] { '.' }).Length - 1],
                                        CImage.bVal.Value, CImage.cVal.Value, CImage.SValAcc.Value, CImage.SharpValAcc.Value, CImage.Chroma_Val.Value, CImage.Transp_Val.Value, CImage.imageCrop1Acc.CropRectangle.X, CImage.imageCrop1Acc.CropRectangle.Y, CropImage.ImgHeight, CropImage.ImgWidth, CropImage.ImgLeft, ImgTopOld, CImage.imageCrop1Acc.CropRectangle.Height, CImage.imageCrop1Acc.CropRectangle.Width);
                                     else
