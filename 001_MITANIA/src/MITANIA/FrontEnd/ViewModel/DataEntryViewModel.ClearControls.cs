@@ -106,9 +106,9 @@ namespace MITANIA.FrontEnd.ViewModel
                         // The ToolTip decides which placeholder is used. Images with any other
                         // ToolTip keep their current source.
                         if (((FrameworkElement)(((System.Windows.Controls.ContentControl)(((System.Windows.Controls.Panel)(element)).Children[1])).Content)).ToolTip.Equals("PHOTO"))
-                            ((System.Windows.Controls.Image)(((System.Windows.Controls.ContentControl)(((System.Windows.Controls.Panel)(element)).Children[1])).Content)).Source = new ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.photo.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                            ((System.Windows.Controls.Image)(((System.Windows.Controls.ContentControl)(((System.Windows.Controls.Panel)(element)).Children[1])).Content)).Source = new ImageBrush(CreateSourceAndRelease(Resource1.photo.GetHbitmap())).ImageSource;
                         else if (((FrameworkElement)(((System.Windows.Controls.ContentControl)(((System.Windows.Controls.Panel)(element)).Children[1])).Content)).ToolTip.Equals("SIGNATURE"))  
-                            ((System.Windows.Controls.Image)(((System.Windows.Controls.ContentControl)(((System.Windows.Controls.Panel)(element)).Children[1])).Content)).Source =new ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.signature.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                            ((System.Windows.Controls.Image)(((System.Windows.Controls.ContentControl)(((System.Windows.Controls.Panel)(element)).Children[1])).Content)).Source =new ImageBrush(CreateSourceAndRelease(Resource1.signature.GetHbitmap())).ImageSource;
                         ((FrameworkElement)(((System.Windows.Controls.ContentControl)(((System.Windows.Controls.Panel)(element)).Children[1])).Content)).DataContext = ((System.Windows.Controls.Image)(((System.Windows.Controls.ContentControl)(((System.Windows.Controls.Panel)(element)).Children[1])).Content)).Source;
                                                                             
                     }
@@ -120,5 +120,20 @@ namespace MITANIA.FrontEnd.ViewModel
             // This runs after the catch, so the flag is cleared even when the reset stops partway.
             CardDesignViewModel.saveFlag = 0;
     }
+
+        private static BitmapSource CreateSourceAndRelease(IntPtr hBitmap)
+        {
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
     }
 }
