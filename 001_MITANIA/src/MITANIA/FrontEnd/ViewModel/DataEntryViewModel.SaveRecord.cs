@@ -340,8 +340,10 @@ namespace MITANIA.FrontEnd.ViewModel
                 moverecord = -1;
                 dispatcherTimer.Start();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                savefailed = true;
+                MessageBox.Show("Record not saved: " + ex.Message);
             }
             CardDesignViewModel.saveFlag = 0;
 
