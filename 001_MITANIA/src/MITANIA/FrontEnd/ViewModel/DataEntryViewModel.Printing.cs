@@ -522,6 +522,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 else
                                 {
                                     new Fargo.PrinterSDK.Movement(PrinterName).MoveTo(Fargo.PrinterSDK.Station.Feeder, 0);
+                                    return;
                                 }
                             }
                             else
