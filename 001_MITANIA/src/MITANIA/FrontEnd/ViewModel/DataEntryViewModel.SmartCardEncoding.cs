@@ -50,6 +50,8 @@ namespace MITANIA.FrontEnd.ViewModel
             ControlViewModel cntrlCardType;
             String Reader = "";
 
+            try
+            {
             cv = CollectionViewSource.GetDefaultView(fe.GetValue(DragDropViewModel.CtrPCollection));
             // Encoding type, card type and reader name come from the chip control's property
             // collection; the reader name is passed unchanged to SCardConnect.
@@ -59,8 +61,6 @@ namespace MITANIA.FrontEnd.ViewModel
 
             Reader = ((DataFieldItem)(cv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Encoder"))).TextValue;
 
-            try
-            {
                 // Only "Mifare" is encoded; any other type returns false without moving the card
                 // or showing a message.
                 if (EncodeType == "Mifare")
@@ -110,7 +110,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                                     // Authenticate reads the shared blockno field, so it must run
                                     // after blockno is set for this row. A failed authentication
-                                    // silently skips the row, and the card stays connected.
+                                    // releases the card and returns false.
                                     if (Authenticate(hCard))
                                     {
                                         System.Threading.Thread.Sleep(500);
@@ -240,10 +240,30 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
 
                                     }
+                                    else
+                                    {
+                                        System.Windows.Forms.MessageBox.Show("Error in encode");
+                                        SCardDisconnect(hCard, SCardDemo.SCard.SCARD_UNPOWER_CARD);
+                                        System.Threading.Thread.Sleep(500);
+                                        SCardReleaseContext(hContext);
+                                        System.Threading.Thread.Sleep(500);
+                                        new Movement(PrinterName).MoveTo(Station.Encoder, 0);
+                                        return false;
+                                    }
                                     #endregion
                                 }
 
 
+                            }
+                            else
+                            {
+                                System.Windows.Forms.MessageBox.Show("Error in encode");
+                                SCardDisconnect(hCard, SCardDemo.SCard.SCARD_UNPOWER_CARD);
+                                System.Threading.Thread.Sleep(500);
+                                SCardReleaseContext(hContext);
+                                System.Threading.Thread.Sleep(500);
+                                new Movement(PrinterName).MoveTo(Station.Encoder, 0);
+                                return false;
                             }
                             #endregion
                         }
