@@ -1028,11 +1028,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrWidth = (float) tmpele.ActualWidth;
                                 ctrHeight = (float) tmpele.ActualHeight;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
-                                // The BarcodePanel branch saves an encoder to which no frames have
-                                // been added.
+                                // The BarcodePanel branch saves a snapshot of the panel through the
+                                // encoder.
                                 using (var newStream = new MemoryStream())
                                 {
                                     be = new GifBitmapEncoder();
+                                    be.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(tmpele) as BitmapSource));
                                     be.Save(newStream);
 
                                     using (var ret = new Bitmap(newStream))
@@ -1165,16 +1166,15 @@ namespace MITANIA.FrontEnd.ViewModel
                                 try
                                 {
                                     rt = (RotateTransform) element.RenderTransform;
-                                    // A BitmapImage source draws the front canvas background into
-                                    // the element rectangle. Other source types are encoded from
-                                    // the element's own Source.
+                                    // A BitmapImage source is encoded from the element's own
+                                    // Source, as are other source types.
                                     if (((Image) element).Source.GetType() == typeof (BitmapImage))
                                     {
                                         using (var newStream = new MemoryStream())
                                         {
                                             be = new GifBitmapEncoder();
                                             be.Frames.Add(
-                                                BitmapFrame.Create(((ImageBrush) FrontCanvas.Background).ImageSource as BitmapSource));
+                                                BitmapFrame.Create(((Image) element).Source as BitmapSource));
                                             be.Save(newStream);
 
                                             using (var imgsource = new Bitmap(newStream))
@@ -2205,6 +2205,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 using (var newStream = new MemoryStream())
                                 {
                                     be = new GifBitmapEncoder();
+                                    be.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(tmpele) as BitmapSource));
                                     be.Save(newStream);
 
                                     using (var ret = new Bitmap(newStream))
@@ -2320,15 +2321,15 @@ namespace MITANIA.FrontEnd.ViewModel
                                 try
                                 {
                                     rt = (RotateTransform) element.RenderTransform;
-                                    // As on the front, a BitmapImage source draws FrontCanvas's
-                                    // background, even on the back page.
+                                    // As on the front, a BitmapImage source is encoded from the
+                                    // element's own Source.
                                     if (((Image) element).Source.GetType() == typeof (BitmapImage))
                                     {
                                         using (var newStream = new MemoryStream())
                                         {
                                             be = new GifBitmapEncoder();
                                             be.Frames.Add(
-                                                BitmapFrame.Create(((ImageBrush) FrontCanvas.Background).ImageSource as BitmapSource));
+                                                BitmapFrame.Create(((Image) element).Source as BitmapSource));
                                             be.Save(newStream);
 
                                             using (var imgsource = new Bitmap(newStream))
