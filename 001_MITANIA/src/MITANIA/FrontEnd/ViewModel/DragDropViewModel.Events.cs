@@ -360,7 +360,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 return;
             myAdornerLayer = AdornerLayer.GetAdornerLayer(adornerElement);
             currentAdornedElement = adornerElement;
-            if (myAdornerLayer.GetAdorners(adornerElement) == null)
+            if (myAdornerLayer != null && myAdornerLayer.GetAdorners(adornerElement) == null)
             {
                 myAdornerLayer.Add(new ResizingAdorner(adornerElement));
                 selectedElementArray.Add(currentAdornedElement);
@@ -542,11 +542,14 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (e.Key == Key.Z && Keyboard.Modifiers == ModifierKeys.Control)
                 {
 
-                    // Undo restores the oldest deleted element first, and does so through the
+                    // Undo restores the latest deleted element first, and does so through the
                     // paste path.
-                    selectedElement = ObjCollection.FirstOrDefault();
-                    pasteItem_Click(sender, e);
-                    ObjCollection.Remove(selectedElement);
+                    if (ObjCollection.Any())
+                    {
+                        selectedElement = ObjCollection.LastOrDefault();
+                        pasteItem_Click(sender, e);
+                        ObjCollection.Remove(selectedElement);
+                    }
 
                 }
             }
