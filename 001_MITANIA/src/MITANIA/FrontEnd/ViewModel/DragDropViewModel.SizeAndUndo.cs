@@ -556,14 +556,18 @@ namespace MITANIA.FrontEnd.ViewModel
                     //Adding Action to Redo List - Storing Last performed Action in a collection
                     actionRedoList.Add(new ActionRedo() { ActionUndoId = actUndo.ActionUndoId, CardControl = actUndo.CardControl, CardSide = actUndo.CardSide, ControlProperty = actUndo.ControlProperty, ElementBool = actUndo.ElementBool, FElement = actUndo.FElement, PropertyValue = PropVal });
                 }
-                //Removing last entry from Actionlist
-                actionUndoList.RemoveAll(x => x.ActionUndoId == actionUndoList.Max(y => y.ActionUndoId));
-                // Reached only when nothing above throws.
-                ControlLoading = false;
-
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                //Removing last entry from Actionlist
+                actionUndoList.RemoveAll(x => x.ActionUndoId == actionUndoList.Max(y => y.ActionUndoId));
+                // Runs whether or not anything above throws.
+                isPropChanged = true;
+                ControlLoading = false;
             }
         }
 
