@@ -16,8 +16,8 @@ namespace MITANIA.FrontEnd.ViewModel
     //========================== For Control Redo ======================================//
         public void onRedo()
         {
-            // Every exception is swallowed, so a failed step leaves the canvas and both lists as
-            // they were at that point. ControlLoading is then never reset to false.
+            // An exception is shown, and the steps replayed before it stay applied. The group
+            // leaves the redo list and ControlLoading is reset to false either way.
             try
             {
                 ControlLoading = true;               
@@ -224,13 +224,20 @@ namespace MITANIA.FrontEnd.ViewModel
                     });
                 }
 
-                // The entries just moved carry the group's id. That id is taken as the highest id
-                // on the undo list, and all redo entries with it are dropped.
-                actionRedoList.RemoveAll(x => x.ActionUndoId == actionUndoList.Max(y => y.ActionUndoId));
-                ControlLoading = false;
-
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                // The replayed group, the lowest id on the redo list, leaves the redo list whether
+                // or not a step above threw. The id is read once, before any entry is removed.
+                int? redoId = actionRedoList.Min(y => y.ActionUndoId);
+                actionRedoList.RemoveAll(x => x.ActionUndoId == redoId);
+                isPropChanged = true;
+                ControlLoading = false;
+            }
         }
 
         public static int NewRedoId()
@@ -404,9 +411,12 @@ namespace MITANIA.FrontEnd.ViewModel
                 // A string of only "\r" means every track was empty, so there is nothing to match.
                 if (strDataText != string.Empty && strDataText != "\r")
                 {
-                    // The current element's Text item is assumed to be a TextItem here. Other item
-                    // types make the cast throw, and that exception is swallowed by the caller.
-                    if (strDataText.Trim().Split('\r').Contains(((ViewModel.TextItem)CVM_DataText).TextValue))
+                    // The current element's Text item may be a ListItem or a TextItem. A missing
+                    // item or any other type has no text to match.
+                    string strCurText = CVM_DataText == null ? null :
+                                        CVM_DataText.GetType() == typeof(ViewModel.ListItem) ? ((ViewModel.ListItem)CVM_DataText).TextValue :
+                                        CVM_DataText is ViewModel.TextItem ? ((ViewModel.TextItem)CVM_DataText).TextValue : null;
+                    if (strCurText != null && strDataText.Trim().Split('\r').Contains(strCurText))
                     {
                         return true;
                     }
