@@ -24,7 +24,10 @@ namespace MITANIA.FrontEnd.ViewModel
             // With nothing cut or copied, paste does nothing. A cut element is cleared after its
             // first paste, so pasting again after a cut also returns here.
             if (CutCopyElement == null)
+            {
+                isPropHandlerInvoked = true;
                 return;
+            }
 
             try
             {
@@ -403,6 +406,8 @@ namespace MITANIA.FrontEnd.ViewModel
                     // child is not a BarcodePanel, the cast throws and the outer catch ends the
                     // paste before the clone is added to the card.
                     if (fr.GetType() == typeof(StackPanel))
+                    {
+                        ((StackPanel)fr).Children.Clear();
                         ((StackPanel)fr).Children.Add(new BarcodePanel
                         {
                             Data = ((BarcodePanel)((StackPanel)CutCopyElement).Children[0]).Data,
@@ -417,6 +422,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             width = ((BarcodePanel)((StackPanel)CutCopyElement).Children[0]).width,
                             fontName = ((BarcodePanel)((StackPanel)CutCopyElement).Children[0]).fontName
                         });
+                    }
                     if (CutCopyAction == "Cut")
                     {
                         // A cut keeps the source DesignId, removes the source from ObjCollection
@@ -589,9 +595,10 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 else
                 {
-                    // On the back side, the element is assumed to be present. This check compares
-                    // the type name text, where the front side compares the type itself.
-                    propertyNameHead = currentAdornedElement.ToString() != "MITANIA.FrontEnd.Controls.Card" ? currentAdornedElement.GetValue(ControlType).ToString() : "CANVAS";
+                    // On the back side, the header is set in the same way as on the front side.
+                    if (currentAdornedElement != null)
+                        propertyNameHead = currentAdornedElement.GetType() == typeof(CardTemplate) ? "CANVAS" :
+                        currentAdornedElement.GetValue(ControlType).ToString();
                 }
                 // The dialog closes before the null check, so it closes even when the picked
                 // element is no longer on the card.
