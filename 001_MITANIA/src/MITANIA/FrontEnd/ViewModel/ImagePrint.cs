@@ -25,11 +25,11 @@ namespace MITANIA.FrontEnd.ViewModel
         public static double ChromaVal;
         public static void DrawLogoJpg(DesignControl dc, System.Drawing.Graphics g, float ctrX, float ctrY, float ctrWidth, float ctrHeight, RotateTransform rt, System.Drawing.Color bgcolor)
         {
+            var pdfHeight = dc.Height;
+            var pdfWidth = dc.Width;
             try
             {
                 var encoder = new PngBitmapEncoder();
-                var pdfHeight = dc.Height;
-                var pdfWidth = dc.Width;
                 System.Windows.Controls.Image img = new System.Windows.Controls.Image();
                 img.Stretch = System.Windows.Media.Stretch.Uniform;
                 BitmapImage bitmap = new BitmapImage();
@@ -184,7 +184,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)(myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
                                     }
                                     else
-                                        g.DrawImage(b, myRectangle, new RectangleF(0, 0, scaledWidth, scaledHeight), GraphicsUnit.Pixel);
+                                        g.DrawImage(b, myRectangle, new RectangleF(0, 0, b.Width, b.Height), GraphicsUnit.Pixel);
                                 }
 
 
@@ -210,7 +210,8 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             catch (Exception ex)
             {
-
+                dc.Width = pdfWidth;
+                dc.Height = pdfHeight;
             }
         }
 
@@ -356,7 +357,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         g.DrawImage(b, myRectangle, new RectangleF(rightXvalue, 0, (int)(myRectangle.Width * per), b.Height), GraphicsUnit.Pixel);
                                     }
                                     else
-                                        g.DrawImage(b, myRectangle, new RectangleF(0, 0, scaledWidth, scaledHeight), GraphicsUnit.Pixel);
+                                        g.DrawImage(b, myRectangle, new RectangleF(0, 0, b.Width, b.Height), GraphicsUnit.Pixel);
                                 }
 
                             }
@@ -515,8 +516,8 @@ namespace MITANIA.FrontEnd.ViewModel
 
 
         /// <summary>
-        /// GIF variant. Here the database id is everything after the "dc_Txt_" prefix, not the last
-        /// '_' part.
+        /// GIF variant. As in the other variants, the database id is the last '_' part of the
+        /// name.
         /// </summary>
         internal static void DrawLogoGif(DesignControl dc, System.Drawing.Graphics g, float ctrX, float ctrY, float ctrWidth, float ctrHeight, RotateTransform rt)
         {
@@ -542,7 +543,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 else
                 {
-                    bitmap = SelectLogoImg(dc.Name.Replace("dc_Txt_", ""));
+                    bitmap = SelectLogoImg(dc.Name.Split('_')[dc.Name.Split('_').Length - 1]);
                     System.Windows.Controls.Image img2 = new System.Windows.Controls.Image();
                     img2.Source = bitmap;
                     encoder.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(img2) as BitmapSource));
