@@ -203,6 +203,13 @@ namespace SCardDemo
            IntPtr pioRecvPci, byte[] pbRecvBuffer,
            ref long pcbRecvLength);
 
+        [DllImport("winscard.dll", EntryPoint = "SCardTransmit")]
+        private static extern int SCardTransmit(
+           IntPtr hCard, SCARD_IO_REQUEST pioSendPci,
+           byte[] pbSendBuffer, int cbSendLength,
+           IntPtr pioRecvPci, byte[] pbRecvBuffer,
+           ref long pcbRecvLength);
+
         [DllImport("winscard.dll", EntryPoint = "SCardGetAttrib")]
         private static extern int SCardGetAttrib(IntPtr hCard,
                          uint dwAttrId, out byte[] pbAttr, out uint pcbAttrLen);
@@ -454,7 +461,7 @@ namespace SCardDemo
 
                 result = SCardTransmit(
                             hcard,
-                            0,
+                            m_pioSendPci,
                             password,
                             password.Length,
                             IntPtr.Zero,
@@ -480,7 +487,7 @@ namespace SCardDemo
 
                         result = SCard.SCardTransmit(
                             hcard,
-                            0,
+                            m_pioSendPci,
                             readcommond,
                             readcommond.Length,
                             IntPtr.Zero,
@@ -540,7 +547,7 @@ namespace SCardDemo
 
                     result = SCardTransmit(
                         hcard,
-                        0,
+                        m_pioSendPci,
                         mfgCode4Datawriting,
                         mfgCode4Datawriting.Length,
                         IntPtr.Zero,
@@ -562,7 +569,7 @@ namespace SCardDemo
 
                 result = SCardTransmit(
                     hcard,
-                    0,
+                    m_pioSendPci,
                     password,
                     password.Length,
                     IntPtr.Zero,
@@ -681,7 +688,7 @@ namespace SCardDemo
 
                 result = SCardTransmit(
                             hcard,
-                            0,
+                            m_pioSendPci,
                             password,
                             password.Length,
                             IntPtr.Zero,
@@ -702,7 +709,7 @@ namespace SCardDemo
 
                     result = SCard.SCardTransmit(
                         hcard,
-                        0,
+                        m_pioSendPci,
                         readcommond,
                         readcommond.Length,
                         IntPtr.Zero,
@@ -758,7 +765,7 @@ namespace SCardDemo
 
                     result = SCardTransmit(
                         hcard,
-                        0,
+                        m_pioSendPci,
                         mfgCode4Datawriting,
                         mfgCode4Datawriting.Length,
                         IntPtr.Zero,
@@ -780,7 +787,7 @@ namespace SCardDemo
 
                     result = SCardTransmit(
                         hcard,
-                        0,
+                        m_pioSendPci,
                         password1,
                         password1.Length,
                         IntPtr.Zero,
@@ -804,7 +811,7 @@ namespace SCardDemo
 
                     result = SCardTransmit(
                         hcard,
-                        0,
+                        m_pioSendPci,
                         password,
                         password.Length,
                         IntPtr.Zero,
@@ -853,7 +860,7 @@ namespace SCardDemo
 
             int result = SCardTransmit(
                         hcard,
-                        0,
+                        m_pioSendPci,
                         apdu,
                         apdu.Length,
                         IntPtr.Zero,
@@ -874,7 +881,7 @@ namespace SCardDemo
 
             int result1 = SCard.SCardTransmit(
                 hcard,
-                0,
+                m_pioSendPci,
                 apdu2,
                 apdu2.Length,
                 IntPtr.Zero,
@@ -896,7 +903,7 @@ namespace SCardDemo
 
             int result2 = SCard.SCardTransmit(
                 hcard,
-                0,
+                m_pioSendPci,
                 apdu1,
                 apdu1.Length,
                 IntPtr.Zero,
@@ -917,7 +924,7 @@ namespace SCardDemo
 
             int result4 = SCard.SCardTransmit(
                 hcard,
-                0,
+                m_pioSendPci,
                 apdu4,
                 apdu4.Length,
                 IntPtr.Zero,
@@ -959,7 +966,7 @@ namespace SCardDemo
 
                     int result = SCardTransmit(
                                 hcard,
-                                0,
+                                m_pioSendPci,
                                 command,
                                 command.Length,
                                 IntPtr.Zero,
