@@ -143,8 +143,10 @@ namespace DalnoTia.View.Admin
                         {
                             if (DataEntryViewModel.ec.CardDbFieldLink[i].Type == "AUTO NUMBER")
                             {
-                                if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "") DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.CardDbFieldLink[i].CardId);
-                                int step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
+                                DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.CardDbFieldLink[i].CardId);
+                                int step = 1;
+                                if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
+                                    step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
                                 try
                                 {
                                     if (nCounter != 0)
@@ -401,8 +403,10 @@ namespace DalnoTia.View.Admin
                             {
                                 if (DataEntryViewModel.ec.CardDbFieldLink[i].Type == "AUTO NUMBER")
                                 {
-                                    if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "") DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.CardDbFieldLink[i].CardId);
-                                    int step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
+                                    DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.CardDbFieldLink[i].CardId);
+                                    int step = 1;
+                                    if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
+                                        step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (nCounter != 0)
@@ -1069,8 +1073,10 @@ namespace DalnoTia.View.Admin
                             {
                                 if (DataEntryViewModel.ec.CardDbFieldLink[i].Type == "AUTO NUMBER")
                                 {
-                                    if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "") DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.CardDbFieldLink[i].CardId);
-                                    int step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
+                                    DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.CardDbFieldLink[i].CardId);
+                                    int step = 1;
+                                    if (DataEntryViewModel.ec.DEVM.GetControlProp("Step") != "")
+                                        step = Convert.ToInt32(DataEntryViewModel.ec.DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (nCounter != 0)

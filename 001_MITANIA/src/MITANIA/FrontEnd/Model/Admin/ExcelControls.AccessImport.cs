@@ -114,8 +114,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                     {
                         if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                         {
-                            if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
-                            int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                            DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
+                            int incrementValue = 1;
+                            if (DEVM.GetControlProp("Step") != "")
+                                incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                             try
                             {
                                 if (i != 0) CardDbFieldLink[field_count].AutoValue += incrementValue;
@@ -254,8 +256,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                             {
-                                if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
-                                int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
+                                int incrementValue = 1;
+                                if (DEVM.GetControlProp("Step") != "")
+                                    incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                 try
                                 {
                                     if (i != 0) CardDbFieldLink[field_count].AutoValue += incrementValue;
@@ -382,8 +386,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                             {
                                 if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                                 {
-                                    if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
-                                    int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                    DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
+                                    int incrementValue = 1;
+                                    if (DEVM.GetControlProp("Step") != "")
+                                        incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (i != 0) CardDbFieldLink[field_count].AutoValue += incrementValue;
@@ -514,8 +520,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                             {
                                 if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                                 {
-                                    if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
-                                    int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                    DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
+                                    int incrementValue = 1;
+                                    if (DEVM.GetControlProp("Step") != "")
+                                        incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (i != 0) CardDbFieldLink[field_count].AutoValue += incrementValue;
@@ -649,8 +657,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                             {
-                                if (DEVM.GetControlProp("Step") != "") DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
-                                int incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                DEVM.PropertyDesignId = Convert.ToDecimal(CardDbFieldLink[field_count].CardId);
+                                int incrementValue = 1;
+                                if (DEVM.GetControlProp("Step") != "")
+                                    incrementValue = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                 try
                                 {
                                     if (i != 0) CardDbFieldLink[field_count].AutoValue += incrementValue;

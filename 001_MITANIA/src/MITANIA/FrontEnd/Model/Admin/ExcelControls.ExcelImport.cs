@@ -105,9 +105,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                     {
                         if (tControl2[i].Type == "AUTO NUMBER")
                         {
+                            DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
+                            int step = 1;
                             if (DEVM.GetControlProp("Step") != "")
-                                DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
-                            int step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                             try
                             {
                                 if (rowcounter != 0)
@@ -285,9 +286,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (tControl2[i].Type == "AUTO NUMBER")
                             {
+                                DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
+                                int step = 1;
                                 if (DEVM.GetControlProp("Step") != "")
-                                    DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
-                                int step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                    step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                 try
                                 {
                                     if (rowcounter != 0)
@@ -461,9 +463,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                             {
                                 if (tControl2[i].Type == "AUTO NUMBER")
                                 {
+                                    DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
+                                    int step = 1;
                                     if (DEVM.GetControlProp("Step") != "")
-                                        DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
-                                    int step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                        step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (rowcounter != 0)
@@ -641,9 +644,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                             {
                                 if (tControl2[i].Type == "AUTO NUMBER")
                                 {
+                                    DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
+                                    int step = 1;
                                     if (DEVM.GetControlProp("Step") != "")
-                                        DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
-                                    int step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                        step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                     try
                                     {
                                         if (rowcounter != 0)
@@ -821,9 +825,10 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (tControl2[i].Type == "AUTO NUMBER")
                             {
+                                DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
+                                int step = 1;
                                 if (DEVM.GetControlProp("Step") != "")
-                                    DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
-                                int step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                                    step = Convert.ToInt32(DEVM.GetControlProp("Step"));
                                 try
                                 {
                                     if (rowcounter != 0)
