@@ -146,7 +146,7 @@ namespace DalnoTia.View.Admin
                                                     {
                                                         client.DownloadFile(JPGpath, fName);
                                                     }
-                                                    catch { }
+                                                    catch { fName = JPGpath; }
                                                 }
                                                 Designvalue = fName;
                                                 ImageProcess.InsertImagePath(fName, DataEntryViewModel.ec.tControl2[j].CardId.ToString(),
@@ -334,7 +334,7 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             client.DownloadFile(JPGpath, fName);
                                                         }
-                                                        catch { }
+                                                        catch { fName = JPGpath; }
                                                     }
                                                     Designvalue = fName;
                                                     ImageProcess.InsertImagePath(fName, DataEntryViewModel.ec.tControl2[j].CardId.ToString(),
@@ -493,7 +493,7 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             client.DownloadFile(JPGpath, fName);
                                                         }
-                                                        catch { }
+                                                        catch { fName = JPGpath; }
                                                     }
                                                     Designvalue = fName;
                                                     foreach (DataRow _row in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
@@ -660,7 +660,7 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             client.DownloadFile(JPGpath, fName);
                                                         }
-                                                        catch { }
+                                                        catch { fName = JPGpath; }
                                                     }
                                                     Designvalue = fName;
                                                     foreach (DataRow _row in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
@@ -827,7 +827,7 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             client.DownloadFile(JPGpath, fName);
                                                         }
-                                                        catch { }
+                                                        catch { fName = JPGpath; }
                                                     }
                                                     Designvalue = fName;
                                                     ImageProcess.InsertImagePath(fName, DataEntryViewModel.ec.tControl2[j].CardId.ToString(),
