@@ -242,6 +242,7 @@ namespace DalnoTia.View.Admin
                                                         }
                                                         catch
                                                         {
+                                                            fNameDest = destinationUrl;
                                                         }
                                                     }
                                                     value = fNameDest;
@@ -502,6 +503,7 @@ namespace DalnoTia.View.Admin
                                                             }
                                                             catch
                                                             {
+                                                                fNameDest = destinationUrl;
                                                             }
                                                         }
                                                         value = fNameDest;
@@ -743,6 +745,7 @@ namespace DalnoTia.View.Admin
                                                             }
                                                             catch
                                                             {
+                                                                value = fNameDest = destinationUrl;
                                                             }
                                                         }
                                                         foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
@@ -971,6 +974,7 @@ namespace DalnoTia.View.Admin
                                                             }
                                                             catch
                                                             {
+                                                                fNameDest = destinationUrl;
                                                             }
                                                         }
                                                         value = fNameDest;
@@ -1172,6 +1176,7 @@ namespace DalnoTia.View.Admin
                                                             }
                                                             catch
                                                             {
+                                                                fNameDest = destinationUrl;
                                                             }
                                                         }
                                                         value = fNameDest;
