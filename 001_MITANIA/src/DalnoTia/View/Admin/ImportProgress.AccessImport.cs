@@ -136,7 +136,7 @@ namespace DalnoTia.View.Admin
                             }
                         }
                         builder.Remove(builder.ToString().LastIndexOf(","), 1);
-                        builder.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + Project.CurrentUser + "', ");
+                        builder.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + Project.CurrentUser + "', ");
                         if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection == "Oracle") builder.Append(currentCardNumber.ToString() + ",");
 
                         for (int i = 0; i < DataEntryViewModel.ec.CardDbFieldLink.Count; i++)
@@ -397,7 +397,7 @@ namespace DalnoTia.View.Admin
                                 }
                             }
                             builder.Remove(builder.ToString().LastIndexOf(","), 1);
-                            builder.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + Project.CurrentUser + "', ");
+                            builder.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + Project.CurrentUser + "', ");
                             if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection.Equals("Oracle")) builder.Append(currentCardNumber.ToString() + ",");
 
                             for (int i = 0; i < DataEntryViewModel.ec.CardDbFieldLink.Count; i++)
@@ -810,7 +810,7 @@ namespace DalnoTia.View.Admin
                             if (!builder.ToString().Equals(""))
                             {
                                 builder.Remove(builder.ToString().LastIndexOf(","), 1);
-                                builder.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
+                                builder.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
                                 builder.Append(" WHERE Field_" + DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''").ToString() + "'");
                             }
                         }
@@ -1051,7 +1051,7 @@ namespace DalnoTia.View.Admin
                             if (!builder.ToString().Equals(""))
                             {
                                 builder.Remove(builder.ToString().LastIndexOf(","), 1);
-                                builder.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
+                                builder.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
                                 builder.Append(" WHERE Field_" + DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''").ToString() + "'");
                             }
                         }
@@ -1070,7 +1070,7 @@ namespace DalnoTia.View.Admin
                                 }
                             }
                             builder.Remove(builder.ToString().LastIndexOf(","), 1);
-                            builder.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + Project.CurrentUser + "', ");
+                            builder.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + Project.CurrentUser + "', ");
                             if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection.Equals("Oracle")) builder.Append(currentCardNumber.ToString() + ",");
 
                             for (int i = 0; i < DataEntryViewModel.ec.CardDbFieldLink.Count; i++)
