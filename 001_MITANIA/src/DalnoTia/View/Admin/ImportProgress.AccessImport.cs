@@ -595,7 +595,7 @@ namespace DalnoTia.View.Admin
                 }
                 else if (DataEntryViewModel.ec.AccessOverritesView[0].ToString().Equals("Update Existing Records Only"))
                 {
-                    if (DataEntryViewModel.ec.CardDbFieldLink[1].ToString() == "0")
+                    if (DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() == "0")
                     {
                         MessageBox.Show("Please select the unique field", "LORVOTO", MessageBoxButton.OK, MessageBoxImage.Stop);
                         return;
@@ -655,7 +655,7 @@ namespace DalnoTia.View.Admin
                             builder.Append("UPDATE card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]) + " SET ");
                             for (int i = 0; i < DataEntryViewModel.ec.CardDbFieldLink.Count; i++)
                             {
-                                if (DataEntryViewModel.ec.CardDbFieldLink[1].ToString() != DataEntryViewModel.ec.CardDbFieldLink[i].CardId && DataEntryViewModel.ec.CardDbFieldLink[i].Type != "AUTO NUMBER")
+                                if (DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() != DataEntryViewModel.ec.CardDbFieldLink[i].CardId && DataEntryViewModel.ec.CardDbFieldLink[i].Type != "AUTO NUMBER")
                                 {
                                     int idx1 = DataEntryViewModel.ec.GetIndexAccess(DataEntryViewModel.ec.CardDbFieldLink[i]);
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.CardDbFieldLink[i].CardId);
@@ -828,7 +828,7 @@ namespace DalnoTia.View.Admin
                 }
                 else if (DataEntryViewModel.ec.AccessOverritesView[0].ToString().Equals("Import New Records And Update Existing Records"))
                 {
-                    if (DataEntryViewModel.ec.CardDbFieldLink[1].ToString() == "0")
+                    if (DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() == "0")
                     {
                         MessageBox.Show("Please select the unique field", "LORVOTO", MessageBoxButton.OK, MessageBoxImage.Stop);
                         return;
@@ -890,7 +890,7 @@ namespace DalnoTia.View.Admin
                             builder.Append("UPDATE card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]) + " SET ");
                             for (int i = 0; i < DataEntryViewModel.ec.CardDbFieldLink.Count; i++)
                             {
-                                if (DataEntryViewModel.ec.CardDbFieldLink[1].ToString() != DataEntryViewModel.ec.CardDbFieldLink[i].CardId && DataEntryViewModel.ec.CardDbFieldLink[i].Type != "AUTO NUMBER")
+                                if (DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() != DataEntryViewModel.ec.CardDbFieldLink[i].CardId && DataEntryViewModel.ec.CardDbFieldLink[i].Type != "AUTO NUMBER")
                                 {
                                     int idx1 = DataEntryViewModel.ec.GetIndexAccess(DataEntryViewModel.ec.CardDbFieldLink[i]);
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.CardDbFieldLink[i].CardId);
