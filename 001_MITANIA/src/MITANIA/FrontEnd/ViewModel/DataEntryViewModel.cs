@@ -316,8 +316,16 @@ namespace MITANIA.FrontEnd.ViewModel
                                                     isSucceed = false;
                                                 }
                                                 catch
-                                                { }
+                                                {
+                                                    olecon.Close();
+                                                    throw;
+                                                }
                                             }
+                                        }
+                                        else
+                                        {
+                                            olecon.Close();
+                                            throw;
                                         }
 
 
@@ -482,8 +490,16 @@ namespace MITANIA.FrontEnd.ViewModel
 
                                                         }
                                                         catch
-                                                        { }
+                                                        {
+                                                            olecon.Close();
+                                                            throw;
+                                                        }
                                                     }
+                                                }
+                                                else
+                                                {
+                                                    olecon.Close();
+                                                    throw;
                                                 }
 
 
@@ -531,8 +547,16 @@ namespace MITANIA.FrontEnd.ViewModel
 
                                                         }
                                                         catch
-                                                        { }
+                                                        {
+                                                            olecon.Close();
+                                                            throw;
+                                                        }
                                                     }
+                                                }
+                                                else
+                                                {
+                                                    olecon.Close();
+                                                    throw;
                                                 }
 
 
