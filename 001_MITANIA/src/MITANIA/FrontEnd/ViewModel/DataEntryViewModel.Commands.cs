@@ -264,24 +264,24 @@ namespace MITANIA.FrontEnd.ViewModel
                                             {
                                                 if (dr["TypeName"].ToString() == "PHOTO")
                                                 {
-                                                    ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = new ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(MITANIA.FrontEnd.Resource1.photo.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                    ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = new ImageBrush(CreateSourceAndRelease(MITANIA.FrontEnd.Resource1.photo.GetHbitmap())).ImageSource;
                                                     ((FrameworkElement)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                 }
                                                 else
                                                 {
-                                                    ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = new ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(MITANIA.FrontEnd.Resource1.signature.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                    ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = new ImageBrush(CreateSourceAndRelease(MITANIA.FrontEnd.Resource1.signature.GetHbitmap())).ImageSource;
                                                     ((FrameworkElement)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                 }
                                             }
                                         }
                                         else if (dr["TypeName"].ToString() == "PHOTO")
                                         {
-                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = new ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(MITANIA.FrontEnd.Resource1.photo.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = new ImageBrush(CreateSourceAndRelease(MITANIA.FrontEnd.Resource1.photo.GetHbitmap())).ImageSource;
                                             ((FrameworkElement)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source;
                                         }
                                         else
                                         {
-                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = new ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(MITANIA.FrontEnd.Resource1.signature.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = new ImageBrush(CreateSourceAndRelease(MITANIA.FrontEnd.Resource1.signature.GetHbitmap())).ImageSource;
                                             ((FrameworkElement)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source;
                                         }
                                         break;
