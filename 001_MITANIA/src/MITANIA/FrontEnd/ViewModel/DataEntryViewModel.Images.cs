@@ -54,7 +54,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         string photo2 = (t.Text + ".gif").ToLower();
                         string photo3 = (t.Text + ".png").ToLower();
 
-                        (LogicalTreeHelper.FindLogicalNode(wrapPanelImage, CtrName) as System.Windows.Controls.Image).Source = new ImageBrush(Imaging.CreateBitmapSourceFromHBitmap(Resource1.noimg.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                        (LogicalTreeHelper.FindLogicalNode(wrapPanelImage, CtrName) as System.Windows.Controls.Image).Source = new ImageBrush(CreateSourceAndRelease(Resource1.noimg.GetHbitmap())).ImageSource;
 
                         // Extensions are tried in the order jpg, bmp, gif, png, and the first one
                         // found wins. The existence check uses the lower-cased name but the URI
