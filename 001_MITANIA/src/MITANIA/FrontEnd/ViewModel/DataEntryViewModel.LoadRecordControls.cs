@@ -648,12 +648,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                                     {
                                                         if (Types.Equals("ShowAll"))
                                                         {
-                                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.photo.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(CreateSourceAndRelease(Resource1.photo.GetHbitmap())).ImageSource;
                                                             ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                         }
                                                         else
                                                         {
-                                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.photo.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(CreateSourceAndRelease(Resource1.photo.GetHbitmap())).ImageSource;
                                                             ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                         }
                                                     }
@@ -661,12 +661,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                                     {
                                                         if (Types.Equals("ShowAll"))
                                                         {
-                                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.signature.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(CreateSourceAndRelease(Resource1.signature.GetHbitmap())).ImageSource;
                                                             ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                         }
                                                         else
                                                         {
-                                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.signature.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                            ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(CreateSourceAndRelease(Resource1.signature.GetHbitmap())).ImageSource;
                                                             ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                         }
 
@@ -685,12 +685,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 {
                                                     if (Types.Equals("ShowAll"))
                                                     {
-                                                        ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.photo.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                        ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(CreateSourceAndRelease(Resource1.photo.GetHbitmap())).ImageSource;
                                                         ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                     }
                                                     else
                                                     {
-                                                        ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.photo.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                        ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(CreateSourceAndRelease(Resource1.photo.GetHbitmap())).ImageSource;
                                                         ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                     }
                                                 }
@@ -698,12 +698,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 {
                                                     if (Types.Equals("ShowAll"))
                                                     {
-                                                        ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.signature.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                        ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(CreateSourceAndRelease(Resource1.signature.GetHbitmap())).ImageSource;
                                                         ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                     }
                                                     else
                                                     {
-                                                        ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Resource1.signature.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                                        ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = new System.Windows.Media.ImageBrush(CreateSourceAndRelease(Resource1.signature.GetHbitmap())).ImageSource;
                                                         ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source;
                                                     }
 
