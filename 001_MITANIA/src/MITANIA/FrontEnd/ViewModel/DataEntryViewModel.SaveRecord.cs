@@ -75,12 +75,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                     {
                                         if (((FrameworkElement)((ContentControl)element).Content).ToolTip.ToString().Equals("SIGNATURE"))
                                         {
-                                            ((Image)((ContentControl)element).Content).Source = new ImageBrush(Imaging.CreateBitmapSourceFromHBitmap(MITANIA.FrontEnd.Resource1.signature.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                            ((Image)((ContentControl)element).Content).Source = new ImageBrush(CreateSourceAndRelease(MITANIA.FrontEnd.Resource1.signature.GetHbitmap())).ImageSource;
                                             ((FrameworkElement)((ContentControl)element).Content).DataContext = ((Image)((ContentControl)element).Content).Source;
                                         }
                                         else
                                         {
-                                            ((Image)((ContentControl)element).Content).Source = new ImageBrush(Imaging.CreateBitmapSourceFromHBitmap(MITANIA.FrontEnd.Resource1.noimg.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                            ((Image)((ContentControl)element).Content).Source = new ImageBrush(CreateSourceAndRelease(MITANIA.FrontEnd.Resource1.noimg.GetHbitmap())).ImageSource;
                                             ((FrameworkElement)((ContentControl)element).Content).DataContext = ((Image)((ContentControl)element).Content).Source;
                                         }
                                     }
@@ -270,7 +270,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     catch (Exception) { }
                                     if (!saveChangesFlag)
                                     {
-                                        ((Image)((ContentControl)((Panel)controls).Children[1]).Content).Source = new ImageBrush(Imaging.CreateBitmapSourceFromHBitmap(MITANIA.FrontEnd.Resource1.noimg.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                        ((Image)((ContentControl)((Panel)controls).Children[1]).Content).Source = new ImageBrush(CreateSourceAndRelease(MITANIA.FrontEnd.Resource1.noimg.GetHbitmap())).ImageSource;
                                         ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).DataContext = ((Image)((ContentControl)((Panel)controls).Children[1]).Content).Source;
                                     }
                                 }
