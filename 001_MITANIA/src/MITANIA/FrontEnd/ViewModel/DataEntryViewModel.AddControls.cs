@@ -469,8 +469,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     image.Name = "Ctr_" + dr["DesignId"].ToString();
                                     image.Height = Convert.ToDouble(GetControlProp("Height"));
                                     image.Width = Convert.ToDouble(GetControlProp("Width"));
-                                    image.Source = new ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                                        Resource1.noimg.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                    image.Source = new ImageBrush(CreateSourceAndRelease(Resource1.noimg.GetHbitmap())).ImageSource;
                                     btnImg.Content = image;
                                     if (MandRow != null)
                                         image.Mandatory = MandRow["PropertyValue"].ToString();
@@ -618,8 +617,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     signature.Name = "Ctr_" + dr["DesignId"].ToString();
                                     signature.Height = Convert.ToDouble(GetControlProp("Height"));
                                     signature.Width = Convert.ToDouble(GetControlProp("Width"));
-                                    signature.Source = new ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                                        Resource1.signature.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                    signature.Source = new ImageBrush(CreateSourceAndRelease(Resource1.signature.GetHbitmap())).ImageSource;
                                     if (MandRow != null)
                                         signature.Mandatory = MandRow["PropertyValue"].ToString();
                                     btnSign.Content = signature;
@@ -885,8 +883,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 SmartCardVisible = Visibility.Visible;
                                 Image smartcard = new Image();
                                 smartcard.SetValue(UniqueNameProperty, dr["ControlUniqueName"].ToString());
-                                smartcard.Source = new ImageBrush(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                                Resource1.smartcard.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty,BitmapSizeOptions.FromEmptyOptions())).ImageSource;
+                                smartcard.Source = new ImageBrush(CreateSourceAndRelease(Resource1.smartcard.GetHbitmap())).ImageSource;
                                 Canvas.SetLeft(smartcard, Convert.ToDouble(GetControlProp("Left")));
                                 Canvas.SetTop(smartcard, Convert.ToDouble(GetControlProp("Top")));
                                 // The chip image is always 45 by 50, whatever Height and Width are
