@@ -568,8 +568,17 @@ namespace MITANIA.FrontEnd.Model
                                                                     sqlda.Fill(dtdata);
                                                                     memorystatus = false;
                                                                 }
-                                                                catch { }
+                                                                catch
+                                                                {
+                                                                    sqlCon.Close();
+                                                                    throw;
+                                                                }
                                                             }
+                                                        }
+                                                        else
+                                                        {
+                                                            sqlCon.Close();
+                                                            throw;
                                                         }
                                                     }
 
@@ -721,8 +730,17 @@ namespace MITANIA.FrontEnd.Model
                                                                     sqlda.Fill(dtdata);
                                                                     memorystatus = false;
                                                                 }
-                                                                catch { }
+                                                                catch
+                                                                {
+                                                                    sqlCon.Close();
+                                                                    throw;
+                                                                }
                                                             }
+                                                        }
+                                                        else
+                                                        {
+                                                            sqlCon.Close();
+                                                            throw;
                                                         }
                                                     }
 
@@ -912,8 +930,17 @@ namespace MITANIA.FrontEnd.Model
                                                                             oledbAdapter.Fill(dtdata);
                                                                             memorystatus = false;
                                                                         }
-                                                                        catch { }
+                                                                        catch
+                                                                        {
+                                                                            OleDbCon.Close();
+                                                                            throw;
+                                                                        }
                                                                     }
+                                                                }
+                                                                else
+                                                                {
+                                                                    OleDbCon.Close();
+                                                                    throw;
                                                                 }
                                                             }
 
@@ -958,8 +985,17 @@ namespace MITANIA.FrontEnd.Model
                                                                             oledbAdapter.Fill(dtdata);
                                                                             memorystatus = false;
                                                                         }
-                                                                        catch { }
+                                                                        catch
+                                                                        {
+                                                                            OleDbCon.Close();
+                                                                            throw;
+                                                                        }
                                                                     }
+                                                                }
+                                                                else
+                                                                {
+                                                                    OleDbCon.Close();
+                                                                    throw;
                                                                 }
                                                             }
 
