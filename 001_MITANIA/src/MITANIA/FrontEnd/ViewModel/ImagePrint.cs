@@ -222,11 +222,11 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         public static void DrawLogoJpgBarcode(DesignControl dc, System.Drawing.Graphics g, float ctrX, float ctrY, float ctrWidth, float ctrHeight, RotateTransform rt, System.Drawing.Color bgcolor)
         {
+            var pdfHeight = dc.Height;
+            var pdfWidth = dc.Width;
             try
             {
                 var encoder = new PngBitmapEncoder();
-                var pdfHeight = dc.Height;
-                var pdfWidth = dc.Width;
                 System.Windows.Controls.Image img = new System.Windows.Controls.Image();
                 img.Stretch = System.Windows.Media.Stretch.Uniform;
                 BitmapImage bitmap = new BitmapImage();
@@ -375,7 +375,8 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             catch (Exception ex)
             {
-
+                dc.Width = pdfWidth;
+                dc.Height = pdfHeight;
             }
         }
 
