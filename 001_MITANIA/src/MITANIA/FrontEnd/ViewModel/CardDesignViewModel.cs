@@ -233,8 +233,8 @@ namespace MITANIA.FrontEnd.ViewModel
             Mouse.OverrideCursor = null;
             if (!saved)
                 return;
-            // The copy is a new card; it is the one shown from now on.
-            LoadCard(Cards.GetCardID());
+            // The saved card, new or replaced, is the one shown from now on.
+            LoadCard(canFront.CardID);
             AfterSave();
         }
 
