@@ -391,7 +391,7 @@ namespace MITANIA.FrontEnd.Model.Admin
 
                     // The saved table is selected only if it still exists on the server; otherwise
                     // the table selection is left unchanged.
-                    DataRow[] drImp = ((System.Data.DataView)GetSqlTableNames.SourceCollection).Table.Select("TABLE_NAME='" + dtCard.Rows[0]["SqlTableName"].ToString() + "'");
+                    DataRow[] drImp = ((System.Data.DataView)GetSqlTableNames.SourceCollection).Table.Select("TABLE_NAME='" + dtCard.Rows[0]["SqlTableName"].ToString().Replace("'", "''") + "'");
                     // DefaultView is indexed by the row's position in the table. This matches only
                     // while the view has no sort or filter applied.
                     if (drImp.Length != 0)
@@ -431,7 +431,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         // field part is empty, the later indexes shift or run past
                                         // the end, and the catch leaves that image link partly
                                         // restored.
-                                        System.Data.DataRow[] drImpFld1 = CardDbFieldLinkSql[i].GetExcelFieldSql.Select("FieldName='" + drDtls["FieldName"].ToString().Split(strRef, StringSplitOptions.RemoveEmptyEntries)[1] + "'");
+                                        System.Data.DataRow[] drImpFld1 = CardDbFieldLinkSql[i].GetExcelFieldSql.Select("FieldName='" + drDtls["FieldName"].ToString().Split(strRef, StringSplitOptions.RemoveEmptyEntries)[1].Replace("'", "''") + "'");
                                         if (drImpFld1.Length != 0)
                                         {
                                             CardDbFieldLinkSql[i].CardSelectionSql = CardDbFieldLinkSql[i].GetExcelFieldSql.DefaultView[CardDbFieldLinkSql[i].GetExcelFieldSql.Rows.IndexOf(drImpFld1[0])];
@@ -456,7 +456,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         CardDbFieldLinkSql[i].isImport = true;
                                         // A plain field link is restored only if the saved name is
                                         // still among the available source fields.
-                                        System.Data.DataRow[] drImpFld = CardDbFieldLinkSql[i].GetExcelFieldSql.Select("FieldName='" + drDtls["FieldName"].ToString() + "'");
+                                        System.Data.DataRow[] drImpFld = CardDbFieldLinkSql[i].GetExcelFieldSql.Select("FieldName='" + drDtls["FieldName"].ToString().Replace("'", "''") + "'");
                                         if (drImpFld.Length != 0)
                                             CardDbFieldLinkSql[i].CardSelectionSql = CardDbFieldLinkSql[i].GetExcelFieldSql.DefaultView[CardDbFieldLinkSql[i].GetExcelFieldSql.Rows.IndexOf(drImpFld[0])];
 
@@ -475,11 +475,11 @@ namespace MITANIA.FrontEnd.Model.Admin
                     if (drImpFld2.Length != 0)
                         SqlOverritesView = ((System.Data.DataView)SqlOverrites.SourceCollection).Table.DefaultView[((System.Data.DataView)SqlOverrites.SourceCollection).Table.Rows.IndexOf(drImpFld2[0])];
 
-                    DataRow[] drImpFld3 = ((System.Data.DataView)SqlLinkFields.SourceCollection).Table.Select("SqlFieldName='" + dtCard.Rows[0]["SqlUniqueFld"].ToString() + "'");
+                    DataRow[] drImpFld3 = ((System.Data.DataView)SqlLinkFields.SourceCollection).Table.Select("SqlFieldName='" + dtCard.Rows[0]["SqlUniqueFld"].ToString().Replace("'", "''") + "'");
                     if (drImpFld3.Length != 0)
                         SqlLinkFieldsView = ((System.Data.DataView)SqlLinkFields.SourceCollection).Table.DefaultView[((System.Data.DataView)SqlLinkFields.SourceCollection).Table.Rows.IndexOf(drImpFld3[0])];
 
-                    DataRow[] drImpFld4 = ((System.Data.DataView)SqlUniqueFields.SourceCollection).Table.Select("FieldName='" + dtCard.Rows[0]["SqlPrimaryFld"].ToString() + "'");
+                    DataRow[] drImpFld4 = ((System.Data.DataView)SqlUniqueFields.SourceCollection).Table.Select("FieldName='" + dtCard.Rows[0]["SqlPrimaryFld"].ToString().Replace("'", "''") + "'");
                     if (drImpFld4.Length != 0)
                         SqlUniqueFieldsView = ((System.Data.DataView)SqlUniqueFields.SourceCollection).Table.DefaultView[((System.Data.DataView)SqlUniqueFields.SourceCollection).Table.Rows.IndexOf(drImpFld4[0])];
 
