@@ -109,7 +109,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         }
                     }
                     appendString.Remove(appendString.ToString().LastIndexOf(","), 1);
-                    appendString.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + EscapeSqlText(Project.CurrentUser) + "', ");
+                    appendString.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + EscapeSqlText(Project.CurrentUser) + "', ");
                     for (int field_count = 0; field_count < CardDbFieldLink.Count; field_count++)
                     {
                         if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
@@ -251,7 +251,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                             }
                         }
                         appendString.Remove(appendString.ToString().LastIndexOf(","), 1);
-                        appendString.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + EscapeSqlText(Project.CurrentUser) + "', ");
+                        appendString.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + EscapeSqlText(Project.CurrentUser) + "', ");
                         for (int field_count = 0; field_count < CardDbFieldLink.Count; field_count++)
                         {
                             if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
@@ -382,7 +382,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         appendString.Append("UPDATE card_" + Convert.ToInt32(SelectedViewACC[0]).ToString() + " SET ");
                         for (int field_count = 0; field_count < CardDbFieldLink.Count; field_count++)
                         {
-                            if (AccessLinkFieldsView[1].ToString() != CardDbFieldLink[field_count].CardId)
+                            if (AccessLinkFieldsView[1].ToString() != CardDbFieldLink[field_count].CardId && CardDbFieldLink[field_count].Type != "AUTO NUMBER")
                             {
                                 if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                                 {
@@ -492,7 +492,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         if (!appendString.ToString().Equals(""))
                         {
                             appendString.Remove(appendString.ToString().LastIndexOf(","), 1);
-                            appendString.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "',ModifiedBy='" + EscapeSqlText(Project.CurrentUser) + "' ");
+                            appendString.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + EscapeSqlText(Project.CurrentUser) + "' ");
                             appendString.Append(" WHERE Field_" + AccessLinkFieldsView[1].ToString() + "='" + uniqueVal.Replace("'", "''") + "';");
                             maxRec++;
                         }
@@ -516,7 +516,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         appendString.Append("UPDATE card_" + Convert.ToInt32(SelectedViewACC[0]).ToString() + " SET ");
                         for (int field_count = 0; field_count < CardDbFieldLink.Count; field_count++)
                         {
-                            if (AccessLinkFieldsView[1].ToString() != CardDbFieldLink[field_count].CardId)
+                            if (AccessLinkFieldsView[1].ToString() != CardDbFieldLink[field_count].CardId && CardDbFieldLink[field_count].Type != "AUTO NUMBER")
                             {
                                 if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
                                 {
@@ -628,7 +628,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         if (!appendString.ToString().Equals(""))
                         {
                             appendString.Remove(appendString.ToString().LastIndexOf(","), 1);
-                            appendString.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "',ModifiedBy='" + EscapeSqlText(Project.CurrentUser) + "' ");
+                            appendString.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + EscapeSqlText(Project.CurrentUser) + "' ");
                             appendString.Append(" WHERE Field_" + AccessLinkFieldsView[1].ToString() + "='" + uniqueVal.Replace("'", "''") + "';");
                         }
                     }
@@ -652,7 +652,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                             }
                         }
                         appendString.Remove(appendString.ToString().LastIndexOf(","), 1);
-                        appendString.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + "','" + EscapeSqlText(Project.CurrentUser) + "', ");
+                        appendString.Append(")Values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + EscapeSqlText(Project.CurrentUser) + "', ");
                         for (int field_count = 0; field_count < CardDbFieldLink.Count; field_count++)
                         {
                             if (CardDbFieldLink[field_count].Type == "AUTO NUMBER")
