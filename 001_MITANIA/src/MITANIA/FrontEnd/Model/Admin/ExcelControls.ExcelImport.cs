@@ -459,7 +459,7 @@ namespace MITANIA.FrontEnd.Model.Admin
 
                         for (int i = 0; i < tControl2.Count; i++)
                         {
-                            if (ExcelLinkFieldsView[1].ToString() != tControl2[i].CardId)
+                            if (ExcelLinkFieldsView[1].ToString() != tControl2[i].CardId && tControl2[i].Type != "AUTO NUMBER")
                             {
                                 if (tControl2[i].Type == "AUTO NUMBER")
                                 {
@@ -640,7 +640,7 @@ namespace MITANIA.FrontEnd.Model.Admin
 
                         for (int i = 0; i < tControl2.Count; i++)
                         {
-                            if (ExcelLinkFieldsView[1].ToString() != tControl2[i].CardId)
+                            if (ExcelLinkFieldsView[1].ToString() != tControl2[i].CardId && tControl2[i].Type != "AUTO NUMBER")
                             {
                                 if (tControl2[i].Type == "AUTO NUMBER")
                                 {
