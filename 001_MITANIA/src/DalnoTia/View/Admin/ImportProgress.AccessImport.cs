@@ -119,6 +119,8 @@ namespace DalnoTia.View.Admin
                                 }
                                 catch
                                 {
+                                    con1.Close();
+                                    throw;
                                 }
                             }
                         }
@@ -377,6 +379,8 @@ namespace DalnoTia.View.Admin
                                 }
                                 catch
                                 {
+                                    con1.Close();
+                                    throw;
                                 }
                             }
                         }
@@ -644,6 +648,8 @@ namespace DalnoTia.View.Admin
                                 }
                                 catch
                                 {
+                                    con1.Close();
+                                    throw;
                                 }
                             }
                         }
@@ -877,6 +883,8 @@ namespace DalnoTia.View.Admin
                                 }
                                 catch
                                 {
+                                    con1.Close();
+                                    throw;
                                 }
                             }
                         }
