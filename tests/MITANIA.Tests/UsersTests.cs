@@ -49,6 +49,13 @@ namespace MITANIA.Tests
         }
 
         [Fact]
+        public void UnknownUserNameFindsNoUserEvenAfterAnotherWasChosen()
+        {
+            new Privileges2model(AddUser("clerk", "pw"));
+            Assert.Equal(0, new Privileges2model().getuid("nobody"));
+        }
+
+        [Fact]
         public void PasswordPolicyIsSavedOnceAndUpdated()
         {
             PasswordSettingsModel.savepassword("No", 365, 0);
@@ -57,6 +64,13 @@ namespace MITANIA.Tests
             Assert.Equal(1, policy.Rows.Count);
             Assert.Equal("Yes", policy.Rows[0]["isAlpha_Numeric"]);
             Assert.Equal(6, System.Convert.ToInt32(policy.Rows[0]["PwdLength"]));
+        }
+
+        [Fact]
+        public void PasswordPolicyThatCannotBeSavedIsReported()
+        {
+            ConnectionHelper.ExecuteNonQuery("create trigger NoPolicy before insert on PasswordSettings begin select raise(abort, 'refused'); end;");
+            Assert.ThrowsAny<System.Exception>(() => PasswordSettingsModel.savepassword("Yes", 30, 6));
         }
     }
 }
