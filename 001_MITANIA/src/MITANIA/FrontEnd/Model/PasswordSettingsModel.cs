@@ -22,16 +22,14 @@ namespace MITANIA.FrontEnd.Model
                 {
                     query = "update  PasswordSettings set  isAlpha_Numeric='" + SqlEscape(alphanumeric) + "' , PwdExpIntervel='" +
                             days + "' , PwdLength='" + length + "' ,Date ='" + time + "'";
-                    if (!ConnectionHelper.ExecuteNonQuery(query))
-                        throw new Exception("The password settings could not be saved.");
                 }
                 else
                 {
                     query = "insert into PasswordSettings (isAlpha_Numeric,PwdExpIntervel,PwdLength,Date) values "
                             + "('" + SqlEscape(alphanumeric) + "','" + days + "','" + length + "','" + time + "')";
-                    if (!ConnectionHelper.ExecuteNonQuery(query))
-                        throw new Exception("The password settings could not be saved.");
                 }
+                if (!ConnectionHelper.ExecuteNonQuery(query))
+                    throw new Exception("The password settings could not be saved.");
             }
             catch (Exception)
             {
