@@ -7,7 +7,7 @@ using MITANIA.FrontEnd.Model;
 namespace MITANIA.Card.FrontEnd
 {
     /// <summary>
-    /// Interaction logic for AboutTOPID.xaml
+    /// Interaction logic for AboutLORVOTO.xaml
     /// </summary>
     public partial class AboutLORVOTO : UserControl
     {
