@@ -179,7 +179,7 @@ namespace DalnoTia.View.Admin
                                 }
                                 else if (DataEntryViewModel.ec.CardDbFieldLink[i].Type == "PHOTO" || DataEntryViewModel.ec.CardDbFieldLink[i].Type == "SIGNATURE")
                                 {
-                                    string destinationUrl1 = "";
+                                    string imageFolder = "";
                                     string imgType = "";
                                     #region "Photo or Signature"
                                     if (idx1 != -1)
@@ -211,7 +211,7 @@ namespace DalnoTia.View.Admin
                                                     GetFValueFromMS();
                                                 }));
                                                 ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), 0, "png", 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                imgType = destinationUrl1.Split('.')[destinationUrl1.Split('.').Length - 1];
+                                                imgType = imageFolder.Split('.')[imageFolder.Split('.').Length - 1];
                                                 try
                                                 {
                                                     img.DefaultImageSave(FValue.ToString(), "png", Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), 0, true);
@@ -225,26 +225,26 @@ namespace DalnoTia.View.Admin
                                         {
                                             if (!DataEntryViewModel.ec.CardDbFieldLink[i].FolderString.Equals(""))
                                             {
-                                                destinationUrl1 += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
-                                                if (!destinationUrl1.EndsWith("\\")) destinationUrl1 += "\\";
+                                                imageFolder += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
+                                                if (!imageFolder.EndsWith("\\")) imageFolder += "\\";
                                             }
-                                            string destinationUrl = destinationUrl1 + dr[idx1].ToString();
-                                            if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) destinationUrl += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
-                                            if (IsUnderImageFolder(destinationUrl1, destinationUrl) && File.Exists(destinationUrl))
+                                            string sourcePath = imageFolder + dr[idx1].ToString();
+                                            if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) sourcePath += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
+                                            if (IsUnderImageFolder(imageFolder, sourcePath) && File.Exists(sourcePath))
                                             {
                                                 if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection == "Default")
                                                 {
-                                                    string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(destinationUrl);
+                                                    string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(sourcePath);
                                                     string fNameDest = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + filename;
                                                     using (var client = new WebClient())
                                                     {
                                                         try
                                                         {
-                                                            client.DownloadFile(destinationUrl, fNameDest);
+                                                            client.DownloadFile(sourcePath, fNameDest);
                                                         }
                                                         catch
                                                         {
-                                                            fNameDest = destinationUrl;
+                                                            fNameDest = sourcePath;
                                                         }
                                                     }
                                                     value = fNameDest;
@@ -260,16 +260,16 @@ namespace DalnoTia.View.Admin
                                                 }
                                                 else
                                                 {
-                                                    fName = destinationUrl;
+                                                    fName = sourcePath;
                                                     System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                                     {
                                                         GetFValue();
                                                     }));
-                                                    ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), 0, destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                    imgType = destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1];
+                                                    ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), 0, sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                    imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                     try
                                                     {
-                                                        img.DefaultImageSave(FValue.ToString(), destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), 0, true);
+                                                        img.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), 0, true);
                                                     }
                                                     catch
                                                     {
@@ -442,7 +442,7 @@ namespace DalnoTia.View.Admin
                                     }
                                     else if (DataEntryViewModel.ec.CardDbFieldLink[i].Type == "PHOTO" || DataEntryViewModel.ec.CardDbFieldLink[i].Type == "SIGNATURE")
                                     {
-                                        string destinationUrl1 = "";
+                                        string imageFolder = "";
                                         string imgType = "";
                                         #region "Photo or Signature"
                                         if (idx1 != -1)
@@ -474,7 +474,7 @@ namespace DalnoTia.View.Admin
                                                         GetFValueFromMS();
                                                     }));
                                                     ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), 0, "png", 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                    imgType = destinationUrl1.Split('.')[destinationUrl1.Split('.').Length - 1];
+                                                    imgType = imageFolder.Split('.')[imageFolder.Split('.').Length - 1];
                                                     try
                                                     {
                                                         img.DefaultImageSave(FValue.ToString(), "png", Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), 0, true);
@@ -488,26 +488,26 @@ namespace DalnoTia.View.Admin
                                             {
                                                 if (!DataEntryViewModel.ec.CardDbFieldLink[i].FolderString.Equals(""))
                                                 {
-                                                    destinationUrl1 += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
-                                                    if (!destinationUrl1.EndsWith("\\")) destinationUrl1 += "\\";
+                                                    imageFolder += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
+                                                    if (!imageFolder.EndsWith("\\")) imageFolder += "\\";
                                                 }
-                                                string destinationUrl = destinationUrl1 + dr[idx1].ToString();
-                                                if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) destinationUrl += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
-                                                if (IsUnderImageFolder(destinationUrl1, destinationUrl) && File.Exists(destinationUrl))
+                                                string sourcePath = imageFolder + dr[idx1].ToString();
+                                                if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) sourcePath += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
+                                                if (IsUnderImageFolder(imageFolder, sourcePath) && File.Exists(sourcePath))
                                                 {
                                                     if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection == "Default")
                                                     {
-                                                        string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(destinationUrl);
+                                                        string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(sourcePath);
                                                         string fNameDest = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + filename;
                                                         using (var client = new WebClient())
                                                         {
                                                             try
                                                             {
-                                                                client.DownloadFile(destinationUrl, fNameDest);
+                                                                client.DownloadFile(sourcePath, fNameDest);
                                                             }
                                                             catch
                                                             {
-                                                                fNameDest = destinationUrl;
+                                                                fNameDest = sourcePath;
                                                             }
                                                         }
                                                         value = fNameDest;
@@ -523,16 +523,16 @@ namespace DalnoTia.View.Admin
                                                     }
                                                     else
                                                     {
-                                                        fName = destinationUrl;
+                                                        fName = sourcePath;
                                                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                                         {
                                                             GetFValue();
                                                         }));
-                                                        ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), 0, destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                        imgType = destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1];
+                                                        ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), 0, sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                        imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                         try
                                                         {
-                                                            img.DefaultImageSave(FValue.ToString(), destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), 0, true);
+                                                            img.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), 0, true);
                                                         }
                                                         catch
                                                         {
@@ -679,7 +679,7 @@ namespace DalnoTia.View.Admin
                                     }
                                     else if (DataEntryViewModel.ec.CardDbFieldLink[i].Type == "PHOTO" || DataEntryViewModel.ec.CardDbFieldLink[i].Type == "SIGNATURE")
                                     {
-                                        string destinationUrl1 = "";
+                                        string imageFolder = "";
                                         string imgType = "";
                                         #region "Photo or Signature"
                                         if (idx1 != -1)
@@ -716,7 +716,7 @@ namespace DalnoTia.View.Admin
                                                     foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                     {
                                                         ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), "png", 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                        imgType = destinationUrl1.Split('.')[destinationUrl1.Split('.').Length - 1];
+                                                        imgType = imageFolder.Split('.')[imageFolder.Split('.').Length - 1];
                                                         try
                                                         {
                                                             img.DefaultImageSave(FValue.ToString(), "png", Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), true);
@@ -731,27 +731,27 @@ namespace DalnoTia.View.Admin
                                             {
                                                 if (!DataEntryViewModel.ec.CardDbFieldLink[i].FolderString.Equals(""))
                                                 {
-                                                    destinationUrl1 += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
-                                                    if (!destinationUrl1.EndsWith("\\")) destinationUrl1 += "\\";
+                                                    imageFolder += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
+                                                    if (!imageFolder.EndsWith("\\")) imageFolder += "\\";
                                                 }
-                                                string destinationUrl = destinationUrl1 + dr[idx1].ToString();
-                                                if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) destinationUrl += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
-                                                if (IsUnderImageFolder(destinationUrl1, destinationUrl) && File.Exists(destinationUrl))
+                                                string sourcePath = imageFolder + dr[idx1].ToString();
+                                                if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) sourcePath += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
+                                                if (IsUnderImageFolder(imageFolder, sourcePath) && File.Exists(sourcePath))
                                                 {
                                                     if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection == "Default")
                                                     {
-                                                        string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(destinationUrl);
+                                                        string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(sourcePath);
                                                         string fNameDest = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + filename;
                                                         using (var client = new WebClient())
                                                         {
                                                             try
                                                             {
                                                                 value = fNameDest;
-                                                                client.DownloadFile(destinationUrl, fNameDest);
+                                                                client.DownloadFile(sourcePath, fNameDest);
                                                             }
                                                             catch
                                                             {
-                                                                value = fNameDest = destinationUrl;
+                                                                value = fNameDest = sourcePath;
                                                             }
                                                         }
                                                         foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
@@ -763,15 +763,15 @@ namespace DalnoTia.View.Admin
                                                     }
                                                     else
                                                     {
-                                                        fName = destinationUrl;
+                                                        fName = sourcePath;
                                                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                                         {
                                                             GetFValue();
                                                         }));
                                                         foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                         {
-                                                            ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                            imgType = destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1];
+                                                            ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                            imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                             img.DefaultImageSave(FValue.ToString(), imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), true);
                                                         }
                                                     }
@@ -891,10 +891,10 @@ namespace DalnoTia.View.Admin
                         con1.Close();
                         DataRow dr = ExcelControls.dsAccess.Tables[0].Rows[0];
                         string key = dr[DataEntryViewModel.ec.AccessLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.AccessLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
-                        bool update;
+                        bool inserted;
                         if (Cards.IsExistsCardId(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key))
                         {
-                            update = false;
+                            inserted = false;
                             builder.Append("UPDATE card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]) + " SET ");
                             for (int i = 0; i < DataEntryViewModel.ec.CardDbFieldLink.Count; i++)
                             {
@@ -916,7 +916,7 @@ namespace DalnoTia.View.Admin
                                     }
                                     else if (DataEntryViewModel.ec.CardDbFieldLink[i].Type == "PHOTO" || DataEntryViewModel.ec.CardDbFieldLink[i].Type == "SIGNATURE")
                                     {
-                                        string destinationUrl1 = "";
+                                        string imageFolder = "";
                                         string imgType = "";
                                         #region "Photo or Signature"
                                         if (idx1 != -1)
@@ -962,27 +962,27 @@ namespace DalnoTia.View.Admin
                                             {
                                                 if (!DataEntryViewModel.ec.CardDbFieldLink[i].FolderString.Equals(""))
                                                 {
-                                                    destinationUrl1 += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
-                                                    if (!destinationUrl1.EndsWith("\\")) destinationUrl1 += "\\";
+                                                    imageFolder += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
+                                                    if (!imageFolder.EndsWith("\\")) imageFolder += "\\";
                                                 }
-                                                string destinationUrl = destinationUrl1 + dr[idx1].ToString();
-                                                if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) destinationUrl += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
-                                                if (IsUnderImageFolder(destinationUrl1, destinationUrl) && File.Exists(destinationUrl))
+                                                string sourcePath = imageFolder + dr[idx1].ToString();
+                                                if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) sourcePath += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
+                                                if (IsUnderImageFolder(imageFolder, sourcePath) && File.Exists(sourcePath))
                                                 {
                                                     if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection == "Default")
                                                     {
-                                                        string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(destinationUrl);
+                                                        string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(sourcePath);
                                                         string fNameDest = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + filename;
                                                         using (var client = new WebClient())
                                                         {
                                                             try
                                                             {
                                                                 value = fNameDest;
-                                                                client.DownloadFile(destinationUrl, fNameDest);
+                                                                client.DownloadFile(sourcePath, fNameDest);
                                                             }
                                                             catch
                                                             {
-                                                                fNameDest = destinationUrl;
+                                                                fNameDest = sourcePath;
                                                             }
                                                         }
                                                         value = fNameDest;
@@ -1001,18 +1001,18 @@ namespace DalnoTia.View.Admin
                                                     }
                                                     else
                                                     {
-                                                        fName = destinationUrl;
+                                                        fName = sourcePath;
                                                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                                         {
                                                             GetFValue();
                                                         }));
                                                         foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                         {
-                                                            ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                            imgType = destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1];
+                                                            ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                            imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                             try
                                                             {
-                                                                img.DefaultImageSave(FValue.ToString(), destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), true);
+                                                                img.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), true);
                                                             }
                                                             catch
                                                             {
@@ -1065,7 +1065,7 @@ namespace DalnoTia.View.Admin
                         }
                         else
                         {
-                            update = true;
+                            inserted = true;
                             builder.Append("Insert into card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]) + "(AddedDate, AddedBy,");
                             if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection.Equals("Oracle")) builder.Append("RecId,");
                             foreach (var rec in DataEntryViewModel.ec.CardDbFieldLink)
@@ -1119,7 +1119,7 @@ namespace DalnoTia.View.Admin
                                     }
                                     else if (DataEntryViewModel.ec.CardDbFieldLink[i].Type == "PHOTO" || DataEntryViewModel.ec.CardDbFieldLink[i].Type == "SIGNATURE")
                                     {
-                                        string destinationUrl1 = "";
+                                        string imageFolder = "";
                                         string imgType = "";
                                         #region "Photo or Signature"
                                         if (idx1 != -1)
@@ -1164,27 +1164,27 @@ namespace DalnoTia.View.Admin
                                             {
                                                 if (!DataEntryViewModel.ec.CardDbFieldLink[i].FolderString.Equals(""))
                                                 {
-                                                    destinationUrl1 += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
-                                                    if (!destinationUrl1.EndsWith("\\")) destinationUrl1 += "\\";
+                                                    imageFolder += DataEntryViewModel.ec.CardDbFieldLink[i].FolderString;
+                                                    if (!imageFolder.EndsWith("\\")) imageFolder += "\\";
                                                 }
-                                                string destinationUrl = destinationUrl1 + dr[idx1].ToString();
-                                                if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) destinationUrl += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
-                                                if (IsUnderImageFolder(destinationUrl1, destinationUrl) && File.Exists(destinationUrl))
+                                                string sourcePath = imageFolder + dr[idx1].ToString();
+                                                if (DataEntryViewModel.ec.CardDbFieldLink[i].imgformat != null) sourcePath += DataEntryViewModel.ec.CardDbFieldLink[i].imgformat[0].ToString();
+                                                if (IsUnderImageFolder(imageFolder, sourcePath) && File.Exists(sourcePath))
                                                 {
                                                     if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection == "Default")
                                                     {
-                                                        string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(destinationUrl);
+                                                        string filename = currentCardNumber.ToString() + "-" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + "-" + Path.GetFileName(sourcePath);
                                                         string fNameDest = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + filename;
                                                         using (var client = new WebClient())
                                                         {
                                                             try
                                                             {
                                                                 value = fNameDest;
-                                                                client.DownloadFile(destinationUrl, fNameDest);
+                                                                client.DownloadFile(sourcePath, fNameDest);
                                                             }
                                                             catch
                                                             {
-                                                                fNameDest = destinationUrl;
+                                                                fNameDest = sourcePath;
                                                             }
                                                         }
                                                         value = fNameDest;
@@ -1200,16 +1200,16 @@ namespace DalnoTia.View.Admin
                                                     }
                                                     else
                                                     {
-                                                        fName = destinationUrl;
+                                                        fName = sourcePath;
                                                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                                         {
                                                             GetFValue();
                                                         }));
-                                                        ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), 0, destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                        imgType = destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1];
+                                                        ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), 0, sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                        imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                         try
                                                         {
-                                                            img.DefaultImageSave(FValue.ToString(), destinationUrl.Split('.')[destinationUrl.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), 0, true);
+                                                            img.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), 0, true);
                                                         }
                                                         catch
                                                         {
@@ -1262,7 +1262,7 @@ namespace DalnoTia.View.Admin
                         if (!builder.ToString().Equals("")) ExcelControls.DataEntryModel.SaveDataEntry(builder.ToString());
 
                         #region "Update Photo/Signature Id"
-                        if (update)
+                        if (inserted)
                             UpdateCardImages(Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()));
                         #endregion
                         builder = new StringBuilder();

@@ -42,7 +42,7 @@ namespace DalnoTia.View.Admin
             {
                 ImageProcess image = new ImageProcess();
                 string colName;
-                string imgId;
+                string cardId;
                 if (DataEntryViewModel.ec.ActDirOverritesView[0].ToString().Equals("Import All Records As New Records"))
                 {
                     int j = 0;
@@ -60,10 +60,10 @@ namespace DalnoTia.View.Admin
                             if (e != null)
                             {
                                 colName = e.CardFieldName;
-                                imgId = e.CardId;
-                                str.Append("Field_" + imgId.ToString() + ",");
+                                cardId = e.CardId;
+                                str.Append("Field_" + cardId.ToString() + ",");
                                 if (e.Type == "PHOTO" || e.Type == "SIGNATURE")
-                                    str.Append("Field_ImgType_" + imgId.ToString() + ",");
+                                    str.Append("Field_ImgType_" + cardId.ToString() + ",");
                             }
                         }
                         str.Remove(str.ToString().LastIndexOf(","), 1);
@@ -91,17 +91,17 @@ namespace DalnoTia.View.Admin
                             {
                                 int index = DataEntryViewModel.ec.GetIndexActDir(DataEntryViewModel.ec.tControl2[k]);
                                 DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
-                                string procname = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
+                                string casing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                 string strval = "";
                                 if (DataEntryViewModel.ec.tControl2[k].Type == "TEXT")
                                 {
                                     if (index != -1)
                                     {
-                                        if (procname == "Normal" && index >= 0)
+                                        if (casing == "Normal" && index >= 0)
                                             strval = row[index].ToString();
-                                        if (procname == "Upper" && index >= 0)
+                                        if (casing == "Upper" && index >= 0)
                                             strval = row[index].ToString().ToUpper();
-                                        if (procname == "Lower" && index >= 0)
+                                        if (casing == "Lower" && index >= 0)
                                             strval = row[index].ToString().ToLower();
                                     }
                                     str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
@@ -221,10 +221,10 @@ namespace DalnoTia.View.Admin
                                 if (e != null)
                                 {
                                     colName = e.CardFieldName;
-                                    imgId = e.CardId;
-                                    str.Append("Field_" + imgId.ToString() + ",");
+                                    cardId = e.CardId;
+                                    str.Append("Field_" + cardId.ToString() + ",");
                                     if (e.Type == "PHOTO" || e.Type == "SIGNATURE")
-                                        str.Append("Field_ImgType_" + imgId.ToString() + ",");
+                                        str.Append("Field_ImgType_" + cardId.ToString() + ",");
                                 }
                             }
                             str.Remove(str.ToString().LastIndexOf(","), 1);
@@ -252,17 +252,17 @@ namespace DalnoTia.View.Admin
                                 {
                                     int index = DataEntryViewModel.ec.GetIndexActDir(DataEntryViewModel.ec.tControl2[k]);
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
-                                    string procname = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
+                                    string casing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                     string strval = "";
                                     if (DataEntryViewModel.ec.tControl2[k].Type == "TEXT")
                                     {
                                         if (index != -1)
                                         {
-                                            if (procname == "Normal" && index >= 0)
+                                            if (casing == "Normal" && index >= 0)
                                                 strval = row[index].ToString();
-                                            if (procname == "Upper" && index >= 0)
+                                            if (casing == "Upper" && index >= 0)
                                                 strval = row[index].ToString().ToUpper();
-                                            if (procname == "Lower" && index >= 0)
+                                            if (casing == "Lower" && index >= 0)
                                                 strval = row[index].ToString().ToLower();
                                         }
                                         str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
@@ -386,17 +386,17 @@ namespace DalnoTia.View.Admin
                                     {
                                         int index = DataEntryViewModel.ec.GetIndexActDir(DataEntryViewModel.ec.tControl2[k]);
                                         DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
-                                        string procname = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
+                                        string casing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                         string strval = "";
                                         if (DataEntryViewModel.ec.tControl2[k].Type == "TEXT")
                                         {
                                             if (index != -1)
                                             {
-                                                if (procname == "Normal" && index >= 0)
+                                                if (casing == "Normal" && index >= 0)
                                                     strval = row[index].ToString();
-                                                if (procname == "Upper" && index >= 0)
+                                                if (casing == "Upper" && index >= 0)
                                                     strval = row[index].ToString().ToUpper();
-                                                if (procname == "Lower" && index >= 0)
+                                                if (casing == "Lower" && index >= 0)
                                                     strval = row[index].ToString().ToLower();
                                             }
                                             str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
@@ -512,7 +512,7 @@ namespace DalnoTia.View.Admin
                         lblvalue = "Importing Record " + (i + 1).ToString() + " of " + recCount.ToString();
                         delChangelbl chnglbl = new delChangelbl(ChangeLabelValue);
                         Application.Current.Dispatcher.Invoke(new Action(() => { chnglbl(); }));
-                        bool flgChange = false;
+                        bool inserted = false;
                         string colValue = row[DataEntryViewModel.ec.ActDirFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ActDirFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
                         if (Cards.IsExistsCardId(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]), int.Parse(DataEntryViewModel.ec.ActDirFieldsView[1].ToString()), colValue))
                         {//if record exist update records
@@ -524,17 +524,17 @@ namespace DalnoTia.View.Admin
                                     {
                                         int index = DataEntryViewModel.ec.GetIndexActDir(DataEntryViewModel.ec.tControl2[k]);
                                         DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
-                                        string procname = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
+                                        string casing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                         string strval = "";
                                         if (DataEntryViewModel.ec.tControl2[k].Type == "TEXT")
                                         {
                                             if (index != -1)
                                             {
-                                                if (procname == "Normal" && index >= 0)
+                                                if (casing == "Normal" && index >= 0)
                                                     strval = row[index].ToString();
-                                                if (procname == "Upper" && index >= 0)
+                                                if (casing == "Upper" && index >= 0)
                                                     strval = row[index].ToString().ToUpper();
-                                                if (procname == "Lower" && index >= 0)
+                                                if (casing == "Lower" && index >= 0)
                                                     strval = row[index].ToString().ToLower();
                                             }
                                             str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
@@ -643,7 +643,7 @@ namespace DalnoTia.View.Admin
                             }
                         else//insert records
                         {
-                            flgChange = true;
+                            inserted = true;
                             str.Append("Insert into card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]).ToString() + "(AddedDate, AddedBy,");
                             if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
                                 str.Append("RecId,");
@@ -652,10 +652,10 @@ namespace DalnoTia.View.Admin
                                 if (e != null)
                                 {
                                     colName = e.CardFieldName;
-                                    imgId = e.CardId;
-                                    str.Append("Field_" + imgId.ToString() + ",");
+                                    cardId = e.CardId;
+                                    str.Append("Field_" + cardId.ToString() + ",");
                                     if (e.Type == "PHOTO" || e.Type == "SIGNATURE")
-                                        str.Append("Field_ImgType_" + imgId.ToString() + ",");
+                                        str.Append("Field_ImgType_" + cardId.ToString() + ",");
                                 }
                             }
                             str.Remove(str.ToString().LastIndexOf(","), 1);
@@ -683,17 +683,17 @@ namespace DalnoTia.View.Admin
                                 {
                                     int index = DataEntryViewModel.ec.GetIndexActDir(DataEntryViewModel.ec.tControl2[k]);
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[k].CardId);
-                                    string procname = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
+                                    string casing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                     string strval = "";
                                     if (DataEntryViewModel.ec.tControl2[k].Type == "TEXT")
                                     {
                                         if (index != -1)
                                         {
-                                            if (procname == "Normal" && index >= 0)
+                                            if (casing == "Normal" && index >= 0)
                                                 strval = row[index].ToString();
-                                            if (procname == "Upper" && index >= 0)
+                                            if (casing == "Upper" && index >= 0)
                                                 strval = row[index].ToString().ToUpper();
-                                            if (procname == "Lower" && index >= 0)
+                                            if (casing == "Lower" && index >= 0)
                                                 strval = row[index].ToString().ToLower();
                                         }
                                         str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
@@ -791,7 +791,7 @@ namespace DalnoTia.View.Admin
                         }
                         if (!str.ToString().Equals(""))
                             DataEntryModel.SaveDataEntry(str.ToString());
-                        if (flgChange)
+                        if (inserted)
                             UpdateCardImages(int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()));
                         str = new StringBuilder();
                         delChangeVl chnge = new delChangeVl(ChangePValue);

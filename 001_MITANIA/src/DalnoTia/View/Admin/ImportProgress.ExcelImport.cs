@@ -103,35 +103,35 @@ namespace DalnoTia.View.Admin
                             }
                             else
                             {
-                                int ext = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
+                                int index = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
                                 DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
                                 string CharCasing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                 string Designvalue = "";
                                 if (DataEntryViewModel.ec.tControl2[j].Type == "TEXT")
                                 {
-                                    if (ext != -1)
+                                    if (index != -1)
                                     {
-                                        if ((CharCasing == "Normal") && (ext >= 0))
-                                            Designvalue = _dr[ext].ToString();
-                                        if ((CharCasing == "Upper") && (ext >= 0))
-                                            Designvalue = _dr[ext].ToString().ToUpper();
-                                        if ((CharCasing == "Lower") && (ext >= 0))
-                                            Designvalue = _dr[ext].ToString().ToLower();
+                                        if ((CharCasing == "Normal") && (index >= 0))
+                                            Designvalue = _dr[index].ToString();
+                                        if ((CharCasing == "Upper") && (index >= 0))
+                                            Designvalue = _dr[index].ToString().ToUpper();
+                                        if ((CharCasing == "Lower") && (index >= 0))
+                                            Designvalue = _dr[index].ToString().ToLower();
                                     }
-                                    SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                    SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                 }
                                 else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                 {
                                     string IMGpath = "";
                                     string fileExt = "";
-                                    if (ext != -1)
+                                    if (index != -1)
                                     {
                                         if (!DataEntryViewModel.ec.tControl2[j].FolderString.Equals(""))
                                         {
                                             IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                             if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                         }
-                                        String JPGpath = IMGpath + _dr[ext].ToString();
+                                        String JPGpath = IMGpath + _dr[index].ToString();
                                         if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                             JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                         if (File.Exists(JPGpath))
@@ -186,28 +186,28 @@ namespace DalnoTia.View.Admin
                                         }
                                     }
                                     if (ConnectionHelper.ActiveConnection == "Default")
-                                        SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                     else
-                                        SB.Append((ext == -1) ? "''," : "'',");
-                                    SB.Append((ext == -1) ? "''," : "'" + EscapeText(fileExt) + "',");
+                                        SB.Append((index == -1) ? "''," : "'',");
+                                    SB.Append((index == -1) ? "''," : "'" + EscapeText(fileExt) + "',");
                                 }
                                 else if (DataEntryViewModel.ec.tControl2[j].Type == "DATE")
                                 {
                                     try
                                     {
-                                        Designvalue = DateTime.Parse(_dr[ext].ToString()).ToString();
+                                        Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
                                     }
                                     catch { }
-                                    SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                    SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                 }
                                 else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                 {
                                     try
                                     {
-                                        Designvalue = _dr[ext].ToString();
+                                        Designvalue = _dr[index].ToString();
                                     }
                                     catch { }
-                                    SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                    SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                 }
                             }
                         }
@@ -250,9 +250,9 @@ namespace DalnoTia.View.Admin
                             ch();
                         }));
                         DataRow _dr = dr;
-                        string _str = _dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
+                        string key = _dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
                         if (!Cards.IsExistsCardId(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
-                                    int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), _str))
+                                    int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key))
                         {
                             SB.Append("Insert into card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]) + "(AddedDate, AddedBy,");
                             if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
@@ -291,35 +291,35 @@ namespace DalnoTia.View.Admin
                                 }
                                 else
                                 {
-                                    int ext = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
+                                    int index = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
                                     string CharCasing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                     string Designvalue = "";
                                     if (DataEntryViewModel.ec.tControl2[j].Type == "TEXT")
                                     {
-                                        if (ext != -1)
+                                        if (index != -1)
                                         {
-                                            if ((CharCasing == "Normal") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString();
-                                            if ((CharCasing == "Upper") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString().ToUpper();
-                                            if ((CharCasing == "Lower") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString().ToLower();
+                                            if ((CharCasing == "Normal") && (index >= 0))
+                                                Designvalue = _dr[index].ToString();
+                                            if ((CharCasing == "Upper") && (index >= 0))
+                                                Designvalue = _dr[index].ToString().ToUpper();
+                                            if ((CharCasing == "Lower") && (index >= 0))
+                                                Designvalue = _dr[index].ToString().ToLower();
                                         }
-                                        SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                     }
                                     else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                     {
                                         string IMGpath = "";
                                         string fileExt = "";
-                                        if (ext != -1)
+                                        if (index != -1)
                                         {
                                             if (!DataEntryViewModel.ec.tControl2[j].FolderString.Equals(""))
                                             {
                                                 IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                                 if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                             }
-                                            String JPGpath = IMGpath + _dr[ext].ToString();
+                                            String JPGpath = IMGpath + _dr[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                                 JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                             if (File.Exists(JPGpath))
@@ -373,28 +373,28 @@ namespace DalnoTia.View.Admin
                                             }
                                         }
                                         if (ConnectionHelper.ActiveConnection == "Default")
-                                            SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
+                                            SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                         else
-                                            SB.Append((ext == -1) ? "''," : "'',");
-                                        SB.Append((ext == -1) ? "''," : "'" + EscapeText(fileExt) + "',");
+                                            SB.Append((index == -1) ? "''," : "'',");
+                                        SB.Append((index == -1) ? "''," : "'" + EscapeText(fileExt) + "',");
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "DATE")
                                     {
                                         try
                                         {
-                                            Designvalue = DateTime.Parse(_dr[ext].ToString()).ToString();
+                                            Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
                                         }
                                         catch { }
-                                        SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[ext].ToString();
+                                            Designvalue = _dr[index].ToString();
                                         }
                                         catch { }
-                                        SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                     }
                                 }
                             }
@@ -440,9 +440,9 @@ namespace DalnoTia.View.Admin
                             ch();
                         }));
                         DataRow _dr = dr;
-                        string _str = _dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
+                        string key = _dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
                         if (Cards.IsExistsCardId(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
-                                    int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), _str))
+                                    int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key))
                         {
                             SB.Append("UPDATE card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]) + " SET ");
 
@@ -450,35 +450,35 @@ namespace DalnoTia.View.Admin
                             {
                                 if (DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() != DataEntryViewModel.ec.tControl2[j].CardId && DataEntryViewModel.ec.tControl2[j].Type != "AUTO NUMBER")
                                 {
-                                    int ext = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
+                                    int index = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
                                     string CharCasing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                     string Designvalue = "";
                                     if (DataEntryViewModel.ec.tControl2[j].Type == "TEXT")
                                     {
-                                        if (ext != -1)
+                                        if (index != -1)
                                         {
-                                            if ((CharCasing == "Normal") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString();
-                                            if ((CharCasing == "Upper") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString().ToUpper();
-                                            if ((CharCasing == "Lower") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString().ToLower();
+                                            if ((CharCasing == "Normal") && (index >= 0))
+                                                Designvalue = _dr[index].ToString();
+                                            if ((CharCasing == "Upper") && (index >= 0))
+                                                Designvalue = _dr[index].ToString().ToUpper();
+                                            if ((CharCasing == "Lower") && (index >= 0))
+                                                Designvalue = _dr[index].ToString().ToLower();
                                         }
-                                        SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                        SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
                                     }
                                     else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                     {
                                         string IMGpath = "";
                                         string fileExt = "";
-                                        if (ext != -1)
+                                        if (index != -1)
                                         {
                                             if (!DataEntryViewModel.ec.tControl2[j].FolderString.Equals(""))
                                             {
                                                 IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                                 if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                             }
-                                            String JPGpath = IMGpath + _dr[ext].ToString();
+                                            String JPGpath = IMGpath + _dr[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                                 JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                             if (File.Exists(JPGpath))
@@ -497,7 +497,7 @@ namespace DalnoTia.View.Admin
                                                     }
                                                     Designvalue = fName;
                                                     foreach (DataRow _row in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
-                                                        int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), _str).Rows)
+                                                        int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key).Rows)
                                                     {
                                                         ImageProcess.InsertImagePath(fName, DataEntryViewModel.ec.tControl2[j].CardId.ToString(),
                                                             int.Parse(DataEntryViewModel.ec.SelectedView[0].ToString()),
@@ -517,7 +517,7 @@ namespace DalnoTia.View.Admin
                                                         GetFValue();
                                                     }));
                                                     foreach (DataRow _row in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
-                                                        int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), _str).Rows)
+                                                        int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key).Rows)
                                                     {
                                                         ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.tControl2[j].CardId.ToString(),
                                                             int.Parse(DataEntryViewModel.ec.SelectedView[0].ToString()),
@@ -533,30 +533,30 @@ namespace DalnoTia.View.Admin
                                         }
                                         if (ConnectionHelper.ActiveConnection == "Default")
                                             SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                                ((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                                ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
                                         else
-                                            SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((ext == -1) ? "''," : "'',"));
-                                        SB.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((ext == -1) ? "''," : ("'" + EscapeText(fileExt) + "',")));
+                                            SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : "'',"));
+                                        SB.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + EscapeText(fileExt) + "',")));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "DATE")
                                     {
                                         try
                                         {
-                                            Designvalue = DateTime.Parse(_dr[ext].ToString()).ToString();
+                                            Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                            ((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[ext].ToString();
+                                            Designvalue = _dr[index].ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                            ((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
                                     }
                                 }
                             }
@@ -565,7 +565,7 @@ namespace DalnoTia.View.Admin
                             {
                                 SB.Remove(SB.ToString().LastIndexOf(","), 1);
                                 SB.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', ModifiedBy='" + EscapeText(Project.CurrentUser) + "' ");
-                                SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + _str.Replace("'", "''").ToString() + "'");
+                                SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''").ToString() + "'");
                             }
                         }
                         if (!SB.ToString().Equals(""))
@@ -605,10 +605,10 @@ namespace DalnoTia.View.Admin
                             ch();
                         }));
                         DataRow _dr = dr;
-                        bool IsAllRec = false;
-                        string _str = _dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
+                        bool inserted = false;
+                        string key = _dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
                         if (Cards.IsExistsCardId(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
-                                    int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), _str))
+                                    int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key))
                         {
                             SB.Append("UPDATE card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]) + " SET ");
 
@@ -617,35 +617,35 @@ namespace DalnoTia.View.Admin
                                 if (DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() != DataEntryViewModel.ec.tControl2[j].CardId
                                     && DataEntryViewModel.ec.tControl2[j].Type != "AUTO NUMBER")
                                 {
-                                    int ext = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
+                                    int index = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
                                     string CharCasing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                     string Designvalue = "";
                                     if (DataEntryViewModel.ec.tControl2[j].Type == "TEXT")
                                     {
-                                        if (ext != -1)
+                                        if (index != -1)
                                         {
-                                            if ((CharCasing == "Normal") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString();
-                                            if ((CharCasing == "Upper") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString().ToUpper();
-                                            if ((CharCasing == "Lower") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString().ToLower();
+                                            if ((CharCasing == "Normal") && (index >= 0))
+                                                Designvalue = _dr[index].ToString();
+                                            if ((CharCasing == "Upper") && (index >= 0))
+                                                Designvalue = _dr[index].ToString().ToUpper();
+                                            if ((CharCasing == "Lower") && (index >= 0))
+                                                Designvalue = _dr[index].ToString().ToLower();
                                         }
-                                        SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                        SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
                                     }
                                     else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                     {
                                         string IMGpath = "";
                                         string fileExt = "";
-                                        if (ext != -1)
+                                        if (index != -1)
                                         {
                                             if (!DataEntryViewModel.ec.tControl2[j].FolderString.Equals(""))
                                             {
                                                 IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                                 if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                             }
-                                            String JPGpath = IMGpath + _dr[ext].ToString();
+                                            String JPGpath = IMGpath + _dr[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                                 JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                             if (File.Exists(JPGpath))
@@ -664,7 +664,7 @@ namespace DalnoTia.View.Admin
                                                     }
                                                     Designvalue = fName;
                                                     foreach (DataRow _row in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
-                                                        int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), _str).Rows)
+                                                        int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key).Rows)
                                                     {
                                                         ImageProcess.InsertImagePath(fName, DataEntryViewModel.ec.tControl2[j].CardId.ToString(),
                                                             int.Parse(DataEntryViewModel.ec.SelectedView[0].ToString()),
@@ -688,7 +688,7 @@ namespace DalnoTia.View.Admin
                                                         GetFValue();
                                                     }));
                                                     foreach (DataRow _row in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
-                                                        int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), _str).Rows)
+                                                        int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key).Rows)
                                                     {
                                                         ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.tControl2[j].CardId.ToString(),
                                                             int.Parse(DataEntryViewModel.ec.SelectedView[0].ToString()),
@@ -708,30 +708,30 @@ namespace DalnoTia.View.Admin
                                         }
                                         if (ConnectionHelper.ActiveConnection == "Default")
                                             SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                                ((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                                ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
                                         else
-                                            SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((ext == -1) ? "''," : "'',"));
-                                        SB.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((ext == -1) ? "''," : ("'" + EscapeText(fileExt) + "',")));
+                                            SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : "'',"));
+                                        SB.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + EscapeText(fileExt) + "',")));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "DATE")
                                     {
                                         try
                                         {
-                                            Designvalue = DateTime.Parse(_dr[ext].ToString()).ToString();
+                                            Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                            ((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[ext].ToString();
+                                            Designvalue = _dr[index].ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                            ((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
                                     }
                                 }
                             }
@@ -740,12 +740,12 @@ namespace DalnoTia.View.Admin
                             {
                                 SB.Remove(SB.ToString().LastIndexOf(","), 1);
                                 SB.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', ModifiedBy='" + EscapeText(Project.CurrentUser) + "' ");
-                                SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + _str.Replace("'", "''").ToString() + "'");
+                                SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''").ToString() + "'");
                             }
                         }
                         else
                         {
-                            IsAllRec = true;
+                            inserted = true;
 
                             SB.Append("Insert into card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]) + "(AddedDate, AddedBy, ");
                             if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
@@ -784,35 +784,35 @@ namespace DalnoTia.View.Admin
                                 }
                                 else
                                 {
-                                    int ext = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
+                                    int index = DataEntryViewModel.ec.GetIndex(DataEntryViewModel.ec.tControl2[j]);
                                     DataEntryViewModel.ec.DEVM.PropertyDesignId = Convert.ToDecimal(DataEntryViewModel.ec.tControl2[j].CardId);
                                     string CharCasing = DataEntryViewModel.ec.DEVM.GetControlProp("CharacterCasing");
                                     string Designvalue = "";
                                     if (DataEntryViewModel.ec.tControl2[j].Type == "TEXT")
                                     {
-                                        if (ext != -1)
+                                        if (index != -1)
                                         {
-                                            if ((CharCasing == "Normal") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString();
-                                            if ((CharCasing == "Upper") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString().ToUpper();
-                                            if ((CharCasing == "Lower") && (ext >= 0))
-                                                Designvalue = _dr[ext].ToString().ToLower();
+                                            if ((CharCasing == "Normal") && (index >= 0))
+                                                Designvalue = _dr[index].ToString();
+                                            if ((CharCasing == "Upper") && (index >= 0))
+                                                Designvalue = _dr[index].ToString().ToUpper();
+                                            if ((CharCasing == "Lower") && (index >= 0))
+                                                Designvalue = _dr[index].ToString().ToLower();
                                         }
-                                        SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                     }
                                     else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                     {
                                         string IMGpath = "";
                                         string fileExt = "";
-                                        if (ext != -1)
+                                        if (index != -1)
                                         {
                                             if (!DataEntryViewModel.ec.tControl2[j].FolderString.Equals(""))
                                             {
                                                 IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                                 if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                             }
-                                            String JPGpath = IMGpath + _dr[ext].ToString();
+                                            String JPGpath = IMGpath + _dr[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                                 JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                             if (File.Exists(JPGpath))
@@ -866,28 +866,28 @@ namespace DalnoTia.View.Admin
                                             }
                                         }
                                         if (ConnectionHelper.ActiveConnection == "Default")
-                                            SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                            SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                         else
-                                            SB.Append((ext == -1) ? "''," : "'',");
-                                        SB.Append((ext == -1) ? "''," : "'" + EscapeText(fileExt) + "',");
+                                            SB.Append((index == -1) ? "''," : "'',");
+                                        SB.Append((index == -1) ? "''," : "'" + EscapeText(fileExt) + "',");
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "DATE")
                                     {
                                         try
                                         {
-                                            Designvalue = DateTime.Parse(_dr[ext].ToString()).ToString();
+                                            Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
                                         }
                                         catch { }
-                                        SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[ext].ToString();
+                                            Designvalue = _dr[index].ToString();
                                         }
                                         catch { }
-                                        SB.Append((ext == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
                                     }
                                 }
                             }
@@ -900,7 +900,7 @@ namespace DalnoTia.View.Admin
                         }
                         if (!SB.ToString().Equals(""))
                             MITANIA.FrontEnd.Model.Admin.ExcelControls.DataEntryModel.SaveDataEntry(SB.ToString());
-                        if (IsAllRec)
+                        if (inserted)
                             UpdateCardImages(int.Parse(DataEntryViewModel.ec.SelectedView[0].ToString()));
                         SB = new StringBuilder();
                         delChangeVl chnge = new delChangeVl(ChangePValue);
