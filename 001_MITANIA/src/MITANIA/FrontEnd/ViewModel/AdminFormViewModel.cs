@@ -140,7 +140,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
 
 
-        private AdminForm objUserAccount = null;
+        private AdminForm objAdminForm = null;
 
         #region constructor
 
@@ -158,10 +158,10 @@ namespace MITANIA.FrontEnd.ViewModel
 
             // Objedit is created with this instance but never stored here.
             EditUserViewModel Objedit = new EditUserViewModel(this);
-            objUserAccount = objUa;
+            objAdminForm = objUa;
             // This handler is attached and never detached, so the form keeps a reference to this
             // view model.
-            objUserAccount.listView1.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(listView1_MouseDoubleClick);
+            objAdminForm.listView1.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(listView1_MouseDoubleClick);
                         
         }
 

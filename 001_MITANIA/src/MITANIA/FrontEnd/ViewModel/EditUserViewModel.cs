@@ -173,14 +173,14 @@ namespace MITANIA.FrontEnd.ViewModel
         private void onpriveliges()
         {
             
-                int a = 1;
-                int b = validity();
+                int nameFree = 1;
+                int valid = validity();
                 uname = objedu.txt_unameAcc.Text.Trim();
                 description = objedu.txt_descriptionAcc.Text.Trim();
                 password = objedu.passwdbxAcc.Password;
             
             
-                if (b == 1)
+                if (valid == 1)
                 {
                     ed = new EditUserModel(this);
                     DataTable uline = ed.checkuname();
@@ -189,7 +189,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         if (uline.Rows.Count > 0)
                         {
                             MessageBox.Show("User Already Exist.Try another name", "User Name Error", MessageBoxButton.OKCancel, MessageBoxImage.Asterisk);
-                            a = 0;
+                            nameFree = 0;
                         }
                     }
                     else
@@ -212,7 +212,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             MessageBox.Show("Please Login as SuperAdmin to edit this account", "Invalid Login", MessageBoxButton.OKCancel, MessageBoxImage.Warning);
                         }
                     }
-                    if (a == 1 && type != "edit")
+                    if (nameFree == 1 && type != "edit")
                     {
                         uid = ed.insertvalue();
                         MITANIA.Card.FrontEnd.GlobalServices.ModalService.NavigateTo(new MITANIA.Card.FrontEnd.Privilge1(uid, type), returnValue => { }
@@ -314,16 +314,16 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (isalphanumeric == "Yes")
                 {
                     char[] arr = objedu.passwdbxAcc.Password.ToCharArray();
-                    int a = 0;
-                    int b = 0;
+                    int letterCount = 0;
+                    int digitCount = 0;
                     for (int i = 0; i < objedu.passwdbxAcc.Password.Length; i++)
                     {
                         if (char.IsDigit(arr[i]) == true)
-                            b = b + 1;
+                            digitCount = digitCount + 1;
                         if (char.IsLetter(arr[i]))
-                            a = a + 1;
+                            letterCount = letterCount + 1;
                     }
-                    if (a == 0 || b == 0)
+                    if (letterCount == 0 || digitCount == 0)
                     {
                         objedu.lbl_passwdwarningAcc.Visibility = Visibility.Visible;
                         objedu.lbl_passwdwarningAcc.Content = "Password must be alphanumeric";

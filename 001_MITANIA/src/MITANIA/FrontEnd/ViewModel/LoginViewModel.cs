@@ -72,13 +72,13 @@ namespace MITANIA.FrontEnd.ViewModel
         /// The parameter is the login window: its password box is read, then it is hidden while the
         /// main window runs modally and closed when that window returns.
         /// </summary>
-        private void onLogin(object CheckUserPassword)
+        private void onLogin(object loginView)
         {
             try
             {
                 if (CheckUserName != "")
                 {
-                    var tUid = new LoginModel().Validity(CheckUserName, ((MITANIA.Card.FrontEnd.Login)CheckUserPassword).passwd.Password.ToString());
+                    var tUid = new LoginModel().Validity(CheckUserName, ((MITANIA.Card.FrontEnd.Login)loginView).passwd.Password.ToString());
                     // Validity returns a user id, and only a positive value counts as a successful
                     // login.
                     if (tUid > 0)
@@ -89,9 +89,9 @@ namespace MITANIA.FrontEnd.ViewModel
                         // Set before the main window opens so other code can tell the login was
                         // completed through the button.
                         LoginViewModel.IsButtonClick = true;
-                        ((System.Windows.UIElement)CheckUserPassword).Visibility = Visibility.Hidden;
+                        ((System.Windows.UIElement)loginView).Visibility = Visibility.Hidden;
                         wnd.ShowDialog();
-                        ((System.Windows.Window)CheckUserPassword).Close();
+                        ((System.Windows.Window)loginView).Close();
                     }
                     else
                     {
@@ -108,7 +108,7 @@ namespace MITANIA.FrontEnd.ViewModel
             catch (Exception ex)
             {
                 Warning = "Login failed: " + ex.Message;
-                var loginWindow = CheckUserPassword as System.Windows.Window;
+                var loginWindow = loginView as System.Windows.Window;
                 if (loginWindow != null && loginWindow.IsLoaded)
                 {
                     // Shown again, so closing it must end the program as before the login.

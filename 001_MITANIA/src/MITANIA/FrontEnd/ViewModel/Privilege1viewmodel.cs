@@ -74,13 +74,13 @@ namespace MITANIA.FrontEnd.ViewModel
         void onrcopyuser()
        {
             DataTable users1 = Privilege1Model.load_users();
-            string userrole = Privilege1Model.user(uid);
-            if (userrole != string.Empty)
+            string userName = Privilege1Model.user(uid);
+            if (userName != string.Empty)
             {
                 objpr1.cmb_userlistAcc.Items.Clear();
                 foreach (DataRow r in users1.Rows)
                 {
-                    if (r["Uname"].ToString() != userrole)
+                    if (r["Uname"].ToString() != userName)
                     {
                         objpr1.cmb_userlistAcc.Items.Add(r["Uname"].ToString());
                     }

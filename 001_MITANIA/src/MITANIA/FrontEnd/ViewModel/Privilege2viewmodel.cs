@@ -20,10 +20,10 @@ namespace MITANIA.FrontEnd.ViewModel
         {
 
         }
-        public Privilege2viewmodel(MITANIA.Card.FrontEnd.Privilege2 p2, int p)
+        public Privilege2viewmodel(MITANIA.Card.FrontEnd.Privilege2 p2, int uid)
         {
             objp2 = p2;
-            uid = p;
+            this.uid = uid;
             if (objp2.objpr1.type.Equals("edit"))
                 objp2.button1ACC.IsEnabled = true;
             pgload();

@@ -133,7 +133,7 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 DataRow row = SelectedView.Row;
-                string str = row[3].ToString();
+                string userName = row[3].ToString();
                 if (Convert.ToInt32(row["Uid"]) == 1)
                 {
                         System.Windows.MessageBox.Show("Cannot delete super admin", "Deletion Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -146,8 +146,8 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 }
 
-                else if (System.Windows.MessageBox.Show("Are you sure to delete " + "   " + str, "Confirm User Delete", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
-                    new MainWindowModel().deleteuser(str);
+                else if (System.Windows.MessageBox.Show("Are you sure to delete " + "   " + userName, "Confirm User Delete", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                    new MainWindowModel().deleteuser(userName);
                 Objusers = MainWindowModel.GetUserlist;
 
                 
