@@ -127,13 +127,13 @@ namespace MITANIA.FrontEnd.ViewModel
         }
         private void onapply()
         {
-            var a = SelectedView["DesignId"].ToString();
-            _fieldid = a;
+            var fieldId = SelectedView["DesignId"].ToString();
+            _fieldid = fieldId;
             // path starts as "", so a save needs either a stored path or a folder chosen through
             // Browse.
             if (path != "")
             {
-                new DataEntrySettingModel().savephotopath(CardID, a, path, PhotoID);
+                new DataEntrySettingModel().savephotopath(CardID, fieldId, path, PhotoID);
                 MessageBox.Show("Settings Saved", "LORVOTO");
                 ModalService.GoBackward(false);
             }

@@ -320,22 +320,22 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 if (((DataFieldItem)ctrlDataField).TextValue != "")
                 {
-                    foreach (SmartCardData SmartCardDummy in Sectors)
+                    foreach (SmartCardData sector in Sectors)
                     {
-                        if (((DataFieldItem)ctrlDataField).TextValue.Contains("[" + SmartCardDummy.SectorName + "]"))
+                        if (((DataFieldItem)ctrlDataField).TextValue.Contains("[" + sector.SectorName + "]"))
                         {
-                            foreach (SmartcardBloks SmartcardBloksDummy in SmartCardDummy.Blocks)
+                            foreach (SmartcardBloks block in sector.Blocks)
                             {
-                                if (((DataFieldItem)ctrlDataField).TextValue.Contains("[" + SmartcardBloksDummy.SectorName + "]"))
+                                if (((DataFieldItem)ctrlDataField).TextValue.Contains("[" + block.SectorName + "]"))
                                 {
                                     // Takes the text after "[sector][block]=>", and Split(',')
                                     // keeps only the field name up to the next entry. A block name
                                     // that also appears in another sector's tag can pass the
                                     // Contains checks, but only the exact pair is looked up here.
-                                    string strSectorData = ((DataFieldItem)ctrlDataField).TextValue.Substring(((DataFieldItem)ctrlDataField).TextValue.IndexOf("[" + SmartCardDummy.SectorName + "][" + SmartcardBloksDummy.SectorName + "]=>") + ("[" + SmartCardDummy.SectorName + "][" + SmartcardBloksDummy.SectorName + "]=>").Length);
-                                    DataRow[] dr = ((DataView)SmartcardBloksDummy.Fields.SourceCollection).Table.Select("FldName='" + strSectorData.Split(',')[0].Replace("'", "''") + "'");
+                                    string strSectorData = ((DataFieldItem)ctrlDataField).TextValue.Substring(((DataFieldItem)ctrlDataField).TextValue.IndexOf("[" + sector.SectorName + "][" + block.SectorName + "]=>") + ("[" + sector.SectorName + "][" + block.SectorName + "]=>").Length);
+                                    DataRow[] dr = ((DataView)block.Fields.SourceCollection).Table.Select("FldName='" + strSectorData.Split(',')[0].Replace("'", "''") + "'");
                                     if (dr.Length != 0)
-                                        SmartcardBloksDummy.FieldsView = ((DataView)SmartcardBloksDummy.Fields.SourceCollection).Table.DefaultView[((DataView)SmartcardBloksDummy.Fields.SourceCollection).Table.Rows.IndexOf(dr[0])];
+                                        block.FieldsView = ((DataView)block.Fields.SourceCollection).Table.DefaultView[((DataView)block.Fields.SourceCollection).Table.Rows.IndexOf(dr[0])];
                                 }
                             }
                         }

@@ -148,17 +148,17 @@ namespace MITANIA.FrontEnd.ViewModel
         /// attached schema. Any exception ends the export silently, and nothing is returned or
         /// shown.
         /// </summary>
-        public static void ExportProject(string Projectid, string projectname, bool ImportData, string SavePath)
+        public static void ExportProject(string Projectid, string projectname, bool includeData, string SavePath)
         {
             try
             {
                 // For example, SavePath "C:\Out" and project "Staff" give "C:\Out\Staff.lorvoto".
                 // CreateFile replaces an existing file of that name with an empty one.
-                string sSourceFilename = SavePath + "\\" + projectname + ".lorvoto";
-                SQLiteConnection.CreateFile(sSourceFilename);
+                string templateFile = SavePath + "\\" + projectname + ".lorvoto";
+                SQLiteConnection.CreateFile(templateFile);
                 // This key must match the KEY given to ATTACH below, or the attached file cannot
                 // be read.
-                SQLiteConnection con = new SQLiteConnection("Data Source=" + sSourceFilename + ";Version=3;New=False;Compress=True;Password=TEMPLATE_DB_PASSWORD;");
+                SQLiteConnection con = new SQLiteConnection("Data Source=" + templateFile + ";Version=3;New=False;Compress=True;Password=TEMPLATE_DB_PASSWORD;");
                 con.Open();
                 SQLiteCommand creatCmd = con.CreateCommand();
 
@@ -175,7 +175,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // Attaching the file as CTemplate lets each "create table ... as select" copy rows
                 // from the main database in one statement.
                 SqlCmd.CommandText = "ATTACH DATABASE @TemplateFile AS CTemplate KEY 'TEMPLATE_DB_PASSWORD';";
-                SqlCmd.Parameters.AddWithValue("@TemplateFile", sSourceFilename);
+                SqlCmd.Parameters.AddWithValue("@TemplateFile", templateFile);
                 SqlCmd.ExecuteNonQuery();
 
 
@@ -193,31 +193,31 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 foreach (DataRow card in cards.Tables[0].Rows)
                 {
-                    string SaveId = card["cardid"].ToString();
+                    string cardId = card["cardid"].ToString();
 
-                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Master as select * from card_master where 0; insert into CTemplate.Card_Master select * from card_master where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Master as select * from card_master where 0; insert into CTemplate.Card_Master select * from card_master where cardid = " + cardId;
                     SqlCmd.ExecuteNonQuery();
 
-                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Graphic as select * from Card_Graphic where 0; insert into CTemplate.Card_Graphic select * from Card_Graphic where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Graphic as select * from Card_Graphic where 0; insert into CTemplate.Card_Graphic select * from Card_Graphic where cardid = " + cardId;
                     SqlCmd.ExecuteNonQuery();
-                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Laminate as select * from Card_Laminate where 0; insert into CTemplate.Card_Laminate select * from Card_Laminate where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Laminate as select * from Card_Laminate where 0; insert into CTemplate.Card_Laminate select * from Card_Laminate where cardid = " + cardId;
                     SqlCmd.ExecuteNonQuery();
-                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Print as select * from Card_Print where 0; insert into CTemplate.Card_Print select * from Card_Print where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Card_Print as select * from Card_Print where 0; insert into CTemplate.Card_Print select * from Card_Print where cardid = " + cardId;
                     SqlCmd.ExecuteNonQuery();
-                    SqlCmd.CommandText = "create table if not exists CTemplate.Design_Master as select * from Design_Master where 0; insert into CTemplate.Design_Master select * from Design_Master where cardid = " + SaveId.ToString();
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Design_Master as select * from Design_Master where 0; insert into CTemplate.Design_Master select * from Design_Master where cardid = " + cardId;
                     SqlCmd.ExecuteNonQuery();
                     // Properties are picked through the designs that belong to this card.
-                    SqlCmd.CommandText = "create table if not exists CTemplate.Design_Property as select * from Design_Property where 0; insert into CTemplate.Design_Property select * from Design_Property where designid in (select designid from Design_Master where cardid = " + SaveId.ToString() + ")";
+                    SqlCmd.CommandText = "create table if not exists CTemplate.Design_Property as select * from Design_Property where 0; insert into CTemplate.Design_Property select * from Design_Property where designid in (select designid from Design_Master where cardid = " + cardId + ")";
                     SqlCmd.ExecuteNonQuery();
 
-                    // When ImportData is true, the card's own data table and images are copied
+                    // When includeData is true, the card's own data table and images are copied
                     // too. For example, card id 7 copies Card_7. A card with no records yet has no
                     // TableName and no table.
-                    if (ImportData && card["TableName"].ToString() != "")
+                    if (includeData && card["TableName"].ToString() != "")
                     {
-                        SqlCmd.CommandText = "create table CTemplate.Card_" + SaveId.ToString() + " as select * from Card_" + SaveId.ToString();
+                        SqlCmd.CommandText = "create table CTemplate.Card_" + cardId + " as select * from Card_" + cardId;
                         SqlCmd.ExecuteNonQuery();
-                        SqlCmd.CommandText = "create table if not exists CTemplate.ImageSave as select * from ImageSave where 0; insert into CTemplate.ImageSave select * from ImageSave where cardid = " + SaveId.ToString();
+                        SqlCmd.CommandText = "create table if not exists CTemplate.ImageSave as select * from ImageSave where 0; insert into CTemplate.ImageSave select * from ImageSave where cardid = " + cardId;
                         SqlCmd.ExecuteNonQuery();
                     }
                 }

@@ -179,13 +179,13 @@ namespace MITANIA.FrontEnd.ViewModel
 
         private void onSelectTemplate(object param)
         {
-            System.Windows.Forms.OpenFileDialog libPath = new System.Windows.Forms.OpenFileDialog();
-            libPath.DefaultExt = ".lorvoto";
-            libPath.Filter = "ID Card Templates (.lorvoto)|*.lorvoto";
+            System.Windows.Forms.OpenFileDialog dlg = new System.Windows.Forms.OpenFileDialog();
+            dlg.DefaultExt = ".lorvoto";
+            dlg.Filter = "ID Card Templates (.lorvoto)|*.lorvoto";
             // If the dialog is cancelled, ImportPath keeps its previous value.
-            if (libPath.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                ImportPath = libPath.FileName.ToString();
+                ImportPath = dlg.FileName.ToString();
             }
         }
 

@@ -355,15 +355,15 @@ namespace MITANIA.FrontEnd.ViewModel
         /// Each call moves the next position 10 down and 10 right. Past the height it starts a
         /// column 20 further right at y 10; past the width it goes back to (2, 2).
         /// </summary>
-        protected System.Windows.Point CanvasControlPos(double parentHeight, double parentWidth, double childHeight, double childWidth)
+        protected System.Windows.Point CanvasControlPos(double childHeight, double childWidth, double parentHeight, double parentWidth)
         {
-            if (yLoc + parentHeight >= childHeight)
+            if (yLoc + childHeight >= parentHeight)
             {
                 yLoc = 10;
                 xReset = xReset + 20;
                 xLoc = xReset;
             }
-            if (xLoc + parentWidth >= childWidth)
+            if (xLoc + childWidth >= parentWidth)
             {
                 xLoc = 2;
                 yLoc = 2;

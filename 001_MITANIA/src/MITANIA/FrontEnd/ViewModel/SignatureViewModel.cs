@@ -5,7 +5,7 @@ namespace MITANIA.FrontEnd.ViewModel
 {
     public class SignatureViewModel : ViewModelBase
     {
-        private SolidColorBrush _ItemSolidColor;
+        private SolidColorBrush _BackSolidColor;
         private SolidColorBrush _PenSolidColor;
         private bool _IsBackColorChange;
 
@@ -17,10 +17,10 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public SolidColorBrush BackSolidColor
         {
-            get { return _ItemSolidColor; }
+            get { return _BackSolidColor; }
             set
             {
-                _ItemSolidColor = value;
+                _BackSolidColor = value;
                 IsBackColorChange = true;
                 OnPropertyChanged("BackSolidColor");
             }
