@@ -21,8 +21,8 @@ namespace MITANIA.FrontEnd.Controls
         /// <summary>
         /// Static, so every ImageCrop instance shares these values.
         /// </summary>
-        public static double _ImgHeight = 0;
-        public static double _ImgWidth = 0;
+        public static double _ImgBottom = 0;
+        public static double _ImgRight = 0;
         public static double _ImgLeft = 0;
         public static readonly DependencyProperty CropFillProperty =
                 DependencyProperty.Register("CropFill", typeof(Brush), typeof(ImageCrop));
@@ -262,13 +262,13 @@ namespace MITANIA.FrontEnd.Controls
             {
                 // Long side divided by short side, always at least 1. A saved 400x200 frame over a
                 // 300x300 image becomes 300x150; a 200x400 frame becomes 150x300.
-                double point2 = (ImgWidth > ImgHeight ? ImgWidth : ImgHeight) / (ImgWidth < ImgHeight ? ImgWidth : ImgHeight);
+                double aspectRatio = (ImgWidth > ImgHeight ? ImgWidth : ImgHeight) / (ImgWidth < ImgHeight ? ImgWidth : ImgHeight);
                 _Width = size.Width;
-                _Height = (size.Width / point2);
+                _Height = (size.Width / aspectRatio);
 
                 if (ImgHeight > ImgWidth)
                 {
-                    _Width = size.Height / point2;
+                    _Width = size.Height / aspectRatio;
                     _Height = size.Height;
                 }
             }

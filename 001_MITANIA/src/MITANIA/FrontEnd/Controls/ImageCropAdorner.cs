@@ -120,8 +120,8 @@ namespace MITANIA.FrontEnd.Controls
             maxY = image.ActualHeight + p2.Y;
             // Publishes the bottom and right coordinates to static fields shared across instances.
             // EnforceSize later uses them as MaxHeight and MaxWidth.
-            ImageCrop._ImgHeight = maxY;
-            ImageCrop._ImgWidth = maxX;
+            ImageCrop._ImgBottom = maxY;
+            ImageCrop._ImgRight = maxX;
             minX = p2.X;
             minY = p2.Y;
 
@@ -223,28 +223,28 @@ namespace MITANIA.FrontEnd.Controls
             double newheight = Math.Max(height, hitThumb.DesiredSize.Height);
             double width = adornedElement.Width + args.HorizontalChange;
          double newwidth =   Math.Max(width, hitThumb.DesiredSize.Width);
-         double wherex = newwidth;
+         double finalWidth = newwidth;
          // Corner drags keep the aspect ratio. A wide or square frame is driven by width (newwidth
          // 240 with ratio 2 gives height 120), and a tall frame by height. The other drag axis is
          // ignored.
-         double wherey = newwidth / ratio;
+         double finalHeight = newwidth / ratio;
          if (adornedElement.Height > adornedElement.Width)
          {
-          wherex = newheight / ratio;
-          wherey = newheight;
+          finalWidth = newheight / ratio;
+          finalHeight = newheight;
          }
          // A step that would cross the image's right or bottom edge is dropped whole, and the size
          // stays as it was.
-         if ((wherey + top > maxY) || (wherex + left > maxX))
+         if ((finalHeight + top > maxY) || (finalWidth + left > maxX))
          {
-          wherex = adornedElement.Width;
-          wherey = adornedElement.Height;
+          finalWidth = adornedElement.Width;
+          finalHeight = adornedElement.Height;
          }
 
-         if (SquareSelection && wherey != wherex) wherey = wherex = Math.Min(wherey, wherex);
+         if (SquareSelection && finalHeight != finalWidth) finalHeight = finalWidth = Math.Min(finalHeight, finalWidth);
        
-         adornedElement.Height  = wherey;
-         adornedElement.Width = wherex;
+         adornedElement.Height  = finalHeight;
+         adornedElement.Width = finalWidth;
         }
 
         void HandleMiddleBottom(object sender, DragDeltaEventArgs args)
@@ -404,26 +404,26 @@ namespace MITANIA.FrontEnd.Controls
 
             double top = Canvas.GetTop(adornedElement);
 
-            double wherex = newwidth;
-            double wherey = newwidth / ratio;
+            double finalWidth = newwidth;
+            double finalHeight = newwidth / ratio;
             if (adornedElement.Height > adornedElement.Width)
             {
-                wherex = newheight / ratio;
-                wherey = newheight;
+                finalWidth = newheight / ratio;
+                finalHeight = newheight;
             }
             // If the new top would rise above the image or the right edge would pass it, the
             // current size is kept, and the top then shifts by zero.
-            if (top - (wherey - height0) < minY || left + wherex > maxX)
+            if (top - (finalHeight - height0) < minY || left + finalWidth > maxX)
             {
-                wherey = adornedElement.Height;
-                wherex = adornedElement.Width;
+                finalHeight = adornedElement.Height;
+                finalWidth = adornedElement.Width;
             }
             
-            adornedElement.Height = wherey;
-            adornedElement.Width = wherex;
+            adornedElement.Height = finalHeight;
+            adornedElement.Width = finalWidth;
             // Moving the top by the height change keeps the bottom edge fixed. For example, height
             // 100 to 120 moves top from 50 to 30.
-            Canvas.SetTop(adornedElement, top - (wherey - height0));
+            Canvas.SetTop(adornedElement, top - (finalHeight - height0));
         }
 
         void HandleTopLeft(object sender, DragDeltaEventArgs args)
@@ -462,26 +462,26 @@ namespace MITANIA.FrontEnd.Controls
 
             double top = Canvas.GetTop(adornedElement);
 
-            double wherex = newwidth;
-            double wherey = newwidth / ratio;
+            double finalWidth = newwidth;
+            double finalHeight = newwidth / ratio;
             if (adornedElement.Height > adornedElement.Width)
             {
-                wherex = newheight / ratio;
-                wherey = newheight;
+                finalWidth = newheight / ratio;
+                finalHeight = newheight;
             }
             // The step is rejected if either the new left or the new top would leave the image.
-            if (left - (wherex - width0) < minX || top - (wherey - height0) < minY)
+            if (left - (finalWidth - width0) < minX || top - (finalHeight - height0) < minY)
             {
-                wherex = adornedElement.Width;
-                wherey = adornedElement.Height;
+                finalWidth = adornedElement.Width;
+                finalHeight = adornedElement.Height;
             }
-            if (SquareSelection && wherey != wherex) wherey = wherex = Math.Min(wherey, wherex);
+            if (SquareSelection && finalHeight != finalWidth) finalHeight = finalWidth = Math.Min(finalHeight, finalWidth);
 
-            adornedElement.Height = wherey;
-            adornedElement.Width = wherex;
-            Canvas.SetTop(adornedElement, top - (wherey - height0));
+            adornedElement.Height = finalHeight;
+            adornedElement.Width = finalWidth;
+            Canvas.SetTop(adornedElement, top - (finalHeight - height0));
             // Left and top both shift by the growth, so the bottom-right corner stays anchored.
-            Canvas.SetLeft(adornedElement, left - (wherex - width0));
+            Canvas.SetLeft(adornedElement, left - (finalWidth - width0));
 
         }
 
@@ -521,25 +521,25 @@ namespace MITANIA.FrontEnd.Controls
 
             double left = Canvas.GetLeft(adornedElement);
 
-            double wherex = newwidth;
-            double wherey = newwidth / ratio;
+            double finalWidth = newwidth;
+            double finalHeight = newwidth / ratio;
             if (adornedElement.Height > adornedElement.Width)
             {
-                wherex = newheight / ratio;
-                wherey = newheight;
+                finalWidth = newheight / ratio;
+                finalHeight = newheight;
             }
             // Only the left edge moves here (the top is kept), so the top-right corner stays
             // anchored.
-            if (wherey + top > maxY || left - (wherex - width0) < minX)
+            if (finalHeight + top > maxY || left - (finalWidth - width0) < minX)
             {
-                wherey = adornedElement.Height;
-                wherex = adornedElement.Width;
+                finalHeight = adornedElement.Height;
+                finalWidth = adornedElement.Width;
             }
-            if (SquareSelection && wherey != wherex) wherey = wherex = Math.Min(wherey, wherex);
+            if (SquareSelection && finalHeight != finalWidth) finalHeight = finalWidth = Math.Min(finalHeight, finalWidth);
            
-            adornedElement.Width = wherex;
-            adornedElement.Height = wherey;
-            Canvas.SetLeft(adornedElement, left - (wherex - width0));
+            adornedElement.Width = finalWidth;
+            adornedElement.Height = finalHeight;
+            Canvas.SetLeft(adornedElement, left - (finalWidth - width0));
         }
 
         protected override Size ArrangeOverride(Size finalSize)
@@ -624,8 +624,8 @@ namespace MITANIA.FrontEnd.Controls
             if (adornedElement.Parent is FrameworkElement)
             {
                 // Limits come from RecalculateBorder's last run, as bottom and right coordinates.
-                adornedElement.MaxHeight = ImageCrop._ImgHeight;
-                adornedElement.MaxWidth = ImageCrop._ImgWidth;
+                adornedElement.MaxHeight = ImageCrop._ImgBottom;
+                adornedElement.MaxWidth = ImageCrop._ImgRight;
             }
         }
 

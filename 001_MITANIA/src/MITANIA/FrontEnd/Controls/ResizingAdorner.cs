@@ -430,17 +430,17 @@ namespace MITANIA.FrontEnd.Controls
 			{
 				if (ctrType == "MAGNETIC STRIPE") return;
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
-				Thumb middleRight = sender as Thumb;
-				if (adornedElement == null || middleRight == null) return;
+				Thumb thumb = sender as Thumb;
+				if (adornedElement == null || thumb == null) return;
 				FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 				EnforceSize(adornedElement);
 				// The height never goes below the thumb's own desired height, so the element
 				// cannot collapse or invert.
-				double height = Math.Max(args.VerticalChange + adornedElement.Height, middleRight.DesiredSize.Height);
+				double height = Math.Max(args.VerticalChange + adornedElement.Height, thumb.DesiredSize.Height);
                
 					if (ctrType != "LINE")
 					{
-						adornedElement.Height = Math.Max(args.VerticalChange + adornedElement.Height, middleRight.DesiredSize.Height);
+						adornedElement.Height = Math.Max(args.VerticalChange + adornedElement.Height, thumb.DesiredSize.Height);
 						if (adornedElement.GetType() == typeof(StackPanel))
 							((FrameworkElement)((StackPanel)adornedElement).Children[0]).Height = (int)adornedElement.Height;
 					}
@@ -457,14 +457,14 @@ namespace MITANIA.FrontEnd.Controls
 			{
 				if (ctrType == "MAGNETIC STRIPE") return;
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
-				Thumb middleRight = sender as Thumb;
-				if (adornedElement == null || middleRight == null) return;
+				Thumb thumb = sender as Thumb;
+				if (adornedElement == null || thumb == null) return;
 				EnforceSize(adornedElement);
 				// The new top is otop minus the growth since mouse-down, so the bottom edge stays
 				// put. For example, with oheight 100 and otop 50, a height of 120 gives a top of
 				// 30, and the bottom stays at 150.
 				double changeRemeber = oheight;
-				double height = Math.Max(adornedElement.Height - args.VerticalChange, middleRight.DesiredSize.Height);
+				double height = Math.Max(adornedElement.Height - args.VerticalChange, thumb.DesiredSize.Height);
 				double topRemember = otop;
 					if (ctrType != "LINE")
 					{
@@ -484,11 +484,11 @@ namespace MITANIA.FrontEnd.Controls
 			{
 				if (ctrType == "MAGNETIC STRIPE") return;
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
-				Thumb middleRight = sender as Thumb;
-				if (adornedElement == null || middleRight == null) return;
+				Thumb thumb = sender as Thumb;
+				if (adornedElement == null || thumb == null) return;
 				EnforceSize(adornedElement);
 				double changeRemeber = owidth;
-				double width = Math.Max(adornedElement.Width - args.HorizontalChange, middleRight.DesiredSize.Width);
+				double width = Math.Max(adornedElement.Width - args.HorizontalChange, thumb.DesiredSize.Width);
 				double leftRemember = oleft;
 				adornedElement.Width = width;
 				// Same anchoring as the top edge, applied horizontally: the right edge stays fixed
