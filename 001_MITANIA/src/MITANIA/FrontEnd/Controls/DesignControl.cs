@@ -69,7 +69,7 @@ namespace MITANIA.FrontEnd.Controls
                 if (value != null && value != "")
                     if (System.IO.File.Exists(value))
                     {
-                        this.Background = new ImageBrush(new ImageBrush { ImageSource = new BitmapImage(new Uri(value)) }.ImageSource);
+                        this.Background = new ImageBrush(new BitmapImage(new Uri(value)));
                     }
                     else
                         this.Background = Brushes.White;
@@ -95,7 +95,7 @@ namespace MITANIA.FrontEnd.Controls
             {
                 SetValue(BrightnessProperty, value);
                 // Raw values are divided by 10 before reaching the effect, so 5 becomes 0.5.
-                effect.Brightness = Convert.ToDouble(value) / 10;
+                effect.Brightness = value / 10;
                 this.Effect = effect;
             }
         }
@@ -105,7 +105,7 @@ namespace MITANIA.FrontEnd.Controls
             set
             {
                 SetValue(ContrastProperty, value);
-                effect.Contrast = Convert.ToDouble(value) / 10;
+                effect.Contrast = value / 10;
                 this.Effect = effect;
             }
         }
@@ -115,7 +115,7 @@ namespace MITANIA.FrontEnd.Controls
             set
             {
                 SetValue(HueProperty, value);
-                effect.Hue = Convert.ToDouble(value) / 10;
+                effect.Hue = value / 10;
                 this.Effect = effect;
             }
         }
@@ -126,7 +126,7 @@ namespace MITANIA.FrontEnd.Controls
             {
                 SetValue(ChromaProperty, value);
                 // Chroma uses a scale of 25, so 50 becomes 2.
-                effect.Chroma = Convert.ToDouble(value) / 25;
+                effect.Chroma = value / 25;
                 this.Effect = effect;
             }
         }
@@ -136,7 +136,7 @@ namespace MITANIA.FrontEnd.Controls
             set
             {
                 SetValue(SatProperty, value);
-                effect.Saturation = Convert.ToDouble(value) / 10;
+                effect.Saturation = value / 10;
                 this.Effect = effect;
             }
         }
@@ -147,7 +147,7 @@ namespace MITANIA.FrontEnd.Controls
             {
                 SetValue(SharpnessProperty, value);
                 // Sharpness uses a scale of 1000, so 250 becomes 0.25.
-                effect.Sharpness = Convert.ToDouble(value) / 1000;
+                effect.Sharpness = value / 1000;
                 this.Effect = effect;
             }
         }
@@ -157,7 +157,7 @@ namespace MITANIA.FrontEnd.Controls
             set
             {
                 SetValue(TransparencyProperty, value);
-                effect.Transparency = Convert.ToDouble(value) / 10;
+                effect.Transparency = value / 10;
                 this.Effect = effect;
             }
         }

@@ -358,7 +358,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
                                     DataTypes = drControlFields["DataType"].ToString(), TypeDetId = drControlFields["TypeDetId"].ToString(),
                                     ActualPropertyName = drControlFields["ActualPropertyName"].ToString(), PropertyName = drControlFields["PropertyName"].ToString(),
-                                    Category = drControlFields["Category"].ToString(), ComboValue = Value[0].ToString(), FillData = Value
+                                    Category = drControlFields["Category"].ToString(), ComboValue = Value[0], FillData = Value
                                 });
                                 break;
 
@@ -367,7 +367,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
                                     DataTypes = drControlFields["DataType"].ToString(), TypeDetId = drControlFields["TypeDetId"].ToString(),
                                     ActualPropertyName = drControlFields["ActualPropertyName"].ToString(), PropertyName = drControlFields["PropertyName"].ToString(),
-                                    Category = drControlFields["Category"].ToString(), ComboValue = Value[0].ToString()
+                                    Category = drControlFields["Category"].ToString(), ComboValue = Value[0]
                                 });
                                 break;
                             case "Font":
@@ -375,7 +375,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
                                     DataTypes = drControlFields["DataType"].ToString(), TypeDetId = drControlFields["TypeDetId"].ToString(),
                                     ActualPropertyName = drControlFields["ActualPropertyName"].ToString(), PropertyName = drControlFields["PropertyName"].ToString(),
-                                    Category = drControlFields["Category"].ToString(), FontValue = Value[0].ToString()
+                                    Category = drControlFields["Category"].ToString(), FontValue = Value[0]
                                 });
                                 break;
                             case "DrawFont":
@@ -383,7 +383,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
                                     DataTypes = drControlFields["DataType"].ToString(), TypeDetId = drControlFields["TypeDetId"].ToString(),
                                     ActualPropertyName = drControlFields["ActualPropertyName"].ToString(), PropertyName = drControlFields["PropertyName"].ToString(),
-                                    Category = drControlFields["Category"].ToString(), FontValue = Value[0].ToString()
+                                    Category = drControlFields["Category"].ToString(), FontValue = Value[0]
                                 });
                                 break;
                             case "Color":
@@ -395,7 +395,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     {
                                         DataTypes = drControlFields["DataType"].ToString(), TypeDetId = drControlFields["TypeDetId"].ToString(),
                                         ActualPropertyName = drControlFields["ActualPropertyName"].ToString(), PropertyName = drControlFields["PropertyName"].ToString(),
-                                        Category = drControlFields["Category"].ToString(), ItemColor = (Color)ColorConverter.ConvertFromString(Value[0].ToString())
+                                        Category = drControlFields["Category"].ToString(), ItemColor = (Color)ColorConverter.ConvertFromString(Value[0])
                                     });
                                 }
                                 break;
@@ -412,7 +412,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
                                     DataTypes = drControlFields["DataType"].ToString(), TypeDetId = drControlFields["TypeDetId"].ToString(),
                                     ActualPropertyName = drControlFields["ActualPropertyName"].ToString(), PropertyName = drControlFields["PropertyName"].ToString(),
-                                    Category = drControlFields["Category"].ToString(), TextValue = Value[0].ToString()
+                                    Category = drControlFields["Category"].ToString(), TextValue = Value[0]
                                 });
                                 break;
                             case "Data":
@@ -438,7 +438,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
                                     DataTypes = drControlFields["DataType"].ToString(), TypeDetId = drControlFields["TypeDetId"].ToString(),
                                     ActualPropertyName = drControlFields["ActualPropertyName"].ToString(), PropertyName = drControlFields["PropertyName"].ToString(),
-                                    Category = drControlFields["Category"].ToString(), TextValue = Value[0].ToString(),MinValue = Value[1] == null ? 0 : Convert.ToInt16(Value[1]),
+                                    Category = drControlFields["Category"].ToString(), TextValue = Value[0],MinValue = Value[1] == null ? 0 : Convert.ToInt16(Value[1]),
                                     MaxValue = Value[2] == null ? 0 : Convert.ToInt64(Value[2])
                                 });
                                 break;
@@ -473,7 +473,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     {
                                         DataTypes = drControlFields["DataType"].ToString(), TypeDetId = drControlFields["TypeDetId"].ToString(),
                                         ActualPropertyName = drControlFields["ActualPropertyName"].ToString(), PropertyName = drControlFields["PropertyName"].ToString(),
-                                        Category = drControlFields["Category"].ToString(), TextValue = Value[0].ToString() + " " + cntAddField.Last().ToString()
+                                        Category = drControlFields["Category"].ToString(), TextValue = Value[0] + " " + cntAddField.Last().ToString()
                                     });
                                 }
                                 else
@@ -482,7 +482,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     {
                                         DataTypes = drControlFields["DataType"].ToString(), TypeDetId = drControlFields["TypeDetId"].ToString(),
                                         ActualPropertyName = drControlFields["ActualPropertyName"].ToString(), PropertyName = drControlFields["PropertyName"].ToString(),
-                                        Category = drControlFields["Category"].ToString(), TextValue = Value[0].ToString()
+                                        Category = drControlFields["Category"].ToString(), TextValue = Value[0]
                                     });
                                 }
                                 break;

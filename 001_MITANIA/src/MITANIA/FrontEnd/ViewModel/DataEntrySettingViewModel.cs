@@ -41,7 +41,7 @@ namespace MITANIA.FrontEnd.ViewModel
         }
         private void cmb_field_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            path = DataEntrySettingModel.GetFieldDetails(CardID, PhotoID, SelectedView["DesignId"].ToString()).ToString();
+            path = DataEntrySettingModel.GetFieldDetails(CardID, PhotoID, SelectedView["DesignId"].ToString());
         }
         
         public static ICollectionView _getfields;

@@ -47,7 +47,7 @@ namespace MITANIA.FrontEnd.ViewModel
             return null;
         }
 
-        public static int ShowCntrls = System.Int32.Parse("9");
+        public static int ShowCntrls = 9;
 
     }
 }

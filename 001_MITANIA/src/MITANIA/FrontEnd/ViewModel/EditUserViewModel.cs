@@ -279,14 +279,14 @@ namespace MITANIA.FrontEnd.ViewModel
                 return 0;
             }
             objedu.lbl_passwdwarningAcc.Visibility = Visibility.Hidden;
-            if (objedu.txt_unameAcc.Text == null || objedu.txt_unameAcc.Text == "" || objedu.txt_unameAcc.Text.ToString().Substring(0, 1) == " ")
+            if (objedu.txt_unameAcc.Text == null || objedu.txt_unameAcc.Text == "" || objedu.txt_unameAcc.Text.Substring(0, 1) == " ")
             {
                 objedu.lbl_unamewarningAcc.Visibility = Visibility.Visible;
                 objedu.lbl_unamewarningAcc.Content = "User Name must";
                 return 0;
             }
             objedu.lbl_unamewarningAcc.Visibility = Visibility.Hidden;
-            if (objedu.txt_descriptionAcc.Text == null || objedu.txt_descriptionAcc.Text == "" || objedu.txt_descriptionAcc.Text.ToString().Substring(0, 1) == " ")
+            if (objedu.txt_descriptionAcc.Text == null || objedu.txt_descriptionAcc.Text == "" || objedu.txt_descriptionAcc.Text.Substring(0, 1) == " ")
             {
                 objedu.lbl_descriptionwarningAcc.Visibility = Visibility.Visible;
                 objedu.lbl_descriptionwarningAcc.Content = "please enter user description ";

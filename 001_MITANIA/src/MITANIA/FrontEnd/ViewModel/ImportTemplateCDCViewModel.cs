@@ -155,7 +155,7 @@ namespace MITANIA.FrontEnd.ViewModel
             // Cancelling the dialog leaves the previous ImportPath as it was.
             if (Result == DialogResult.OK)
             {
-                ImportPath = dlg.FileName.ToString();
+                ImportPath = dlg.FileName;
             }
         }
         private void onCloseForm(object param)

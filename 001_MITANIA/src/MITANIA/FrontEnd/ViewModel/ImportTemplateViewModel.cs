@@ -185,7 +185,7 @@ namespace MITANIA.FrontEnd.ViewModel
             // If the dialog is cancelled, ImportPath keeps its previous value.
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                ImportPath = dlg.FileName.ToString();
+                ImportPath = dlg.FileName;
             }
         }
 

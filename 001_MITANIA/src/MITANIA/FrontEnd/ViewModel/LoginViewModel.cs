@@ -78,7 +78,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 if (CheckUserName != "")
                 {
-                    var tUid = new LoginModel().Validity(CheckUserName, ((MITANIA.Card.FrontEnd.Login)loginView).passwd.Password.ToString());
+                    var tUid = new LoginModel().Validity(CheckUserName, ((MITANIA.Card.FrontEnd.Login)loginView).passwd.Password);
                     // Validity returns a user id, and only a positive value counts as a successful
                     // login.
                     if (tUid > 0)

@@ -88,8 +88,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             if (lastchildctrl.Name.Equals("DataEntryUserControl"))
                             {
                                 DataEntryViewModel model = new DataEntryViewModel((DataEntry)lastchildctrl);
-                                // Throws if CardIDSt does not hold a number.
-                                model.CardId = long.Parse(DataEntryViewModel.CardIDSt.ToString());
+                                model.CardId = DataEntryViewModel.CardIDSt;
                                 model.SaveRecordParam(((DataEntry)lastchildctrl).grdCard);
                             }
                             else if (CardDesignViewModel.IsCardDesign)
@@ -133,7 +132,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             if (lastchildctrl.Name.Equals("DataEntryUserControl"))
                             {
                                 DataEntryViewModel model = new DataEntryViewModel((DataEntry)lastchildctrl);
-                                model.CardId = long.Parse(DataEntryViewModel.CardIDSt.ToString());
+                                model.CardId = DataEntryViewModel.CardIDSt;
                                 model.SaveRecordParam(((DataEntry)lastchildctrl).grdCard);
                             }
                             else if (CardDesignViewModel.IsCardDesign)
@@ -213,7 +212,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 if (lastchildctrl.Name.Equals("DataEntryUserControl"))
                                 {
                                     DataEntryViewModel model = new DataEntryViewModel((DataEntry)lastchildctrl);
-                                    model.CardId = long.Parse(DataEntryViewModel.CardIDSt.ToString());
+                                    model.CardId = DataEntryViewModel.CardIDSt;
                                     model.SaveRecordParam(((DataEntry)lastchildctrl).grdCard);
                                 }
                                 else if (CardDesignViewModel.IsCardDesign)
@@ -424,7 +423,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 if (lastchildctrl.Name.Equals("DataEntryUserControl"))
                                 {
                                     DataEntryViewModel model = new DataEntryViewModel((DataEntry)lastchildctrl);
-                                    model.CardId = long.Parse(DataEntryViewModel.CardIDSt.ToString());
+                                    model.CardId = DataEntryViewModel.CardIDSt;
                                     model.SaveRecordParam(((DataEntry)lastchildctrl).grdCard);
                                 }
                                 else if (!onSaveCardTemplate(null))

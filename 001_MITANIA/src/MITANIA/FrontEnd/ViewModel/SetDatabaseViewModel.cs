@@ -122,7 +122,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 catch (Exception exp)
                 {
-                    System.Windows.MessageBox.Show(exp.Message.ToString());
+                    System.Windows.MessageBox.Show(exp.Message);
                 }
             }
             
