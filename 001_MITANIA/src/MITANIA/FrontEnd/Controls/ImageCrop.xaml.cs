@@ -177,11 +177,8 @@ namespace MITANIA.FrontEnd.Controls
             Size size = new Size(image.ActualWidth, image.ActualHeight);
             // Restores the saved position, clamped inside the image. For an image at X 20 and 300
             // wide, a frame 100 wide saved at 250 is moved to 220.
-            double x = CropImage.ImgLeft;
-            double y = CropImage.ImgTop;
-
-            double _x = x;
-            double _y = y;
+            double _x = CropImage.ImgLeft;
+            double _y = CropImage.ImgTop;
 
             if (_x < point.X) _x = point.X;
             if (_y < point.Y) _y = point.Y;

@@ -690,8 +690,7 @@ namespace MITANIA.FrontEnd.Controls
 				HandleDragSize();
 				// Size values are cut to whole units. If an exception is swallowed, finalSize is
 				// returned unchanged.
-				int inputUnits = (int)finalSize.Height;
-				return new Size((int)finalSize.Width, inputUnits);
+				return new Size((int)finalSize.Width, (int)finalSize.Height);
 			}
 			catch (Exception e)
 			{

@@ -256,7 +256,6 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 else
                 {
-                    item.ToString();
                     ListBoxItem listItem = new ListBoxItem();
                     listItem.Content = item.ToString();
                     mw.wpFields1.Items.Add(listItem);

@@ -200,8 +200,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         if (n == 1)
                         {
                             // Saved only once the account may be edited: Uid 1 by Uid 1 alone.
-                            int gh = editusers();
-                            if (gh == 1)
+                            if (editusers() == 1)
                             {
                                 MITANIA.Card.FrontEnd.GlobalServices.ModalService.NavigateTo(new MITANIA.Card.FrontEnd.Privilge1(uid, type), returnValue => { }
                                     );

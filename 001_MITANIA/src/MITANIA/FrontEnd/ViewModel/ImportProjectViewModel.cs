@@ -77,7 +77,6 @@ namespace MITANIA.FrontEnd.ViewModel
             Nullable<bool> result = op.ShowDialog();
             if(result==true)
             {
-                 string filename = op.FileName;
                  path = op.FileName;
             }
 

@@ -132,8 +132,7 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             else if (contype == "Access")
             {
-                string invariant = "System.Data.OleDb";
-                DbProviderFactory factory = DbProviderFactories.GetFactory(invariant);
+                DbProviderFactory factory = DbProviderFactories.GetFactory("System.Data.OleDb");
                 DataTable dt = new DataTable();
                 using (DbConnection connection = factory.CreateConnection())
                 {
