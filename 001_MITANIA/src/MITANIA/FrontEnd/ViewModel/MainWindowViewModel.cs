@@ -74,7 +74,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     _AdminView = true;
                     break;
                 case 2:
-                case 3:
+                case (int)Roles.AllowToEditCard:
                 case 4:
                 case 13:
                 case 14:

@@ -96,7 +96,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 case 2:
                     objp2.chk_designtemplateAcc.IsChecked = true;
                     break;
-                case 3:
+                case (int)Roles.AllowToEditCard:
                     objp2.chk_modifyAcc.IsChecked = true;
                     break;
                 case 4:
@@ -170,9 +170,9 @@ namespace MITANIA.FrontEnd.ViewModel
                 else
                     p2m.insertvalues_unchk(uid, 2);
                 if (objp2.chk_modifyAcc.IsChecked == true)
-                    p2m.insertvalues_chk(uid, 3);
+                    p2m.insertvalues_chk(uid, (int)Roles.AllowToEditCard);
                 else
-                    p2m.insertvalues_unchk(uid, 3);
+                    p2m.insertvalues_unchk(uid, (int)Roles.AllowToEditCard);
                 if (objp2.chk_deleteTemplateAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 4);
                 else
