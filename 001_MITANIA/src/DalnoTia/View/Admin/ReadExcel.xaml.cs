@@ -60,8 +60,7 @@ namespace DalnoTia.View.Admin
         {
             // The import runs on its own thread so Loaded returns at once; its UI changes all go
             // through the Dispatcher.
-            var thUpdateCountryList = new System.Threading.Thread(onImportFromExcel);
-            thUpdateCountryList.Start();
+            new System.Threading.Thread(onImportFromExcel).Start();
         }
 
 
@@ -100,7 +99,6 @@ namespace DalnoTia.View.Admin
                     if (wstt.Name == DataEntryViewModel.TableName)
                         ws = wstt;
                 }
-                int countRows = ws.UsedRange.Cells.Rows.Count;
 
                 StringBuilder sb = new StringBuilder();
 
@@ -156,7 +154,7 @@ namespace DalnoTia.View.Admin
                     DEntry.dsExcel.Columns.Add("UFLDEXCELREFNEW_U");
                     string[] dblType = new string[1] { "1####<Folderstring>####1" };
 
-                    delChangelbl chh = new delChangelbl(ChangePValue);
+                    delChangeVl chh = new delChangeVl(ChangePValue);
                     // Starts at 2 to skip the header row.
                     for (int i = 2; i <= RowCount; i++)
                     {
