@@ -134,7 +134,7 @@ namespace MITANIA.Card.FrontEnd
         {
             get { return btnAccConnect; }
         }
-        public TabItem tabOracleAcc
+        public TabItem tabExcelAcc
         {
             get { return tabExcel; }
         }
