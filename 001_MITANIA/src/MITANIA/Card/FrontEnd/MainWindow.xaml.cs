@@ -99,7 +99,6 @@ namespace MITANIA.Card.FrontEnd
             // return value.
             if (Privilege2viewmodel.finishFlag == true)
             {
-                int count = modalGrid.Children.Count - 1;
                 for (int i = modalGrid.Children.Count - 1; i >= 2; i--)
                 {
                     modalGrid.Children.RemoveAt(i);
@@ -182,8 +181,8 @@ namespace MITANIA.Card.FrontEnd
             if (dtPriviliges.Rows.Count > 0)
             {
                 int priv = 0;
-                var dtReports = dtPriviliges.Select("Rid=3");
-                if (dtReports.Length != 0) { priv = 1; }
+                var editCardRows = dtPriviliges.Select("Rid=" + (int)Roles.AllowToEditCard);
+                if (editCardRows.Length != 0) { priv = 1; }
                 if (priv == 0) { CardDesignViewModel.saveFlag = 0; }
             }
             // Asks only when there are unsaved changes and card design is active. Answering No
