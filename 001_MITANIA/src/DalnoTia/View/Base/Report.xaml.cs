@@ -26,7 +26,7 @@ namespace DalnoTia.View.Base
         /// The rows to list: given by the opener, or else filled from Qry in Window_Loaded;
         /// SetTableHeader and the row loop both read it.
         /// </summary>
-        public DataTable cardRecordsTable = null;
+        public DataTable activitiesTable = null;
         DEntry DataEntryModel = new DEntry();
         /// <summary>
         /// Must be set before the window is shown, because Window_Loaded runs it once and never
@@ -61,21 +61,21 @@ namespace DalnoTia.View.Base
                 lblslno.Text = "  Sl NO ";
 
                 pnlitem.Children.Add(lblslno);
-                if (cardRecordsTable.Columns.Contains("USERNAME"))
-                    cardRecordsTable.Columns["USERNAME"].ColumnName = "UserName";
-                if (cardRecordsTable.Columns.Contains("CARDNAME"))
-                    cardRecordsTable.Columns["CARDNAME"].ColumnName = "CardName";
-                if (cardRecordsTable.Columns.Contains("ACTION"))
-                    cardRecordsTable.Columns["ACTION"].ColumnName = "Action";
-                if (cardRecordsTable.Columns.Contains("DATEANDTIME"))
-                    cardRecordsTable.Columns["DATEANDTIME"].ColumnName = "DateAndTime";
-                if (cardRecordsTable.Columns.Contains("DATEVALUE"))
-                    cardRecordsTable.Columns["DATEVALUE"].ColumnName = "DateValue";
+                if (activitiesTable.Columns.Contains("USERNAME"))
+                    activitiesTable.Columns["USERNAME"].ColumnName = "UserName";
+                if (activitiesTable.Columns.Contains("CARDNAME"))
+                    activitiesTable.Columns["CARDNAME"].ColumnName = "CardName";
+                if (activitiesTable.Columns.Contains("ACTION"))
+                    activitiesTable.Columns["ACTION"].ColumnName = "Action";
+                if (activitiesTable.Columns.Contains("DATEANDTIME"))
+                    activitiesTable.Columns["DATEANDTIME"].ColumnName = "DateAndTime";
+                if (activitiesTable.Columns.Contains("DATEVALUE"))
+                    activitiesTable.Columns["DATEVALUE"].ColumnName = "DateValue";
 
                 // A header cell is added for every column, including DateValue and any other, but
                 // unmatched columns get empty text and default width, so the header can grow wider
                 // than the data rows.
-                foreach (DataColumn item in cardRecordsTable.Columns)
+                foreach (DataColumn item in activitiesTable.Columns)
                 {
 
                     TextBlock lbl = new TextBlock();
@@ -132,13 +132,13 @@ namespace DalnoTia.View.Base
 
                 // Any exception from the query or the layout is shown to the user below, and the
                 // window may be left blank or only partly filled.
-                if (cardRecordsTable == null)
-                    cardRecordsTable = ConnectionHelper.ExecuteDataTable(Qry);
+                if (activitiesTable == null)
+                    activitiesTable = ConnectionHelper.ExecuteDataTable(Qry);
                 // SetTableHeader also renames the columns, so it has to run before the AddCells
                 // lookups by mixed-case name.
                 SetTableHeader(0);
                 int slno = 0;
-                foreach (DataRow row in cardRecordsTable.Rows)
+                foreach (DataRow row in activitiesTable.Rows)
                 {
                     // Serial numbers start at 1 and follow the order the query returns rows in.
                     slno = slno + 1;

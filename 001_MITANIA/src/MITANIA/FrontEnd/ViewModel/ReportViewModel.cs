@@ -128,7 +128,7 @@ namespace MITANIA.FrontEnd.ViewModel
             if (criteria.username == "")
                 return;
             DalnoTia.View.Base.Report report = new DalnoTia.View.Base.Report();
-            report.cardRecordsTable = GetActivities(criteria.username, criteria.cardname, criteria.fromdate, criteria.todate);
+            report.activitiesTable = GetActivities(criteria.username, criteria.cardname, criteria.fromdate, criteria.todate);
             report.ShowDialog();
         }
 
