@@ -39,11 +39,11 @@ namespace MITANIA.Card.FrontEnd
             InitializeComponent();
             // The view model is created here, not in XAML, so the KeyDown handlers below can be
             // attached to the same instance that serves as DataContext.
-            CardSettingsViewModel docFXModel = new CardSettingsViewModel();
-            this.DataContext = docFXModel;
+            CardSettingsViewModel viewModel = new CardSettingsViewModel();
+            this.DataContext = viewModel;
             // Both size boxes send their key presses to one shared handler on that view model.
-            txtHeight.KeyDown += new KeyEventHandler(docFXModel.TextNumericCheck);
-            txtWidth.KeyDown += new KeyEventHandler(docFXModel.TextNumericCheck);
+            txtHeight.KeyDown += new KeyEventHandler(viewModel.TextNumericCheck);
+            txtWidth.KeyDown += new KeyEventHandler(viewModel.TextNumericCheck);
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
