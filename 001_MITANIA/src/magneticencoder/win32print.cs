@@ -555,7 +555,7 @@ namespace magneticencoder
 
         [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "EnumPrintersA",
             SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern long EnumPrinterDrivers(long flags, string name, long level, long pPrinterEnum, long cdBuf, long pcbNeeded, long pcReturned);
+        public static extern long EnumPrinters(long flags, string name, long level, long pPrinterEnum, long cdBuf, long pcbNeeded, long pcReturned);
 
         /// <summary>
         /// Frees a DC from CreateDC, CreateIC or CreateCompatibleDC. Objects created by the code
@@ -619,7 +619,7 @@ namespace magneticencoder
 
         [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "GetObjectA",
             SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern long CreateCompatibleBitmap(long hObject, long nCount, object lpObject);
+        public static extern long GetObject(long hObject, long nCount, object lpObject);
 
         [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "lstrlen",
             SetLastError = true, CharSet = CharSet.Auto)]
@@ -823,7 +823,7 @@ namespace magneticencoder
 
         [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "CreateFontIndirectA",
         SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern long EnumFontFamiliesEx(LOGFONT lpLogFont);
+        public static extern long CreateFontIndirect(LOGFONT lpLogFont);
 
         [System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "GetTextMetricsA",
         SetLastError = true, CharSet = CharSet.Auto)]
