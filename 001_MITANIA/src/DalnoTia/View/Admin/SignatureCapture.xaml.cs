@@ -86,11 +86,11 @@ namespace DalnoTia.View.Admin
         const string IMG_BACKGROUND_ST300 = "img\\stutablet-300.bmp";
         const string IMG_BACKGROUND_ST500 = "img\\stutablet-500.bmp";
         const string IMG_BACKGROUND_ST520 = "img\\stutablet-520.bmp";
-        System.Windows.Media.Color _ItemSolidColor;
+        System.Windows.Media.Color _BackSolidColor;
         public System.Windows.Media.Color BackSolidColor
         {
-            get { return _ItemSolidColor; }
-            set { _ItemSolidColor = value; }
+            get { return _BackSolidColor; }
+            set { _BackSolidColor = value; }
         }
         /// <summary>
         /// Static, so a change affects every instance. pencolor goes through
