@@ -817,7 +817,7 @@ namespace DalnoTia.View.Admin
                             {
                                 builder.Remove(builder.ToString().LastIndexOf(","), 1);
                                 builder.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
-                                builder.Append(" WHERE Field_" + DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''").ToString() + "'");
+                                builder.Append(" WHERE Field_" + DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''") + "'");
                             }
                         }
                         if (!builder.ToString().Equals("")) ExcelControls.DataEntryModel.SaveDataEntry(builder.ToString());
@@ -1060,7 +1060,7 @@ namespace DalnoTia.View.Admin
                             {
                                 builder.Remove(builder.ToString().LastIndexOf(","), 1);
                                 builder.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
-                                builder.Append(" WHERE Field_" + DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''").ToString() + "'");
+                                builder.Append(" WHERE Field_" + DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''") + "'");
                             }
                         }
                         else

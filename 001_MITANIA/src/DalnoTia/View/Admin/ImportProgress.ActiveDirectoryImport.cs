@@ -104,7 +104,7 @@ namespace DalnoTia.View.Admin
                                         if (casing == "Lower" && index >= 0)
                                             strval = row[index].ToString().ToLower();
                                     }
-                                    str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                    str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                 }
                                 else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                 {
@@ -164,7 +164,7 @@ namespace DalnoTia.View.Admin
                                         }
                                     }
                                     if (ConnectionHelper.ActiveConnection == "Default")
-                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                     else
                                         str.Append(((index == -1) ? "''," : "'',"));
 
@@ -177,7 +177,7 @@ namespace DalnoTia.View.Admin
                                         strval = DateTime.Parse(row[index].ToString()).ToString();
                                     }
                                     catch { }
-                                    str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                    str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                 }
                                 else if (DataEntryViewModel.ec.tControl2[k].Type == "LIST")
                                 {
@@ -186,7 +186,7 @@ namespace DalnoTia.View.Admin
                                         strval = row[index].ToString();
                                     }
                                     catch { }
-                                    str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                    str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                 }
                             }
                         }
@@ -265,7 +265,7 @@ namespace DalnoTia.View.Admin
                                             if (casing == "Lower" && index >= 0)
                                                 strval = row[index].ToString().ToLower();
                                         }
-                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                     {
@@ -325,7 +325,7 @@ namespace DalnoTia.View.Admin
                                             }
                                         }
                                         if (ConnectionHelper.ActiveConnection == "Default")
-                                            str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                            str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                         else
                                             str.Append(((index == -1) ? "''," : "'',"));
 
@@ -338,7 +338,7 @@ namespace DalnoTia.View.Admin
                                             strval = DateTime.Parse(row[index].ToString()).ToString();
                                         }
                                         catch { }
-                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[k].Type == "LIST")
                                     {
@@ -347,7 +347,7 @@ namespace DalnoTia.View.Admin
                                             strval = row[index].ToString();
                                         }
                                         catch { }
-                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                     }
                                 }
                             }
@@ -399,7 +399,7 @@ namespace DalnoTia.View.Admin
                                                 if (casing == "Lower" && index >= 0)
                                                     strval = row[index].ToString().ToLower();
                                             }
-                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                         }
                                         else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                         {
@@ -460,7 +460,7 @@ namespace DalnoTia.View.Admin
                                                 }
                                             }
                                             if (ConnectionHelper.ActiveConnection == "Default")
-                                                str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                                str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                             else
                                                 str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'',"));
 
@@ -473,7 +473,7 @@ namespace DalnoTia.View.Admin
                                                 strval = DateTime.Parse(row[index].ToString()).ToString();
                                             }
                                             catch { }
-                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                         }
                                         else if (DataEntryViewModel.ec.tControl2[k].Type == "LIST")
                                         {
@@ -482,7 +482,7 @@ namespace DalnoTia.View.Admin
                                                 strval = row[index].ToString();
                                             }
                                             catch { }
-                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                         }
 
                                     }
@@ -492,7 +492,7 @@ namespace DalnoTia.View.Admin
                                     str.Remove(str.ToString().LastIndexOf(","), 1);
                                     str.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
 
-                                    str.Append(" WHERE Field_" + DataEntryViewModel.ec.ActDirFieldsView[1].ToString() + "='" + colValue.Replace("'", "''").ToString() + "'");
+                                    str.Append(" WHERE Field_" + DataEntryViewModel.ec.ActDirFieldsView[1].ToString() + "='" + colValue.Replace("'", "''") + "'");
                                 }
                             }
                         if (!str.ToString().Equals(""))
@@ -537,7 +537,7 @@ namespace DalnoTia.View.Admin
                                                 if (casing == "Lower" && index >= 0)
                                                     strval = row[index].ToString().ToLower();
                                             }
-                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                         }
                                         else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                         {
@@ -605,7 +605,7 @@ namespace DalnoTia.View.Admin
                                                 }
                                             }
                                             if (ConnectionHelper.ActiveConnection == "Default")
-                                                str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                                str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                             else
                                                 str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'',"));
 
@@ -618,7 +618,7 @@ namespace DalnoTia.View.Admin
                                                 strval = DateTime.Parse(row[index].ToString()).ToString();
                                             }
                                             catch { }
-                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                         }
                                         else if (DataEntryViewModel.ec.tControl2[k].Type == "LIST")
                                         {
@@ -627,7 +627,7 @@ namespace DalnoTia.View.Admin
                                                 strval = row[index].ToString();
                                             }
                                             catch { }
-                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                            str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                         }
 
                                     }
@@ -638,7 +638,7 @@ namespace DalnoTia.View.Admin
                                     str.Remove(str.ToString().LastIndexOf(","), 1);
                                     str.Append(",ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',ModifiedBy='" + Project.CurrentUser + "' ");
 
-                                    str.Append(" WHERE Field_" + DataEntryViewModel.ec.ActDirFieldsView[1].ToString() + "='" + colValue.Replace("'", "''").ToString() + "'");
+                                    str.Append(" WHERE Field_" + DataEntryViewModel.ec.ActDirFieldsView[1].ToString() + "='" + colValue.Replace("'", "''") + "'");
                                 }
                             }
                         else//insert records
@@ -696,7 +696,7 @@ namespace DalnoTia.View.Admin
                                             if (casing == "Lower" && index >= 0)
                                                 strval = row[index].ToString().ToLower();
                                         }
-                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                     {
@@ -756,7 +756,7 @@ namespace DalnoTia.View.Admin
                                             }
                                         }
                                         if (ConnectionHelper.ActiveConnection == "Default")
-                                            str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                            str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                         else
                                             str.Append(((index == -1) ? "''," : "'',"));
 
@@ -769,7 +769,7 @@ namespace DalnoTia.View.Admin
                                             strval = DateTime.Parse(row[index].ToString()).ToString();
                                         }
                                         catch { }
-                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[k].Type == "LIST")
                                     {
@@ -778,7 +778,7 @@ namespace DalnoTia.View.Admin
                                             strval = row[index].ToString();
                                         }
                                         catch { }
-                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''").ToString() + "',"));
+                                        str.Append(((index == -1) ? "''," : "'" + strval.Replace("'", "''") + "',"));
                                     }
                                 }
                             }

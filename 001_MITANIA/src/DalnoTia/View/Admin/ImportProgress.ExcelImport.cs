@@ -118,7 +118,7 @@ namespace DalnoTia.View.Admin
                                         if ((CharCasing == "Lower") && (index >= 0))
                                             Designvalue = _dr[index].ToString().ToLower();
                                     }
-                                    SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                    SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                 }
                                 else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                 {
@@ -186,7 +186,7 @@ namespace DalnoTia.View.Admin
                                         }
                                     }
                                     if (ConnectionHelper.ActiveConnection == "Default")
-                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                     else
                                         SB.Append((index == -1) ? "''," : "'',");
                                     SB.Append((index == -1) ? "''," : "'" + EscapeText(fileExt) + "',");
@@ -198,7 +198,7 @@ namespace DalnoTia.View.Admin
                                         Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
                                     }
                                     catch { }
-                                    SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                    SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                 }
                                 else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                 {
@@ -207,7 +207,7 @@ namespace DalnoTia.View.Admin
                                         Designvalue = _dr[index].ToString();
                                     }
                                     catch { }
-                                    SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                    SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                 }
                             }
                         }
@@ -306,7 +306,7 @@ namespace DalnoTia.View.Admin
                                             if ((CharCasing == "Lower") && (index >= 0))
                                                 Designvalue = _dr[index].ToString().ToLower();
                                         }
-                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                     }
                                     else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                     {
@@ -385,7 +385,7 @@ namespace DalnoTia.View.Admin
                                             Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
                                         }
                                         catch { }
-                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                     {
@@ -394,7 +394,7 @@ namespace DalnoTia.View.Admin
                                             Designvalue = _dr[index].ToString();
                                         }
                                         catch { }
-                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                     }
                                 }
                             }
@@ -465,7 +465,7 @@ namespace DalnoTia.View.Admin
                                             if ((CharCasing == "Lower") && (index >= 0))
                                                 Designvalue = _dr[index].ToString().ToLower();
                                         }
-                                        SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                        SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                     }
                                     else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                     {
@@ -533,7 +533,7 @@ namespace DalnoTia.View.Admin
                                         }
                                         if (ConnectionHelper.ActiveConnection == "Default")
                                             SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                                ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                                ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                         else
                                             SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : "'',"));
                                         SB.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + EscapeText(fileExt) + "',")));
@@ -546,7 +546,7 @@ namespace DalnoTia.View.Admin
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                     {
@@ -556,7 +556,7 @@ namespace DalnoTia.View.Admin
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                     }
                                 }
                             }
@@ -565,7 +565,7 @@ namespace DalnoTia.View.Admin
                             {
                                 SB.Remove(SB.ToString().LastIndexOf(","), 1);
                                 SB.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', ModifiedBy='" + EscapeText(Project.CurrentUser) + "' ");
-                                SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''").ToString() + "'");
+                                SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''") + "'");
                             }
                         }
                         if (!SB.ToString().Equals(""))
@@ -632,7 +632,7 @@ namespace DalnoTia.View.Admin
                                             if ((CharCasing == "Lower") && (index >= 0))
                                                 Designvalue = _dr[index].ToString().ToLower();
                                         }
-                                        SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                        SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                     }
                                     else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                     {
@@ -708,7 +708,7 @@ namespace DalnoTia.View.Admin
                                         }
                                         if (ConnectionHelper.ActiveConnection == "Default")
                                             SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                                ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                                ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                         else
                                             SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : "'',"));
                                         SB.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + EscapeText(fileExt) + "',")));
@@ -721,7 +721,7 @@ namespace DalnoTia.View.Admin
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                     {
@@ -731,7 +731,7 @@ namespace DalnoTia.View.Admin
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
-                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',")));
+                                            ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                     }
                                 }
                             }
@@ -740,7 +740,7 @@ namespace DalnoTia.View.Admin
                             {
                                 SB.Remove(SB.ToString().LastIndexOf(","), 1);
                                 SB.Append(", ModifiedDate='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', ModifiedBy='" + EscapeText(Project.CurrentUser) + "' ");
-                                SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''").ToString() + "'");
+                                SB.Append(" WHERE Field_" + DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString() + "='" + key.Replace("'", "''") + "'");
                             }
                         }
                         else
@@ -799,7 +799,7 @@ namespace DalnoTia.View.Admin
                                             if ((CharCasing == "Lower") && (index >= 0))
                                                 Designvalue = _dr[index].ToString().ToLower();
                                         }
-                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                     }
                                     else if ((DataEntryViewModel.ec.tControl2[j].Type == "PHOTO") || (DataEntryViewModel.ec.tControl2[j].Type == "SIGNATURE"))
                                     {
@@ -866,7 +866,7 @@ namespace DalnoTia.View.Admin
                                             }
                                         }
                                         if (ConnectionHelper.ActiveConnection == "Default")
-                                            SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                            SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                         else
                                             SB.Append((index == -1) ? "''," : "'',");
                                         SB.Append((index == -1) ? "''," : "'" + EscapeText(fileExt) + "',");
@@ -878,7 +878,7 @@ namespace DalnoTia.View.Admin
                                             Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
                                         }
                                         catch { }
-                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[j].Type == "LIST")
                                     {
@@ -887,7 +887,7 @@ namespace DalnoTia.View.Admin
                                             Designvalue = _dr[index].ToString();
                                         }
                                         catch { }
-                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''").ToString() + "',"));
+                                        SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                     }
                                 }
                             }
