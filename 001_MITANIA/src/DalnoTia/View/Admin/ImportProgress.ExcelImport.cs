@@ -28,7 +28,6 @@ namespace DalnoTia.View.Admin
             oXL = new Microsoft.Office.Interop.Excel.Application();
             Microsoft.Office.Interop.Excel.Worksheet wSheet = (Microsoft.Office.Interop.Excel.Worksheet)(oXL.Workbooks.Open(DataEntryViewModel.ec.ExcelFilePath, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value)).Sheets[int.Parse(DataEntryViewModel.ec.SelectedViewSheets[1].ToString())];
 
-            int Cnt = wSheet.UsedRange.Cells.Rows.Count;
             DataTable dtb = ConnectionHelper.ExecuteDataTable("SELECT MAX(RecId) FROM card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]));
             int RId = 1;
             try
@@ -37,13 +36,12 @@ namespace DalnoTia.View.Admin
             }
             catch { }
             StringBuilder SB = new StringBuilder();
-            int nRow = int.Parse(wSheet.UsedRange.Cells.Rows.Count.ToString());
-            int nCol = int.Parse(wSheet.UsedRange.Cells.Columns.Count.ToString());
+            int nRow = wSheet.UsedRange.Cells.Rows.Count;
+            int nCol = wSheet.UsedRange.Cells.Columns.Count;
             if (nRow > 0)
             {
                 
                 ImageProcess IProcess = new ImageProcess();
-                string cId;
                 if (DataEntryViewModel.ec.ExcelOverritesView[0].ToString().Equals("Import All Records As New Records"))
                 {
                     string strJpgFileName;
@@ -72,7 +70,6 @@ namespace DalnoTia.View.Admin
                         {
                             if (item != null)
                             {
-                                cId = item.CardFieldName;
                                 string ccId = item.CardId.ToString();
                                 SB.Append("Field_" + ccId + ",");
                                 if (item.Type == "PHOTO" || item.Type == "SIGNATURE")
@@ -261,7 +258,6 @@ namespace DalnoTia.View.Admin
                             {
                                 if (item != null)
                                 {
-                                    cId = item.CardFieldName;
                                     string ccId = item.CardId.ToString();
                                     SB.Append("Field_" + ccId + ",");
                                     if (item.Type == "PHOTO" || item.Type == "SIGNATURE")
@@ -754,7 +750,6 @@ namespace DalnoTia.View.Admin
                             {
                                 if (item != null)
                                 {
-                                    cId = item.CardFieldName;
                                     string ccId = item.CardId.ToString();
                                     SB.Append("Field_" + ccId + ",");
                                     if (item.Type == "PHOTO" || item.Type == "SIGNATURE")
