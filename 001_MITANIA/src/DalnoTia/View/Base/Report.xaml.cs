@@ -204,7 +204,7 @@ namespace DalnoTia.View.Base
             else
             {
                 txt.Width = 60;
-                txt.Text = "  " + columnname.ToString() + " ";
+                txt.Text = "  " + columnname + " ";
 
             }
 

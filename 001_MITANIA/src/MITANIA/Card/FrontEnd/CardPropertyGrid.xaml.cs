@@ -62,7 +62,7 @@ namespace MITANIA.Card.FrontEnd
 
                 if (data == "int")
                 {
-                    string digit2 = tBox.Text.ToString();
+                    string digit2 = tBox.Text;
                     for (int i = 0; i < digit2.Length; i++)
                     {
                         Char digit3 = digit2[i];
@@ -86,7 +86,7 @@ namespace MITANIA.Card.FrontEnd
                 //Accepts only string or digit
                 if (data == "string")
                 {
-                    string text3 = tBox.Text.ToString();
+                    string text3 = tBox.Text;
                     for (int i = 0; i < text3.Length; i++)
                     {
 

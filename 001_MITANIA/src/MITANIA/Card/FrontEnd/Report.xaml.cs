@@ -423,7 +423,7 @@ namespace MITANIA.Card.FrontEnd
                         // "tbl_UserName" gives "UserName", and stays empty when there is no
                         // underscore; it does not feed the cell text.
                         if (dcol.ColumnName.Contains('_'))
-                            cName = dcol.ColumnName.Substring(dcol.ColumnName.LastIndexOf('_') + 1).ToString();
+                            cName = dcol.ColumnName.Substring(dcol.ColumnName.LastIndexOf('_') + 1);
 
                         TextBlock eText = new TextBlock();
                         eText.Width = 100;
