@@ -26,12 +26,11 @@ namespace MITANIA.Card.FrontEnd
         {
             // Only the exact, case-sensitive string "edit" loads an existing user by uid; any
             // other value, including null, uses the overload without an id, and uid is ignored.
-            string abc = tpe;
             this.InitializeComponent();
-            if (abc == "edit")
-                this.DataContext = new EditUserViewModel(this, uid, abc);
+            if (tpe == "edit")
+                this.DataContext = new EditUserViewModel(this, uid, tpe);
             else
-                this.DataContext = new EditUserViewModel(this, abc);
+                this.DataContext = new EditUserViewModel(this, tpe);
         }
         /// <summary>
         /// Load Event for User Control
