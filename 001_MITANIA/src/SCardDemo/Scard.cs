@@ -394,8 +394,7 @@ namespace SCardDemo
         public string GetErrorString()
         {
             // The code is shown in decimal.
-            string mstr = string.Format("Error {0}", mSCRetVal);
-            return mstr;
+            return string.Format("Error {0}", mSCRetVal);
         }
 
         public int scardtestContact()
@@ -435,8 +434,6 @@ namespace SCardDemo
         {
             try
             {
-                byte[] command = new byte[5];
-
                 // One 255-byte receive buffer is shared by every exchange, so each reply
                 // overwrites the last.
                 byte[] outpandm = new byte[255];
@@ -448,7 +445,7 @@ namespace SCardDemo
                 // commands, so changing it changes both together.
                 int block = 0;
                 // Five header bytes, then Lc 6 and six key bytes: 11 bytes in all.
-                byte[] password = new byte[] { 255, 130, MAX_ATR_LEN, (byte)block, 6, 255,255,255,255,255,255 };
+                byte[] password = new byte[] { 255, 130, 0x20, (byte)block, 6, 255,255,255,255,255,255 };
 
                 m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                 m_pioSendPci.cbPciLength = 8;
@@ -671,8 +668,6 @@ namespace SCardDemo
         {
             try
             {
-                byte[] command = new byte[5];
-
                 byte[] outpandm = new byte[255];
                 int result = 0;
                 SCard.SCARD_IO_REQUEST m_pioSendPci = new SCard.SCARD_IO_REQUEST();
@@ -1041,12 +1036,11 @@ namespace SCardDemo
 
             mRecvPci.cbPciLength = (uint)Marshal.SizeOf(mRecvPci);
 
-            mSendPci.dwProtocol = 0x00000001;
-            mRecvPci.dwProtocol = 0x00000001;
+            mSendPci.dwProtocol = SCARD_PROTOCOL_T0;
+            mRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
 
             mSendPci.cbPciLength = mRecvPci.cbPciLength + wResponseSize;
-            uint num = mSendPci.cbPciLength;
-            wResponseSize = (ushort)num;
+            wResponseSize = (ushort)mSendPci.cbPciLength;
 
             return (retVal);
         }
@@ -1061,13 +1055,12 @@ namespace SCardDemo
 
             mRecvPci.cbPciLength = (uint)Marshal.SizeOf(mRecvPci);
 
-            mSendPci.dwProtocol = 0x00000001;
-            mRecvPci.dwProtocol = 0x00000001;
+            mSendPci.dwProtocol = SCARD_PROTOCOL_T0;
+            mRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
 
             mSendPci.cbPciLength = wResponseSize;
             
-            uint num = mSendPci.cbPciLength;
-            wResponseSize = (ushort)num;
+            wResponseSize = (ushort)mSendPci.cbPciLength;
 
             return (retVal);
         }
@@ -1106,7 +1099,7 @@ namespace SCardDemo
             // This buffer receives the driver's output and is sized to GET_VERSION.
             IntPtr inputbuf = Marshal.AllocHGlobal((int)inlength);
             int retVal = SCardControl(mhCard, IOCTL_SCM_GET_VERSION, IntPtr.Zero, 0, inputbuf, inlength, out outputlen);
-            if (retVal == 0)
+            if (retVal == SCARD_S_SUCCESS)
             {
                 verinfo = (GET_VERSION)Marshal.PtrToStructure(inputbuf, typeof(GET_VERSION));
             }
