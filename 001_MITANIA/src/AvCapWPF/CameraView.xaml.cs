@@ -40,8 +40,7 @@ namespace AvCapWPF
             tb.Source = bs;
             tb.Transform = Ta;
             tb.EndInit();
-            bs = tb;
-             CapturedImage = bs;
+             CapturedImage = tb;
         }
         public BitmapSource CapturedImage { get; set; }
     }
