@@ -154,8 +154,7 @@ namespace ObviRel
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                string msg = ex.Message;
-                functionReturnValue = ConnStr + " - " + msg;
+                functionReturnValue = ConnStr + " - " + ex.Message;
                 ProjectData.ClearProjectError();
             }
             return functionReturnValue;
@@ -198,8 +197,7 @@ namespace ObviRel
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
-                System.Diagnostics.Debug.WriteLine("Error while writing to text file Error:" + e.Message);
+                System.Diagnostics.Debug.WriteLine("Error while writing to text file Error:" + ex.Message);
                 ProjectData.ClearProjectError();
             }
         }
@@ -213,8 +211,7 @@ namespace ObviRel
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
-                WriteToLogFile("Error while writing to text file Error:" + e.Message);
+                WriteToLogFile("Error while writing to text file Error:" + ex.Message);
                 ProjectData.ClearProjectError();
             }
         }
@@ -242,7 +239,6 @@ namespace ObviRel
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
                 Interaction.MsgBox("Error Parsing XML File:" + FileName + " Path:" + Path + " Attribute:" + Attribute);
                 functionReturnValue = "Error";
                 ProjectData.ClearProjectError();
@@ -266,9 +262,8 @@ namespace ObviRel
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
-                Interaction.MsgBox(e.Message + " Error Parsing XML File:" + FileName + " Path:" + Path + " Value:" + Value);
-                functionReturnValue = e.Message;
+                Interaction.MsgBox(ex.Message + " Error Parsing XML File:" + FileName + " Path:" + Path + " Value:" + Value);
+                functionReturnValue = ex.Message;
                 ProjectData.ClearProjectError();
             }
             return functionReturnValue;
@@ -288,8 +283,7 @@ namespace ObviRel
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
-                functionReturnValue = e.Message;
+                functionReturnValue = ex.Message;
                 ProjectData.ClearProjectError();
             }
             return functionReturnValue;
@@ -306,8 +300,7 @@ namespace ObviRel
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
-                functionReturnValue = e.Message;
+                functionReturnValue = ex.Message;
                 ProjectData.ClearProjectError();
             }
             return functionReturnValue;
@@ -343,7 +336,7 @@ namespace ObviRel
                     QueryString = "Select count(*) as Count From " + TableName + WhereCondition;
                     SqlCommand Command = new SqlCommand(QueryString, GblConn);
                     ReturnValue = Conversions.ToString(Command.ExecuteScalar());
-                    if (ReturnValue.ToString().Trim() != "0")
+                    if (ReturnValue.Trim() != "0")
                     {
                         functionReturnValue = true;
                         return functionReturnValue;
@@ -355,7 +348,6 @@ namespace ObviRel
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
                 functionReturnValue = false;
                 ProjectData.ClearProjectError();
             }
@@ -374,7 +366,7 @@ namespace ObviRel
                 SqlCommand Command = new SqlCommand(QueryString, GblConn, SQLTrans);
                 int ReturnValue = Command.ExecuteNonQuery();
 
-                if (ReturnValue.ToString().Trim() != "0")
+                if (ReturnValue != 0)
                 {
                     return true;
                 }
@@ -413,7 +405,6 @@ namespace ObviRel
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
                 functionReturnValue = "Error";
                 ProjectData.ClearProjectError();
             }
