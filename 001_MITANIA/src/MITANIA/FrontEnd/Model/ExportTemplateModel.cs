@@ -17,18 +17,18 @@ namespace MITANIA.FrontEnd.Model
         {
             get
             {
-                DataTable listtemployee = new DataTable();
+                DataTable dt = new DataTable();
                 try
                 {
-                    listtemployee = ConnectionHelper.ExecuteDataTable("select * from Project_Master");
-                    if (listtemployee.Columns[0].ColumnName.Equals("PROJECTID")) listtemployee.Columns[0].ColumnName = "ProjectId";
-                    if (listtemployee.Columns[1].ColumnName.Equals("PROJECTNAME")) listtemployee.Columns[1].ColumnName = "ProjectName";
+                    dt = ConnectionHelper.ExecuteDataTable("select * from Project_Master");
+                    if (dt.Columns[0].ColumnName.Equals("PROJECTID")) dt.Columns[0].ColumnName = "ProjectId";
+                    if (dt.Columns[1].ColumnName.Equals("PROJECTNAME")) dt.Columns[1].ColumnName = "ProjectName";
                 }
                 catch (Exception e)
                 {
                     MessageBox.Show(e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
-                return CollectionViewSource.GetDefaultView(listtemployee);
+                return CollectionViewSource.GetDefaultView(dt);
             }
         }
         public string CardId
@@ -40,22 +40,22 @@ namespace MITANIA.FrontEnd.Model
         {
             get
             {
-                DataTable listtemployee = new DataTable();
+                DataTable dt = new DataTable();
                 try
                 {
-                    listtemployee = ConnectionHelper.ExecuteDataTable("select CardId, CardName from Card_Master Where ProjectId = " + CardId);
-                    if (listtemployee.Columns[0].ColumnName.Equals("CARDID")) listtemployee.Columns[0].ColumnName = "CardId";
-                    if (listtemployee.Columns[1].ColumnName.Equals("CARDNAME")) listtemployee.Columns[1].ColumnName = "CardName";
+                    dt = ConnectionHelper.ExecuteDataTable("select CardId, CardName from Card_Master Where ProjectId = " + CardId);
+                    if (dt.Columns[0].ColumnName.Equals("CARDID")) dt.Columns[0].ColumnName = "CardId";
+                    if (dt.Columns[1].ColumnName.Equals("CARDNAME")) dt.Columns[1].ColumnName = "CardName";
                 }
                 catch (Exception e)
                 {
                     MessageBox.Show(e.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
-                return CollectionViewSource.GetDefaultView(listtemployee);
+                return CollectionViewSource.GetDefaultView(dt);
             }
         }
 
-        public static void ImportTableDtls(string tableName, SQLiteCommand SCmd, int cardid, String[] uniquekeys)
+        public static void ExportTableDtls(string tableName, SQLiteCommand SCmd, int cardid, String[] uniquekeys)
         {
             SCmd.CommandText = "create table CTemplate." + tableName + " as select * from " + tableName + " WHERE CardId=0";
             if (tableName.ToLower().Equals("design_property"))
@@ -107,8 +107,8 @@ namespace MITANIA.FrontEnd.Model
                                         "insert into tbl1 values('goodbye', 20);";
                 exportCmd.ExecuteNonQuery();
                 exportdb.Close();
-                SQLiteConnection mycontrl = ConnectionHelper.sqlCon();
-                SQLiteCommand Scmd = new SQLiteCommand(mycontrl);
+                SQLiteConnection connection = ConnectionHelper.sqlCon();
+                SQLiteCommand Scmd = new SQLiteCommand(connection);
                 Scmd.CommandText = "ATTACH DATABASE '" + savepath.Replace("'", "''") + "' AS CTemplate KEY 'EXPORT_DB_PASSWORD';";
                 Scmd.ExecuteNonQuery();
                 if (ConnectionHelper.ActiveConnection == "Default")
@@ -133,12 +133,12 @@ namespace MITANIA.FrontEnd.Model
                 }
                 else
                 {
-                    ImportTableDtls("Card_Master", Scmd, Int32.Parse(CardId), new string[] { "" });
-                    ImportTableDtls("Card_Graphic", Scmd, Int32.Parse(CardId), new string[] { "" });
-                    ImportTableDtls("Card_Laminate", Scmd, Int32.Parse(CardId), new string[] { "" });
-                    ImportTableDtls("Card_Print", Scmd, Int32.Parse(CardId), new string[] { "" });
-                    ImportTableDtls("Design_Master", Scmd, Int32.Parse(CardId), new string[] { "" });
-                    ImportTableDtls("Design_Property", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ExportTableDtls("Card_Master", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ExportTableDtls("Card_Graphic", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ExportTableDtls("Card_Laminate", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ExportTableDtls("Card_Print", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ExportTableDtls("Design_Master", Scmd, Int32.Parse(CardId), new string[] { "" });
+                    ExportTableDtls("Design_Property", Scmd, Int32.Parse(CardId), new string[] { "" });
                 }
                 if (ImportData)
                 {
@@ -253,7 +253,7 @@ namespace MITANIA.FrontEnd.Model
                         }
                     }
                 }
-                mycontrl.Close();
+                connection.Close();
             }
             catch (Exception e)
             {
@@ -310,13 +310,13 @@ namespace MITANIA.FrontEnd.Model
 
                 ConnectionHelper.ExecuteNonQuery(exportCmd);
                 exportdb.Close();                
-                SQLiteConnection mycontrl = ConnectionHelper.sqlCon();
-                SQLiteCommand Scmd = new SQLiteCommand(mycontrl);
+                SQLiteConnection connection = ConnectionHelper.sqlCon();
+                SQLiteCommand Scmd = new SQLiteCommand(connection);
                 Scmd.CommandText = "ATTACH DATABASE '" + savepath.Replace("'", "''") + "' AS CTemplate KEY 'EXPORT_DB_PASSWORD';";
                 Scmd.ExecuteNonQuery();
                 Scmd.CommandText = "create table CTemplate.PROJECT_MASTER as select * from project_master where projectid = " + Projectid;
                 ConnectionHelper.ExecuteNonQuery(Scmd);
-                SQLiteCommand cmd = mycontrl.CreateCommand();
+                SQLiteCommand cmd = connection.CreateCommand();
                 cmd.CommandText = "SELECT * FROM CARD_MASTER WHERE ProjectId =" + Projectid;
                 bool created = false;
                 foreach (DataRow row in ConnectionHelper.ExecuteDataSet(cmd).Tables[0].Rows)
@@ -346,7 +346,7 @@ namespace MITANIA.FrontEnd.Model
                         ConnectionHelper.ExecuteNonQuery(Scmd);
                     }
                 }
-                mycontrl.Close();
+                connection.Close();
             }
             catch (Exception e)
             {
