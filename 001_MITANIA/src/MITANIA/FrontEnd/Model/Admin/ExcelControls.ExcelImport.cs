@@ -69,12 +69,12 @@ namespace MITANIA.FrontEnd.Model.Admin
                         string ColumnName = str + "#############@@@@@@@@@@@@" + dsExcel.Tables[0].Columns[index].ColumnName;
                         if (tControl2[i].imgformat != null)
                             ColumnName += "#############@@@@@@@@@@@@" + tControl2[i].imgformat[0].ToString();
-                        InsertExcelInsertChild(iExcelImportId, int.Parse(strObjectId), ColumnName);
+                        InsertExcelChild(iExcelImportId, int.Parse(strObjectId), ColumnName);
                     }
                     else
                         if (tControl2[i].Type != "AUTO NUMBER")
                     {
-                        InsertExcelInsertChild(iExcelImportId, int.Parse(strObjectId), dsExcel.Tables[0].Columns[index].ColumnName);
+                        InsertExcelChild(iExcelImportId, int.Parse(strObjectId), dsExcel.Tables[0].Columns[index].ColumnName);
                     }
                 }
             }

@@ -106,7 +106,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             if (cmdInsert.Connection.State == System.Data.ConnectionState.Open) cmdInsert.Connection.Close();
         }
 
-        public static void InsertExcelInsertChild(int parentid, int designid, string dbcolumn)
+        public static void InsertExcelChild(int parentid, int designid, string dbcolumn)
         {
             SQLiteCommand cmdInsert = new SQLiteCommand("INSERT INTO Last_Import_Dtls(FieldName, DesignID, ParentID, type)VALUES(@FieldName, " + designid + ", " + parentid + ", 1)", ConnectionHelper.sqlCon());
             cmdInsert.CommandType = System.Data.CommandType.Text;
@@ -210,17 +210,17 @@ namespace MITANIA.FrontEnd.Model.Admin
                             string colval = path + "#############@@@@@@@@@@@@" + dsExcel.Tables[0].Columns[valueIndex].ColumnName;
                             if (tControl2[i].imgformat != null) colval += "#############@@@@@@@@@@@@" + tControl2[i].imgformat[0].ToString();
 
-                            InsertExcelInsertChild(lastimportId, int.Parse(designid), colval);
+                            InsertExcelChild(lastimportId, int.Parse(designid), colval);
                         }
                         else if (tControl2[i].Type == "DATE")
                         {
                             // A date mapping always carries the separator, even when no format is
                             // chosen, so the format part is then empty.
                             if (tControl2[i].dateformat == null)
-                                InsertExcelInsertChild(lastimportId, int.Parse(designid), dsExcel.Tables[0].Columns[valueIndex].ColumnName + "#############@@@@@@@@@@@@");
-                            else InsertExcelInsertChild(lastimportId, int.Parse(designid), dsExcel.Tables[0].Columns[valueIndex].ColumnName + "#############@@@@@@@@@@@@" + tControl2[i].dateformat[0].ToString());
+                                InsertExcelChild(lastimportId, int.Parse(designid), dsExcel.Tables[0].Columns[valueIndex].ColumnName + "#############@@@@@@@@@@@@");
+                            else InsertExcelChild(lastimportId, int.Parse(designid), dsExcel.Tables[0].Columns[valueIndex].ColumnName + "#############@@@@@@@@@@@@" + tControl2[i].dateformat[0].ToString());
                         }
-                        else if (tControl2[i].Type != "AUTO NUMBER") InsertExcelInsertChild(lastimportId, int.Parse(designid), dsExcel.Tables[0].Columns[valueIndex].ColumnName);
+                        else if (tControl2[i].Type != "AUTO NUMBER") InsertExcelChild(lastimportId, int.Parse(designid), dsExcel.Tables[0].Columns[valueIndex].ColumnName);
                     }
                 }
                 p1 = new ImportProgress();
