@@ -318,23 +318,23 @@ namespace MITANIA.FrontEnd.Model
                 WriteCardLog(row["Cardname"].ToString(), "Card Deleted");
             // Comma list of the project's card ids, for example "3,5". It is empty when the
             // project has no cards.
-            string str1 = string.Empty;
+            string cardIds = string.Empty;
             foreach (DataRow row in dataTable.Rows)
-                str1 += (str1.Equals(string.Empty) ? "" : ",") + row["CardId"].ToString();
+                cardIds += (cardIds.Equals(string.Empty) ? "" : ",") + row["CardId"].ToString();
             StringBuilder stringBuilder = new StringBuilder();
             // With no cards, the IN-list deletes are skipped, because "in ()" is not valid SQL.
             // The project row and its default-template rows are still deleted.
-            if (!str1.Equals(string.Empty))
+            if (!cardIds.Equals(string.Empty))
             {
-                stringBuilder.Append("delete from Default_CardTemplate where CardId in (" + str1 + ");");
-                stringBuilder.Append("delete from Design_property where DesignId in (select DesignId from Design_Master where cardId in (" + str1 + "));");
-                stringBuilder.Append("Delete from Design_master where CardId in (" + str1 + ");");
-                stringBuilder.Append("delete from Card_LiveLink_Detail where LiveLinkId in (select LiveLinkId from Card_LiveLink where cardId in (" + str1 + "));");
-                stringBuilder.Append("delete from Card_LiveLink where CardId in (" + str1 + ");");
-                stringBuilder.Append("Delete from Card_Master where CardId in (" + str1 + ");");
-                stringBuilder.Append("Delete from ImageSource where CardId in(" + str1 + ");");
-                stringBuilder.Append("Delete from ImageSave where CardId in(" + str1 + ");");
-                stringBuilder.Append("Delete from Card_Graphic where CardId in (" + str1 + ");");
+                stringBuilder.Append("delete from Default_CardTemplate where CardId in (" + cardIds + ");");
+                stringBuilder.Append("delete from Design_property where DesignId in (select DesignId from Design_Master where cardId in (" + cardIds + "));");
+                stringBuilder.Append("Delete from Design_master where CardId in (" + cardIds + ");");
+                stringBuilder.Append("delete from Card_LiveLink_Detail where LiveLinkId in (select LiveLinkId from Card_LiveLink where cardId in (" + cardIds + "));");
+                stringBuilder.Append("delete from Card_LiveLink where CardId in (" + cardIds + ");");
+                stringBuilder.Append("Delete from Card_Master where CardId in (" + cardIds + ");");
+                stringBuilder.Append("Delete from ImageSource where CardId in(" + cardIds + ");");
+                stringBuilder.Append("Delete from ImageSave where CardId in(" + cardIds + ");");
+                stringBuilder.Append("Delete from Card_Graphic where CardId in (" + cardIds + ");");
             }
             stringBuilder.Append("delete from Project_Master where ProjectId = " + ProjectId + ";");
             stringBuilder.Append("Delete from Default_CardTemplate where ProjectId = " + ProjectId + ";");
@@ -353,7 +353,7 @@ namespace MITANIA.FrontEnd.Model
             // decides between update and insert.
             if (DragDropViewModel.NewCardId > 0L)
                 canFront.CardID = DragDropViewModel.NewCardId;
-            bool flag = false;
+            bool inserted = false;
             // Recreates the staging table for this save. Oracle takes its column layout from the
             // real table (1=2 returns no rows). The other databases get four untyped columns whose
             // names match the adapter's SELECT.
@@ -392,48 +392,48 @@ namespace MITANIA.FrontEnd.Model
                     if (canFront.CardID > 0L)
                     {
                         Cards.WriteCardLog(((CardDesignViewModel)canFront.DataContext).CardName, "Card Edited");
-                        string str1 = canFront.BackgroundColor;
-                        string str2 = canBack.BackgroundColor;
+                        string frontBgColor = canFront.BackgroundColor;
+                        string backBgColor = canBack.BackgroundColor;
                         // UpdatedOn is stored as text in dd/MM/yyyy hh:mm:ss tt form, with a
                         // 12-hour clock and an AM/PM marker.
                         ConnectionHelper.ExecuteNonQuery("update Card_Master  set CardName='" + ((CardDesignViewModel)canFront.DataContext).CardName.Replace("'", "''") + "',ProjectId='" + QuoteText(ProjectViewModel.projectID) + "',Orientation='" + QuoteText(canFront.CardOrientation) + "',CardWidth=" + canFront.Width + ",CardHeight=" + canFront.Height + ",UpdatedOn='" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "',UpdatedBy='" + QuoteText(Project.CurrentUser) + "', Updated = '1' where CardId=" + canFront.CardID);
-                        ConnectionHelper.ExecuteNonQuery("update card_graphic set CardId=" + canFront.CardID + ",FrontBgColor='" + QuoteText(str1) + "',BackBgColor='" + QuoteText(str2) + "',FrontBgPic='" + QuoteText(canFront.BackgroundImage) + "',Print_Sides='" + QuoteText(canFront.PrintSides) + "',PrinterSettings='" + QuoteText(canFront.PrinterSettings) + "',BackBgPic='" + QuoteText(canBack.BackgroundImage) + "' where CardID=" + canFront.CardID);
+                        ConnectionHelper.ExecuteNonQuery("update card_graphic set CardId=" + canFront.CardID + ",FrontBgColor='" + QuoteText(frontBgColor) + "',BackBgColor='" + QuoteText(backBgColor) + "',FrontBgPic='" + QuoteText(canFront.BackgroundImage) + "',Print_Sides='" + QuoteText(canFront.PrintSides) + "',PrinterSettings='" + QuoteText(canFront.PrinterSettings) + "',BackBgPic='" + QuoteText(canBack.BackgroundImage) + "' where CardID=" + canFront.CardID);
                         // Comma list of the stored DesignIds of elements deleted or cut from the
                         // canvas (ObjCollection) and not put back on it, for example "12,15".
                         // Those Design_Master rows are deleted; the rows of elements still on the
                         // canvas are kept and updated by AddChildControls.
-                        string str3 = string.Join(",", (DragDropViewModel.ObjCollection.Cast<FrameworkElement>().Where<FrameworkElement>(x => Convert.ToInt64(x.GetValue(DragDropViewModel.DesignId)) > 0L && !canFront.Children.Contains(x) && !canBack.Children.Contains(x)).Select<FrameworkElement, string>(x => x.GetValue(DragDropViewModel.DesignId).ToString())).ToArray<string>());
+                        string removedDesignIds = string.Join(",", (DragDropViewModel.ObjCollection.Cast<FrameworkElement>().Where<FrameworkElement>(x => Convert.ToInt64(x.GetValue(DragDropViewModel.DesignId)) > 0L && !canFront.Children.Contains(x) && !canBack.Children.Contains(x)).Select<FrameworkElement, string>(x => x.GetValue(DragDropViewModel.DesignId).ToString())).ToArray<string>());
                         ConnectionHelper.ExecuteNonQuery("delete from Design_Property where DesignId in (select DesignId from Design_Master where CardId = " + canFront.CardID + ")");
                         // When no element has a stored id, the list is empty. The delete is
                         // skipped, because "in ( )" is not valid SQL.
-                        if (!str3.Equals(string.Empty))
-                            ConnectionHelper.ExecuteNonQuery("delete from Design_Master where DesignId in ( " + str3 + ")");
-                        flag = false;
+                        if (!removedDesignIds.Equals(string.Empty))
+                            ConnectionHelper.ExecuteNonQuery("delete from Design_Master where DesignId in ( " + removedDesignIds + ")");
+                        inserted = false;
                         Cards.AddChildControls(canFront.CardID, canFront, canBack, lstNonPrint);
                     }
                     else
                     {
                         Cards.WriteCardLog(((CardDesignViewModel)ActiveControl.CurrentControl.DataContext).CardName, "Card Created");
-                        long num;
+                        long newCardId;
                         // Oracle and Access are not given the batched last-insert-id query, so the
                         // new CardId is read back as MAX(CardID) right after the insert. This
                         // assumes no other insert happens between the two statements.
                         if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
                         {
                             ConnectionHelper.ExecuteNonQuery("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + ((CardDesignViewModel)ActiveControl.CurrentControl.DataContext).CardName.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "')");
-                            num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("SELECT MAX(CardID) FROM Card_Master").Rows[0][0].ToString());
+                            newCardId = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("SELECT MAX(CardID) FROM Card_Master").Rows[0][0].ToString());
                         }
                         else
-                            num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + ((CardDesignViewModel)ActiveControl.CurrentControl.DataContext).CardName.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
+                            newCardId = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + ((CardDesignViewModel)ActiveControl.CurrentControl.DataContext).CardName.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
                         // A background painted with an image brush has no single color, so white
                         // is stored as its color, and the image path goes in the FrontBgPic or
                         // BackBgPic column.
-                        string str1 = canFront.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canFront.Background.ToString();
-                        string str2 = canBack.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canBack.Background.ToString();
-                        ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + num + ",'" + QuoteText(str1) + "','" + QuoteText(str2) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
-                        Cards.AddChildControls(num, canFront, canBack, lstNonPrint);
-                        flag = true;
-                        canFront.CardID = num;
+                        string frontBgColor = canFront.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canFront.Background.ToString();
+                        string backBgColor = canBack.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canBack.Background.ToString();
+                        ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + newCardId + ",'" + QuoteText(frontBgColor) + "','" + QuoteText(backBgColor) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
+                        Cards.AddChildControls(newCardId, canFront, canBack, lstNonPrint);
+                        inserted = true;
+                        canFront.CardID = newCardId;
                     }
                     // Only reached when no exception occurred. The canvas collection and the
                     // undo/redo history are cleared only after a successful save.
@@ -453,7 +453,7 @@ namespace MITANIA.FrontEnd.Model
             }
             // True only when a new card was inserted. Updating an existing card returns false, and
             // so does any exception.
-            return flag;
+            return inserted;
         }
         /// <summary>
         /// Save As: inserts a new Card_Master row under cardname, or rewrites the card of that name
@@ -496,28 +496,28 @@ namespace MITANIA.FrontEnd.Model
                     // This path always logs "Card Created", even when the user chose to replace an
                     // existing name.
                     Cards.WriteCardLog(cardname, "Card Created");
-                    long num;
+                    long newCardId;
                     // Replacing keeps the existing card row, its CardId and its Card_<id> records,
                     // as the replace of a plain save does; its row and graphic are rewritten.
                     if (replace)
                     {
-                        num = canFront.CardID;
-                        ConnectionHelper.ExecuteNonQuery("update Card_Master  set ProjectId='" + QuoteText(ProjectViewModel.projectID) + "',Orientation='" + QuoteText(CardProperty.CardOrientation) + "',CardWidth=" + canFront.Width + ",CardHeight=" + canFront.Height + ",UpdatedOn='" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "',UpdatedBy='" + QuoteText(Project.CurrentUser) + "', Updated = '1' where CardId=" + num);
-                        ConnectionHelper.ExecuteNonQuery("delete from card_graphic where CardId=" + num);
+                        newCardId = canFront.CardID;
+                        ConnectionHelper.ExecuteNonQuery("update Card_Master  set ProjectId='" + QuoteText(ProjectViewModel.projectID) + "',Orientation='" + QuoteText(CardProperty.CardOrientation) + "',CardWidth=" + canFront.Width + ",CardHeight=" + canFront.Height + ",UpdatedOn='" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "',UpdatedBy='" + QuoteText(Project.CurrentUser) + "', Updated = '1' where CardId=" + newCardId);
+                        ConnectionHelper.ExecuteNonQuery("delete from card_graphic where CardId=" + newCardId);
                     }
                     else if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
                     {
                         ConnectionHelper.ExecuteNonQuery("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + cardname.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "')");
-                        num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("SELECT MAX(CardID) FROM Card_Master").Rows[0][0].ToString());
+                        newCardId = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("SELECT MAX(CardID) FROM Card_Master").Rows[0][0].ToString());
                     }
                     else
-                        num = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + cardname.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
-                    string str1 = canFront.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canFront.Background.ToString();
-                    string str2 = canBack.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canBack.Background.ToString();
-                    ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + num + ",'" + QuoteText(str1) + "','" + QuoteText(str2) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
-                    Cards.AddChildControlsSaveAs(num, canFront, canBack, lstNonPrint);
+                        newCardId = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName,ProjectId,Orientation,CardWidth,CardHeight,CreatedOn,CreatedBy) values('" + cardname.Replace("'", "''") + "','" + QuoteText(ProjectViewModel.projectID) + "','" + QuoteText(CardProperty.CardOrientation) + "'," + canFront.Width + "," + canFront.Height + ",'" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss tt") + "','" + QuoteText(Project.CurrentUser) + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
+                    string frontBgColor = canFront.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canFront.Background.ToString();
+                    string backBgColor = canBack.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canBack.Background.ToString();
+                    ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + newCardId + ",'" + QuoteText(frontBgColor) + "','" + QuoteText(backBgColor) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
+                    Cards.AddChildControlsSaveAs(newCardId, canFront, canBack, lstNonPrint);
                     flag = true;
-                    canFront.CardID = num;
+                    canFront.CardID = newCardId;
                     DragDropViewModel.ObjCollection.Clear();
                     DragDropViewModel.actionUndoList.Clear();
                     DragDropViewModel.actionRedoList.Clear();
@@ -540,29 +540,29 @@ namespace MITANIA.FrontEnd.Model
             {
                 // Front and back elements are processed in a single pass. Union drops any element
                 // that appears on both sides.
-                var menuItemObjList = canFront.Children.Cast<UIElement>().Union<UIElement>(canBack.Children.Cast<UIElement>());
+                var elements = canFront.Children.Cast<UIElement>().Union<UIElement>(canBack.Children.Cast<UIElement>());
 
-                foreach (UIElement item in menuItemObjList)
+                foreach (UIElement item in elements)
                 {
                     // Place is "Front" when the element belongs to the front canvas, otherwise
                     // "Back".
-                    string SelectedItem = canFront.Children.Contains(item) ? "Front" : "Back";
-                    string str1 = item.GetValue(DragDropViewModel.ControlType).ToString();
+                    string place = canFront.Children.Contains(item) ? "Front" : "Back";
+                    string controlType = item.GetValue(DragDropViewModel.ControlType).ToString();
                     ICollectionView collectionView = (ICollectionView)item.GetValue(DragDropViewModel.CtrPCollection);
                     ControlViewModel controlViewModel = (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>(m => m.ActualPropertyName.Equals("Visibility"));
                     (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>(m => m.ActualPropertyName.Equals("ApplyCondition"));
-                    string str2 = "0";
+                    string nonPrintEntry = "0";
                     // NonPrintEntry is "1" only when the element's Visibility combo reads "NO". A
                     // missing Visibility property leaves it at "0".
                     if (controlViewModel != null && ((MITANIA.FrontEnd.ViewModel.ComboItem)controlViewModel).ComboValue == "NO")
-                        str2 = "1";
+                        nonPrintEntry = "1";
                     string name = ((FrameworkElement)item).Name.ToString();
-                    long int64 = Convert.ToInt64(item.GetValue(DragDropViewModel.DesignId));
+                    long designId = Convert.ToInt64(item.GetValue(DragDropViewModel.DesignId));
                     int zindex = System.Windows.Controls.Panel.GetZIndex(item);
                     // A DesignId of zero or less marks an element that has never been saved, so it
                     // is inserted. Otherwise only its place, z-order and non-print flag are
                     // updated.
-                    if (int64 <= 0L)
+                    if (designId <= 0L)
                     {
                         if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
                         {
@@ -570,24 +570,24 @@ namespace MITANIA.FrontEnd.Model
                             // in. Oracle uses an inline subquery. Rows[0] throws when the type
                             // name is unknown.
                             if (ConnectionHelper.ActiveConnection == "Access")
-                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "'," + ConnectionHelper.ExecuteDataTable("select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'").Rows[0][0].ToString() + ",'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "')");
+                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "'," + ConnectionHelper.ExecuteDataTable("select TypeId from FieldType_Master where TypeName ='" + QuoteText(controlType) + "'").Rows[0][0].ToString() + ",'" + QuoteText(name) + "','" + place + "','" + nonPrintEntry + "','" + zindex + "')");
                             else
-                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "')");
+                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(controlType) + "'),'" + QuoteText(name) + "','" + place + "','" + nonPrintEntry + "','" + zindex + "')");
                             // New DesignId read back as MAX(DesignId), which relies on no other
                             // insert happening in between.
-                            int64 = long.Parse(ConnectionHelper.ExecuteDataTable("SELECT MAX(DesignId) FROM Design_Master").Rows[0][0].ToString());
+                            designId = long.Parse(ConnectionHelper.ExecuteDataTable("SELECT MAX(DesignId) FROM Design_Master").Rows[0][0].ToString());
                             // Writes the new id back onto the element, so a later save takes the
                             // update branch for it.
-                            item.SetValue(DragDropViewModel.DesignId, int64);
+                            item.SetValue(DragDropViewModel.DesignId, designId);
                         }
                         else
                         {
-                            int64 = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
-                            item.SetValue(DragDropViewModel.DesignId, int64);
+                            designId = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(controlType) + "'),'" + QuoteText(name) + "','" + place + "','" + nonPrintEntry + "','" + zindex + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
+                            item.SetValue(DragDropViewModel.DesignId, designId);
                         }
                     }
                     else
-                        ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + SelectedItem + "', Zindex='" + zindex + "', NonPrintEntry ='" + str2 + "' where DesignId =" + int64 + " and CardId =" + newCardId);
+                        ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + place + "', Zindex='" + zindex + "', NonPrintEntry ='" + nonPrintEntry + "' where DesignId =" + designId + " and CardId =" + newCardId);
                     StringBuilder stringBuilder = new StringBuilder();
                     foreach (var data in collectionView)
                     {
@@ -665,7 +665,7 @@ namespace MITANIA.FrontEnd.Model
                                 PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.DataFieldItem)data).TextValue.ToString();
                                 break;
                         }
-                        string str4 = "";
+                        string extras = "";
                         try
                         {
                             // For a FileItem whose file exists on disk, the image is rendered and
@@ -686,20 +686,20 @@ namespace MITANIA.FrontEnd.Model
                                         imgCtr.Source = bitmap;
                                         imgCtr.Height = bitmap.PixelHeight;
                                         imgCtr.Width = bitmap.PixelWidth;
-                                        str4 = Cards.ImageToBase64(imgCtr, System.Drawing.Imaging.ImageFormat.Png);
+                                        extras = Cards.ImageToBase64(imgCtr, System.Drawing.Imaging.ImageFormat.Png);
                                     }
                                 }
                                 else
-                                    str4 = ((MITANIA.FrontEnd.ViewModel.FileItem)data).Extras;
+                                    extras = ((MITANIA.FrontEnd.ViewModel.FileItem)data).Extras;
                             }
                         }
                         catch
                         {
                         }
-                        if (str4.Equals(""))
+                        if (extras.Equals(""))
                         {
                             DataRow row = Cards.dt1.NewRow();
-                            row["DesignId"] = int64.ToString();
+                            row["DesignId"] = designId.ToString();
                             row["TypeDetId"] = TypeDetId1.ToString();
                             row["PropertyValue"] = PropertyValue1.ToString();
                             row["Extras"] = "";
@@ -708,10 +708,10 @@ namespace MITANIA.FrontEnd.Model
                         else
                         {
                             DataRow dataRow = Cards.dt1.NewRow();
-                            dataRow["DesignId"] = int64.ToString();
+                            dataRow["DesignId"] = designId.ToString();
                             dataRow["TypeDetId"] = TypeDetId1.ToString();
                             dataRow["PropertyValue"] = PropertyValue1.ToString();
-                            dataRow["Extras"] = str4;
+                            dataRow["Extras"] = extras;
                             Cards.dt1.Rows.Add(dataRow);
                         }
                     }
@@ -769,41 +769,41 @@ namespace MITANIA.FrontEnd.Model
         {
             try
             {
-                var menuItemObjList = canFront.Children.Cast<UIElement>().Union<UIElement>(canBack.Children.Cast<UIElement>());
-                foreach (UIElement item in menuItemObjList)
+                var elements = canFront.Children.Cast<UIElement>().Union<UIElement>(canBack.Children.Cast<UIElement>());
+                foreach (UIElement item in elements)
                 {
-                    string SelectedItem = canFront.Children.Contains(item) ? "Front" : "Back";
-                    string str1 = item.GetValue(DragDropViewModel.ControlType).ToString();
+                    string place = canFront.Children.Contains(item) ? "Front" : "Back";
+                    string controlType = item.GetValue(DragDropViewModel.ControlType).ToString();
                     ICollectionView collectionView = (ICollectionView)item.GetValue(DragDropViewModel.CtrPCollection);
                     ControlViewModel controlViewModel = (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>(m => m.ActualPropertyName.Equals("Visibility"));
                     (collectionView.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault<ControlViewModel>(m => m.ActualPropertyName.Equals("ApplyCondition"));
-                    string str2 = "0";
+                    string nonPrintEntry = "0";
                     if (controlViewModel != null && ((MITANIA.FrontEnd.ViewModel.ComboItem)controlViewModel).ComboValue == "NO")
-                        str2 = "1";
+                        nonPrintEntry = "1";
                     string name = ((FrameworkElement)item).Name.ToString();
                     // Always zero, so the update branch below is never taken and each element is
                     // copied as a new design.
-                    long int64 = 0;
+                    long designId = 0;
                     int zindex = System.Windows.Controls.Panel.GetZIndex(item);
-                    if (int64 <= 0L)
+                    if (designId <= 0L)
                     {
                         if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
                         {
                             if (ConnectionHelper.ActiveConnection == "Access")
-                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "'," + ConnectionHelper.ExecuteDataTable("select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'").Rows[0][0].ToString() + ",'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "')");
+                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "'," + ConnectionHelper.ExecuteDataTable("select TypeId from FieldType_Master where TypeName ='" + QuoteText(controlType) + "'").Rows[0][0].ToString() + ",'" + QuoteText(name) + "','" + place + "','" + nonPrintEntry + "','" + zindex + "')");
                             else
-                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "')");
-                            int64 = long.Parse(ConnectionHelper.ExecuteDataTable("SELECT MAX(DesignId) FROM Design_Master").Rows[0][0].ToString());
-                            item.SetValue(DragDropViewModel.DesignId, int64);
+                                ConnectionHelper.ExecuteNonQuery("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(controlType) + "'),'" + QuoteText(name) + "','" + place + "','" + nonPrintEntry + "','" + zindex + "')");
+                            designId = long.Parse(ConnectionHelper.ExecuteDataTable("SELECT MAX(DesignId) FROM Design_Master").Rows[0][0].ToString());
+                            item.SetValue(DragDropViewModel.DesignId, designId);
                         }
                         else
                         {
-                            int64 = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(str1) + "'),'" + QuoteText(name) + "','" + SelectedItem + "','" + str2 + "','" + zindex + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
-                            item.SetValue(DragDropViewModel.DesignId, int64);
+                            designId = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into Design_Master(CardId, TypeId, ControlUniqueName, Place,NonPrintEntry,Zindex) values('" + newCardId + "',(select TypeId from FieldType_Master where TypeName ='" + QuoteText(controlType) + "'),'" + QuoteText(name) + "','" + place + "','" + nonPrintEntry + "','" + zindex + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
+                            item.SetValue(DragDropViewModel.DesignId, designId);
                         }
                     }
                     else
-                        ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + SelectedItem + "', Zindex='" + zindex + "', NonPrintEntry ='" + str2 + "' where DesignId =" + int64 + " and CardId =" + newCardId);
+                        ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + place + "', Zindex='" + zindex + "', NonPrintEntry ='" + nonPrintEntry + "' where DesignId =" + designId + " and CardId =" + newCardId);
                     StringBuilder stringBuilder = new StringBuilder();
                     foreach (var data in collectionView)
                     {
@@ -872,7 +872,7 @@ namespace MITANIA.FrontEnd.Model
                                 PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.DataFieldItem)data).TextValue.ToString();
                                 break;
                         }
-                        string str4 = "";
+                        string extras = "";
                         try
                         {
                             if (data.GetType().Name.ToLower().Equals("fileitem"))
@@ -889,20 +889,20 @@ namespace MITANIA.FrontEnd.Model
                                         imgCtr.Source = bitmap;
                                         imgCtr.Height = bitmap.PixelHeight;
                                         imgCtr.Width = bitmap.PixelWidth;
-                                        str4 = Cards.ImageToBase64(imgCtr, System.Drawing.Imaging.ImageFormat.Png);
+                                        extras = Cards.ImageToBase64(imgCtr, System.Drawing.Imaging.ImageFormat.Png);
                                     }
                                 }
                                 else
-                                    str4 = ((MITANIA.FrontEnd.ViewModel.FileItem)data).Extras;
+                                    extras = ((MITANIA.FrontEnd.ViewModel.FileItem)data).Extras;
                             }
                         }
                         catch
                         {
                         }
-                        if (str4.Equals(""))
+                        if (extras.Equals(""))
                         {
                             DataRow row = Cards.dt1.NewRow();
-                            row["DesignId"] = int64.ToString();
+                            row["DesignId"] = designId.ToString();
                             row["TypeDetId"] = TypeDetId1.ToString();
                             row["PropertyValue"] = PropertyValue1.ToString();
                             row["Extras"] = "";
@@ -911,10 +911,10 @@ namespace MITANIA.FrontEnd.Model
                         else
                         {
                             DataRow dataRow = Cards.dt1.NewRow();
-                            dataRow["DesignId"] = int64.ToString();
+                            dataRow["DesignId"] = designId.ToString();
                             dataRow["TypeDetId"] = TypeDetId1.ToString();
                             dataRow["PropertyValue"] = PropertyValue1.ToString();
-                            dataRow["Extras"] = str4;
+                            dataRow["Extras"] = extras;
                             Cards.dt1.Rows.Add(dataRow);
                         }
                     }
