@@ -119,7 +119,6 @@ namespace MITANIA.FrontEnd.Model
             try
             {
                 ConnectionHelper.sqlCon();
-                DataTable dt = new DataTable();
                 List<SubMenuItems> subMenuItemsList = new List<SubMenuItems>();
                 foreach (DataRow row in ConnectionHelper.ExecuteDataTable("select * from Project_Master").Rows)
                     subMenuItemsList.Add(new SubMenuItems()
@@ -131,7 +130,7 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception ex)
             {
-                int num = (int)MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
                 // Returns null after showing the error, so callers must handle a null list.
                 return null;
             }
@@ -449,7 +448,6 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception ex)
             {
-                string message = ex.Message;
             }
             // True only when a new card was inserted. Updating an existing card returns false, and
             // so does any exception.
@@ -529,7 +527,6 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception ex)
             {
-                string message = ex.Message;
             }
             return flag;
         }
@@ -556,7 +553,7 @@ namespace MITANIA.FrontEnd.Model
                     // missing Visibility property leaves it at "0".
                     if (controlViewModel != null && ((MITANIA.FrontEnd.ViewModel.ComboItem)controlViewModel).ComboValue == "NO")
                         nonPrintEntry = "1";
-                    string name = ((FrameworkElement)item).Name.ToString();
+                    string name = ((FrameworkElement)item).Name;
                     long designId = Convert.ToInt64(item.GetValue(DragDropViewModel.DesignId));
                     int zindex = System.Windows.Controls.Panel.GetZIndex(item);
                     // A DesignId of zero or less marks an element that has never been saved, so it
@@ -595,7 +592,7 @@ namespace MITANIA.FrontEnd.Model
                         string PropertyValue1 = "";
                         // Dispatch is by runtime type name. A property item whose type is not
                         // listed here is still staged, with empty TypeDetId and PropertyValue.
-                        switch (data.GetType().Name.ToString())
+                        switch (data.GetType().Name)
                         {
                             case "TextItem":
                                 TypeDetId1 = ((MITANIA.FrontEnd.ViewModel.ControlViewModel)data).TypeDetId.ToString();
@@ -637,7 +634,6 @@ namespace MITANIA.FrontEnd.Model
                                 break;
                             case "ListItem":
                                 TypeDetId1 = ((MITANIA.FrontEnd.ViewModel.ControlViewModel)data).TypeDetId.ToString();
-                                string index = ((MITANIA.FrontEnd.ViewModel.ListItem)data).TextValue;
                                 PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.ListItem)data).TextValue;
                                 break;
                             case "FileItem":
@@ -700,7 +696,7 @@ namespace MITANIA.FrontEnd.Model
                         {
                             DataRow row = Cards.dt1.NewRow();
                             row["DesignId"] = designId.ToString();
-                            row["TypeDetId"] = TypeDetId1.ToString();
+                            row["TypeDetId"] = TypeDetId1;
                             row["PropertyValue"] = PropertyValue1.ToString();
                             row["Extras"] = "";
                             Cards.dt1.Rows.Add(row);
@@ -709,7 +705,7 @@ namespace MITANIA.FrontEnd.Model
                         {
                             DataRow dataRow = Cards.dt1.NewRow();
                             dataRow["DesignId"] = designId.ToString();
-                            dataRow["TypeDetId"] = TypeDetId1.ToString();
+                            dataRow["TypeDetId"] = TypeDetId1;
                             dataRow["PropertyValue"] = PropertyValue1.ToString();
                             dataRow["Extras"] = extras;
                             Cards.dt1.Rows.Add(dataRow);
@@ -727,19 +723,19 @@ namespace MITANIA.FrontEnd.Model
                     // inserts every row of dt1 that is in the Added state.
                     SQLiteDataAdapter sqLiteDataAdapter = new SQLiteDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.sqlCon());
                     SQLiteCommandBuilder sqLiteCommandBuilder = new SQLiteCommandBuilder(sqLiteDataAdapter);
-                    int num2 = sqLiteDataAdapter.Update(Cards.dt1);
+                    sqLiteDataAdapter.Update(Cards.dt1);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Sql Server")
                 {
                     System.Data.SqlClient.SqlDataAdapter sqlDataAdapter = new System.Data.SqlClient.SqlDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.sqlServerCon());
                     System.Data.SqlClient.SqlCommandBuilder sqlCommandBuilder = new System.Data.SqlClient.SqlCommandBuilder(sqlDataAdapter);
-                    int num2 = sqlDataAdapter.Update(Cards.dt1);
+                    sqlDataAdapter.Update(Cards.dt1);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Access")
                 {
                     System.Data.OleDb.OleDbDataAdapter adpt = new System.Data.OleDb.OleDbDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.AccessCon());
                     System.Data.OleDb.OleDbCommandBuilder bldr = new System.Data.OleDb.OleDbCommandBuilder(adpt);
-                    int num2 = adpt.Update(Cards.dt1);
+                    adpt.Update(Cards.dt1);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Oracle")
                 {
@@ -780,7 +776,7 @@ namespace MITANIA.FrontEnd.Model
                     string nonPrintEntry = "0";
                     if (controlViewModel != null && ((MITANIA.FrontEnd.ViewModel.ComboItem)controlViewModel).ComboValue == "NO")
                         nonPrintEntry = "1";
-                    string name = ((FrameworkElement)item).Name.ToString();
+                    string name = ((FrameworkElement)item).Name;
                     // Always zero, so the update branch below is never taken and each element is
                     // copied as a new design.
                     long designId = 0;
@@ -809,7 +805,7 @@ namespace MITANIA.FrontEnd.Model
                     {
                         string TypeDetId1 = "";
                         string PropertyValue1 = "";
-                        switch (data.GetType().Name.ToString())
+                        switch (data.GetType().Name)
                         {
                             case "TextItem":
                                 TypeDetId1 = ((MITANIA.FrontEnd.ViewModel.ControlViewModel)data).TypeDetId.ToString();
@@ -848,7 +844,6 @@ namespace MITANIA.FrontEnd.Model
                                 break;
                             case "ListItem":
                                 TypeDetId1 = ((MITANIA.FrontEnd.ViewModel.ControlViewModel)data).TypeDetId.ToString();
-                                string index = ((MITANIA.FrontEnd.ViewModel.ListItem)data).TextValue;
                                 PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.ListItem)data).TextValue;
                                 break;
                             case "FileItem":
@@ -903,7 +898,7 @@ namespace MITANIA.FrontEnd.Model
                         {
                             DataRow row = Cards.dt1.NewRow();
                             row["DesignId"] = designId.ToString();
-                            row["TypeDetId"] = TypeDetId1.ToString();
+                            row["TypeDetId"] = TypeDetId1;
                             row["PropertyValue"] = PropertyValue1.ToString();
                             row["Extras"] = "";
                             Cards.dt1.Rows.Add(row);
@@ -912,7 +907,7 @@ namespace MITANIA.FrontEnd.Model
                         {
                             DataRow dataRow = Cards.dt1.NewRow();
                             dataRow["DesignId"] = designId.ToString();
-                            dataRow["TypeDetId"] = TypeDetId1.ToString();
+                            dataRow["TypeDetId"] = TypeDetId1;
                             dataRow["PropertyValue"] = PropertyValue1.ToString();
                             dataRow["Extras"] = extras;
                             Cards.dt1.Rows.Add(dataRow);
@@ -925,19 +920,19 @@ namespace MITANIA.FrontEnd.Model
                 {
                     SQLiteDataAdapter sqLiteDataAdapter = new SQLiteDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.sqlCon());
                     SQLiteCommandBuilder sqLiteCommandBuilder = new SQLiteCommandBuilder(sqLiteDataAdapter);
-                    int num2 = sqLiteDataAdapter.Update(Cards.dt1);
+                    sqLiteDataAdapter.Update(Cards.dt1);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Sql Server")
                 {
                     System.Data.SqlClient.SqlDataAdapter sqlDataAdapter = new System.Data.SqlClient.SqlDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.sqlServerCon());
                     System.Data.SqlClient.SqlCommandBuilder sqlCommandBuilder = new System.Data.SqlClient.SqlCommandBuilder(sqlDataAdapter);
-                    int num2 = sqlDataAdapter.Update(Cards.dt1);
+                    sqlDataAdapter.Update(Cards.dt1);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Access")
                 {
                     System.Data.OleDb.OleDbDataAdapter adpt = new System.Data.OleDb.OleDbDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.AccessCon());
                     System.Data.OleDb.OleDbCommandBuilder bldr = new System.Data.OleDb.OleDbCommandBuilder(adpt);
-                    int num2 = adpt.Update(Cards.dt1);
+                    adpt.Update(Cards.dt1);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Oracle")
                 {
@@ -1008,7 +1003,6 @@ namespace MITANIA.FrontEnd.Model
         }
         public DataRow GetDefaultTemplate()
         {
-            DataRow dataRow = null;
             DataRow row;
             try
             {
@@ -1018,7 +1012,7 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception ex)
             {
-                row = dataRow;
+                row = null;
             }
             return row;
         }
