@@ -151,16 +151,16 @@ namespace MITANIA.FrontEnd.Model
         }
         public DataTable all(string qry)
         {
-            DataTable pwdsett = null;
+            DataTable dt = null;
             try
             {
-                pwdsett = ConnectionHelper.ExecuteDataTable(qry);
+                dt = ConnectionHelper.ExecuteDataTable(qry);
             }
             catch (Exception)
             {
 
             }
-            return pwdsett;
+            return dt;
         }
     }
 }

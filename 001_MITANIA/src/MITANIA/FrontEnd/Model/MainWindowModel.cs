@@ -25,17 +25,17 @@ namespace MITANIA.FrontEnd.Model
                 // removed, since the loop keeps overwriting its match.
                 if (!(Project.CurrentUser.Equals("admin")))
                 {
-                    DataRow i = null;
+                    DataRow adminRow = null;
                     foreach (DataRow dr in dt.Rows)
                     {
                         // DataRow column lookup ignores case, so "uname" also finds the renamed
                         // "Uname" column.
                         if (dr["uname"].ToString().Equals("admin"))
-                            i = dr;
+                            adminRow = dr;
                     }
-                    if (i != null)
+                    if (adminRow != null)
                     {
-                        dt.Rows.Remove(i);
+                        dt.Rows.Remove(adminRow);
                     }
 
                 }

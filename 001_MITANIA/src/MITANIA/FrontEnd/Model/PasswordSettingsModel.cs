@@ -42,8 +42,8 @@ namespace MITANIA.FrontEnd.Model
         {
             try
             {
-                DataTable dr = ConnectionHelper.ExecuteDataTable("select * from PasswordSettings");
-                return dr.Rows.Count > 0 ? dr : null;
+                DataTable dt = ConnectionHelper.ExecuteDataTable("select * from PasswordSettings");
+                return dt.Rows.Count > 0 ? dt : null;
             }
             catch (Exception)
             { }
