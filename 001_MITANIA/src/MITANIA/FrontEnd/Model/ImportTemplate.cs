@@ -68,7 +68,7 @@ namespace MITANIA.FrontEnd.Model
             {
                 try
                 {
-                    if (ConnectionHelper.ExecuteDataTable("select lower(cardname) from Card_Master where lower(cardname) = '" + NewCardName.ToLower().ToString().Replace("'", "''") + "'").Rows.Count > 0)
+                    if (ConnectionHelper.ExecuteDataTable("select lower(cardname) from Card_Master where lower(cardname) = '" + NewCardName.ToLower().Replace("'", "''") + "'").Rows.Count > 0)
                         return true;
                     else
                         return false;
@@ -221,7 +221,7 @@ namespace MITANIA.FrontEnd.Model
                 DataTable dtTableName = new DataTable();
                 sdaTableName.Fill(dtTableName);
                 string tableName = dtTableName.Rows[0][0].ToString();
-                if (designFields.EndsWith(",")) designFields = designFields.Remove(designFields.Length - 1).ToString();
+                if (designFields.EndsWith(",")) designFields = designFields.Remove(designFields.Length - 1);
                 if (tableName != "")
                 {
 
@@ -238,7 +238,6 @@ namespace MITANIA.FrontEnd.Model
                         ConnectionHelper.ExecuteNonQuery(cmd.CommandText);
 
 
-                        cmd.CommandText = "update Card_Master set TableName = 'Card_" + newCardId + "' where CardId = " + newCardId;
                         ConnectionHelper.ExecuteNonQuery("update Card_Master set TableName = 'Card_" + newCardId + "' where CardId = " + newCardId);
 
 
@@ -310,8 +309,8 @@ namespace MITANIA.FrontEnd.Model
                                             if (ConnectionHelper.ActiveConnection == "Default")
                                             {
                                                 string fileName = SaveImage(dt.Rows[0]["imageval"].ToString(), dt.Rows[0]["FileName"].ToString());
-                                                string a = fileName.Split('.')[fileName.Split('.').Length - 1];
-                                                cmd.CommandText = "UPDATE Card_" + newCardId + " SET Field_" + designId + "='" + fileName.Replace("'", "''").ToString() + "', Field_ImgType_" + designId + "='" + a.Replace("'", "''") + "'  WHERE RecId = " + SqlNumber(dr1["RecId"]);
+                                                string extension = fileName.Split('.')[fileName.Split('.').Length - 1];
+                                                cmd.CommandText = "UPDATE Card_" + newCardId + " SET Field_" + designId + "='" + fileName.Replace("'", "''") + "', Field_ImgType_" + designId + "='" + extension.Replace("'", "''") + "'  WHERE RecId = " + SqlNumber(dr1["RecId"]);
                                                 ConnectionHelper.ExecuteNonQuery(cmd.CommandText);
 
                                                 //Calling Save Properties
@@ -320,10 +319,10 @@ namespace MITANIA.FrontEnd.Model
                                                 sdaprops.Fill(dtprops);
                                                 foreach (DataRow dr2 in dtprops.Rows)
                                                 {
-                                                    cmd.CommandText = "INSERT INTO ImageSave(ImgWidth, ImgHeight, DesignId, FileName, CardID, RecID, ImageType, Transparency, ChromaKey, Sharpness, Saturation, Contrast, Brightness, LeftPoint, Toppoint, Height, Width, CropTop, CropLeft)Values(" + SqlNumber(dr2["ImgWidth"]) + "," + SqlNumber(dr2["ImgHeight"]) + "," + dc.ColumnName.Replace("Field_ImgType_", "") + ",'" + fileName.Replace("'", "''").ToString() + "'," + newCardId + "," + SqlNumber(dr1["RecID"]) + "," + SqlText(a) + "," + SqlText(dr2["Transparency"]) + "," + SqlText(dr2["ChromaKey"]) + "," + SqlText(dr2["Sharpness"]) + "," + SqlText(dr2["Saturation"]) + "," + SqlText(dr2["Contrast"]) + "," + SqlText(dr2["Brightness"]) + "," + SqlText(dr2["LeftPoint"]) + "," + SqlText(dr2["Toppoint"]) + "," + SqlText(dr2["Height"]) + "," + SqlText(dr2["Width"]) + "," + SqlText(dr2["CropTop"]) + "," + SqlText(dr2["CropLeft"]) + ")";
+                                                    cmd.CommandText = "INSERT INTO ImageSave(ImgWidth, ImgHeight, DesignId, FileName, CardID, RecID, ImageType, Transparency, ChromaKey, Sharpness, Saturation, Contrast, Brightness, LeftPoint, Toppoint, Height, Width, CropTop, CropLeft)Values(" + SqlNumber(dr2["ImgWidth"]) + "," + SqlNumber(dr2["ImgHeight"]) + "," + dc.ColumnName.Replace("Field_ImgType_", "") + ",'" + fileName.Replace("'", "''") + "'," + newCardId + "," + SqlNumber(dr1["RecID"]) + "," + SqlText(extension) + "," + SqlText(dr2["Transparency"]) + "," + SqlText(dr2["ChromaKey"]) + "," + SqlText(dr2["Sharpness"]) + "," + SqlText(dr2["Saturation"]) + "," + SqlText(dr2["Contrast"]) + "," + SqlText(dr2["Brightness"]) + "," + SqlText(dr2["LeftPoint"]) + "," + SqlText(dr2["Toppoint"]) + "," + SqlText(dr2["Height"]) + "," + SqlText(dr2["Width"]) + "," + SqlText(dr2["CropTop"]) + "," + SqlText(dr2["CropLeft"]) + ")";
                                                     ConnectionHelper.ExecuteNonQuery(cmd.CommandText);
 
-                                                    ImageProcess.InsertImagePath(fileName.Replace("'", "''").ToString(), dc.ColumnName.Replace("Field_ImgType_", ""), int.Parse(newCardId), int.Parse(dr1["RecId"].ToString()), dr2["FileName"].ToString().Split('.')[dr2["FileName"].ToString().Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                    ImageProcess.InsertImagePath(fileName.Replace("'", "''"), dc.ColumnName.Replace("Field_ImgType_", ""), int.Parse(newCardId), int.Parse(dr1["RecId"].ToString()), dr2["FileName"].ToString().Split('.')[dr2["FileName"].ToString().Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                 }
                                             }
                                             else
@@ -338,10 +337,10 @@ namespace MITANIA.FrontEnd.Model
                                                     {
                                                         using (OracleConnection conn = ConnectionHelper.OracleCon())
                                                         {
-                                                            OracleCommand oleDbCmd = new OracleCommand("INSERT INTO ImageSave(ImgWidth, ImgHeight, DesignId, FileName, CardID, RecID, ImageType, Transparency, ChromaKey, Sharpness, Saturation, Contrast, Brightness, LeftPoint, Toppoint, Height, Width, CropTop, CropLeft)Values(" + SqlNumber(dr2["ImgWidth"]) + "," + SqlNumber(dr2["ImgHeight"]) + "," + dc.ColumnName.ToLower().Replace("field_imgtype_", "") + ",:FileName," + newCardId + "," + SqlNumber(dr1["RecId"]) + ",'png'," + SqlText(dr2["Transparency"]) + "," + SqlText(dr2["ChromaKey"]) + "," + SqlText(dr2["Sharpness"]) + "," + SqlText(dr2["Saturation"]) + "," + SqlText(dr2["Contrast"]) + "," + SqlText(dr2["Brightness"]) + "," + SqlText(dr2["LeftPoint"]) + "," + SqlText(dr2["Toppoint"]) + "," + SqlText(dr2["Height"]) + "," + SqlText(dr2["Width"]) + "," + SqlText(dr2["CropTop"]) + "," + SqlText(dr2["CropLeft"]) + ")", conn);
-                                                            oleDbCmd.CommandType = CommandType.Text;
-                                                            oleDbCmd.Parameters.Add(":FileName", OracleType.Blob).Value = Convert.FromBase64String(dt.Rows[0]["imageval"].ToString().Replace("'", "''"));
-                                                            oleDbCmd.ExecuteNonQuery();
+                                                            OracleCommand oracleCmd = new OracleCommand("INSERT INTO ImageSave(ImgWidth, ImgHeight, DesignId, FileName, CardID, RecID, ImageType, Transparency, ChromaKey, Sharpness, Saturation, Contrast, Brightness, LeftPoint, Toppoint, Height, Width, CropTop, CropLeft)Values(" + SqlNumber(dr2["ImgWidth"]) + "," + SqlNumber(dr2["ImgHeight"]) + "," + dc.ColumnName.ToLower().Replace("field_imgtype_", "") + ",:FileName," + newCardId + "," + SqlNumber(dr1["RecId"]) + ",'png'," + SqlText(dr2["Transparency"]) + "," + SqlText(dr2["ChromaKey"]) + "," + SqlText(dr2["Sharpness"]) + "," + SqlText(dr2["Saturation"]) + "," + SqlText(dr2["Contrast"]) + "," + SqlText(dr2["Brightness"]) + "," + SqlText(dr2["LeftPoint"]) + "," + SqlText(dr2["Toppoint"]) + "," + SqlText(dr2["Height"]) + "," + SqlText(dr2["Width"]) + "," + SqlText(dr2["CropTop"]) + "," + SqlText(dr2["CropLeft"]) + ")", conn);
+                                                            oracleCmd.CommandType = CommandType.Text;
+                                                            oracleCmd.Parameters.Add(":FileName", OracleType.Blob).Value = Convert.FromBase64String(dt.Rows[0]["imageval"].ToString().Replace("'", "''"));
+                                                            oracleCmd.ExecuteNonQuery();
                                                             conn.Close();
 
                                                             ImageProcess.InsertImagePath(dt.Rows[0]["imageval"].ToString().Replace("'", "''"), dc.ColumnName.ToLower().Replace("field_imgtype_", ""), int.Parse(newCardId), int.Parse(dr1["RecId"].ToString()), dr2["FileName"].ToString().Split('.')[dr2["FileName"].ToString().Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
