@@ -108,8 +108,7 @@ namespace MITANIA.FrontEnd.Model
         //Method to fetch the field value by passing cardid,recordid and designid as parameters
         public static string SelectFldValue(int cardid, int recordid, int designid)
         {
-            string strValue= ConnectionHelper.ExecuteDataTable("SELECT Field_" + designid + " FROM Card_" + cardid + " WHERE RecId=" + recordid).Rows[0]["Field_" + designid].ToString();
-            return strValue;
+            return ConnectionHelper.ExecuteDataTable("SELECT Field_" + designid + " FROM Card_" + cardid + " WHERE RecId=" + recordid).Rows[0]["Field_" + designid].ToString();
         }
 
         public void InsertDefaultCardTemplate(string cardId)
@@ -281,7 +280,7 @@ namespace MITANIA.FrontEnd.Model
                         if (dt != null && dt.Rows.Count > 0)
                         {
                             String strResultValue = dt.Rows[0][0].ToString();
-                            return strResultValue.Equals(string.Empty) ? 0.ToString() : strResultValue;
+                            return strResultValue.Equals(string.Empty) ? "0" : strResultValue;
                         }
                     }
                 }
@@ -430,23 +429,22 @@ namespace MITANIA.FrontEnd.Model
                             string strTable = LiveLinkId["TableName"].ToString();
 
 
-                            string z = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
+                            string detailQuery = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
                             if (ConnectionHelper.ActiveConnection == "Sql Server")
-                                z = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON CONVERT(NVARCHAR, Design_Master.DesignId) = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
+                                detailQuery = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON CONVERT(NVARCHAR, Design_Master.DesignId) = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
                             if (ConnectionHelper.ActiveConnection == "Oracle")
-                                z = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON TO_CHAR(Design_Master.DesignId) = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
+                                detailQuery = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON TO_CHAR(Design_Master.DesignId) = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
                             if (ConnectionHelper.ActiveConnection == "Access")
-                                z = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON cint(Design_Master.DesignId) =cint(Card_LiveLink_Detail.CardField)  where LiveLinkId = " + strLiveLinkId + " and Card_LiveLink_Detail.CardField<>'U'";
+                                detailQuery = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON cint(Design_Master.DesignId) =cint(Card_LiveLink_Detail.CardField)  where LiveLinkId = " + strLiveLinkId + " and Card_LiveLink_Detail.CardField<>'U'";
                             using (SQLiteConnection Con = ConnectionHelper.sqlCon())
                             {
-                                DataTable dtlinkdetail = ConnectionHelper.ExecuteDataTable(z);
+                                DataTable dtlinkdetail = ConnectionHelper.ExecuteDataTable(detailQuery);
                                 dt = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId+ " limit 1");
 
                                 #region Sql Server
                                 if (LiveLinkId["LinkedTo"].ToString() == "Sql Server")
                                 {
                                     livelinktype = "Sql Server";
-                                    SqlDataAdapter sqlAdapter = new SqlDataAdapter();
                                     SqlConnection sqlCon = new SqlConnection();
                                     sqlCon.ConnectionString = LiveLinkId["ConnectionString"].ToString() + ";Connection Timeout=5000";
                                     try
@@ -597,7 +595,7 @@ namespace MITANIA.FrontEnd.Model
                                     }
                                     catch (Exception ex)
                                     {
-                                        MessageBox.Show("Could not Connect to Sql Server" + System.Environment.NewLine + ex.Message.ToString());
+                                        MessageBox.Show("Could not Connect to Sql Server" + System.Environment.NewLine + ex.Message);
                                         return null;
                                     }
                                 }
@@ -607,7 +605,6 @@ namespace MITANIA.FrontEnd.Model
                                 else if (LiveLinkId["LinkedTo"].ToString() == "Oracle")
                                 {
                                     livelinktype = "Oracle";
-                                    System.Data.OracleClient.OracleDataAdapter sqlAdapter = new System.Data.OracleClient.OracleDataAdapter();
                                     System.Data.OracleClient.OracleConnection sqlCon = new System.Data.OracleClient.OracleConnection();
                                     sqlCon.ConnectionString = LiveLinkId["ConnectionString"].ToString();
                                     try
@@ -759,7 +756,7 @@ namespace MITANIA.FrontEnd.Model
                                     }
                                     catch (Exception ex)
                                     {
-                                        MessageBox.Show("Could not Connect to Oracle" + System.Environment.NewLine + ex.Message.ToString());
+                                        MessageBox.Show("Could not Connect to Oracle" + System.Environment.NewLine + ex.Message);
                                         return null;
                                     }
                                 }
@@ -1016,7 +1013,7 @@ namespace MITANIA.FrontEnd.Model
                                     }
                                     catch (Exception ex)
                                     {
-                                        MessageBox.Show("Could not Connect to Access" + System.Environment.NewLine + ex.Message.ToString());
+                                        MessageBox.Show("Could not Connect to Access" + System.Environment.NewLine + ex.Message);
                                         return null;
                                     }
                                 }
@@ -1111,7 +1108,7 @@ namespace MITANIA.FrontEnd.Model
                         string strCardQuery;
                         if (LiveLinkId == null)
                         {
-                            strCardQuery = String.Format("select * from  Card_" + CardId + " where ");
+                            strCardQuery = "select * from  Card_" + CardId + " where ";
 
                             if ((QueryFilter != ""))
                             {
@@ -1130,8 +1127,6 @@ namespace MITANIA.FrontEnd.Model
                             string strLinkedTo = LiveLinkId["LinkedTo"].ToString();
                             string strLiveLinkId = LiveLinkId["LiveLinkId"].ToString();
                             string strTable = LiveLinkId["TableName"].ToString();
-
-                            strQuery = "";
 
                             strQuery = "select CardField, DbField, LiveLinkDetId from Card_LiveLink_Detail where LiveLinkId = " + strLiveLinkId;
 
@@ -1171,7 +1166,7 @@ namespace MITANIA.FrontEnd.Model
                                 }
                                 catch (Exception ex)
                                 {
-                                    MessageBox.Show("Could not Connect to Sql Server" + System.Environment.NewLine + ex.Message.ToString());
+                                    MessageBox.Show("Could not Connect to Sql Server" + System.Environment.NewLine + ex.Message);
                                     return null;
                                 }
                             }
@@ -1210,7 +1205,7 @@ namespace MITANIA.FrontEnd.Model
                                 }
                                 catch (Exception ex)
                                 {
-                                    MessageBox.Show("Could not Connect to Access" + System.Environment.NewLine + ex.Message.ToString());
+                                    MessageBox.Show("Could not Connect to Access" + System.Environment.NewLine + ex.Message);
                                     return null;
                                 }
                             }
@@ -1259,9 +1254,9 @@ namespace MITANIA.FrontEnd.Model
                             string strTable = LiveLinkId["TableName"].ToString();
 
 
-                            string z = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
+                            string detailQuery = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
 
-                            DataTable dtlinkdetail = ConnectionHelper.ExecuteDataTable(z);
+                            DataTable dtlinkdetail = ConnectionHelper.ExecuteDataTable(detailQuery);
                             dt = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId + " limit 1");
 
                             #region Sql Server
@@ -1337,7 +1332,7 @@ namespace MITANIA.FrontEnd.Model
                                 }
                                 catch (Exception ex)
                                 {
-                                    MessageBox.Show("Could not Connect to Sql Server" + System.Environment.NewLine + ex.Message.ToString());
+                                    MessageBox.Show("Could not Connect to Sql Server" + System.Environment.NewLine + ex.Message);
                                     return null;
                                 }
                             }
@@ -1402,7 +1397,7 @@ namespace MITANIA.FrontEnd.Model
                                 }
                                 catch (Exception ex)
                                 {
-                                    MessageBox.Show("Could not Connect to Access" + System.Environment.NewLine + ex.Message.ToString());
+                                    MessageBox.Show("Could not Connect to Access" + System.Environment.NewLine + ex.Message);
                                     return null;
                                 }
                             }
@@ -1495,7 +1490,7 @@ namespace MITANIA.FrontEnd.Model
                         string strCardQuery;
                         if (LiveLinkId == null)
                         {
-                            strCardQuery = String.Format("select * from  Card_" + CardId + " where ");
+                            strCardQuery = "select * from  Card_" + CardId + " where ";
 
                             if ((QueryFilter != ""))
                             {
@@ -1509,13 +1504,10 @@ namespace MITANIA.FrontEnd.Model
                         }
                         else
                         {
-                            DataTable dtLink = new DataTable();
                             string strConnection = LiveLinkId["ConnectionString"].ToString();
                             string strLinkedTo = LiveLinkId["LinkedTo"].ToString();
                             string strLiveLinkId = LiveLinkId["LiveLinkId"].ToString();
                             string strTable = LiveLinkId["TableName"].ToString();
-
-                            strQuery = "";
 
                             strQuery = "select CardField, DbField, LiveLinkDetId from Card_LiveLink_Detail where LiveLinkId = " + strLiveLinkId;
 
@@ -1534,7 +1526,6 @@ namespace MITANIA.FrontEnd.Model
                                     {
                                         dt.Rows.Clear();
                                         dt.AcceptChanges();
-                                        DataTable dtTemp = new DataTable();
                                         sqlAdapter = new SqlDataAdapter("select " + string.Join(",", dtLiveLinkDetail.AsEnumerable().Select(x => x["DbField"].ToString()).ToArray()) + " from " + strTable, sqlCon);
 
                                         DataTable dtdata = new DataTable();
@@ -1555,7 +1546,7 @@ namespace MITANIA.FrontEnd.Model
                                 }
                                 catch (Exception ex)
                                 {
-                                    MessageBox.Show("Could not Connect to Sql Server" + System.Environment.NewLine + ex.Message.ToString());
+                                    MessageBox.Show("Could not Connect to Sql Server" + System.Environment.NewLine + ex.Message);
                                     return null;
                                 }
                             }
@@ -1571,7 +1562,6 @@ namespace MITANIA.FrontEnd.Model
                                     {
                                         dt.Rows.Clear();
                                         dt.AcceptChanges();
-                                        DataTable dtTemp = new DataTable();
                                         oledbAdapter = new OleDbDataAdapter("select " + string.Join(",", dtLiveLinkDetail.AsEnumerable().Select(x => x["DbField"].ToString()).ToArray()) + " from " + strTable, OleDbCon);
 
                                         DataTable dtdata = new DataTable();
@@ -1591,7 +1581,7 @@ namespace MITANIA.FrontEnd.Model
                                 }
                                 catch (Exception ex)
                                 {
-                                    MessageBox.Show("Could not Connect to Access" + System.Environment.NewLine + ex.Message.ToString());
+                                    MessageBox.Show("Could not Connect to Access" + System.Environment.NewLine + ex.Message);
                                     return null;
                                 }
                             }
