@@ -29,7 +29,6 @@ namespace MITANIA.FrontEnd.Model
         {
             get
             {
-                System.Data.DataTable dta = new System.Data.DataTable();
                 List<MITANIA.FrontEnd.ViewModel.ControlViewModel> MP = new List<ViewModel.ControlViewModel>();
 
                 // Called for its side effect before the list is filled.

@@ -30,14 +30,13 @@ namespace MITANIA.FrontEnd.Model
         /// </summary>
         public static string GetFieldDetails(string cardid, string photoid, string fieldid)
         {
-            string q = "";
             try
             {
                 return ConnectionHelper.ExecuteDataTable("select * from DataEntry_Settings where cardID='" + Escape(cardid) + "' and PhotoID='" + Escape(photoid) + "' and FieldID='" + Escape(fieldid) + "'").Rows[0]["Path"].ToString();
             }
             catch
             {
-                return q;
+                return "";
             }
         }
 

@@ -81,12 +81,10 @@ namespace MITANIA.FrontEnd.Model
             // A project with no cards gives a null max, which int.Parse rejects, so 0 is returned.
             try
             {
-                int cardid = int.Parse(ConnectionHelper.ExecuteDataSet(ConnectionHelper.NewSqlLiteCommand("Select max(cardid) from card_master where projectid=" + projectid.ToString())).Tables[0].Rows[0][0].ToString()); ;
-                return cardid;
+                return int.Parse(ConnectionHelper.ExecuteDataSet(ConnectionHelper.NewSqlLiteCommand("Select max(cardid) from card_master where projectid=" + projectid.ToString())).Tables[0].Rows[0][0].ToString()); ;
             }
             catch (Exception ex)
             {
-                string errormsg = ex.Message;
             }
 
             return 0;
@@ -124,7 +122,6 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception ex)
             {
-                string error = ex.Message;
             }
         }
 

@@ -351,7 +351,6 @@ namespace MITANIA.FrontEnd.Model
             }
             catch (Exception ex)
             {
-                string aa = ex.Message;
                 return null;
             }
         }

@@ -55,24 +55,20 @@ namespace MITANIA.FrontEnd.Model
         {
             try
             {
-                int Uid;
-                Uid = ud;
-                int Rid;
-                Rid = rd;
                 if (ConnectionHelper.ActiveConnection == "Oracle")
                 {
-                    query = "select * from User_Roll where UID_USER='" + Uid.ToString() + "' and Rid='" + Rid.ToString() + "'";
+                    query = "select * from User_Roll where UID_USER='" + ud.ToString() + "' and Rid='" + rd.ToString() + "'";
                     // When the pair already exists the query string is still the select, so the
                     // following ExecuteNonQuery just reruns it.
                     if (ConnectionHelper.ExecuteDataTable(query).Rows.Count <= 0)
-                        query = "insert into User_Roll (Rid,UID_USER) values('" + Rid.ToString() + "','" + Uid.ToString() + "')";
+                        query = "insert into User_Roll (Rid,UID_USER) values('" + rd.ToString() + "','" + ud.ToString() + "')";
                     ConnectionHelper.ExecuteNonQuery(query);
                 }
                 else
                 {
-                    query = "select * from User_Roll where Uid=" + Uid.ToString() + " and Rid=" + Rid.ToString();
+                    query = "select * from User_Roll where Uid=" + ud.ToString() + " and Rid=" + rd.ToString();
                     if (ConnectionHelper.ExecuteDataTable(query).Rows.Count <= 0)
-                        query = "insert into User_Roll (Rid,Uid) values(" + Rid.ToString() + "," + Uid.ToString() + ")";
+                        query = "insert into User_Roll (Rid,Uid) values(" + rd.ToString() + "," + ud.ToString() + ")";
                     ConnectionHelper.ExecuteNonQuery(query);
                 }
              

@@ -26,7 +26,6 @@ namespace MITANIA.FrontEnd.Model
         {
              try
             {
-                System.Data.DataTable dtCard = new System.Data.DataTable();
                 System.Data.DataTable dtMisCard = ConnectionHelper.ExecuteDataTable("select ProjectName from Project_Master where ProjectID='" + ProjectId + "'");
                 dtMisCard.TableName = "Project";
                 return dtMisCard.Rows[0][0].ToString();
@@ -283,7 +282,6 @@ namespace MITANIA.FrontEnd.Model
         /// <returns>ProjectID</returns>
         private static long GetProjectID()
         {
-            System.Data.DataTable dt = new System.Data.DataTable();
             int ProjectId = 0;
             try
             {
@@ -306,7 +304,6 @@ namespace MITANIA.FrontEnd.Model
         /// <returns></returns>
         public static string SelectDllInfo(string dllNme)
         {
-            System.Data.DataTable dt = new System.Data.DataTable();
             try
             {
                 return ConnectionHelper.ExecuteDataTable("SELECT version FROM DllInfo where DllName='" + dllNme.Replace("'", "''") + "'").Rows[0][0].ToString();
