@@ -248,33 +248,33 @@ namespace MITANIA.FrontEnd.Model.Admin
                     // (ImageFolder on).
                     if (!ImageFolder)
                     {
-                        DataRow[] DateFields = _GetExcelFieldACC.Select("data_type='128'");
+                        DataRow[] fields = _GetExcelFieldACC.Select("data_type='128'");
 
-                        DataTable dtDateFields = new DataTable();
-                        dtDateFields.Columns.Add("FieldName");
-                        foreach (DataRow dRow in DateFields)
+                        DataTable dtFields = new DataTable();
+                        dtFields.Columns.Add("FieldName");
+                        foreach (DataRow dRow in fields)
                         {
-                            DataRow dr = dtDateFields.NewRow();
+                            DataRow dr = dtFields.NewRow();
                             dr["FieldName"] = dRow["FieldName"];
-                            dtDateFields.Rows.Add(dr);
+                            dtFields.Rows.Add(dr);
                         }
 
-                        _GetExcelFieldACC = dtDateFields;
+                        _GetExcelFieldACC = dtFields;
                     }
                     else
                     {
-                        DataRow[] DateFields = _GetExcelFieldACC.Select("data_type in ('130','3')");
+                        DataRow[] fields = _GetExcelFieldACC.Select("data_type in ('130','3')");
 
-                        DataTable dtDateFields = new DataTable();
-                        dtDateFields.Columns.Add("FieldName");
-                        foreach (DataRow dRow in DateFields)
+                        DataTable dtFields = new DataTable();
+                        dtFields.Columns.Add("FieldName");
+                        foreach (DataRow dRow in fields)
                         {
-                            DataRow dr = dtDateFields.NewRow();
+                            DataRow dr = dtFields.NewRow();
                             dr["FieldName"] = dRow["FieldName"];
-                            dtDateFields.Rows.Add(dr);
+                            dtFields.Rows.Add(dr);
                         }
 
-                        _GetExcelFieldACC = dtDateFields;
+                        _GetExcelFieldACC = dtFields;
                     }
                 }
                 #endregion
@@ -328,46 +328,46 @@ namespace MITANIA.FrontEnd.Model.Admin
                 {
                     if (!ImageFolder)
                     {
-                        DataRow[] DateFields = _GetExcelFieldSql.Select("data_type='image'");
+                        DataRow[] fields = _GetExcelFieldSql.Select("data_type='image'");
 
-                        DataTable dtDateFields = new DataTable();
-                        dtDateFields.Columns.Add("FieldName");
-                        foreach (DataRow dRow in DateFields)
+                        DataTable dtFields = new DataTable();
+                        dtFields.Columns.Add("FieldName");
+                        foreach (DataRow dRow in fields)
                         {
-                            DataRow dr = dtDateFields.NewRow();
+                            DataRow dr = dtFields.NewRow();
                             dr["FieldName"] = dRow["FieldName"];
-                            dtDateFields.Rows.Add(dr);
+                            dtFields.Rows.Add(dr);
                         }
 
-                        _GetExcelFieldSql = dtDateFields;
+                        _GetExcelFieldSql = dtFields;
                     }
                     else
                     {
                         // With a photo folder the column holds a path or key, so every scalar SQL
                         // type is offered and only binary types such as image are left out.
-                        DataRow[] DateFields = _GetExcelFieldSql.Select("data_type in ('bigint','bit','char','date','datetime','datetime2','datetimeoffset','decimal','float','int','money','nchar','ntext','numeric','nvarchar','real','smalldatetime','smallint','smallmoney','text','time','timestamp','tinyint','uniqueidentifier','varchar')");
+                        DataRow[] fields = _GetExcelFieldSql.Select("data_type in ('bigint','bit','char','date','datetime','datetime2','datetimeoffset','decimal','float','int','money','nchar','ntext','numeric','nvarchar','real','smalldatetime','smallint','smallmoney','text','time','timestamp','tinyint','uniqueidentifier','varchar')");
 
-                        DataTable dtDateFields = new DataTable();
-                        dtDateFields.Columns.Add("FieldName");
-                        foreach (DataRow dRow in DateFields)
+                        DataTable dtFields = new DataTable();
+                        dtFields.Columns.Add("FieldName");
+                        foreach (DataRow dRow in fields)
                         {
-                            DataRow dr = dtDateFields.NewRow();
+                            DataRow dr = dtFields.NewRow();
                             dr["FieldName"] = dRow["FieldName"];
-                            dtDateFields.Rows.Add(dr);
+                            dtFields.Rows.Add(dr);
                         }
-                        _GetExcelFieldSql = dtDateFields;
+                        _GetExcelFieldSql = dtFields;
                     }
                 }
                 else
                 {
-                    DataRow[] DateFields = _GetExcelFieldSql.Select("data_type in ('bigint','bit','char','date','datetime','datetime2','datetimeoffset','decimal','float','int','money','nchar','ntext','numeric','nvarchar','real','smalldatetime','smallint','smallmoney','text','time','timestamp','tinyint','uniqueidentifier','varchar')");
-                    DataTable dtDateFields = new DataTable();
-                    dtDateFields.Columns.Add("FieldName");
-                    foreach (DataRow dRow in DateFields)
+                    DataRow[] fields = _GetExcelFieldSql.Select("data_type in ('bigint','bit','char','date','datetime','datetime2','datetimeoffset','decimal','float','int','money','nchar','ntext','numeric','nvarchar','real','smalldatetime','smallint','smallmoney','text','time','timestamp','tinyint','uniqueidentifier','varchar')");
+                    DataTable dtFields = new DataTable();
+                    dtFields.Columns.Add("FieldName");
+                    foreach (DataRow dRow in fields)
                     {
-                        DataRow dr = dtDateFields.NewRow();
+                        DataRow dr = dtFields.NewRow();
                         dr["FieldName"] = dRow["FieldName"];
-                        dtDateFields.Rows.Add(dr);
+                        dtFields.Rows.Add(dr);
                     }
 
                     #region unique
@@ -375,7 +375,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     // bound to the field drop-down.
                     DataTable dtfrmf = new DataTable();
                     dtfrmf.Columns.Add("FieldName");
-                    foreach (DataRow dr in dtDateFields.Rows)
+                    foreach (DataRow dr in dtFields.Rows)
                     {
                         DataRow drfrfrm = dtfrmf.NewRow();
                         drfrfrm["FieldName"] = dr["FieldName"];
@@ -387,7 +387,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     ObjExcelCntrls.SqlUniqueFields = CollectionViewSource.GetDefaultView(dtfrmf);
                     #endregion
                     
-                    _GetExcelFieldSql = dtDateFields;
+                    _GetExcelFieldSql = dtFields;
                 }
                 #endregion
 
