@@ -126,20 +126,20 @@ namespace MITANIA.FrontEnd.Model.Admin
                             DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
                             string strCharacterCasing = DEVM.GetControlProp("CharacterCasing");
 
-                            string AutoValue = "";
+                            string cellValue = "";
 
                             if (tControl2[i].Type == "TEXT")
                             {
                                 if (index != -1)
                                 {
                                     if (strCharacterCasing == "Normal" && index >= 0)
-                                        AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
+                                        cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
                                     if (strCharacterCasing == "Upper" && index >= 0)
-                                        AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
+                                        cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
                                     if (strCharacterCasing == "Lower" && index >= 0)
-                                        AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
+                                        cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
                                 }
-                                strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                             }
                             else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                             {
@@ -160,8 +160,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             strFile += tControl2[i].imgformat[0].ToString();
                                         if (File.Exists(strFile))
                                         {
-                                            int intDefaultFileName = counter;
-                                            string strImageDefaultFile = intDefaultFileName + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
+                                            string strImageDefaultFile = counter + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
 
                                             string strImagePathDefault = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + strImageDefaultFile;
 
@@ -170,13 +169,13 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 client.DownloadFile(strFile, strImagePathDefault);
                                             }
 
-                                            AutoValue = strImagePathDefault;
+                                            cellValue = strImagePathDefault;
 
-                                            ImageProcess.InsertImagePath(strImagePathDefault, tControl2[i].CardId.ToString(), int.Parse(this.SelectedView[0].ToString()), intDefaultFileName, strImageDefaultFile.Split('.')[strImageDefaultFile.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                            ImageProcess.InsertImagePath(strImagePathDefault, tControl2[i].CardId.ToString(), int.Parse(this.SelectedView[0].ToString()), counter, strImageDefaultFile.Split('.')[strImageDefaultFile.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
 
                                             ImgType = strImageDefaultFile.Split('.')[strImageDefaultFile.Split('.').Length - 1];
 
-                                            ImageProcess.DefaultImageSave(strImagePathDefault, ImgType, int.Parse(this.SelectedView[0].ToString()), int.Parse(tControl2[i].CardId), intDefaultFileName);
+                                            ImageProcess.DefaultImageSave(strImagePathDefault, ImgType, int.Parse(this.SelectedView[0].ToString()), int.Parse(tControl2[i].CardId), counter);
                                         }
                                     }
                                 }
@@ -184,8 +183,8 @@ namespace MITANIA.FrontEnd.Model.Admin
                                 {
                                 }
 
-                                strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
-                                strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
+                                strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
+                                strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                 strInsert.Append((index == -1 ? "''," : "'" + ImgType + "',"));
                             }
                             else if (tControl2[i].Type == "DATE")
@@ -196,7 +195,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     {
                                         try
                                         {
-                                            AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                            cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                         }
                                         catch
                                         {
@@ -225,7 +224,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             else
                                                 toparse = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
 
-                                            AutoValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
+                                            cellValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
                                         }
                                         catch
                                         {
@@ -236,13 +235,13 @@ namespace MITANIA.FrontEnd.Model.Admin
                                 {
                                     try
                                     {
-                                        AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                        cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                     }
                                     catch
                                     {
                                     }
                                 }
-                                strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                             }
                         }
                     }
@@ -307,7 +306,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                 DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
                                 string strCharacterCasing = DEVM.GetControlProp("CharacterCasing");
 
-                                string AutoValue = "";
+                                string cellValue = "";
 
                                 if (tControl2[i].Type == "TEXT")
                                 {
@@ -316,17 +315,17 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         if (index != -1)
                                         {
                                             if (strCharacterCasing == "Normal" && index >= 0)
-                                                AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
+                                                cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
                                             if (strCharacterCasing == "Upper" && index >= 0)
-                                                AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
+                                                cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
                                             if (strCharacterCasing == "Lower" && index >= 0)
-                                                AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
+                                                cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
                                         }
                                     }
                                     catch
                                     {
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                                 }
                                 else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                                 {
@@ -348,8 +347,7 @@ namespace MITANIA.FrontEnd.Model.Admin
 
                                             if (File.Exists(strFile))
                                             {
-                                                int intDefaultFileName = counter;
-                                                string strImageDefaultFile = intDefaultFileName + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
+                                                string strImageDefaultFile = counter + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
 
                                                 string strImagePathDefault = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + strImageDefaultFile;
 
@@ -358,21 +356,21 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                     client.DownloadFile(strFile, strImagePathDefault);
                                                 }
 
-                                                AutoValue = strImagePathDefault;
+                                                cellValue = strImagePathDefault;
 
-                                                ImageProcess.InsertImagePath(strImagePathDefault, tControl2[i].CardId.ToString(), int.Parse(this.SelectedView[0].ToString()), intDefaultFileName, strImageDefaultFile.Split('.')[strImageDefaultFile.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                ImageProcess.InsertImagePath(strImagePathDefault, tControl2[i].CardId.ToString(), int.Parse(this.SelectedView[0].ToString()), counter, strImageDefaultFile.Split('.')[strImageDefaultFile.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
 
                                                 ImgType = strImageDefaultFile.Split('.')[strImageDefaultFile.Split('.').Length - 1];
 
-                                                ImageProcess.DefaultImageSave(strImagePathDefault, ImgType, int.Parse(this.SelectedView[0].ToString()), int.Parse(tControl2[i].CardId), intDefaultFileName);
+                                                ImageProcess.DefaultImageSave(strImagePathDefault, ImgType, int.Parse(this.SelectedView[0].ToString()), int.Parse(tControl2[i].CardId), counter);
                                             }
                                         }
                                     }
                                     catch
                                     {
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
-                                    strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                     strInsert.Append((index == -1 ? "''," : "'" + ImgType + "',"));
                                 }
                                 else if (tControl2[i].Type == "DATE")
@@ -383,7 +381,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         {
                                             try
                                             {
-                                                AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                                cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                             }
                                             catch
                                             {
@@ -412,7 +410,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 else
                                                     toparse = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
 
-                                                AutoValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
+                                                cellValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
                                             }
                                             catch
                                             {
@@ -423,13 +421,13 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     {
                                         try
                                         {
-                                            AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                            cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                         }
                                         catch
                                         {
                                         }
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                                 }
                             }
                         }
@@ -485,7 +483,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     string strCharacterCasing = DEVM.GetControlProp("CharacterCasing");
                                     {
 
-                                        string AutoValue = "";
+                                        string cellValue = "";
 
                                         if (tControl2[i].Type == "TEXT")
                                         {
@@ -494,17 +492,17 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 if (index != -1)
                                                 {
                                                     if (strCharacterCasing == "Normal" && index >= 0)
-                                                        AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
+                                                        cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
                                                     if (strCharacterCasing == "Upper" && index >= 0)
-                                                        AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
+                                                        cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
                                                     if (strCharacterCasing == "Lower" && index >= 0)
-                                                        AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
+                                                        cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
                                                 }
                                             }
                                             catch
                                             {
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                                         }
                                         else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                                         {
@@ -525,8 +523,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                         strFile += tControl2[i].imgformat[0].ToString();
                                                     if (File.Exists(strFile))
                                                     {
-                                                        int intDefaultFileName = counter;
-                                                        string strImageDefaultFile = intDefaultFileName + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
+                                                        string strImageDefaultFile = counter + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
 
                                                         string strImagePathDefault = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + strImageDefaultFile;
 
@@ -535,7 +532,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                             client.DownloadFile(strFile, strImagePathDefault);
                                                         }
 
-                                                        AutoValue = strImagePathDefault;
+                                                        cellValue = strImagePathDefault;
 
                                                         foreach (DataRow drowDetails in Cards.SelectRecs(Convert.ToInt32(this.SelectedView[0]), int.Parse(ExcelLinkFieldsView[1].ToString()), strCompareValue).Rows)
                                                         {
@@ -550,8 +547,8 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             catch
                                             {
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
-                                            strInsert.Append("Field_Bg_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
+                                            strInsert.Append("Field_Bg_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                             strInsert.Append("Field_ImgType_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + ImgType + "',"));
                                         }
                                         else if (tControl2[i].Type == "DATE")
@@ -562,7 +559,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 {
                                                     try
                                                     {
-                                                        AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                                        cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                                     }
                                                     catch
                                                     {
@@ -591,7 +588,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                         else
                                                             toparse = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
 
-                                                        AutoValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
+                                                        cellValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
                                                     }
                                                     catch
                                                     {
@@ -602,13 +599,13 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             {
                                                 try
                                                 {
-                                                    AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                                    cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                                 }
                                                 catch
                                                 {
                                                 }
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                                         }
                                     }
                                 }
@@ -666,7 +663,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     string strCharacterCasing = DEVM.GetControlProp("CharacterCasing");
                                     {
 
-                                        string AutoValue = "";
+                                        string cellValue = "";
 
                                         if (tControl2[i].Type == "TEXT")
                                         {
@@ -675,17 +672,17 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 if (index != -1)
                                                 {
                                                     if (strCharacterCasing == "Normal" && index >= 0)
-                                                        AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
+                                                        cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
                                                     if (strCharacterCasing == "Upper" && index >= 0)
-                                                        AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
+                                                        cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
                                                     if (strCharacterCasing == "Lower" && index >= 0)
-                                                        AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
+                                                        cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
                                                 }
                                             }
                                             catch
                                             {
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                                         }
                                         else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                                         {
@@ -706,8 +703,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                         strFile += tControl2[i].imgformat[0].ToString();
                                                     if (File.Exists(strFile))
                                                     {
-                                                        int intDefaultFileName = counter;
-                                                        string strImageDefaultFile = intDefaultFileName + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
+                                                        string strImageDefaultFile = counter + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
 
                                                         string strImagePathDefault = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + strImageDefaultFile;
 
@@ -716,7 +712,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                             client.DownloadFile(strFile, strImagePathDefault);
                                                         }
 
-                                                        AutoValue = strImagePathDefault;
+                                                        cellValue = strImagePathDefault;
 
                                                         foreach (DataRow drowDetails in Cards.SelectRecs(Convert.ToInt32(this.SelectedView[0]), int.Parse(ExcelLinkFieldsView[1].ToString()), strCompareValue).Rows)
                                                         {
@@ -731,8 +727,8 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             catch
                                             {
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
-                                            strInsert.Append("Field_Bg_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
+                                            strInsert.Append("Field_Bg_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                             strInsert.Append("Field_ImgType_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + ImgType + "',"));
                                         }
                                         else if (tControl2[i].Type == "DATE")
@@ -743,7 +739,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 {
                                                     try
                                                     {
-                                                        AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                                        cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                                     }
                                                     catch
                                                     {
@@ -772,7 +768,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                         else
                                                             toparse = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
 
-                                                        AutoValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
+                                                        cellValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
                                                     }
                                                     catch
                                                     {
@@ -783,13 +779,13 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             {
                                                 try
                                                 {
-                                                    AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                                    cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                                 }
                                                 catch
                                                 {
                                                 }
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                                         }
                                     }
                                 }
@@ -846,7 +842,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                 DEVM.PropertyDesignId = Convert.ToDecimal(tControl2[i].CardId);
                                 string strCharacterCasing = DEVM.GetControlProp("CharacterCasing");
 
-                                string AutoValue = "";
+                                string cellValue = "";
 
                                 if (tControl2[i].Type == "TEXT")
                                 {
@@ -855,17 +851,17 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         if (index != -1)
                                         {
                                             if (strCharacterCasing == "Normal" && index >= 0)
-                                                AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
+                                                cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
                                             if (strCharacterCasing == "Upper" && index >= 0)
-                                                AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
+                                                cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToUpper();
                                             if (strCharacterCasing == "Lower" && index >= 0)
-                                                AutoValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
+                                                cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
                                         }
                                     }
                                     catch
                                     {
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                                 }
                                 else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                                 {
@@ -887,8 +883,7 @@ namespace MITANIA.FrontEnd.Model.Admin
 
                                             if (File.Exists(strFile))
                                             {
-                                                int intDefaultFileName = counter;
-                                                string strImageDefaultFile = intDefaultFileName + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
+                                                string strImageDefaultFile = counter + "-" + tControl2[i].CardId + "-" + strFile.Split('\\')[strFile.Split('\\').Length - 1];
 
                                                 string strImagePathDefault = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + strImageDefaultFile;
 
@@ -897,21 +892,21 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                     client.DownloadFile(strFile, strImagePathDefault);
                                                 }
 
-                                                AutoValue = strImagePathDefault;
+                                                cellValue = strImagePathDefault;
 
-                                                ImageProcess.InsertImagePath(strImagePathDefault, tControl2[i].CardId.ToString(), int.Parse(this.SelectedView[0].ToString()), intDefaultFileName, strImageDefaultFile.Split('.')[strImageDefaultFile.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                ImageProcess.InsertImagePath(strImagePathDefault, tControl2[i].CardId.ToString(), int.Parse(this.SelectedView[0].ToString()), counter, strImageDefaultFile.Split('.')[strImageDefaultFile.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
 
                                                 ImgType = strImageDefaultFile.Split('.')[strImageDefaultFile.Split('.').Length - 1];
 
-                                                ImageProcess.DefaultImageSave(strImagePathDefault, ImgType, int.Parse(this.SelectedView[0].ToString()), int.Parse(tControl2[i].CardId), intDefaultFileName);
+                                                ImageProcess.DefaultImageSave(strImagePathDefault, ImgType, int.Parse(this.SelectedView[0].ToString()), int.Parse(tControl2[i].CardId), counter);
                                             }
                                         }
                                     }
                                     catch
                                     {
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
-                                    strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "''") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                     strInsert.Append((index == -1 ? "''," : "'" + ImgType + "',"));
                                 }
                                 else if (tControl2[i].Type == "DATE")
@@ -922,7 +917,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         {
                                             try
                                             {
-                                                AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                                cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                             }
                                             catch
                                             {
@@ -955,7 +950,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 else
                                                     toparse = dsExcel.Tables[0].Rows[rowcounter][index].ToString();
 
-                                                AutoValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
+                                                cellValue = DateTime.ParseExact(toparse, tControl2[i].dateformat[0].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None).ToString();
                                             }
                                             catch
                                             {
@@ -966,13 +961,13 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     {
                                         try
                                         {
-                                            AutoValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
+                                            cellValue = DateTime.Parse(dsExcel.Tables[0].Rows[rowcounter][index].ToString()).ToString();
                                         }
                                         catch
                                         {
                                         }
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + AutoValue.Replace("'", "") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
                                 }
                             }
                         }
