@@ -128,7 +128,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             {
                 // Only the path is stored here. The connection is made later by
                 // onDisplayAccessTable.
-                AccDb = dialog.FileName.ToString();
+                AccDb = dialog.FileName;
             }
         }
         private void onDisplayAccessTable()
@@ -199,7 +199,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             {
                 // Connection or schema errors are shown to the user and leave the previous table
                 // list in place.
-                MessageBox.Show("Could not Connect to Access Database" + Environment.NewLine + ex.Message.ToString());
+                MessageBox.Show("Could not Connect to Access Database" + Environment.NewLine + ex.Message);
                 return;
             }
         }
@@ -575,7 +575,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                     // create new datatable which contains excel coloumn header names
                     DataTable data = new DataTable("dtExcel");
                     dsExcel.Tables.Add(data);
-                    StringBuilder sb = new StringBuilder();
 
                     // UsedRange counts start at 1 in Excel, so the cell indices run from 1 to the
                     // count, while DataRow columns start at 0, hence i - 1.
@@ -594,13 +593,13 @@ namespace MITANIA.FrontEnd.Model.Admin
                         DataRow row = dsExcel.Tables["dtExcel"].NewRow();
                         for (int i = 1; i <= totalCount; i++)
                         {
-                            string excelRow = (((Microsoft.Office.Interop.Excel.Range)m_objSheet.Cells[j, i]).Text).ToString();
+                            string cellText = (((Microsoft.Office.Interop.Excel.Range)m_objSheet.Cells[j, i]).Text).ToString();
                             if (j == 1)
                             {
-                                lstExcelCols.Add(excelRow);
-                                lstExcelColsdb.Rows.Add(excelRow);
+                                lstExcelCols.Add(cellText);
+                                lstExcelColsdb.Rows.Add(cellText);
                             }
-                            row[i - 1] = excelRow;
+                            row[i - 1] = cellText;
 
 
                         }
@@ -672,7 +671,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                     // create new datatable which contains excel coloumn header names
                     DataTable data = new DataTable("dtExcel");
                     dsExcel.Tables.Add(data);
-                    StringBuilder sb = new StringBuilder();
 
                     int totalCount = m_objSheet.UsedRange.Cells.Columns.Count;
                     int totalRows = m_objSheet.UsedRange.Cells.Rows.Count;
