@@ -60,7 +60,6 @@ namespace MITANIA.FrontEnd.Model.Admin
 
             SqlConnection conn = new SqlConnection(SqlConStr);
             SqlCommand selectSqlCommand = new SqlCommand("Select ISNULL(count(*),0) FROM " + TableSelectedItem["TABLE_NAME"].ToString(), conn);
-            SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(selectSqlCommand);
 
 
             conn.Open();
@@ -73,7 +72,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             if (count < 1)
                 return;
 
-            int ProjectRecord = UpdateLastImportSql(int.Parse(PrjSelectedViewSql[0].ToString()), int.Parse(SelectedViewSql[0].ToString()));
+            int lastImportId = UpdateLastImportSql(int.Parse(PrjSelectedViewSql[0].ToString()), int.Parse(SelectedViewSql[0].ToString()));
             for (int j = 0; j < CardDbFieldLinkSql.Count; j++)
             {
                 ExcelColumnValue1 cardDBFieldLink = CardDbFieldLinkSql[j];
@@ -102,11 +101,11 @@ namespace MITANIA.FrontEnd.Model.Admin
                             }
                             else
                                 photoAssignPath = dsSql.Tables[0].Columns[ColumnIndex].ColumnName;
-                            InsertSqlChild(ProjectRecord, int.Parse(cardFieldId), photoAssignPath);
+                            InsertSqlChild(lastImportId, int.Parse(cardFieldId), photoAssignPath);
                         }
                         else
                             if (CardDbFieldLinkSql[j].Type != "AUTO NUMBER")
-                                InsertSqlChild(ProjectRecord, int.Parse(cardFieldId), dsSql.Tables[0].Columns[ColumnIndex].ColumnName);
+                                InsertSqlChild(lastImportId, int.Parse(cardFieldId), dsSql.Tables[0].Columns[ColumnIndex].ColumnName);
                     }
                 }
             }
@@ -156,7 +155,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                     {
                         if (cardDBFieldLink != null)
                         {
-                            string cardFieldName = cardDBFieldLink.CardFieldName;
                             String cardFieldId = cardDBFieldLink.CardId.ToString();
 
                             sql.Append("Field_" + cardFieldId + ",");
@@ -389,7 +387,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (cardDBFieldLink != null)
                             {
-                                string cardFieldName = cardDBFieldLink.CardFieldName;
                                 String cardFieldId = cardDBFieldLink.CardId.ToString();
 
                                 sql.Append("Field_" + cardFieldId + ",");
@@ -1008,7 +1005,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (cardDBFieldLink != null)
                             {
-                                string cardFieldName = cardDBFieldLink.CardFieldName;
                                 String cardFieldId = cardDBFieldLink.CardId.ToString();
 
                                 sql.Append("Field_" + cardFieldId + ",");
@@ -1179,7 +1175,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     dsSql.Tables[0].Rows.Clear();
                 }
             }
-            int cnt = (int)MessageBox.Show("Data imported successfully", "LORVOTO", MessageBoxButton.OK);
+            MessageBox.Show("Data imported successfully", "LORVOTO", MessageBoxButton.OK);
 
             MITANIA.Card.FrontEnd.GlobalServices.ModalService.GoBackward(true);
         }
