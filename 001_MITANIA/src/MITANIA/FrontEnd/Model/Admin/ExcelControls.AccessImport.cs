@@ -96,9 +96,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                     {
                         if (e != null)
                         {
-                            string val = e.CardFieldName;
                             string CardFieldId = e.CardId.ToString();
-                            object va = dsAccess.Tables[0].Rows;
                             appendString.Append("Field_" + CardFieldId + ",");
 
                             if (e.Type == "PHOTO" || e.Type == "SIGNATURE")
@@ -238,9 +236,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (e != null)
                             {
-                                string val = e.CardFieldName;
                                 string CardFieldId = e.CardId.ToString();
-                                object va = dsAccess.Tables[0].Rows;
                                 appendString.Append("Field_" + CardFieldId + ",");
 
                                 if (e.Type == "PHOTO" || e.Type == "SIGNATURE")
@@ -639,9 +635,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                         {
                             if (e != null)
                             {
-                                string val = e.CardFieldName;
                                 string CardFieldId = e.CardId.ToString();
-                                object va = dsAccess.Tables[0].Rows;
                                 appendString.Append("Field_" + CardFieldId + ",");
 
                                 if (e.Type == "PHOTO" || e.Type == "SIGNATURE")

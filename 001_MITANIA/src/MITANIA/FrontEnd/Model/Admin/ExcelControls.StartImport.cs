@@ -176,7 +176,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                     }
                 }
 
-                StringBuilder builder = new StringBuilder();
                 // Nothing is saved when no sheet has been loaded, so the Last_Import record is
                 // left as it was.
                 if (dsExcel == null || dsExcel.Tables.Count < 1) return;
