@@ -80,7 +80,6 @@ namespace MITANIA.FrontEnd.Model.Admin
 
 
                             #region Reading excel and BarcodeColumn
-                            StringBuilder colheaders = new StringBuilder();
                             #endregion
                             // The column count comes from UsedRange, so empty trailing columns are
                             // not read. The row count is taken but only the first row is used,
@@ -210,7 +209,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                     }
                     catch (Exception e)
                     {
-                        string errMsg = e.Message;
                     }
                 }
                 OnPropertyChanged("SelectedView");
@@ -236,7 +234,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                     }
                     catch (Exception e)
                     {
-                        string errMsg = e.Message;
                     }
                 }
                 OnPropertyChanged("SelectedViewAccDir");
@@ -314,7 +311,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                     }
                     catch (Exception e)
                     {
-                        string errMsg = e.Message;
                     }
                 }
                 // GetSqlTableNames is raised here because it was replaced above without a
@@ -560,31 +556,31 @@ namespace MITANIA.FrontEnd.Model.Admin
         private System.ComponentModel.ICollectionView GetCardTemplate()
         {
             ProjectViewModel.projectID = System.Convert.ToInt64(PrjSelectedView.Row[0]);
-            System.ComponentModel.ICollectionView TagNote = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());            
+            System.ComponentModel.ICollectionView templates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());            
 
-            return TagNote;
+            return templates;
         }
         private System.ComponentModel.ICollectionView GetCardTemplateACC()
         {
             ProjectViewModel.projectID = System.Convert.ToInt64(PrjSelectedViewACC.Row[0]);
-            System.ComponentModel.ICollectionView TagNote = DataEntryModel.DataEntryCardTemplatesImport(ProjectViewModel.projectID.ToString());
-            SelectedViewACC = (System.Data.DataRowView)TagNote.CurrentItem;
-            return TagNote;
+            System.ComponentModel.ICollectionView templates = DataEntryModel.DataEntryCardTemplatesImport(ProjectViewModel.projectID.ToString());
+            SelectedViewACC = (System.Data.DataRowView)templates.CurrentItem;
+            return templates;
         }
 
         private System.ComponentModel.ICollectionView GetCardTemplateSql()
         {
             ProjectViewModel.projectID = System.Convert.ToInt64(PrjSelectedViewSql.Row[0]);
-            System.ComponentModel.ICollectionView TagNote = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
-            SelectedViewSql = (System.Data.DataRowView)TagNote.CurrentItem;
-            return TagNote;
+            System.ComponentModel.ICollectionView templates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
+            SelectedViewSql = (System.Data.DataRowView)templates.CurrentItem;
+            return templates;
         }
         private System.ComponentModel.ICollectionView GetCardTemplateAccDir()
         {
             ProjectViewModel.projectID = System.Convert.ToInt64(PrjSelectedViewActDir.Row[0]);
-            System.ComponentModel.ICollectionView TagNote = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
-            SelectedViewAccDir = (System.Data.DataRowView)TagNote.CurrentItem;
-            return TagNote;
+            System.ComponentModel.ICollectionView templates = DataEntryModel.DataEntryCardTemplates(ProjectViewModel.projectID.ToString());
+            SelectedViewAccDir = (System.Data.DataRowView)templates.CurrentItem;
+            return templates;
         }
         /// <summary>
         /// Queried again on every read; the value stored by the setter is not what the getter
@@ -731,24 +727,24 @@ namespace MITANIA.FrontEnd.Model.Admin
                             DEVM.PropertyDesignId = Convert.ToDecimal(item["DesignId"].ToString());
                             // Step and Number must be numeric; Convert.ToInt32 throws on a blank
                             // or non-numeric value.
-                            int TagCountIncrement = Convert.ToInt32(DEVM.GetControlProp("Step"));
-                            int TagCountVal = Convert.ToInt32(DEVM.GetControlProp("Number"));
+                            int step = Convert.ToInt32(DEVM.GetControlProp("Step"));
+                            int start = Convert.ToInt32(DEVM.GetControlProp("Number"));
                             // The last issued number is kept per card under the key "Field_" plus
                             // the DesignId.
-                            int TagCountNo = Convert.ToInt32(DataEntryModel.GetAutoincrementID(Convert.ToInt32(DataEntryModel.CardId), ("Field_" + item["DesignId"].ToString()).ToString()));
+                            int lastIssued = Convert.ToInt32(DataEntryModel.GetAutoincrementID(Convert.ToInt32(DataEntryModel.CardId), "Field_" + item["DesignId"].ToString()));
 
                             // 0 means no number has been issued yet, so the configured start
                             // Number is used as is.
-                            if (TagCountNo == 0)
+                            if (lastIssued == 0)
                             {
-                                tControl2.Add(new ExcelColumnValue1() { CardFieldName = Prop, CardId = item["DesignId"].ToString(), GetExcelFieldActDir = dt, Type = TypeName, AutoValue = TagCountVal });
+                                tControl2.Add(new ExcelColumnValue1() { CardFieldName = Prop, CardId = item["DesignId"].ToString(), GetExcelFieldActDir = dt, Type = TypeName, AutoValue = start });
 
                             }
                             else
                             {
                                 // Next number is the last issued plus the step, for example last
                                 // 100 with Step 5 gives 105.
-                                int val = TagCountNo + TagCountIncrement;
+                                int val = lastIssued + step;
                                 tControl2.Add(new ExcelColumnValue1() { CardFieldName = Prop, CardId = item["DesignId"].ToString(), GetExcelFieldActDir = dt, Type = TypeName, AutoValue = val });
                             }
                     }
