@@ -81,7 +81,7 @@ namespace MITANIA.FrontEnd.Model
             // A project with no cards gives a null max, which int.Parse rejects, so 0 is returned.
             try
             {
-                return int.Parse(ConnectionHelper.ExecuteDataSet(ConnectionHelper.NewSqlLiteCommand("Select max(cardid) from card_master where projectid=" + projectid.ToString())).Tables[0].Rows[0][0].ToString()); ;
+                return int.Parse(ConnectionHelper.ExecuteDataSet(ConnectionHelper.NewSqlLiteCommand("Select max(cardid) from card_master where projectid=" + projectid.ToString())).Tables[0].Rows[0][0].ToString());
             }
             catch (Exception ex)
             {

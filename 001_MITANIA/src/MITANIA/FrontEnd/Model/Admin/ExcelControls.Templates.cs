@@ -79,8 +79,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                             dsExcel.Tables.Add(dtExcel);
 
 
-                            #region Reading excel and BarcodeColumn
-                            #endregion
                             // The column count comes from UsedRange, so empty trailing columns are
                             // not read. The row count is taken but only the first row is used,
                             // because only headers are needed here.
