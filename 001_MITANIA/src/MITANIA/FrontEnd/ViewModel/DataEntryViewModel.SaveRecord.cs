@@ -297,7 +297,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         if (RecordId == null)
                         {
                             int sRecordId = DataEntryModel.GetRecordID(Convert.ToInt32(CardId));
-                            DataEntryModel.SetPrintFields(CardId.ToString(), sRecordId.ToString(), "sRecordId.ToString()e");
+                            DataEntryModel.SetPrintFields(CardId.ToString(), sRecordId.ToString(), "save");
                             Model.ImageProcess.UpdateImgPaths(sRecordId.ToString(), (int)CardId);
                             Model.ImageProcess.UpdateCroppedImage((int)CardID, sRecordId);
                             Model.ImageProcess.UpdateImageSources(CardID, sRecordId.ToString());
@@ -305,7 +305,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         else
                         {
                             Model.ImageProcess.UpdateCroppedImage((int)CardID, int.Parse(RecordId));
-                            DataEntryModel.SetPrintFields(CardId.ToString(), RecordId.ToString(), "sRecordId.ToString()e");
+                            DataEntryModel.SetPrintFields(CardId.ToString(), RecordId.ToString(), "save");
                             Model.ImageProcess.UpdateImageSources(CardID, RecordId);
                         }
                         Printed = Visibility.Hidden;
