@@ -291,7 +291,7 @@ namespace MITANIA.FrontEnd.ViewModel
 							string text14 = string.Format("select * from  Card_" + CardId.ToString() + " where ", new object[0]);
 							if (QueryFilter != "")
 							{
-								DataTable dataTable9 = this.UpdateTable(CardId);
+								DataTable dataTable9 = this.GetTableColumns(CardId);
 								foreach (DataRow dataRow5 in dataTable9.Rows)
 								{
 									if (dataRow5["name"].ToString().StartsWith("Field_"))

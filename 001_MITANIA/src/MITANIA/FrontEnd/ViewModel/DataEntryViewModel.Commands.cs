@@ -137,12 +137,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                 #region PHOTO/SIGNATURE
                                 try
                                 {
-                                    bool IsImageType = false;
+                                    bool isStoredAsPath = false;
                                     if (rd["Field_" + dr["DesignId"].ToString()].GetType().ToString() != "System.Byte[]")
                                     {
-                                        IsImageType = true;
+                                        isStoredAsPath = true;
                                     }
-                                    if (IsImageType)
+                                    if (isStoredAsPath)
                                     {
                                         string strpath = "";
                                         try
@@ -210,7 +210,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                             img.EndInit();
                                                             img.Freeze();
 
-                                                            RotateImage((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString()));
+                                                            ApplyImageEffect((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString()));
                                                             ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = img;
                                                             ((FrameworkElement)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).DataContext = img;
                                                             break;
@@ -253,7 +253,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                             SVal = double.Parse(row["Saturation"].ToString());
                                                             SharpVal = double.Parse(row["Sharpness"].ToString());
 
-                                                            RotateImage((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString()));
+                                                            ApplyImageEffect((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString()));
                                                             ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = img;
                                                             ((FrameworkElement)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).DataContext = img;
                                                         }
@@ -286,7 +286,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
                                         break;
                                     }
-                                    RotateImage((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString()));
+                                    ApplyImageEffect((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString()));
                                     ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source = GetBitmapImage((byte[])rd["Field_" + dr["DesignId"].ToString()]);
                                     ((FrameworkElement)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(gr, "Ctr_" + dr["DesignId"].ToString())).Source;
                                 }
@@ -302,7 +302,7 @@ namespace MITANIA.FrontEnd.ViewModel
             }
         }
 
-        public DataTable UpdateTable(long CardId)
+        public DataTable GetTableColumns(long CardId)
         {
             return ConnectionHelper.ExecuteDataTable("PRAGMA table_info(Card_" + CardId.ToString() + ")");
         }

@@ -302,15 +302,15 @@ namespace MITANIA.FrontEnd.ViewModel
                                 // Any failure inside this case leaves the image control unchanged.
                                 try
                                 {
-                                    bool addrecords = false;
+                                    bool isInReferList = false;
                                     // Any control whose name is in lstCtrName is skipped and keeps
                                     // its current image.
-                                    foreach (string iGrid in lstCtrName)
+                                    foreach (string ctrName in lstCtrName)
                                     {
-                                        if (iGrid.Equals("Ctr_" + dr["DesignId"].ToString()))
-                                            addrecords = true;
+                                        if (ctrName.Equals("Ctr_" + dr["DesignId"].ToString()))
+                                            isInReferList = true;
                                     }
-                                    if (addrecords == false)
+                                    if (isInReferList == false)
                                     {
                                         // A byte[] column holds the image itself and goes straight
                                         // to GetBitmapImage further down. Any other value is
@@ -446,13 +446,13 @@ namespace MITANIA.FrontEnd.ViewModel
 
                                                                 if (Types.Equals("ShowAll"))
                                                                 {
-                                                                    RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
+                                                                    ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
                                                                     ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = bimage;
                                                                     ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = bimage;
                                                                 }
                                                                 else
                                                                 {
-                                                                    RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
+                                                                    ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
                                                                     ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = bimage;
                                                                     ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).DataContext = bimage;
                                                                 }
@@ -519,13 +519,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                                                     SharpVal = double.Parse(croppedrow["Sharpness"].ToString());
                                                                     if (Types.Equals("ShowAll"))
                                                                     {
-                                                                        RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
+                                                                        ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
                                                                         ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = bimage;
                                                                         ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = bimage;
                                                                     }
                                                                     else
                                                                     {
-                                                                        RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
+                                                                        ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
                                                                         ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = bimage;
                                                                         ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).DataContext = bimage;
                                                                     }
@@ -571,13 +571,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                                                         SharpVal = double.Parse(croppedrow["Sharpness"].ToString());
                                                                         if (Types.Equals("ShowAll"))
                                                                         {
-                                                                            RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
+                                                                            ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
                                                                             ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = bimage;
                                                                             ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = bimage;
                                                                         }
                                                                         else
                                                                         {
-                                                                            RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
+                                                                            ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
                                                                             ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = bimage;
                                                                             ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).DataContext = bimage;
                                                                         }
@@ -624,13 +624,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                                                         SharpVal = double.Parse(croppedrow["Sharpness"].ToString());
                                                                         if (Types.Equals("ShowAll"))
                                                                         {
-                                                                            RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
+                                                                            ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
                                                                             ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = bimage;
                                                                             ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = bimage;
                                                                         }
                                                                         else
                                                                         {
-                                                                            RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
+                                                                            ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
                                                                             ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = bimage;
                                                                             ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).DataContext = bimage;
                                                                         }
@@ -713,18 +713,18 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
                                         else
                                         {
-                                            // For an embedded byte[] value, RotateImage runs
+                                            // For an embedded byte[] value, ApplyImageEffect runs
                                             // before the Source is replaced, as in the file-based
                                             // branches.
                                             if (Types.Equals("ShowAll"))
                                             {
-                                                RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
+                                                ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())));
                                                 ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source = GetBitmapImage((byte[])drRecords["Field_" + dr["DesignId"].ToString()]);
                                                 ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Source;
                                             }
                                             else
                                             {
-                                                RotateImage(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
+                                                ApplyImageEffect(((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())));
                                                 ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source = GetBitmapImage((byte[])drRecords["Field_" + dr["DesignId"].ToString()]);
                                                 ((System.Windows.FrameworkElement)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).DataContext = ((System.Windows.Controls.Image)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Source;
                                             }

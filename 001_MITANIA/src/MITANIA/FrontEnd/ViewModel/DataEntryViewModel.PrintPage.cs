@@ -51,10 +51,9 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 // Both offsets are cleared on every page so a previous page's centring never
-                // carries over. leftmargin is added to every X and rightmargin to every Y, so
-                // rightmargin acts as the vertical offset despite its name.
+                // carries over. leftmargin is added to every X and topmargin to every Y.
                 leftmargin = 0.0;
-                rightmargin = 0.0;
+                topmargin = 0.0;
                 // The drawing area starts at the canvas size in canvas units. The branches below
                 // may replace one side with the printable area, and that replacement is what
                 // produces a centring offset.
@@ -72,7 +71,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             area = e.PageSettings.PrintableArea;
                             // Example: canvas height 325 and printable height 345 give imghieght
-                            // 345. The check at 171 then yields rightmargin (345 - 325) / 2 = 10.
+                            // 345. The check at 171 then yields topmargin (345 - 325) / 2 = 10.
                             if (area.Height > (float) FrontCanvas.Height)
                             {
                                 area = e.PageSettings.PrintableArea;
@@ -190,7 +189,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                         if (imghieght > (float) FrontCanvas.Height)
                         {
-                            rightmargin = (imghieght - (float) FrontCanvas.Height) / 2;
+                            topmargin = (imghieght - (float) FrontCanvas.Height) / 2;
                         }
                     }
                 }
@@ -266,7 +265,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(element);
                                 ctrY = (float) Canvas.GetTop(element);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) element.Width;
                                 ctrHeight = (float) element.Height;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -642,7 +641,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     ctrX = (float) Canvas.GetLeft(element);
                                     ctrY = (float) Canvas.GetTop(element);
                                     ctrX += (float) leftmargin;
-                                    ctrY += (float) rightmargin;
+                                    ctrY += (float) topmargin;
                                     ctrWidth = (float) element.ActualWidth;
                                     ctrHeight = (float) element.ActualHeight;
                                     drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -676,7 +675,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(element);
                                 ctrY = (float) Canvas.GetTop(element);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) bcp.ActualWidth;
                                 ctrHeight = (float) bcp.ActualHeight;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -1024,7 +1023,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(tmpele);
                                 ctrY = (float) Canvas.GetTop(tmpele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) tmpele.ActualWidth;
                                 ctrHeight = (float) tmpele.ActualHeight;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -1048,7 +1047,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(tmpele);
                                 ctrY = (float) Canvas.GetTop(tmpele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) tmpele.ActualWidth;
                                 ctrHeight = (float) tmpele.ActualHeight;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -1088,10 +1087,10 @@ namespace MITANIA.FrontEnd.ViewModel
                                         SharpVal = Double.Parse(imgdr["Sharpness"].ToString());
                                     }
 
-                                    // RotateImage runs only after the adjustment fields above are
+                                    // ApplyImageEffect runs only after the adjustment fields above are
                                     // set. When no row is found, the fields keep the previous
                                     // photo's values.
-                                    RotateImage(imgdest);
+                                    ApplyImageEffect(imgdest);
                                 }
 
                                 var encoder = new PngBitmapEncoder();
@@ -1182,7 +1181,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 ctrX = (float) Canvas.GetLeft(element);
                                                 ctrY = (float) Canvas.GetTop(element);
                                                 ctrX += (float) leftmargin;
-                                                ctrY += (float) rightmargin;
+                                                ctrY += (float) topmargin;
                                                 ctrWidth = (float) element.ActualWidth;
                                                 ctrHeight = (float) element.ActualHeight;
                                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -1209,7 +1208,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 ctrX = (float) Canvas.GetLeft(element);
                                                 ctrY = (float) Canvas.GetTop(element);
                                                 ctrX += (float) leftmargin;
-                                                ctrY += (float) rightmargin;
+                                                ctrY += (float) topmargin;
                                                 ctrWidth = (float) element.ActualWidth;
                                                 ctrHeight = (float) element.ActualHeight;
                                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -1234,7 +1233,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(ellipseele);
                                 ctrY = (float) Canvas.GetTop(ellipseele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) ellipseele.Width;
                                 ctrHeight = (float) ellipseele.Height;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -1267,7 +1266,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(rectctrele);
                                 ctrY = (float) Canvas.GetTop(rectctrele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) rectctrele.Width;
                                 ctrHeight = (float) rectctrele.Height;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -1305,7 +1304,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(linectrele);
                                 ctrY = (float) Canvas.GetTop(linectrele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) linectrele.Width;
                                 ctrHeight = (float) linectrele.Height;
                                 // A line is printed as a filled bar 5px below the top and 11px
@@ -1609,7 +1608,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(element);
                                 ctrY = (float) Canvas.GetTop(element);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) element.Width;
                                 ctrHeight = (float) element.Height;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -1895,7 +1894,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(element);
                                 ctrY = (float) Canvas.GetTop(element);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) bcp.ActualWidth;
                                 ctrHeight = (float) bcp.ActualHeight;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -2198,7 +2197,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(tmpele);
                                 ctrY = (float) Canvas.GetTop(tmpele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) tmpele.ActualWidth;
                                 ctrHeight = (float) tmpele.ActualHeight;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -2220,7 +2219,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(tmpele);
                                 ctrY = (float) Canvas.GetTop(tmpele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) tmpele.ActualWidth;
                                 ctrHeight = (float) tmpele.ActualHeight;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -2253,7 +2252,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         SharpVal = Double.Parse(imgdr["Sharpness"].ToString());
                                     }
 
-                                    RotateImage(imgdest);
+                                    ApplyImageEffect(imgdest);
                                 }
 
                                 var encoder = new PngBitmapEncoder();
@@ -2337,7 +2336,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 ctrX = (float) Canvas.GetLeft(element);
                                                 ctrY = (float) Canvas.GetTop(element);
                                                 ctrX += (float) leftmargin;
-                                                ctrY += (float) rightmargin;
+                                                ctrY += (float) topmargin;
                                                 ctrWidth = (float) element.ActualWidth;
                                                 ctrHeight = (float) element.ActualHeight;
                                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -2364,7 +2363,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 ctrX = (float) Canvas.GetLeft(element);
                                                 ctrY = (float) Canvas.GetTop(element);
                                                 ctrX += (float) leftmargin;
-                                                ctrY += (float) rightmargin;
+                                                ctrY += (float) topmargin;
                                                 ctrWidth = (float) element.ActualWidth;
                                                 ctrHeight = (float) element.ActualHeight;
                                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -2389,7 +2388,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(ellipseele);
                                 ctrY = (float) Canvas.GetTop(ellipseele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) ellipseele.Width;
                                 ctrHeight = (float) ellipseele.Height;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -2418,7 +2417,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(rectctrele);
                                 ctrY = (float) Canvas.GetTop(rectctrele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) rectctrele.Width;
                                 ctrHeight = (float) rectctrele.Height;
                                 drawRect = new RectangleF(ctrX, ctrY, ctrWidth, ctrHeight);
@@ -2456,7 +2455,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ctrX = (float) Canvas.GetLeft(linectrele);
                                 ctrY = (float) Canvas.GetTop(linectrele);
                                 ctrX += (float) leftmargin;
-                                ctrY += (float) rightmargin;
+                                ctrY += (float) topmargin;
                                 ctrWidth = (float) linectrele.Width;
                                 ctrHeight = (float) linectrele.Height;
                                 drawRect = new RectangleF(ctrX, ctrY + 5, ctrWidth, ctrHeight - 11);

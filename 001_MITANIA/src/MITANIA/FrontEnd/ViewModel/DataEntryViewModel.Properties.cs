@@ -171,8 +171,8 @@ namespace MITANIA.FrontEnd.ViewModel
                        img.RenderTransform = rotate;
                        ImgSrc.RenderTransform = rotate;
 
-                            // These statics have to be assigned before RotateImage, because
-                            // RotateImage reads the static fields and not the dialog's values.
+                            // These statics have to be assigned before ApplyImageEffect, because
+                            // ApplyImageEffect reads the static fields and not the dialog's values.
                             // hVal is not assigned here, so it keeps whatever value it already
                             // had.
                             bVal = CImage.bVal.Value;
@@ -184,8 +184,8 @@ namespace MITANIA.FrontEnd.ViewModel
                             SVal = CImage.SVal.Value;
                             SharpVal = CImage.SharpVal.Value;
 
-                            RotateImage(img);
-                            RotateImage(ImgSrc);
+                            ApplyImageEffect(img);
+                            ApplyImageEffect(ImgSrc);
 
                         img.Source = CImage.imgCroppedAcc.Source;
                         ImgSrc.Source = CImage.imgCropped.Source;
@@ -603,10 +603,10 @@ namespace MITANIA.FrontEnd.ViewModel
         private static bool dirExistsCheckOnce = false;
     
         /// <summary>
-        /// Despite its name, this only replaces the image's Effect with values taken from the
-        /// static fields. RenderTransform is not touched.
+        /// Replaces the image's Effect with values taken from the static fields. RenderTransform
+        /// is not touched.
         /// </summary>
-        public static void RotateImage(Image img)
+        public static void ApplyImageEffect(Image img)
         {
                img.Effect = new FrontEnd.Controls.BrightContrastEffect
                     {
@@ -652,7 +652,7 @@ namespace MITANIA.FrontEnd.ViewModel
         public static string PrinterName = "";
 
         public static double leftmargin = 0.0;
-        public static double rightmargin = 0.0;
+        public static double topmargin = 0.0;
 
         static string[] barcodevalues = new string[10];
 

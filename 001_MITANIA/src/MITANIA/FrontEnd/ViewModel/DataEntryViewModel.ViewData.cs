@@ -760,7 +760,7 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 ((System.Windows.Controls.Image)((FrameworkElement)sender).Tag).Source = ((System.Windows.Controls.Image)sender).Source;
-                RotateImage(((System.Windows.Controls.Image)((FrameworkElement)sender).Tag));
+                ApplyImageEffect(((System.Windows.Controls.Image)((FrameworkElement)sender).Tag));
                 CropViewModel.rotateAngle = 0;
             }
             catch (System.Exception)

@@ -392,7 +392,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 return stream.ToArray();
             }
         }
-        private static void RotateImage(System.Windows.Controls.Image img)
+        private static void ApplyImageEffect(System.Windows.Controls.Image img)
         {
             // Applies the shared static adjustment values as a pixel-shader effect. Because they
             // are static, every image gets the same settings.
