@@ -904,12 +904,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                 dtSmartCardCntrls.Columns.Add("FieldValue");
                                 dtSmartCardCntrls.Columns.Add("BlockNo");
                                 dtSmartCardCntrls.Columns.Add("Sector");
-                                ControlViewModel translatedtopropcombo = defaultView1.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("DataField"));
+                                ControlViewModel dataFieldProp = defaultView1.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("DataField"));
                                 // A DataField with an empty TextValue leaves the table with
                                 // columns but no rows.
-                                if (!((DataFieldItem)translatedtopropcombo).TextValue.Equals(""))
+                                if (!((DataFieldItem)dataFieldProp).TextValue.Equals(""))
                                 {
-                                    string scardtext = ((DataFieldItem)translatedtopropcombo).TextValue;
+                                    string scardtext = ((DataFieldItem)dataFieldProp).TextValue;
                                     char[] delimiter = new char[] { ',' };
                                     string[] scardarr = scardtext.Split(delimiter);
 
@@ -1011,7 +1011,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         {
                                             try
                                             {
-                                                var imgbrush = Base64ToImage(dtlogoimage.Rows[0][0].ToString());
+                                                var logoImage = Base64ToImage(dtlogoimage.Rows[0][0].ToString());
                                                 ImageBrush logobrush = new ImageBrush();
                                                 ControlViewModel stretchlogo = defaultView.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("Stretch"));
                                                 // Stretch values other than these four leave the
@@ -1024,7 +1024,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                     logobrush.Stretch = Stretch.Fill;
                                                 else if (((ComboItem)stretchlogo).ComboValue.Equals("None"))
                                                     logobrush.Stretch = Stretch.None;
-                                                logobrush.ImageSource = imgbrush;
+                                                logobrush.ImageSource = logoImage;
                                                 if (!ds.Tables[0].Rows[0][0].ToString().Equals(""))
                                                     rdtext.Background = logobrush;
                                             }

@@ -21,87 +21,87 @@ namespace MITANIA.FrontEnd.ViewModel
 			{
 				if (type.Equals(string.Empty))
 				{
-					string text = LiveLinkId["ConnectionString"].ToString();
-					string text2 = LiveLinkId["LinkedTo"].ToString();
-					string text3 = LiveLinkId["LiveLinkId"].ToString();
-					string text4 = LiveLinkId["TableName"].ToString();
-					DataTable dataTable2 = ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + text3);
-					DataTable dataTable3 = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId.ToString() + " limit 1");
-					if (text2 == "Sql Server")
+					string connectionString = LiveLinkId["ConnectionString"].ToString();
+					string linkedTo = LiveLinkId["LinkedTo"].ToString();
+					string liveLinkIdText = LiveLinkId["LiveLinkId"].ToString();
+					string tableName = LiveLinkId["TableName"].ToString();
+					DataTable linkFields = ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + liveLinkIdText);
+					DataTable cardTable = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId.ToString() + " limit 1");
+					if (linkedTo == "Sql Server")
 					{
 						SqlDataAdapter sqlDataAdapter = new SqlDataAdapter();
 						System.Data.SqlClient.SqlConnection sqlConnection = new System.Data.SqlClient.SqlConnection();
-						sqlConnection.ConnectionString = text + ";Connection Timeout=5000";
+						sqlConnection.ConnectionString = connectionString + ";Connection Timeout=5000";
 						try
 						{
 							sqlConnection.Open();
 							if (sqlConnection.State == ConnectionState.Open)
 							{
-								dataTable3.Rows.Clear();
-								dataTable3.AcceptChanges();
+								cardTable.Rows.Clear();
+								cardTable.AcceptChanges();
 								DataTable dataTable4 = new DataTable();
-								string text5 = string.Join(",", (from x in dataTable2.AsEnumerable()
+								string dbFields = string.Join(",", (from x in linkFields.AsEnumerable()
 								select x["DbField"].ToString()).ToArray<string>());
-								string text6 = " WHERE 1=1 ";
-								string text7 = "";
+								string whereClause = " WHERE 1=1 ";
+								string orderBy = "";
 								if (QueryFilter != "")
 								{
 									if (DataEntryViewModel.lstSearch.Count > 0)
 									{
-										int num = 0;
-										searchcriteria searchcriteria = null;
-										searchcriteria searchcriteria2 = null;
+										int conditionCount = 0;
+										searchcriteria primarySort = null;
+										searchcriteria secondSort = null;
 										foreach (searchcriteria current in DataEntryViewModel.lstSearch)
 										{
 											if (current.DbFld == "Primary Sort")
 											{
-												searchcriteria = current;
+												primarySort = current;
 											}
 											else
 											{
 												if (current.DbFld == "Second Sort")
 												{
-													searchcriteria2 = current;
+													secondSort = current;
 												}
 												else
 												{
-													if (num == 0)
+													if (conditionCount == 0)
 													{
-														text6 += " AND (  ";
+														whereClause += " AND (  ";
 													}
-													DataRow[] array = dataTable2.Select("CardField='" + current.DesignId + "'");
-													if (num > 0)
+													DataRow[] array = linkFields.Select("CardField='" + current.DesignId + "'");
+													if (conditionCount > 0)
 													{
-														text6 = text6 + " " + current.Operator + " ";
+														whereClause = whereClause + " " + current.Operator + " ";
 													}
 													if (array.Length > 0)
 													{
-														text6 = text6 + "( " + array[0]["DbField"].ToString() + " " + ReportViewModel.GetOperatorText(current.OperatorString) + " '" + (ReportViewModel.FormatString(current.Search, current.ConditionString) ?? string.Empty).Replace("'", "''") + "' ) ";
+														whereClause = whereClause + "( " + array[0]["DbField"].ToString() + " " + ReportViewModel.GetOperatorText(current.OperatorString) + " '" + (ReportViewModel.FormatString(current.Search, current.ConditionString) ?? string.Empty).Replace("'", "''") + "' ) ";
 													}
-													num++;
+													conditionCount++;
 												}
 											}
 										}
-										if (num > 0)
+										if (conditionCount > 0)
 										{
-											text6 += ")";
+											whereClause += ")";
 										}
-										if (searchcriteria != null || searchcriteria2 != null)
+										if (primarySort != null || secondSort != null)
 										{
-											text7 += " ORDER BY ";
-											if (searchcriteria != null)
+											orderBy += " ORDER BY ";
+											if (primarySort != null)
 											{
-												DataRow[] array = dataTable2.Select("CardField='" + searchcriteria.DesignId + "'");
-												text7 = text7 + array[0]["DbField"].ToString() + " " + searchcriteria.Operator + ",";
+												DataRow[] array = linkFields.Select("CardField='" + primarySort.DesignId + "'");
+												orderBy = orderBy + array[0]["DbField"].ToString() + " " + primarySort.Operator + ",";
 											}
-											if (searchcriteria2 != null)
+											if (secondSort != null)
 											{
-												DataRow[] array2 = dataTable2.Select("CardField='" + searchcriteria2.DesignId + "'");
-												text7 = text7 + array2[0]["DbField"].ToString() + " " + searchcriteria2.Operator + ",";
+												DataRow[] array2 = linkFields.Select("CardField='" + secondSort.DesignId + "'");
+												orderBy = orderBy + array2[0]["DbField"].ToString() + " " + secondSort.Operator + ",";
 											}
-											if (text7.EndsWith(","))
+											if (orderBy.EndsWith(","))
 											{
-												text7 = text7.Remove(text7.LastIndexOf(','));
+												orderBy = orderBy.Remove(orderBy.LastIndexOf(','));
 											}
 										}
 									}
@@ -117,14 +117,14 @@ namespace MITANIA.FrontEnd.ViewModel
 										})[text8.Split(new char[]{
 											'_'
 										}).Length - 1];
-										DataRow[] array3 = dataTable2.Select("CardField='" + cardField + "'");
+										DataRow[] array3 = linkFields.Select("CardField='" + cardField + "'");
 										if (array3.Length > 0)
 										{
-											text6 = text6 + " AND " + array3[0]["DbField"].ToString() + " " + QueryFilter.Replace(text8, "");
+											whereClause = whereClause + " AND " + array3[0]["DbField"].ToString() + " " + QueryFilter.Replace(text8, "");
 										}
 									}
 								}
-								using (SqlCommand sqlCommand = new SqlCommand("select count(*) from " + text4 + text6, sqlConnection))
+								using (SqlCommand sqlCommand = new SqlCommand("select count(*) from " + tableName + whereClause, sqlConnection))
 								{
 									IDataReader dataReader = sqlCommand.ExecuteReader();
 									if (dataReader.Read())
@@ -149,25 +149,25 @@ namespace MITANIA.FrontEnd.ViewModel
 									sqlConnection.Close();
 								}
 								sqlConnection.Open();
-								string query = "select  DbField from Card_LiveLink_Detail where LiveLinkId = " + text3 + " AND CardField='U'";
-								string text9 = "";
+								string query = "select  DbField from Card_LiveLink_Detail where LiveLinkId = " + liveLinkIdText + " AND CardField='U'";
+								string uniqueField = "";
 								using (DataTable dataTable5 = ConnectionHelper.ExecuteDataTable(query))
 								{
 									if (dataTable5.Rows.Count > 0)
 									{
-										text9 = dataTable5.Rows[0][0].ToString();
+										uniqueField = dataTable5.Rows[0][0].ToString();
 									}
 								}
-								using (sqlDataAdapter = new SqlDataAdapter("select " + text5 + " from " + text4, sqlConnection))
+								using (sqlDataAdapter = new SqlDataAdapter("select " + dbFields + " from " + tableName, sqlConnection))
 								{
 									DataTable dataTable6 = new DataTable();
-									string[] array4 = text5.Split(new char[]
+									string[] array4 = dbFields.Split(new char[]
 									{
 										','
 									});
-									string text10 = "";
-									string text11 = "";
-									foreach (DataRow dataRow in dataTable2.Rows)
+									string selectFields = "";
+									string groupFields = "";
+									foreach (DataRow dataRow in linkFields.Rows)
 									{
 										bool flag2 = false;
 										string[] array5 = array4;
@@ -177,38 +177,38 @@ namespace MITANIA.FrontEnd.ViewModel
 											if (dataRow["DbField"].ToString() == text12 && !flag2)
 											{
 												flag2 = true;
-												text10 = text10 + text12 + " as Field_" + dataRow["CardField"].ToString() + ",";
-												if (!text11.Contains("," + text12 + ","))
+												selectFields = selectFields + text12 + " as Field_" + dataRow["CardField"].ToString() + ",";
+												if (!groupFields.Contains("," + text12 + ","))
 												{
-													text11 = ((!text11.EndsWith(",")) ? (text11 + "," + text12 + ",") : (text11 + text12 + ","));
+													groupFields = ((!groupFields.EndsWith(",")) ? (groupFields + "," + text12 + ",") : (groupFields + text12 + ","));
 												}
 											}
 										}
 									}
-									if (text10.EndsWith(","))
+									if (selectFields.EndsWith(","))
 									{
-										text10 = text10.Remove(text10.LastIndexOf(','));
+										selectFields = selectFields.Remove(selectFields.LastIndexOf(','));
 									}
-									if (text11.EndsWith(","))
+									if (groupFields.EndsWith(","))
 									{
-										text11 = text11.Remove(text11.LastIndexOf(','));
+										groupFields = groupFields.Remove(groupFields.LastIndexOf(','));
 									}
-									if (text11.StartsWith(","))
+									if (groupFields.StartsWith(","))
 									{
-										text11 = text11.Substring(1);
+										groupFields = groupFields.Substring(1);
 									}
-									string text13 = " order by " + text9;
-									if (text7 != "")
+									string orderClause = " order by " + uniqueField;
+									if (orderBy != "")
 									{
-										text13 = text7;
+										orderClause = orderBy;
 									}
 									StringBuilder stringBuilder = new StringBuilder();
-									stringBuilder.Append("Select " + text10 + "," + text9 + " AS UFLDEXCELREFNEW_U from (Select ROW_NUMBER() OVER (" + text13);
+									stringBuilder.Append("Select " + selectFields + "," + uniqueField + " AS UFLDEXCELREFNEW_U from (Select ROW_NUMBER() OVER (" + orderClause);
 									stringBuilder.Append(") as 'Row_Number', *");
-									stringBuilder.Append(" from " + text4 + text6 + " ) as tbl " + text6 + " AND tbl.Row_Number = " + recordcount.ToString());
-									if (text7 != "")
+									stringBuilder.Append(" from " + tableName + whereClause + " ) as tbl " + whereClause + " AND tbl.Row_Number = " + recordcount.ToString());
+									if (orderBy != "")
 									{
-										stringBuilder.Append(" GROUP BY " + text11 + "," + text9 + " " + text7);
+										stringBuilder.Append(" GROUP BY " + groupFields + "," + uniqueField + " " + orderBy);
 									}
 									using (SqlCommand sqlCommand2 = new SqlCommand(stringBuilder.ToString(), sqlConnection))
 									{
@@ -239,32 +239,32 @@ namespace MITANIA.FrontEnd.ViewModel
 							int num3 = (int)MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message.ToString());
 						}
 					}
-					else if (text2 == "Access")
+					else if (linkedTo == "Access")
 					{
 						OleDbDataAdapter oleDbDataAdapter = new OleDbDataAdapter();
 						OleDbConnection oleDbConnection = new OleDbConnection();
-						oleDbConnection.ConnectionString = text;
+						oleDbConnection.ConnectionString = connectionString;
 						try
 						{
 							oleDbConnection.Open();
 							if (oleDbConnection.State == ConnectionState.Open)
 							{
-								dataTable3.Rows.Clear();
-								dataTable3.AcceptChanges();
+								cardTable.Rows.Clear();
+								cardTable.AcceptChanges();
 								DataTable dataTable7 = new DataTable();
-								OleDbDataAdapter oleDbDataAdapter2 = new OleDbDataAdapter("select " + string.Join(",", (from x in dataTable2.AsEnumerable()
-								select x["DbField"].ToString()).ToArray<string>()) + " from " + text4, oleDbConnection);
+								OleDbDataAdapter oleDbDataAdapter2 = new OleDbDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
+								select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, oleDbConnection);
 								DataTable dataTable8 = new DataTable();
 								oleDbDataAdapter2.Fill(dataTable8);
 								foreach (DataRow dataRow2 in dataTable8.Rows)
 								{
-									DataRow dataRow3 = dataTable3.NewRow();
-									foreach (DataRow dataRow4 in dataTable2.Rows)
+									DataRow dataRow3 = cardTable.NewRow();
+									foreach (DataRow dataRow4 in linkFields.Rows)
 									{
 										dataRow3["Field_" + dataRow4["CardField"].ToString()] = dataRow2[dataRow4["DbField"].ToString()].ToString();
 									}
-									dataTable3.Rows.Add(dataRow3);
-									dataTable3.AcceptChanges();
+									cardTable.Rows.Add(dataRow3);
+									cardTable.AcceptChanges();
 								}
 							}
 							else
@@ -305,40 +305,40 @@ namespace MITANIA.FrontEnd.ViewModel
 						else
 						{
 							DataTable dataTable10 = new DataTable();
-							string text15 = LiveLinkId["ConnectionString"].ToString();
-							string text16 = LiveLinkId["LinkedTo"].ToString();
-							string text17 = LiveLinkId["LiveLinkId"].ToString();
-							string text18 = LiveLinkId["TableName"].ToString();
-							string query2 = "select CardField, DbField, LiveLinkDetId from Card_LiveLink_Detail where LiveLinkId = " + text17;
+							string connectionString = LiveLinkId["ConnectionString"].ToString();
+							string linkedTo = LiveLinkId["LinkedTo"].ToString();
+							string liveLinkIdText = LiveLinkId["LiveLinkId"].ToString();
+							string tableName = LiveLinkId["TableName"].ToString();
+							string query2 = "select CardField, DbField, LiveLinkDetId from Card_LiveLink_Detail where LiveLinkId = " + liveLinkIdText;
 							ConnectionHelper.sqlCon();
-							DataTable dataTable11 = ConnectionHelper.ExecuteDataTable(query2);
-							DataTable dataTable12 = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId.ToString() + " limit 1");
-							if (text16 == "Sql Server")
+							DataTable linkFields = ConnectionHelper.ExecuteDataTable(query2);
+							DataTable cardTable = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId.ToString() + " limit 1");
+							if (linkedTo == "Sql Server")
 							{
 								SqlDataAdapter sqlDataAdapter2 = new SqlDataAdapter();
 								System.Data.SqlClient.SqlConnection sqlConnection2 = new System.Data.SqlClient.SqlConnection();
-								sqlConnection2.ConnectionString = text15;
+								sqlConnection2.ConnectionString = connectionString;
 								try
 								{
 									sqlConnection2.Open();
 									if (sqlConnection2.State == ConnectionState.Open)
 									{
-										dataTable12.Rows.Clear();
-										dataTable12.AcceptChanges();
+										cardTable.Rows.Clear();
+										cardTable.AcceptChanges();
 										DataTable dataTable13 = new DataTable();
-										SqlDataAdapter sqlDataAdapter3 = new SqlDataAdapter("select " + string.Join(",", (from x in dataTable11.AsEnumerable()
-										select x["DbField"].ToString()).ToArray<string>()) + " from " + text18, sqlConnection2);
+										SqlDataAdapter sqlDataAdapter3 = new SqlDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
+										select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, sqlConnection2);
 										DataTable dataTable14 = new DataTable();
 										sqlDataAdapter3.Fill(dataTable14);
 										foreach (DataRow dataRow6 in dataTable14.Rows)
 										{
-											DataRow dataRow7 = dataTable12.NewRow();
-											foreach (DataRow dataRow8 in dataTable11.Rows)
+											DataRow dataRow7 = cardTable.NewRow();
+											foreach (DataRow dataRow8 in linkFields.Rows)
 											{
 												dataRow7["Field_" + dataRow8["CardField"].ToString()] = dataRow6[dataRow8["DbField"].ToString()].ToString();
 											}
-											dataTable12.Rows.Add(dataRow7);
-											dataTable12.AcceptChanges();
+											cardTable.Rows.Add(dataRow7);
+											cardTable.AcceptChanges();
 										}
 									}
 								}
@@ -350,32 +350,32 @@ namespace MITANIA.FrontEnd.ViewModel
 									sqlConnection2.Dispose();
 								}
 							}
-							else if (text16 == "Access")
+							else if (linkedTo == "Access")
 							{
 								OleDbDataAdapter oleDbDataAdapter3 = new OleDbDataAdapter();
 								OleDbConnection oleDbConnection2 = new OleDbConnection();
-								oleDbConnection2.ConnectionString = text15;
+								oleDbConnection2.ConnectionString = connectionString;
 								try
 								{
 									oleDbConnection2.Open();
 									if (oleDbConnection2.State == ConnectionState.Open)
 									{
-										dataTable12.Rows.Clear();
-										dataTable12.AcceptChanges();
+										cardTable.Rows.Clear();
+										cardTable.AcceptChanges();
 										DataTable dataTable15 = new DataTable();
-										OleDbDataAdapter oleDbDataAdapter4 = new OleDbDataAdapter("select " + string.Join(",", (from x in dataTable11.AsEnumerable()
-										select x["DbField"].ToString()).ToArray<string>()) + " from " + text18, oleDbConnection2);
+										OleDbDataAdapter oleDbDataAdapter4 = new OleDbDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
+										select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, oleDbConnection2);
 										DataTable dataTable16 = new DataTable();
 										oleDbDataAdapter4.Fill(dataTable16);
 										foreach (DataRow dataRow9 in dataTable16.Rows)
 										{
-											DataRow dataRow10 = dataTable12.NewRow();
-											foreach (DataRow dataRow11 in dataTable11.Rows)
+											DataRow dataRow10 = cardTable.NewRow();
+											foreach (DataRow dataRow11 in linkFields.Rows)
 											{
 												dataRow10["Field_" + dataRow11["CardField"].ToString()] = dataRow9[dataRow11["DbField"].ToString()].ToString();
 											}
-											dataTable12.Rows.Add(dataRow10);
-											dataTable12.AcceptChanges();
+											cardTable.Rows.Add(dataRow10);
+											cardTable.AcceptChanges();
 										}
 									}
 								}

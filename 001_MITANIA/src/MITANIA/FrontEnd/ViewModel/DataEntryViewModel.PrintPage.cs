@@ -381,16 +381,16 @@ namespace MITANIA.FrontEnd.ViewModel
                                                             // The third '_' segment of the control name selects
                                                             // the stretch mode. A name with fewer than three
                                                             // segments throws, and the element is skipped.
-                                                            var objsize = element.Name.Split('_')[2];
+                                                            var stretchMode = element.Name.Split('_')[2];
                                                             // "None" crops the centre of the image at 1:1.
                                                             // Example: a 200x100 image with a 80x40 dest takes
                                                             // source (60, 30, 80, 40).
-                                                            if (objsize.Equals("None"))
+                                                            if (stretchMode.Equals("None"))
                                                                 e.Graphics.DrawImage(zoomimg, dest,
                                                                     new Rectangle(zoomimg.Width/2 - dest.Width/2,
                                                                         zoomimg.Height/2 - dest.Height/2, dest.Width,
                                                                         dest.Height), GraphicsUnit.Pixel);
-                                                            else if (objsize.Equals("Fill"))
+                                                            else if (stretchMode.Equals("Fill"))
                                                             {
                                                                 // "Fill" scales the whole image into dest and
                                                                 // ignores aspect ratio.
@@ -401,7 +401,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                                 e.Graphics.DrawImage(zoomimg, dest1, source1,
                                                                     GraphicsUnit.Pixel);
                                                             }
-                                                            else if (objsize.Equals("UniformToFill"))
+                                                            else if (stretchMode.Equals("UniformToFill"))
                                                             {
                                                                 // For a wide dest, the width is matched and rows are
                                                                 // cut from the middle. All the percentages are
@@ -1695,13 +1695,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                                                 graph.DrawImage(img, new Point(0, 0));
                                                             }
 
-                                                            var objsize = element.Name.Split('_')[2];
-                                                            if (objsize.Equals("None"))
+                                                            var stretchMode = element.Name.Split('_')[2];
+                                                            if (stretchMode.Equals("None"))
                                                                 e.Graphics.DrawImage(zoomimg, dest,
                                                                     new Rectangle(zoomimg.Width/2 - dest.Width/2,
                                                                         zoomimg.Height/2 - dest.Height/2, dest.Width,
                                                                         dest.Height), GraphicsUnit.Pixel);
-                                                            else if (objsize.Equals("Fill"))
+                                                            else if (stretchMode.Equals("Fill"))
                                                             {
                                                                 var dest1 = new Rectangle((int) ctrX, (int) ctrY,
                                                                     (int) ctrWidth, (int) ctrHeight);
@@ -1710,7 +1710,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                                 e.Graphics.DrawImage(zoomimg, dest1, source1,
                                                                     GraphicsUnit.Pixel);
                                                             }
-                                                            else if (objsize.Equals("UniformToFill"))
+                                                            else if (stretchMode.Equals("UniformToFill"))
                                                             {
                                                                 if (dest.Width > dest.Height)
                                                                 {

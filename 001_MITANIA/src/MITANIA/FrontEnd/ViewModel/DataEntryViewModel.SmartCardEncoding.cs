@@ -363,10 +363,10 @@ namespace MITANIA.FrontEnd.ViewModel
             receivebufferlen = 255;
 
             string readHex = BitConverter.ToString(receiveBuffer, 0, receiveBuffer.Length);
-            int a = SCardTransmit(hCard, ref sendRequest, sendBuffer,
+            int transmitRet = SCardTransmit(hCard, ref sendRequest, sendBuffer,
             sendbufferlen, ref recvRequest, receiveBuffer, ref receivebufferlen);
 
-            if (a == 0)
+            if (transmitRet == 0)
             {
                 if (receiveBuffer[receivebufferlen - 2] == 0x90 && receiveBuffer[receivebufferlen - 1] == 0x00)
                 {
@@ -423,10 +423,10 @@ namespace MITANIA.FrontEnd.ViewModel
             sendbufferlen = 11;
             receivebufferlen = 255;
 
-            int a = SCardTransmit(hCard, ref sendRequest, sendBuffer,
+            int transmitRet = SCardTransmit(hCard, ref sendRequest, sendBuffer,
             sendbufferlen, ref recvRequest, receiveBuffer, ref receivebufferlen);
 
-            if (a == 0)
+            if (transmitRet == 0)
             {
                 if (receiveBuffer[receivebufferlen - 2] == 0x90 && receiveBuffer[receivebufferlen - 1] == 0x00)
                 {

@@ -330,19 +330,19 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             // Each cast throws when the Condition, ConditionField or ConditionValue entry is
             // missing or of another item type, so all three must be present.
-            string ctrName = ((ComboItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Condition"))).ComboValue.ToString();
-            string ctrName1 = ((CListItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("ConditionField"))).ComboValue.ToString();
-            string ctrName2 = ((TextItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("ConditionValue"))).TextValue.ToString();
-            string ctrNameAply = ((DependencyObject)sender).GetValue(UniqueNameProperty).ToString();
+            string condition = ((ComboItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Condition"))).ComboValue.ToString();
+            string conditionField = ((CListItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("ConditionField"))).ComboValue.ToString();
+            string conditionValue = ((TextItem)(icv.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("ConditionValue"))).TextValue.ToString();
+            string applyField = ((DependencyObject)sender).GetValue(UniqueNameProperty).ToString();
 
-            if (ctrName == "Display Object Only If")
+            if (condition == "Display Object Only If")
                 ((UIElement)sender).Visibility = Visibility.Hidden;
             CApply.Add(new ConditionApply
             {
-                ApplyField = ctrNameAply,
-                Condition = ctrName,
-                Field = ctrName1,
-                Value = ctrName2
+                ApplyField = applyField,
+                Condition = condition,
+                Field = conditionField,
+                Value = conditionValue
             }
                 );
 
