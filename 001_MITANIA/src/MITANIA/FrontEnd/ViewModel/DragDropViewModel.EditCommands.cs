@@ -28,52 +28,52 @@ namespace MITANIA.FrontEnd.ViewModel
                 // Every redo entry that shares the lowest ActionUndoId is replayed together as one
                 // group. The inner Min is re-evaluated for each candidate, and the list is not
                 // changed until after the loop.
-                foreach(ActionRedo actUndo in actionRedoList.Where(x => x.ActionUndoId == actionRedoList.Min(y => y.ActionUndoId)))
+                foreach(ActionRedo actRedo in actionRedoList.Where(x => x.ActionUndoId == actionRedoList.Min(y => y.ActionUndoId)))
                 {
                     // CardSide must be exactly "Front" or "Back". Any other value replays nothing,
                     // but an undo entry is still added below.
-                    if (actUndo.CardSide == "Front")
+                    if (actRedo.CardSide == "Front")
                     {
                         FrameworkElement objUndo = CardDesignViewModel.canFront.Children.Cast<FrameworkElement>().ToList().
-                                        FirstOrDefault(x => x.Name.ToString() == actUndo.CardControl.ToString());
+                                        FirstOrDefault(x => x.Name.ToString() == actRedo.CardControl.ToString());
 
                         // ElementBool marks entries that add or remove whole elements. Otherwise
                         // the entry changes one property of an existing element, found by its
                         // Name.
-                        if (actUndo.ElementBool)
+                        if (actRedo.ElementBool)
                         {
-                            switch (actUndo.PropertyValue)
+                            switch (actRedo.PropertyValue)
                             {
                                 case "Add":
                                     sval = "Add";
                                     // A fresh "dc_" name from GetMaxID is given before the element
                                     // goes back on the canvas, so it does not clash with names
                                     // issued since it was removed.
-                                    actUndo.FElement.Name = "dc_" + GetMaxID(CardDesignViewModel.canFront);
-                                    CardDesignViewModel.canFront.Children.Add(actUndo.FElement);
+                                    actRedo.FElement.Name = "dc_" + GetMaxID(CardDesignViewModel.canFront);
+                                    CardDesignViewModel.canFront.Children.Add(actRedo.FElement);
                                     break;
                                 case "Del":
                                     sval = "Del";
                                     // Hidden elements are also listed in the non-printable list,
                                     // so their list item, matched by Tag, is removed along with
                                     // the element.
-                                    if (actUndo.FElement.Visibility.Equals(Visibility.Hidden))
+                                    if (actRedo.FElement.Visibility.Equals(Visibility.Hidden))
                                     {
                                         ListViewItem lstitem = new ListViewItem();
                                         ListViewItem lstRemove = ((ListView)ActiveControl.CurrentNonPritableEntry).Items.SourceCollection.Cast<ListViewItem>().
-                                               Where(x => x.Tag == actUndo.FElement).FirstOrDefault();
+                                               Where(x => x.Tag == actRedo.FElement).FirstOrDefault();
                                         ((ListView)ActiveControl.CurrentNonPritableEntry).Items.Remove(lstRemove);
                                     }
-                                    CardDesignViewModel.canFront.Children.Remove(actUndo.FElement);
+                                    CardDesignViewModel.canFront.Children.Remove(actRedo.FElement);
                                     break;
                                 case "Paste":         // Paste Control
                                     sval = "Paste";
-                                    actUndo.FElement.Name = "dc_" + GetMaxID(CardDesignViewModel.canFront);
-                                    CardDesignViewModel.canFront.Children.Add(actUndo.FElement);
+                                    actRedo.FElement.Name = "dc_" + GetMaxID(CardDesignViewModel.canFront);
+                                    CardDesignViewModel.canFront.Children.Add(actRedo.FElement);
                                     break;
                                 case "Cut":         // Delete Control
                                     sval = "Cut";
-                                    CardDesignViewModel.canFront.Children.Remove(actUndo.FElement);
+                                    CardDesignViewModel.canFront.Children.Remove(actRedo.FElement);
                                     break;
                             }
                         }
@@ -84,7 +84,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             ActiveControl.CurrentControl = objUndo;
 
                             ControlViewModel cmUndo = System.Windows.Data.CollectionViewSource.GetDefaultView(objUndo.GetValue(CtrPCollection)).SourceCollection
-                                            .Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.ToString() == actUndo.ControlProperty.ToString());
+                                            .Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.ToString() == actRedo.ControlProperty.ToString());
                             if (cmUndo != null)
                             {
                                 // isPropChanged is lowered only while the stored value is written
@@ -97,27 +97,27 @@ namespace MITANIA.FrontEnd.ViewModel
                                 if (cmUndo.GetType() == typeof(ViewModel.TextItem))
                                 {
                                     sval = ((TextItem)cmUndo).TextValue.ToString();
-                                    ((TextItem)cmUndo).TextValue = actUndo.PropertyValue.ToString();
+                                    ((TextItem)cmUndo).TextValue = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.ComboItem))
                                 {
                                     sval = ((ComboItem)cmUndo).ComboValue.ToString();
-                                    ((ComboItem)cmUndo).ComboValue = actUndo.PropertyValue.ToString();
+                                    ((ComboItem)cmUndo).ComboValue = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.FontItem))
                                 {
                                     sval = ((FontItem)cmUndo).FontValue.ToString();
-                                    ((FontItem)cmUndo).FontValue = actUndo.PropertyValue.ToString();
+                                    ((FontItem)cmUndo).FontValue = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.ListItem))
                                 {
                                     sval = ((ListItem)cmUndo).TextValue.ToString();
-                                    ((ListItem)cmUndo).TextValue = actUndo.PropertyValue.ToString();
+                                    ((ListItem)cmUndo).TextValue = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.FileItem))
                                 {
                                     sval = ((FileItem)cmUndo).SelectedPath.ToString();
-                                    ((FileItem)cmUndo).SelectedPath = actUndo.PropertyValue.ToString();
+                                    ((FileItem)cmUndo).SelectedPath = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.ColorItem))
                                 {
@@ -125,45 +125,45 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // form ColorConverter can parse. For example "#FF0000FF"
                                     // becomes opaque blue.
                                     sval = ((ColorItem)cmUndo).ItemColor.ToString();
-                                    ((ColorItem)cmUndo).ItemColor = (Color)(ColorConverter.ConvertFromString(actUndo.PropertyValue.ToString()));
+                                    ((ColorItem)cmUndo).ItemColor = (Color)(ColorConverter.ConvertFromString(actRedo.PropertyValue.ToString()));
                                 }
                                 isPropChanged = true;
                             }
                         }
                     }
-                    else if (actUndo.CardSide == "Back")
+                    else if (actRedo.CardSide == "Back")
                     {
                         FrameworkElement objUndo = CardDesignViewModel.canBack.Children.Cast<FrameworkElement>().ToList().
-                                        FirstOrDefault(x => x.Name.ToString() == actUndo.CardControl.ToString());
+                                        FirstOrDefault(x => x.Name.ToString() == actRedo.CardControl.ToString());
 
-                        if (actUndo.ElementBool)
+                        if (actRedo.ElementBool)
                         {
-                            switch (actUndo.PropertyValue)
+                            switch (actRedo.PropertyValue)
                             {
                                 case "Add":
                                     sval = "Add";
-                                    actUndo.FElement.Name = "dc_" + GetMaxID(CardDesignViewModel.canBack);
-                                    CardDesignViewModel.canBack.Children.Add(actUndo.FElement);
+                                    actRedo.FElement.Name = "dc_" + GetMaxID(CardDesignViewModel.canBack);
+                                    CardDesignViewModel.canBack.Children.Add(actRedo.FElement);
                                     break;
                                 case "Del":
                                     sval = "Del";
-                                    if (actUndo.FElement.Visibility.Equals(Visibility.Hidden))
+                                    if (actRedo.FElement.Visibility.Equals(Visibility.Hidden))
                                     {
                                         ListViewItem lstitem = new ListViewItem();
                                         ListViewItem lstRemove = ((ListView)ActiveControl.CurrentNonPritableEntry).Items.SourceCollection.Cast<ListViewItem>().
-                                               Where(x => x.Tag == actUndo.FElement).FirstOrDefault();
+                                               Where(x => x.Tag == actRedo.FElement).FirstOrDefault();
                                         ((ListView)ActiveControl.CurrentNonPritableEntry).Items.Remove(lstRemove);
                                     }
-                                    CardDesignViewModel.canBack.Children.Remove(actUndo.FElement);
+                                    CardDesignViewModel.canBack.Children.Remove(actRedo.FElement);
                                     break;
                                 case "Paste":         // Paste Control
                                     sval = "Paste";
-                                    actUndo.FElement.Name = "dc_" + GetMaxID(CardDesignViewModel.canBack);
-                                    CardDesignViewModel.canBack.Children.Add(actUndo.FElement);
+                                    actRedo.FElement.Name = "dc_" + GetMaxID(CardDesignViewModel.canBack);
+                                    CardDesignViewModel.canBack.Children.Add(actRedo.FElement);
                                     break;
                                 case "Cut":         // Delete Control
                                     sval = "Cut";
-                                    CardDesignViewModel.canBack.Children.Remove(actUndo.FElement);
+                                    CardDesignViewModel.canBack.Children.Remove(actRedo.FElement);
                                     break;
                             }
                         }
@@ -172,39 +172,39 @@ namespace MITANIA.FrontEnd.ViewModel
                             ActiveControl.CurrentControl = objUndo;
 
                             ControlViewModel cmUndo = System.Windows.Data.CollectionViewSource.GetDefaultView(objUndo.GetValue(CtrPCollection)).SourceCollection
-                                            .Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.ToString() == actUndo.ControlProperty.ToString());
+                                            .Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.ToString() == actRedo.ControlProperty.ToString());
                             if (cmUndo != null)
                             {
                                 isPropChanged = false;                                
                                 if (cmUndo.GetType() == typeof(ViewModel.TextItem))
                                 {
                                     sval = ((TextItem)cmUndo).TextValue.ToString();
-                                    ((TextItem)cmUndo).TextValue = actUndo.PropertyValue.ToString();
+                                    ((TextItem)cmUndo).TextValue = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.ComboItem))
                                 {
                                     sval = ((ComboItem)cmUndo).ComboValue.ToString();
-                                    ((ComboItem)cmUndo).ComboValue = actUndo.PropertyValue.ToString();
+                                    ((ComboItem)cmUndo).ComboValue = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.FontItem))
                                 {
                                     sval = ((FontItem)cmUndo).FontValue.ToString();
-                                    ((FontItem)cmUndo).FontValue = actUndo.PropertyValue.ToString();
+                                    ((FontItem)cmUndo).FontValue = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.ListItem))
                                 {
                                     sval = ((ListItem)cmUndo).TextValue.ToString();
-                                    ((ListItem)cmUndo).TextValue = actUndo.PropertyValue.ToString();
+                                    ((ListItem)cmUndo).TextValue = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.FileItem))
                                 {
                                     sval = ((FileItem)cmUndo).SelectedPath.ToString();
-                                    ((FileItem)cmUndo).SelectedPath = actUndo.PropertyValue.ToString();
+                                    ((FileItem)cmUndo).SelectedPath = actRedo.PropertyValue.ToString();
                                 }
                                 else if (cmUndo.GetType() == typeof(ViewModel.ColorItem))
                                 {
                                     sval = ((ColorItem)cmUndo).ItemColor.ToString(); 
-                                    ((ColorItem)cmUndo).ItemColor = (Color)(ColorConverter.ConvertFromString(actUndo.PropertyValue.ToString()));
+                                    ((ColorItem)cmUndo).ItemColor = (Color)(ColorConverter.ConvertFromString(actRedo.PropertyValue.ToString()));
                                 }
                                 isPropChanged = true;
                             }
@@ -214,12 +214,12 @@ namespace MITANIA.FrontEnd.ViewModel
                     // undo treats the group as one step again.
                     actionUndoList.Add(new ActionUndo
                     {
-                        ActionUndoId = actUndo.ActionUndoId,
-                        CardControl = actUndo.CardControl,
-                        CardSide = actUndo.CardSide,
-                        ControlProperty = actUndo.ControlProperty,
-                        ElementBool = actUndo.ElementBool,
-                        FElement = actUndo.FElement,
+                        ActionUndoId = actRedo.ActionUndoId,
+                        CardControl = actRedo.CardControl,
+                        CardSide = actRedo.CardSide,
+                        ControlProperty = actRedo.ControlProperty,
+                        ElementBool = actRedo.ElementBool,
+                        FElement = actRedo.FElement,
                         PropertyValue = sval
                     });
                 }

@@ -640,7 +640,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                double minLeft = 0;
+                double centerX = 0;
 
                 if (selectedElementArray.Count == 0)
                     return;
@@ -648,14 +648,14 @@ namespace MITANIA.FrontEnd.ViewModel
                 FrameworkElement firstElem = (FrameworkElement)selectedElementArray[0];
                 // Center line of the first element, e.g. Left 40 and width 100 give 90, so a 60
                 // wide element is placed at Left 60.
-                minLeft = (Canvas.GetLeft(firstElem) + firstElem.ActualWidth / 2);
-                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetLeft(x, minLeft - x.ActualWidth / 2));
+                centerX = (Canvas.GetLeft(firstElem) + firstElem.ActualWidth / 2);
+                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetLeft(x, centerX - x.ActualWidth / 2));
                 foreach (FrameworkElement ctr in selectedElementArray)
                 {
                     isPropChanged = false;
                     ControlViewModel item = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                     if (item != null)
-                        ((TextItem)(object)item).TextValue = (minLeft - ctr.ActualWidth / 2).ToString();
+                        ((TextItem)(object)item).TextValue = (centerX - ctr.ActualWidth / 2).ToString();
                     isPropChanged = true;
                 }
             }
@@ -671,7 +671,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                double minLeft = 0;
+                double rightEdge = 0;
 
                 if (selectedElementArray.Count == 0)
                     return;
@@ -679,18 +679,18 @@ namespace MITANIA.FrontEnd.ViewModel
                 FrameworkElement firstElem = (FrameworkElement)selectedElementArray[0];
                 ControlViewModel item = (CollectionViewSource.GetDefaultView(firstElem.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                 // The right edge uses the first element's Left from the property grid, not from
-                // the canvas; if no Left item exists, minLeft stays 0.
+                // the canvas; if no Left item exists, rightEdge stays 0.
                 if (item != null)
-                    minLeft = (double.Parse(((TextItem)(object)item).TextValue) + firstElem.ActualWidth);
+                    rightEdge = (double.Parse(((TextItem)(object)item).TextValue) + firstElem.ActualWidth);
                 // Each element's right edge is placed on the shared line, e.g. a line at 200 puts
                 // a 50 wide element at Left 150.
-                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetLeft(x, minLeft - x.ActualWidth));
+                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetLeft(x, rightEdge - x.ActualWidth));
                 foreach (FrameworkElement ctr in selectedElementArray)
                 {
                     isPropChanged = false;
                     ControlViewModel item1 = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                     if (item1 != null)
-                        ((TextItem)(object)item1).TextValue = (minLeft - ctr.ActualWidth).ToString();
+                        ((TextItem)(object)item1).TextValue = (rightEdge - ctr.ActualWidth).ToString();
                     isPropChanged = true;
                 }
             }
@@ -730,14 +730,14 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                double minTop = 0;
+                double bottomEdge = 0;
                 if (selectedElementArray.Count == 0)
                     return;
                 FrameworkElement firstElem = (FrameworkElement)selectedElementArray[0];
                 // Bottom edge of the first element, e.g. Top 30 and height 40 give 70, so a 20
                 // high element is placed at Top 50.
-                minTop = (Canvas.GetTop(firstElem) + firstElem.ActualHeight);
-                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetTop(x, minTop - x.ActualHeight));
+                bottomEdge = (Canvas.GetTop(firstElem) + firstElem.ActualHeight);
+                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetTop(x, bottomEdge - x.ActualHeight));
                 foreach (FrameworkElement ctr in selectedElementArray)
                 {
                     isPropChanged = false;

@@ -78,7 +78,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         // orders.
                         foreach (ControlViewModel cl in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
                         {
-                            ControlViewModel aa = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
+                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
                             if (cl.GetType().Name == "TextItem")
                             {
                                 // The copy gets a new field name: the first word of the source
@@ -94,25 +94,25 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // this session used.
                                     ControlViewModel.cnt++;
                                     ControlViewModel.cntAddField.Add(ControlViewModel.cnt);
-                                    ((TextItem)aa).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
+                                    ((TextItem)target).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
                                 }
                                 else
-                                    ((TextItem)aa).TextValue = ((TextItem)cl).TextValue;
+                                    ((TextItem)target).TextValue = ((TextItem)cl).TextValue;
                             }
                             else if (cl.GetType().Name == "ComboItem")
-                                ((ComboItem)aa).ComboValue = ((ComboItem)cl).ComboValue;
+                                ((ComboItem)target).ComboValue = ((ComboItem)cl).ComboValue;
                             else if (cl.GetType().Name == "ColorItem")
-                                ((ColorItem)aa).ItemColor = ((ColorItem)cl).ItemColor;
+                                ((ColorItem)target).ItemColor = ((ColorItem)cl).ItemColor;
                             else if (cl.GetType().Name == "FontItem")
-                                ((FontItem)aa).FontValue = ((FontItem)cl).FontValue;
+                                ((FontItem)target).FontValue = ((FontItem)cl).FontValue;
                             else if (cl.GetType().Name == "UpDownItem")
                             {
-                                ((UpDownItem)aa).TextValue = ((UpDownItem)cl).TextValue;
+                                ((UpDownItem)target).TextValue = ((UpDownItem)cl).TextValue;
                             }
                             else if (cl.GetType().Name == "CListItem")
-                                ((CListItem)aa).ComboValue = ((CListItem)cl).ComboValue;
+                                ((CListItem)target).ComboValue = ((CListItem)cl).ComboValue;
                             else if (cl.GetType().Name == "ListItem")
-                                ((ListItem)aa).TextValue = ((ListItem)cl).TextValue;
+                                ((ListItem)target).TextValue = ((ListItem)cl).TextValue;
                         }
 
                         // The paste point is applied again after the source values are copied.
@@ -185,7 +185,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                         foreach (ControlViewModel cl in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
                         {
-                            ControlViewModel aa = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
+                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
                             if (cl.GetType().Name == "TextItem")
                             {
                                 if (cl.PropertyName.Equals("FIELD NAME"))
@@ -193,23 +193,23 @@ namespace MITANIA.FrontEnd.ViewModel
                                     string tf = ((TextItem)cl).TextValue;
                                     ControlViewModel.cnt++;
                                     ControlViewModel.cntAddField.Add(ControlViewModel.cnt);
-                                    ((TextItem)aa).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
+                                    ((TextItem)target).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
                                 }
                                 else
-                                    ((TextItem)aa).TextValue = ((TextItem)cl).TextValue;
+                                    ((TextItem)target).TextValue = ((TextItem)cl).TextValue;
                             }
                             else if (cl.GetType().Name == "ComboItem")
-                                ((ComboItem)aa).ComboValue = ((ComboItem)cl).ComboValue;
+                                ((ComboItem)target).ComboValue = ((ComboItem)cl).ComboValue;
                             else if (cl.GetType().Name == "ColorItem")
-                                ((ColorItem)aa).ItemColor = ((ColorItem)cl).ItemColor;
+                                ((ColorItem)target).ItemColor = ((ColorItem)cl).ItemColor;
                             else if (cl.GetType().Name == "FontItem")
-                                ((FontItem)aa).FontValue = ((FontItem)cl).FontValue;
+                                ((FontItem)target).FontValue = ((FontItem)cl).FontValue;
                             else if (cl.GetType().Name == "UpDownItem")
-                                ((UpDownItem)aa).TextValue = ((UpDownItem)cl).TextValue;
+                                ((UpDownItem)target).TextValue = ((UpDownItem)cl).TextValue;
                             else if (cl.GetType().Name == "CListItem")
-                                ((CListItem)aa).ComboValue = ((CListItem)cl).ComboValue;
+                                ((CListItem)target).ComboValue = ((CListItem)cl).ComboValue;
                             else if (cl.GetType().Name == "ListItem")
-                                ((ListItem)aa).TextValue = ((ListItem)cl).TextValue;
+                                ((ListItem)target).TextValue = ((ListItem)cl).TextValue;
                         }
 
                         Canvas.SetLeft(c1, mpoint.X);
@@ -265,7 +265,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                         foreach (ControlViewModel cl in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
                         {
-                            ControlViewModel aa = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
+                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
                             if (cl.GetType().Name == "TextItem")
                             {
                                 if (cl.PropertyName.Equals("FIELD NAME"))
@@ -274,23 +274,23 @@ namespace MITANIA.FrontEnd.ViewModel
                                     ControlViewModel.cnt++;
                                     ControlViewModel.cntAddField.Add(ControlViewModel.cnt);
 
-                                    ((TextItem)aa).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
+                                    ((TextItem)target).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
                                 }
                                 else
-                                    ((TextItem)aa).TextValue = ((TextItem)cl).TextValue;
+                                    ((TextItem)target).TextValue = ((TextItem)cl).TextValue;
                             }
                             else if (cl.GetType().Name == "ComboItem")
-                                ((ComboItem)aa).ComboValue = ((ComboItem)cl).ComboValue;
+                                ((ComboItem)target).ComboValue = ((ComboItem)cl).ComboValue;
                             else if (cl.GetType().Name == "ColorItem")
-                                ((ColorItem)aa).ItemColor = ((ColorItem)cl).ItemColor;
+                                ((ColorItem)target).ItemColor = ((ColorItem)cl).ItemColor;
                             else if (cl.GetType().Name == "FontItem")
-                                ((FontItem)aa).FontValue = ((FontItem)cl).FontValue;
+                                ((FontItem)target).FontValue = ((FontItem)cl).FontValue;
                             else if (cl.GetType().Name == "UpDownItem")
-                                ((UpDownItem)aa).TextValue = ((UpDownItem)cl).TextValue;
+                                ((UpDownItem)target).TextValue = ((UpDownItem)cl).TextValue;
                             else if (cl.GetType().Name == "CListItem")
-                                ((CListItem)aa).ComboValue = ((CListItem)cl).ComboValue;
+                                ((CListItem)target).ComboValue = ((CListItem)cl).ComboValue;
                             else if (cl.GetType().Name == "ListItem")
-                                ((ListItem)aa).TextValue = ((ListItem)cl).TextValue;
+                                ((ListItem)target).TextValue = ((ListItem)cl).TextValue;
                         }
                         Canvas.SetLeft(c1, mpoint.X);
                         Canvas.SetTop(c1, mpoint.Y);
@@ -371,7 +371,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                         foreach (ControlViewModel cl in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
                         {
-                            ControlViewModel aa = view1.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
+                            ControlViewModel target = view1.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
                             if (cl.GetType().Name == "TextItem")
                             {
                                 if (cl.PropertyName.Equals("FIELD NAME"))
@@ -379,23 +379,23 @@ namespace MITANIA.FrontEnd.ViewModel
                                     string tf = ((TextItem)cl).TextValue;
                                     ControlViewModel.cnt++;
                                     ControlViewModel.cntAddField.Add(ControlViewModel.cnt);
-                                    ((TextItem)aa).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
+                                    ((TextItem)target).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
                                 }
                                 else
-                                    ((TextItem)aa).TextValue = ((TextItem)cl).TextValue;
+                                    ((TextItem)target).TextValue = ((TextItem)cl).TextValue;
                             }
                             else if (cl.GetType().Name == "ComboItem")
-                                ((ComboItem)aa).ComboValue = ((ComboItem)cl).ComboValue;
+                                ((ComboItem)target).ComboValue = ((ComboItem)cl).ComboValue;
                             else if (cl.GetType().Name == "ColorItem")
-                                ((ColorItem)aa).ItemColor = ((ColorItem)cl).ItemColor;
+                                ((ColorItem)target).ItemColor = ((ColorItem)cl).ItemColor;
                             else if (cl.GetType().Name == "FontItem")
-                                ((FontItem)aa).FontValue = ((FontItem)cl).FontValue;
+                                ((FontItem)target).FontValue = ((FontItem)cl).FontValue;
                             else if (cl.GetType().Name == "UpDownItem")
-                                ((UpDownItem)aa).TextValue = ((UpDownItem)cl).TextValue;
+                                ((UpDownItem)target).TextValue = ((UpDownItem)cl).TextValue;
                             else if (cl.GetType().Name == "CListItem")
-                                ((CListItem)aa).ComboValue = ((CListItem)cl).ComboValue;
+                                ((CListItem)target).ComboValue = ((CListItem)cl).ComboValue;
                             else if (cl.GetType().Name == "ListItem")
-                                ((ListItem)aa).TextValue = ((ListItem)cl).TextValue;
+                                ((ListItem)target).TextValue = ((ListItem)cl).TextValue;
                         }
 
                     }

@@ -31,12 +31,12 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 
-                double minSize = 0;
+                double targetSize = 0;
                 if (selectedElementArray.Count == 0) return;
-                minSize = ((FrameworkElement)selectedElementArray[0]).ActualWidth;
+                targetSize = ((FrameworkElement)selectedElementArray[0]).ActualWidth;
                 // The first element's ActualWidth was read before this loop, so the target does
                 // not shift while widths are being assigned.
-                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => x.Width = minSize);
+                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => x.Width = targetSize);
                 foreach (FrameworkElement sConv in selectedElementArray)
                 {
                     // The flag is cleared around each write to the property panel's Width value
@@ -45,9 +45,9 @@ namespace MITANIA.FrontEnd.ViewModel
                     // Each element carries its own property collection in CtrPCollection. Only the
                     // "Width" entry is updated, and elements without one keep their old panel
                     // text.
-                    var converter = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
-                    var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.Equals("Width"));
-                    if (CollectionResource != null) ((TextItem)CollectionResource).TextValue = minSize.ToString();
+                    var properties = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                    var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.Equals("Width"));
+                    if (CollectionResource != null) ((TextItem)CollectionResource).TextValue = targetSize.ToString();
                     isPropChanged = true;
                 }
             }
@@ -70,10 +70,10 @@ namespace MITANIA.FrontEnd.ViewModel
             {
 
 
-                var converter = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                var properties = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
                 // The first element without a "Left" entry ends the loop, so elements after it in
                 // the selection are not moved.
-                var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
+                var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                 if (CollectionResource == null)
                 {
                     break;
@@ -97,8 +97,8 @@ namespace MITANIA.FrontEnd.ViewModel
             foreach (FrameworkElement sConv in selectedElementArray)
             {
 
-                var converter = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
-                var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
+                var properties = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                 if (CollectionResource == null)
                 {
                     break;
@@ -118,8 +118,8 @@ namespace MITANIA.FrontEnd.ViewModel
             foreach (FrameworkElement sConv in selectedElementArray)
             {
 
-                var converter = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
-                var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
+                var properties = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
                 if (CollectionResource == null)
                 {
                     break;
@@ -140,8 +140,8 @@ namespace MITANIA.FrontEnd.ViewModel
             foreach (FrameworkElement sConv in selectedElementArray)
             {
 
-                var converter = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
-                var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
+                var properties = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
                 if (CollectionResource == null)
                 {
                     break;
@@ -171,18 +171,18 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
 
-                double minSize = 0;
+                double targetSize = 0;
                 if (selectedElementArray.Count == 0) return;
-                minSize = ((FrameworkElement)selectedElementArray[0]).ActualHeight;
-                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => x.Height = minSize);
+                targetSize = ((FrameworkElement)selectedElementArray[0]).ActualHeight;
+                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => x.Height = targetSize);
 
                 // Unlike the width version, isPropChanged is not touched while the "Height" text
                 // is written.
                 foreach (DependencyObject sConv in selectedElementArray)
                 {
-                    var converter = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
-                    var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.Equals("Height"));
-                    if (CollectionResource != null) ((TextItem)CollectionResource).TextValue = minSize.ToString();
+                    var properties = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                    var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.Equals("Height"));
+                    if (CollectionResource != null) ((TextItem)CollectionResource).TextValue = targetSize.ToString();
                 }
 
             }
@@ -229,8 +229,8 @@ namespace MITANIA.FrontEnd.ViewModel
                 foreach (FrameworkElement sConv in selectedElementArray)
                 {
 
-                    var converter = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
-                    var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
+                    var properties = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                    var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                     // The panel text is read back from the canvas, so it shows exactly the Left
                     // that was set.
                     if (CollectionResource != null) ((TextItem)CollectionResource).TextValue = Canvas.GetLeft(sConv).ToString();
@@ -262,8 +262,8 @@ namespace MITANIA.FrontEnd.ViewModel
                 foreach (FrameworkElement sConv in selectedElementArray)
                 {
 
-                    var converter = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
-                    var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
+                    var properties = CollectionViewSource.GetDefaultView(sConv.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                    var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
                     if (CollectionResource != null) ((TextItem)CollectionResource).TextValue = Canvas.GetTop(sConv).ToString();
 
                 }
@@ -381,11 +381,11 @@ namespace MITANIA.FrontEnd.ViewModel
                                 //ControlProperty - Gets the original value of particular property
 
                                 ActiveControl.CurrentControl = UIElem;
-                                var converter = CollectionViewSource.GetDefaultView(UIElem.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                                var properties = CollectionViewSource.GetDefaultView(UIElem.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
                                 // The property is matched by ActualPropertyName against
                                 // ControlProperty. If nothing matches, the step is dropped but
                                 // still moves to the redo list.
-                                var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.ToString() == actUndo.ControlProperty.ToString());
+                                var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.ToString() == actUndo.ControlProperty.ToString());
                                 //property collection of item
                                 if (CollectionResource != null)
                                 {
@@ -503,8 +503,8 @@ namespace MITANIA.FrontEnd.ViewModel
                             {
                                 //ControlProperty - Gets the original value of particular property
                                 ActiveControl.CurrentControl = UIElem;
-                                var converter = CollectionViewSource.GetDefaultView(UIElem.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
-                                var CollectionResource = converter.FirstOrDefault(m => m.ActualPropertyName.ToString() == actUndo.ControlProperty.ToString());
+                                var properties = CollectionViewSource.GetDefaultView(UIElem.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>;
+                                var CollectionResource = properties.FirstOrDefault(m => m.ActualPropertyName.ToString() == actUndo.ControlProperty.ToString());
                                 //property collection of item
                                 if (CollectionResource != null)
                                 {

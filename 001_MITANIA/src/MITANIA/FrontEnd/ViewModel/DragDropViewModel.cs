@@ -153,63 +153,63 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                MITANIA.FrontEnd.Controls.TwoDBarcodePanel drawingCanvas = new MITANIA.FrontEnd.Controls.TwoDBarcodePanel();
+                MITANIA.FrontEnd.Controls.TwoDBarcodePanel barcodePanel = new MITANIA.FrontEnd.Controls.TwoDBarcodePanel();
                 
-                drawingCanvas.Width = 70;
+                barcodePanel.Width = 70;
 
                 // Every new item is named "dc_" followed by CardDesignViewModel.GetMaxID. GetMaxID
                 // above depends on that "_<number>" suffix.
-                drawingCanvas.Name = "dc_" + CardDesignViewModel.GetMaxID;
+                barcodePanel.Name = "dc_" + CardDesignViewModel.GetMaxID;
 
-                Canvas.SetLeft(drawingCanvas, pos.X);
-                Canvas.SetTop(drawingCanvas, pos.Y);
+                Canvas.SetLeft(barcodePanel, pos.X);
+                Canvas.SetTop(barcodePanel, pos.Y);
 
-                drawingCanvas.Focusable = false;
-                drawingCanvas.RenderTransformOrigin = new Point(0.5, 0.5);
+                barcodePanel.Focusable = false;
+                barcodePanel.RenderTransformOrigin = new Point(0.5, 0.5);
 
                 // A design id of 0 marks an item that has not been saved yet. The property
                 // collection must be attached before SetControlPosition reads from it.
-                drawingCanvas.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType.ToString(), 0));
-                drawingCanvas.SetValue(ControlType, objType);
+                barcodePanel.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType.ToString(), 0));
+                barcodePanel.SetValue(ControlType, objType);
 
-                drawingCanvas.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
-                drawingCanvas.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(txt_PreviewMouseLeftButtonDown);
-                drawingCanvas.PreviewMouseMove += new MouseEventHandler(txt_PreviewMouseMove);
-                drawingCanvas.KeyUp += new KeyEventHandler(txt_KeyUp);
-                drawingCanvas.PreviewMouseRightButtonDown += new MouseButtonEventHandler(txt_PreviewMouseRightButtonDown);
+                barcodePanel.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
+                barcodePanel.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(txt_PreviewMouseLeftButtonDown);
+                barcodePanel.PreviewMouseMove += new MouseEventHandler(txt_PreviewMouseMove);
+                barcodePanel.KeyUp += new KeyEventHandler(txt_KeyUp);
+                barcodePanel.PreviewMouseRightButtonDown += new MouseButtonEventHandler(txt_PreviewMouseRightButtonDown);
 
-                drawingCanvas.SetValue(ControlType, objType);
-                drawingCanvas.SetValue(ControlPlace, place);
-                drawingCanvas.SetValue(DesignId, Convert.ToInt64(0));
+                barcodePanel.SetValue(ControlType, objType);
+                barcodePanel.SetValue(ControlPlace, place);
+                barcodePanel.SetValue(DesignId, Convert.ToInt64(0));
 
                 // This places the item from its property collection, and it runs before the item
                 // is added to the canvas.
-                SetControlPosition(CollectionViewSource.GetDefaultView(drawingCanvas.GetValue(CtrPCollection)), drawingCanvas);
+                SetControlPosition(CollectionViewSource.GetDefaultView(barcodePanel.GetValue(CtrPCollection)), barcodePanel);
 
-                ActiveControl.CurrentControl = drawingCanvas;
+                ActiveControl.CurrentControl = barcodePanel;
 
-                currentAdornedElement = drawingCanvas;
+                currentAdornedElement = barcodePanel;
                 // The adorner layer is looked up before the panel joins the visual tree.
                 myAdornerLayer = AdornerLayer.GetAdornerLayer(currentAdornedElement);
 
-                drawingCanvas.SizeChanged += new SizeChangedEventHandler(txt_SizeChanged);
+                barcodePanel.SizeChanged += new SizeChangedEventHandler(txt_SizeChanged);
 
-                drawingCanvas.SetValue(ControlPlace, place);
-                drawingCanvas.VerticalAlignment = VerticalAlignment.Center;
-                drawingCanvas.HorizontalAlignment = HorizontalAlignment.Center;
+                barcodePanel.SetValue(ControlPlace, place);
+                barcodePanel.VerticalAlignment = VerticalAlignment.Center;
+                barcodePanel.HorizontalAlignment = HorizontalAlignment.Center;
 
-                canDrop.Children.Add(drawingCanvas);
-                ControlDropped(drawingCanvas);
+                canDrop.Children.Add(barcodePanel);
+                ControlDropped(barcodePanel);
 
                 // The undo entry is recorded only after the item is on the canvas. An exception
                 // earlier in this method leaves no undo entry and no message.
                 actionUndoList.Add(new ActionUndo
                 {
-                    FElement = (drawingCanvas), ActionUndoId = ControlViewModel.NewActId(),
-                    CardControl = drawingCanvas.Name, CardSide = place, ElementBool = true, PropertyValue = "Add"
+                    FElement = (barcodePanel), ActionUndoId = ControlViewModel.NewActId(),
+                    CardControl = barcodePanel.Name, CardSide = place, ElementBool = true, PropertyValue = "Add"
                 });
 
-                ICollectionView _view = CollectionViewSource.GetDefaultView(drawingCanvas.GetValue(CtrPCollection));
+                ICollectionView _view = CollectionViewSource.GetDefaultView(barcodePanel.GetValue(CtrPCollection));
                 // The Width and Height properties are set to 60 after creation. The element's own
                 // Width of 70 was already assigned above.
                 ControlViewModel wNode = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Width"));
@@ -515,29 +515,29 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                MITANIA.FrontEnd.Controls.DesignControl drawingCanvas = new MITANIA.FrontEnd.Controls.DesignControl();
-                ActiveControl.CurrentControl = drawingCanvas;
-                drawingCanvas.Cursor = Cursors.SizeAll;
+                MITANIA.FrontEnd.Controls.DesignControl designControl = new MITANIA.FrontEnd.Controls.DesignControl();
+                ActiveControl.CurrentControl = designControl;
+                designControl.Cursor = Cursors.SizeAll;
                 // AllowDrop, PreviewDrop and DragEnter together let a field be dropped onto this
                 // control.
-                drawingCanvas.AllowDrop = true;
-                drawingCanvas.Name = "dc_" + CardDesignViewModel.GetMaxID;
-                drawingCanvas.IsReadOnly = true;
-                drawingCanvas.IsTabStop = false;
-                drawingCanvas.RenderTransformOrigin = new Point(0.5, 0.5);
-                drawingCanvas.Cursor = Cursors.SizeAll;
-                drawingCanvas.VerticalAlignment = VerticalAlignment.Center;
-                Canvas.SetLeft(drawingCanvas, pos.X);
-                Canvas.SetTop(drawingCanvas, pos.Y);
+                designControl.AllowDrop = true;
+                designControl.Name = "dc_" + CardDesignViewModel.GetMaxID;
+                designControl.IsReadOnly = true;
+                designControl.IsTabStop = false;
+                designControl.RenderTransformOrigin = new Point(0.5, 0.5);
+                designControl.Cursor = Cursors.SizeAll;
+                designControl.VerticalAlignment = VerticalAlignment.Center;
+                Canvas.SetLeft(designControl, pos.X);
+                Canvas.SetTop(designControl, pos.Y);
 
-                currentAdornedElement = drawingCanvas;
+                currentAdornedElement = designControl;
                 myAdornerLayer = AdornerLayer.GetAdornerLayer(currentAdornedElement);
 
                 if (objType == "DATE")
-                    drawingCanvas.Text = objType.ToString();
+                    designControl.Text = objType.ToString();
                 else if (objType == "MAGNETIC STRIPE")
                 {
-                    drawingCanvas.Background = Brushes.Black;
+                    designControl.Background = Brushes.Black;
 
                     // Once a stripe has been placed, a later stripe drop returns here, before any
                     // handler, undo entry or canvas add, so it never appears. The return also
@@ -552,17 +552,17 @@ namespace MITANIA.FrontEnd.ViewModel
                     // pass.
                     if (canDrop.ActualHeight < canDrop.ActualWidth)
                     {
-                        Canvas.SetLeft(drawingCanvas, 0);
-                        Canvas.SetTop(drawingCanvas, canDrop.ActualHeight - 55);
-                        drawingCanvas.Width = canDrop.ActualWidth;
-                        drawingCanvas.Height = 40;
+                        Canvas.SetLeft(designControl, 0);
+                        Canvas.SetTop(designControl, canDrop.ActualHeight - 55);
+                        designControl.Width = canDrop.ActualWidth;
+                        designControl.Height = 40;
                     }
                     else
                     {
-                        Canvas.SetLeft(drawingCanvas, canDrop.ActualWidth - 55);
-                        Canvas.SetTop(drawingCanvas, 0);
-                        drawingCanvas.Width = 40;
-                        drawingCanvas.Height = canDrop.ActualHeight;
+                        Canvas.SetLeft(designControl, canDrop.ActualWidth - 55);
+                        Canvas.SetTop(designControl, 0);
+                        designControl.Width = 40;
+                        designControl.Height = canDrop.ActualHeight;
                     }
                    
 
@@ -574,13 +574,13 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     // The chip has its size fixed at 50 by 45, because the min and max values
                     // equal the size on both axes.
-                    drawingCanvas.Background = UtilityFunctions.GetImageBackground(objType);
-                    drawingCanvas.Height = 45;
-                    drawingCanvas.Width = 50;
-                    drawingCanvas.MinHeight = 45;
-                    drawingCanvas.MaxHeight = 45;
-                    drawingCanvas.MinWidth = 50;
-                    drawingCanvas.MaxWidth = 50;
+                    designControl.Background = UtilityFunctions.GetImageBackground(objType);
+                    designControl.Height = 45;
+                    designControl.Width = 50;
+                    designControl.MinHeight = 45;
+                    designControl.MaxHeight = 45;
+                    designControl.MinWidth = 50;
+                    designControl.MaxWidth = 50;
 
                 }
                 else if (objType == "BARCODE")
@@ -594,48 +594,48 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 else
                 {
-                    drawingCanvas.Height = UtilityFunctions.GetDesignControlHeight(objType, txtHeight);
-                    drawingCanvas.Width = UtilityFunctions.GetDesignControlWidth(objType, txtWidth);
-                    drawingCanvas.Background = UtilityFunctions.GetImageBackground(objType);
-                    drawingCanvas.Text = objType.ToString();
+                    designControl.Height = UtilityFunctions.GetDesignControlHeight(objType, txtHeight);
+                    designControl.Width = UtilityFunctions.GetDesignControlWidth(objType, txtWidth);
+                    designControl.Background = UtilityFunctions.GetImageBackground(objType);
+                    designControl.Text = objType.ToString();
 
                 }
                 
-                drawingCanvas.ContextMenu = GetContextMenu();
-                drawingCanvas.SetValue(ControlType, objType);
-                drawingCanvas.SetValue(ControlPlace, place);
-                drawingCanvas.SetValue(DesignId, Convert.ToInt64(0));
-                drawingCanvas.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
-                drawingCanvas.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(txt_PreviewMouseLeftButtonDown);
-                drawingCanvas.PreviewMouseRightButtonDown += new MouseButtonEventHandler(txt_PreviewMouseRightButtonDown);
-                drawingCanvas.KeyUp += new KeyEventHandler(txt_KeyUp);
+                designControl.ContextMenu = GetContextMenu();
+                designControl.SetValue(ControlType, objType);
+                designControl.SetValue(ControlPlace, place);
+                designControl.SetValue(DesignId, Convert.ToInt64(0));
+                designControl.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
+                designControl.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(txt_PreviewMouseLeftButtonDown);
+                designControl.PreviewMouseRightButtonDown += new MouseButtonEventHandler(txt_PreviewMouseRightButtonDown);
+                designControl.KeyUp += new KeyEventHandler(txt_KeyUp);
                 // KeyDown and KeyUp both go to txt_KeyUp, so that handler runs twice for each key
                 // press.
-                drawingCanvas.KeyDown += new KeyEventHandler(txt_KeyUp);
-                drawingCanvas.SizeChanged += new SizeChangedEventHandler(txt_SizeChanged);
-                drawingCanvas.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(drawingCanvas.GetValue(ControlType).ToString(), 0));
+                designControl.KeyDown += new KeyEventHandler(txt_KeyUp);
+                designControl.SizeChanged += new SizeChangedEventHandler(txt_SizeChanged);
+                designControl.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(designControl.GetValue(ControlType).ToString(), 0));
 
-                drawingCanvas.PreviewDrop += new DragEventHandler(Cntr_Drop);
-                drawingCanvas.DragEnter += new DragEventHandler(Cntr_DragEnter);
-                ICollectionView _view = CollectionViewSource.GetDefaultView(drawingCanvas.GetValue(CtrPCollection));
+                designControl.PreviewDrop += new DragEventHandler(Cntr_Drop);
+                designControl.DragEnter += new DragEventHandler(Cntr_DragEnter);
+                ICollectionView _view = CollectionViewSource.GetDefaultView(designControl.GetValue(CtrPCollection));
                 if (objType == "DATE")
                 {
                     // A DATE control needs a "Field Name" property. If that property is missing,
                     // the cast below throws, and the message box in the catch shows the error.
                     ControlViewModel FLD = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Field Name"));
 
-                    drawingCanvas.Text = ((TextItem)FLD).TextValue;
+                    designControl.Text = ((TextItem)FLD).TextValue;
                 }
 
                 ControlViewModel FLD6 = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("ApplyCondition"));
                 
-                SetControlPosition(_view, drawingCanvas);
+                SetControlPosition(_view, designControl);
                  
                 // The stripe gets no PreviewMouseMove handler, so it cannot be dragged the way the
                 // other design controls can.
                 if (objType != "MAGNETIC STRIPE")
                 {
-                    drawingCanvas.PreviewMouseMove += new MouseEventHandler(txt_PreviewMouseMove);
+                    designControl.PreviewMouseMove += new MouseEventHandler(txt_PreviewMouseMove);
                 }
                 else
                 {
@@ -644,20 +644,20 @@ namespace MITANIA.FrontEnd.ViewModel
                         ((TextItem)custNode).TextValue = (canDrop.ActualHeight - 55).ToString();
                 }
                 // The Tag takes the last entry of cntAddField, or null when that list is empty.
-                drawingCanvas.Tag = ControlViewModel.cntAddField.LastOrDefault();
-                drawingCanvas.TextWrapping = TextWrapping.Wrap;
+                designControl.Tag = ControlViewModel.cntAddField.LastOrDefault();
+                designControl.TextWrapping = TextWrapping.Wrap;
                  
-                canDrop.Children.Add(drawingCanvas);
+                canDrop.Children.Add(designControl);
 
                 ControlViewModel FLD5 = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Text"));
-                actionUndoList.Add(new ActionUndo { FElement = (drawingCanvas), ActionUndoId = ControlViewModel.NewActId(), CardControl = drawingCanvas.Name, CardSide = place,  ElementBool = true, PropertyValue = "Add" });
+                actionUndoList.Add(new ActionUndo { FElement = (designControl), ActionUndoId = ControlViewModel.NewActId(), CardControl = designControl.Name, CardSide = place,  ElementBool = true, PropertyValue = "Add" });
 
                 // The z-order is updated after the control is on the canvas. ControlType is then
                 // set again before ControlDropped runs.
-                UpdateZOrder(drawingCanvas, true);
-                drawingCanvas.SetValue(ControlType, objType);
+                UpdateZOrder(designControl, true);
+                designControl.SetValue(ControlType, objType);
                 propertyNameHead = objType;
-                ControlDropped(drawingCanvas);
+                ControlDropped(designControl);
 
 
             }
