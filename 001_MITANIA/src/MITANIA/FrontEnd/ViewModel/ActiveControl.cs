@@ -428,29 +428,29 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // Only one magnetic stripe per side is allowed here.
                                     // SingleOrDefault throws if there are two, and the catch below
                                     // would then skip the rest of the update.
-                                    UIElement tempCanBackMs = CardDesignViewModel.canFront.Children.Cast<UIElement>().Where(x => (x.GetValue(DragDropViewModel.ControlType).ToString() == "MAGNETIC STRIPE")).SingleOrDefault();
-                                    if (tempCanBackMs != null)
+                                    UIElement frontStripe = CardDesignViewModel.canFront.Children.Cast<UIElement>().Where(x => (x.GetValue(DragDropViewModel.ControlType).ToString() == "MAGNETIC STRIPE")).SingleOrDefault();
+                                    if (frontStripe != null)
                                     {
-                                        ControlViewModel tempControl3 = (CollectionViewSource.GetDefaultView(tempCanBackMs.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Position"));
+                                        ControlViewModel tempControl3 = (CollectionViewSource.GetDefaultView(frontStripe.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Position"));
                                         if (tempControl3 != null)
                                         {
                                             if (((ComboItem)tempControl3).ComboValue == "BOTTOM")
-                                                Canvas.SetTop(tempCanBackMs, CardDesignViewModel.canFront.Height - 55);
+                                                Canvas.SetTop(frontStripe, CardDesignViewModel.canFront.Height - 55);
                                             else
-                                                Canvas.SetTop(tempCanBackMs, 15);
+                                                Canvas.SetTop(frontStripe, 15);
                                         }
 
                                     }
-                                    UIElement tempCanBackMs1 = CardDesignViewModel.canBack.Children.Cast<UIElement>().Where(x => (x.GetValue(DragDropViewModel.ControlType).ToString() == "MAGNETIC STRIPE")).SingleOrDefault();
-                                    if (tempCanBackMs1 != null)
+                                    UIElement backStripe = CardDesignViewModel.canBack.Children.Cast<UIElement>().Where(x => (x.GetValue(DragDropViewModel.ControlType).ToString() == "MAGNETIC STRIPE")).SingleOrDefault();
+                                    if (backStripe != null)
                                     {
-                                        ControlViewModel tempControl3 = (CollectionViewSource.GetDefaultView(tempCanBackMs1.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Position"));
+                                        ControlViewModel tempControl3 = (CollectionViewSource.GetDefaultView(backStripe.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Position"));
                                         if (tempControl3 != null)
                                         {
                                             if (((ComboItem)tempControl3).ComboValue == "BOTTOM")
-                                                Canvas.SetTop(tempCanBackMs1, CardDesignViewModel.canFront.Height - 55);
+                                                Canvas.SetTop(backStripe, CardDesignViewModel.canFront.Height - 55);
                                             else
-                                                Canvas.SetTop(tempCanBackMs1, 15);
+                                                Canvas.SetTop(backStripe, 15);
                                         }
 
                                     }
@@ -844,12 +844,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                     ICollectionView view = CollectionViewSource.GetDefaultView(((Controls.Card.CardTemplate)CurrentControl).CardProperties);
                                     if (view != null)
                                     {
-                                        ControlViewModel position = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.PropertyName.Equals("BackColor"));
-                                        if (position == null) return;
+                                        ControlViewModel backColorItem = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.PropertyName.Equals("BackColor"));
+                                        if (backColorItem == null) return;
                                         else
                                         {
                                             pi.SetValue(CurrentBackCard, ci.SelectedPath, null);
-                                            ((Panel)CurrentBackCard).Background = new SolidColorBrush(((ColorItem)position).ItemColor);
+                                            ((Panel)CurrentBackCard).Background = new SolidColorBrush(((ColorItem)backColorItem).ItemColor);
                                         }
                                     }
                                     else
@@ -875,12 +875,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                     ICollectionView view = CollectionViewSource.GetDefaultView(((Controls.Card.CardTemplate)CurrentControl).CardProperties);
                                     if (view != null)
                                     {
-                                        ControlViewModel position = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.PropertyName.Equals("FrontColor"));
-                                        if (position == null) return;
+                                        ControlViewModel frontColorItem = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.PropertyName.Equals("FrontColor"));
+                                        if (frontColorItem == null) return;
                                         else
                                         {
                                             pi.SetValue(CurrentControl, ci.SelectedPath, null);
-                                            ((Panel)CurrentControl).Background = new SolidColorBrush(((ColorItem)position).ItemColor);
+                                            ((Panel)CurrentControl).Background = new SolidColorBrush(((ColorItem)frontColorItem).ItemColor);
                                         }
                                     }
                                     else
@@ -905,13 +905,13 @@ namespace MITANIA.FrontEnd.ViewModel
                             if (view == null) return;
                             // After a new image is loaded, the Stretch mode chosen earlier is
                             // applied again to the new brush.
-                            ControlViewModel position = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Stretch"));
-                            if (position != null)
+                            ControlViewModel stretchItem = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Stretch"));
+                            if (stretchItem != null)
                             {
                                 ImageBrush brush = (ImageBrush)((Control)CurrentControl).Background;
                                 if (brush != null)
                                 {
-                                    switch (((ComboItem)position).ComboValue.ToString())
+                                    switch (((ComboItem)stretchItem).ComboValue.ToString())
                                     {
                                         case "UniformToFill":
                                             brush.Stretch = Stretch.UniformToFill;

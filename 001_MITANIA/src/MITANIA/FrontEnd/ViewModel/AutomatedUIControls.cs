@@ -1177,10 +1177,10 @@ namespace MITANIA.FrontEnd.ViewModel
         static string AddSpaces(string name)
         {
             StringBuilder result = new StringBuilder(name.Length);
-            bool first = false;
+            bool afterFirst = false;
             for (int i = 0; i < name.Length; i++)
             {
-                if (first && Char.IsUpper(name[i]))
+                if (afterFirst && Char.IsUpper(name[i]))
                 {
                     result.Append(' ');
                     result.Append(Char.ToLower(name[i]));
@@ -1188,7 +1188,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 else
                 {
                     result.Append(name[i]);
-                    first = true;
+                    afterFirst = true;
                 }
             }
             return result.ToString();

@@ -25,8 +25,8 @@ namespace MITANIA.FrontEnd.ViewModel
         public static double ChromaVal;
         public static void DrawLogoJpg(DesignControl dc, System.Drawing.Graphics g, float ctrX, float ctrY, float ctrWidth, float ctrHeight, RotateTransform rt, System.Drawing.Color bgcolor)
         {
-            var pdfHeight = dc.Height;
-            var pdfWidth = dc.Width;
+            var savedHeight = dc.Height;
+            var savedWidth = dc.Width;
             try
             {
                 var encoder = new PngBitmapEncoder();
@@ -44,7 +44,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     bitmapLogo.Freeze();
                     image.Source = bitmapLogo;
                     // dc is resized to the image's pixel size so that GetImageOfControl captures
-                    // the control at the image's natural resolution; the saved pdfWidth/pdfHeight
+                    // the control at the image's natural resolution; savedWidth/savedHeight
                     // are put back further down.
                     dc.Height = bitmapLogo.PixelHeight;
                     dc.Width = bitmapLogo.PixelWidth;
@@ -76,8 +76,8 @@ namespace MITANIA.FrontEnd.ViewModel
                             // Restores the layout size captured before dc was resized for the
                             // capture. This must run on every path that reaches here, or the
                             // control keeps the image's pixel size.
-                            dc.Width = pdfWidth;
-                            dc.Height = pdfHeight;
+                            dc.Width = savedWidth;
+                            dc.Height = savedHeight;
 
                             using (System.Drawing.Graphics gr = Graphics.FromImage(b))
                             {
@@ -99,21 +99,21 @@ namespace MITANIA.FrontEnd.ViewModel
                             // The third '_'-separated part of dc.Name selects the fill mode; a
                             // name with fewer than three parts throws here and the draw is skipped
                             // by the catch below.
-                            string Ratio = dc.Name.Split('_')[2];
-                            if (Ratio.Equals("None"))
+                            string stretchMode = dc.Name.Split('_')[2];
+                            if (stretchMode.Equals("None"))
                             {
                                 // None crops a centred slice of the element's size at 1:1 pixel
                                 // scale. When the image is smaller than the element, the source
                                 // origin goes negative.
                                 g.DrawImage(b, myRectangle, new Rectangle((b.Width / 2) - (myRectangle.Width / 2), (b.Height / 2) - (myRectangle.Height / 2), myRectangle.Width, myRectangle.Height), GraphicsUnit.Pixel);
                             }
-                            else if (Ratio.Equals("Fill"))
+                            else if (stretchMode.Equals("Fill"))
                             {
                                 // Fill stretches the whole image to the element rectangle and
                                 // ignores aspect ratio.
                                 g.DrawImage(b, myRectangle, 0, 0, b.Width, b.Height, GraphicsUnit.Pixel);
                             }
-                            else if (Ratio.Equals("UniformToFill"))
+                            else if (stretchMode.Equals("UniformToFill"))
                             {
                                 float Xper = (myRectangle.Width * 100f) / b.Width;
                                 float NewWidth = (float)((b.Width * Xper) / 100);
@@ -210,8 +210,8 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             catch (Exception ex)
             {
-                dc.Width = pdfWidth;
-                dc.Height = pdfHeight;
+                dc.Width = savedWidth;
+                dc.Height = savedHeight;
             }
         }
 
@@ -222,8 +222,8 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         public static void DrawLogoJpgBarcode(DesignControl dc, System.Drawing.Graphics g, float ctrX, float ctrY, float ctrWidth, float ctrHeight, RotateTransform rt, System.Drawing.Color bgcolor)
         {
-            var pdfHeight = dc.Height;
-            var pdfWidth = dc.Width;
+            var savedHeight = dc.Height;
+            var savedWidth = dc.Width;
             try
             {
                 var encoder = new PngBitmapEncoder();
@@ -270,8 +270,8 @@ namespace MITANIA.FrontEnd.ViewModel
                         using (Bitmap b = new Bitmap(bitmap1.Width, bitmap1.Height))
                         {
 
-                            dc.Width = pdfWidth;
-                            dc.Height = pdfHeight;
+                            dc.Width = savedWidth;
+                            dc.Height = savedHeight;
 
                             using (System.Drawing.Graphics gr = Graphics.FromImage(b))
                             {
@@ -289,16 +289,16 @@ namespace MITANIA.FrontEnd.ViewModel
 
                             // The mode is fixed here, so the layout name's mode part is not read
                             // for barcodes.
-                            string Ratio = "Fill";
-                            if (Ratio.Equals("None"))
+                            string stretchMode = "Fill";
+                            if (stretchMode.Equals("None"))
                             {
                                 g.DrawImage(b, myRectangle, new Rectangle((b.Width / 2) - (myRectangle.Width / 2), (b.Height / 2) - (myRectangle.Height / 2), myRectangle.Width, myRectangle.Height), GraphicsUnit.Pixel);
                             }
-                            else if (Ratio.Equals("Fill"))
+                            else if (stretchMode.Equals("Fill"))
                             {
                                 g.DrawImage(b, myRectangle, 0, 0, b.Width, b.Height, GraphicsUnit.Pixel);
                             }
-                            else if (Ratio.Equals("UniformToFill"))
+                            else if (stretchMode.Equals("UniformToFill"))
                             {
                                 float Xper = (myRectangle.Width * 100f) / b.Width;
                                 float NewWidth = (float)((b.Width * Xper) / 100);
@@ -375,8 +375,8 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             catch (Exception ex)
             {
-                dc.Width = pdfWidth;
-                dc.Height = pdfHeight;
+                dc.Width = savedWidth;
+                dc.Height = savedHeight;
             }
         }
 
@@ -565,18 +565,18 @@ namespace MITANIA.FrontEnd.ViewModel
                                 g.Transform = mx;
                             }
 
-                            string Ratio = dc.Name.Split('_')[2];
-                            if (Ratio.Equals("None"))
+                            string stretchMode = dc.Name.Split('_')[2];
+                            if (stretchMode.Equals("None"))
                             {
                                 g.DrawImage(img, myRectangle, new Rectangle((img.Width / 2) - (myRectangle.Width / 2), (img.Height / 2) - (myRectangle.Height / 2), myRectangle.Width, myRectangle.Height), GraphicsUnit.Pixel);
                             }
-                            else if (Ratio.Equals("Fill"))
+                            else if (stretchMode.Equals("Fill"))
                             {
                                 Rectangle destinationRectangle = new Rectangle((int)ctrX, (int)ctrY, (int)ctrWidth, (int)ctrHeight);
                                 Rectangle sourceRectangle = new Rectangle(0, 0, img.Width, img.Height);
                                 g.DrawImage(img, destinationRectangle, sourceRectangle, GraphicsUnit.Pixel);
                             }
-                            else if (Ratio.Equals("UniformToFill"))
+                            else if (stretchMode.Equals("UniformToFill"))
                             {
                                 // The cropped axis is chosen by the element's shape, not the
                                 // image's. Integer percentages truncate; for example, width 150
