@@ -700,7 +700,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     if (Convert.ToInt32((maxLen as UpDownItem).TextValue) > 40)
                     {
-                        int len=(int)MessageBox.Show(" Data exceeds the maximum length of track encoding");
+                        MessageBox.Show(" Data exceeds the maximum length of track encoding");
                     }
                     ((System.Windows.Controls.Primitives.ToggleButton)sender).IsChecked = false;
                 }
@@ -714,7 +714,7 @@ namespace MITANIA.FrontEnd.ViewModel
         private void StaticText_TextChanged(object sender, TextChangedEventArgs e)
         {
             System.Windows.Controls.TextBox txt = (System.Windows.Controls.TextBox)sender;
-            String strVal = txt.Text.ToString();
+            String strVal = txt.Text;
             for (int i = 0; i < strVal.Length; i++)
             {
                 char chr = strVal[i];

@@ -331,7 +331,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                             // lookup fails, or yields 0 so that the result equals
                                             // Step, the design's starting "Number" is shown
                                             // instead.
-                                            number = Step+Convert.ToInt32(DataEntryModel.GetAutoincrementID(Convert.ToInt32(cardid), ("Field_" + dr["DesignId"]).ToString()));
+                                            number = Step+Convert.ToInt32(DataEntryModel.GetAutoincrementID(Convert.ToInt32(cardid), "Field_" + dr["DesignId"]));
                                         }
                                         catch
                                         {}

@@ -224,19 +224,19 @@ namespace MITANIA.FrontEnd.ViewModel
 										}
 										catch (Exception ex3)
 										{
-											int num6 = (int)MessageBox.Show("Could not load records" + Environment.NewLine + ex3.Message.ToString());
+											MessageBox.Show("Could not load records" + Environment.NewLine + ex3.Message);
 										}
 									}
 								}
 							}
 							else
 							{
-								int num2 = (int)MessageBox.Show("Could Not Connect To Sql Server");
+								MessageBox.Show("Could Not Connect To Sql Server");
 							}
 						}
 						catch (Exception ex)
 						{
-							int num3 = (int)MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message.ToString());
+							MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message);
 						}
 					}
 					else if (linkedTo == "Access")
@@ -269,12 +269,12 @@ namespace MITANIA.FrontEnd.ViewModel
 							}
 							else
 							{
-								int num4 = (int)MessageBox.Show("Could Not Connect To Access");
+								MessageBox.Show("Could Not Connect To Access");
 							}
 						}
 						catch (Exception ex2)
 						{
-							int num5 = (int)MessageBox.Show("Could not Connect to Access" + Environment.NewLine + ex2.Message.ToString());
+							MessageBox.Show("Could not Connect to Access" + Environment.NewLine + ex2.Message);
 						}
 						finally
 						{

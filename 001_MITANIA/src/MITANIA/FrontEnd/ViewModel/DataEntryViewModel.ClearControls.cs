@@ -39,7 +39,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             // A field counts as auto-numbered if any of three markers says so: the
                             // inner tag equals "AUTO NUMBER", the control's tag contains "AUTO
                             // NUMBER", or the inner tag's name contains "AUTONUMBER".
-                            if (((FrameworkElement)(((FrameworkElement)(((System.Windows.Controls.Panel)(element)).Children[1])).Tag)).Tag.ToString() == "AUTO NUMBER" || ((FrameworkElement)(((System.Windows.Controls.Panel)(element)).Children[1])).Tag.ToString().Contains("AUTO NUMBER") || ((FrameworkElement)(((FrameworkElement)(((System.Windows.Controls.Panel)(element)).Children[1])).Tag)).Name.ToString().Contains("AUTONUMBER"))
+                            if (((FrameworkElement)(((FrameworkElement)(((System.Windows.Controls.Panel)(element)).Children[1])).Tag)).Tag.ToString() == "AUTO NUMBER" || ((FrameworkElement)(((System.Windows.Controls.Panel)(element)).Children[1])).Tag.ToString().Contains("AUTO NUMBER") || ((FrameworkElement)(((FrameworkElement)(((System.Windows.Controls.Panel)(element)).Children[1])).Tag)).Name.Contains("AUTONUMBER"))
                             {
                                 long step = 1; 
                                 // The part of the control name after the last underscore is the

@@ -584,7 +584,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
         private void onDeleteRecord(object param)
         {
-            if (MessageBox.Show("Are you sure want to delete this record?", Resource1.SoftwareName.ToString(), MessageBoxButton.YesNoCancel) == MessageBoxResult.Yes)
+            if (MessageBox.Show("Are you sure want to delete this record?", Resource1.SoftwareName, MessageBoxButton.YesNoCancel) == MessageBoxResult.Yes)
             {
                 if (RecordId != "")
                 {

@@ -35,7 +35,7 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         public void SetReferalPath(TextBox t)
         {
-            using (DataTable DT = DataEntryModel.GetFieldSettings(t.Name.Substring(t.Name.LastIndexOf('_') + 1).ToString()))
+            using (DataTable DT = DataEntryModel.GetFieldSettings(t.Name.Substring(t.Name.LastIndexOf('_') + 1)))
             {
                 if (DT.Rows.Count > 0)
                 {

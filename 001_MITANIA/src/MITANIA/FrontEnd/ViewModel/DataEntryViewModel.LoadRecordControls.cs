@@ -199,7 +199,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                             // after the last underscore is the DesignId. That id
                                             // selects which control's properties GetControlProp
                                             // reads below.
-                                            if (((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Name.Split(new[] { '_' }).Last().ToString() != "")
+                                            if (((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Name.Split(new[] { '_' }).Last() != "")
                                             {
                                                 PropertyDesignId = Convert.ToInt32(((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Name.Split(new[] { '_' }).Last());
                                                 if (GetControlProp("Step") != "")

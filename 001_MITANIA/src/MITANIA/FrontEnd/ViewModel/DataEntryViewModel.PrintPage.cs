@@ -574,7 +574,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     {
                                         using (var g = Graphics.FromImage(new Bitmap(1, 1)))
                                         {
-                                            var dwidth = g.MeasureString(((TextBox) element).Text.ToString(),
+                                            var dwidth = g.MeasureString(((TextBox) element).Text,
                                                 drawFont);
                                             var width = Convert.ToDouble(dwidth.Width);
                                             var height = Convert.ToDouble(dwidth.Height);
@@ -602,7 +602,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
                                     }
 
-                                    e.Graphics.DrawString(((TextBox) element).Text.ToString(), drawFont, sbFore,
+                                    e.Graphics.DrawString(((TextBox) element).Text, drawFont, sbFore,
                                         drawRect, sFormat);
                                     try
                                     {
@@ -1074,7 +1074,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         Int32.Parse(
                                             ((FrameworkElement) ((Border) element).Child).Name
                                                 .Substring(((FrameworkElement) ((Border) element).Child).Name
-                                                    .LastIndexOf('_') + 1).ToString()));
+                                                    .LastIndexOf('_') + 1)));
                                     if (imgdr != null)
                                     {
                                         // Double.Parse uses the current culture, so stored values
@@ -1102,9 +1102,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 using (var ms = new MemoryStream())
                                 {
                                     var srcImg = ((FrameworkElement) ((Border) element).Child).Name.Substring(
-                                        ((FrameworkElement) ((Border) element).Child).Name.LastIndexOf('_') + 1)
-                                        .
-                                        ToString();
+                                        ((FrameworkElement) ((Border) element).Child).Name.LastIndexOf('_') + 1);
 
                                     encoder.Save(ms);
                                     // Live-linked photos skip the database lookup and are printed
@@ -1835,7 +1833,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     {
                                         using (var g = Graphics.FromImage(new Bitmap(1, 1)))
                                         {
-                                            var dwidth = g.MeasureString(((TextBox) element).Text.ToString(),
+                                            var dwidth = g.MeasureString(((TextBox) element).Text,
                                                 drawFont);
                                             var width = Convert.ToDouble(dwidth.Width);
                                             var height = Convert.ToDouble(dwidth.Height);
@@ -1861,7 +1859,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
                                     }
 
-                                    e.Graphics.DrawString(((TextBox) element).Text.ToString(), drawFont, sbFore,
+                                    e.Graphics.DrawString(((TextBox) element).Text, drawFont, sbFore,
                                         drawRect, sFormat);
                                     try
                                     {
@@ -2263,8 +2261,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
                                     var srcImg =
                                         ((FrameworkElement) ((Border) element).Child).Name.Substring(
-                                            ((FrameworkElement) ((Border) element).Child).Name.LastIndexOf('_') + 1)
-                                            .ToString();
+                                            ((FrameworkElement) ((Border) element).Child).Name.LastIndexOf('_') + 1);
 
                                     encoder.Save(ms);
                                     if (LiveLinkId == null)

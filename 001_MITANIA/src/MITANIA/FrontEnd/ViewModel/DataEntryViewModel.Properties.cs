@@ -57,7 +57,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 // The photo id is the text after the last '_' in the image name. A name with no
                 // '_' gives LastIndexOf -1, so the whole name is used.
-                photoid = img.Name.Substring(img.Name.LastIndexOf('_') + 1).ToString();
+                photoid = img.Name.Substring(img.Name.LastIndexOf('_') + 1);
                 MITANIA.Card.FrontEnd.CropImage CImage = new MITANIA.Card.FrontEnd.CropImage();
 
                 ((CropViewModel)CImage.DataContext).livelink = LiveLinkId;

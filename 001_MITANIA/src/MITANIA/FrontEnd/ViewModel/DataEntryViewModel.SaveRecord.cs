@@ -56,18 +56,18 @@ namespace MITANIA.FrontEnd.ViewModel
                                 UIElement element = controls.Children[1];
                                 if (element.GetType() == typeof(Controls.DesignControl))
                                 {
-                                    FldNames.Append("Field_").Append(((FrameworkElement)element).Name.Substring(((FrameworkElement)element).Name.LastIndexOf("_") + 1).ToString() + ", ");
-                                    FldVal.Append("'").Append(((TextBox)element).Text.Replace("'", "''").ToString()).Append("', ");
+                                    FldNames.Append("Field_").Append(((FrameworkElement)element).Name.Substring(((FrameworkElement)element).Name.LastIndexOf("_") + 1) + ", ");
+                                    FldVal.Append("'").Append(((TextBox)element).Text.Replace("'", "''")).Append("', ");
                                 }
                                 else if (element.GetType() == typeof(Controls.Design_Combo))
                                 {
-                                    FldNames.Append("Field_").Append(((FrameworkElement)element).Name.Substring(((FrameworkElement)element).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
-                                    FldVal.Append("'").Append(((System.Windows.Controls.Primitives.Selector)element).SelectedItem.ToString().Replace("'", "''").ToString()).Append("', ");
+                                    FldNames.Append("Field_").Append(((FrameworkElement)element).Name.Substring(((FrameworkElement)element).Name.LastIndexOf("_") + 1)).Append(", ");
+                                    FldVal.Append("'").Append(((System.Windows.Controls.Primitives.Selector)element).SelectedItem.ToString().Replace("'", "''")).Append("', ");
                                 }
                                 else if (element.GetType() == typeof(Controls.Design_Date))
                                 {
-                                    FldNames.Append("Field_").Append(((FrameworkElement)element).Name.Substring(((FrameworkElement)element).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
-                                    FldVal.Append("'").Append(((AC.AvalonControlsLibrary.Controls.DateTimePicker)element).DateTimeSelected.ToString().Replace("'", "''").ToString()).Append("', ");
+                                    FldNames.Append("Field_").Append(((FrameworkElement)element).Name.Substring(((FrameworkElement)element).Name.LastIndexOf("_") + 1)).Append(", ");
+                                    FldVal.Append("'").Append(((AC.AvalonControlsLibrary.Controls.DateTimePicker)element).DateTimeSelected.ToString().Replace("'", "''")).Append("', ");
                                 }
                                 else if (element.GetType() == typeof(System.Windows.Controls.Button))
                                 {
@@ -93,11 +93,11 @@ namespace MITANIA.FrontEnd.ViewModel
                                         {
                                             if (DataAccess.ConnectionHelper.ActiveConnection == "Default")
                                             {
-                                                string dFile = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + ((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1).ToString() + "_" + ds.Tables[0].Rows[0]["Id"].ToString() + "_" + ds.Tables[0].Rows[0]["FileName"].ToString().Split('\\')[ds.Tables[0].Rows[0]["FileName"].ToString().Split('\\').Length - 1];
-                                                FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
-                                                FldVal.Append("'").Append(dFile.Replace("'", "''").ToString()).Append("', ");
+                                                string dFile = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + ((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1) + "_" + ds.Tables[0].Rows[0]["Id"].ToString() + "_" + ds.Tables[0].Rows[0]["FileName"].ToString().Split('\\')[ds.Tables[0].Rows[0]["FileName"].ToString().Split('\\').Length - 1];
+                                                FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1)).Append(", ");
+                                                FldVal.Append("'").Append(dFile.Replace("'", "''")).Append("', ");
 
-                                                FldNames.Append("Field_ImgType_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
+                                                FldNames.Append("Field_ImgType_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1)).Append(", ");
                                                 FldVal.Append("'").Append(ds.Tables[0].Rows[0]["ImageType"].ToString().Replace("'", "''")).Append("', ");
 
                                                 DataRow r = FileToCopy.NewRow();
@@ -111,10 +111,10 @@ namespace MITANIA.FrontEnd.ViewModel
                                             }
                                             else
                                             {
-                                                FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
+                                                FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1)).Append(", ");
                                                 FldVal.Append("'").Append("").Append("', ");
 
-                                                FldNames.Append("Field_ImgType_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
+                                                FldNames.Append("Field_ImgType_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1)).Append(", ");
                                                 FldVal.Append("'").Append(ds.Tables[0].Rows[0]["ImageType"].ToString().Replace("'", "''")).Append("', ");
 
                                                 Model.ImageProcess.SaveImageCrop(ds.Tables[0].Rows[0], ds.Tables[0].Rows[0]["FileName"].ToString().Replace("'", "''"));
@@ -135,10 +135,10 @@ namespace MITANIA.FrontEnd.ViewModel
                                             imgsig.Height = imgsig.Source.Height;
                                             imgsig.Width = imgsig.Source.Width;
 
-                                            FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
+                                            FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1)).Append(", ");
                                             FldVal.Append("'Signature', ");
 
-                                            FldNames.Append("Field_ImgType_" + ((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
+                                            FldNames.Append("Field_ImgType_" + ((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1)).Append(", ");
                                             FldVal.Append("'png', ");
                                         }
                                         else
@@ -156,10 +156,10 @@ namespace MITANIA.FrontEnd.ViewModel
                                             imgNoImage.Height = imgNoImage.Source.Height;
                                             imgNoImage.Width = imgNoImage.Source.Width;
 
-                                            FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
+                                            FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1)).Append(", ");
                                             FldVal.Append("'Image', ");
 
-                                            FldNames.Append("Field_ImgType_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1).ToString()).Append(", ");
+                                            FldNames.Append("Field_ImgType_").Append(((FrameworkElement)((ContentControl)element).Content).Name.Substring(((FrameworkElement)((ContentControl)element).Content).Name.LastIndexOf("_") + 1)).Append(", ");
                                             FldVal.Append("'png', ");
                                         }
                                     }
@@ -172,12 +172,12 @@ namespace MITANIA.FrontEnd.ViewModel
                             if (DataAccess.ConnectionHelper.ActiveConnection == "Oracle")
                             {
                                 string maxrec = DataAccess.ConnectionHelper.ExecuteDataTable("SELECT NVL(MAX(RecId),0)+1 FROM Card_" + CardId.ToString()).Rows[0][0].ToString();
-                                DataEntryModel.SaveDataEntry("insert into Card_" + CardId.ToString() + "(RecId, " + FldNames.ToString().Remove(FldNames.ToString().Length - 2).ToString() + ") values(" + maxrec + "," + FldVal.ToString().Remove(FldVal.ToString().Length - 2).ToString() + ")");
+                                DataEntryModel.SaveDataEntry("insert into Card_" + CardId.ToString() + "(RecId, " + FldNames.ToString().Remove(FldNames.ToString().Length - 2) + ") values(" + maxrec + "," + FldVal.ToString().Remove(FldVal.ToString().Length - 2) + ")");
                             }
                             if (DataAccess.ConnectionHelper.ActiveConnection == "Access")
-                                DataEntryModel.SaveDataEntry("insert into Card_" + CardId.ToString() + "(" + FldNames.ToString().Remove(FldNames.ToString().Length - 2).ToString() + ") values(" + FldVal.ToString().Remove(FldVal.ToString().Length - 2).ToString() + ")");
+                                DataEntryModel.SaveDataEntry("insert into Card_" + CardId.ToString() + "(" + FldNames.ToString().Remove(FldNames.ToString().Length - 2) + ") values(" + FldVal.ToString().Remove(FldVal.ToString().Length - 2) + ")");
                             else
-                                DataEntryModel.SaveDataEntry("insert into Card_" + CardId.ToString() + "(" + FldNames.ToString().Remove(FldNames.ToString().Length - 2).ToString() + ") values(" + FldVal.ToString().Remove(FldVal.ToString().Length - 2).ToString() + ");" + DataAccess.ConnectionHelper.GetLastInsertRowID);
+                                DataEntryModel.SaveDataEntry("insert into Card_" + CardId.ToString() + "(" + FldNames.ToString().Remove(FldNames.ToString().Length - 2) + ") values(" + FldVal.ToString().Remove(FldVal.ToString().Length - 2) + ");" + DataAccess.ConnectionHelper.GetLastInsertRowID);
                             ClearControls();
                         }
 
@@ -187,7 +187,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             {
                                 if (((Panel)controls).Children[1].GetType() == typeof(Controls.DesignControl))
                                 {
-                                    FldNames.Append("Field_" + ((FrameworkElement)((Panel)controls).Children[1]).Name.Substring(((FrameworkElement)((Panel)controls).Children[1]).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append(((TextBox)((Panel)controls).Children[1]).Text.Replace("'", "''").ToString()).Append("', ");
+                                    FldNames.Append("Field_" + ((FrameworkElement)((Panel)controls).Children[1]).Name.Substring(((FrameworkElement)((Panel)controls).Children[1]).Name.LastIndexOf("_") + 1)).Append("='").Append(((TextBox)((Panel)controls).Children[1]).Text.Replace("'", "''")).Append("', ");
                                     if (!saveChangesFlag && ((FrameworkElement)((Panel)controls).Children[1]).Tag != null)
                                     {
                                         switch (((FrameworkElement)((Panel)controls).Children[1]).Tag.ToString())
@@ -199,9 +199,9 @@ namespace MITANIA.FrontEnd.ViewModel
                                     }
                                 }
                                 else if (((Panel)controls).Children[1].GetType() == typeof(Controls.Design_Combo))
-                                    FldNames.Append("Field_" + ((FrameworkElement)((Panel)controls).Children[1]).Name.Substring(((FrameworkElement)((Panel)controls).Children[1]).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append(((System.Windows.Controls.Primitives.Selector)((Panel)controls).Children[1]).SelectedItem.ToString().Replace("'", "''").ToString()).Append("', ");
+                                    FldNames.Append("Field_" + ((FrameworkElement)((Panel)controls).Children[1]).Name.Substring(((FrameworkElement)((Panel)controls).Children[1]).Name.LastIndexOf("_") + 1)).Append("='").Append(((System.Windows.Controls.Primitives.Selector)((Panel)controls).Children[1]).SelectedItem.ToString().Replace("'", "''")).Append("', ");
                                 else if (((Panel)controls).Children[1].GetType() == typeof(Controls.Design_Date))
-                                    FldNames.Append("Field_").Append(((FrameworkElement)((Panel)controls).Children[1]).Name.Substring(((FrameworkElement)((Panel)controls).Children[1]).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append(((AC.AvalonControlsLibrary.Controls.DateTimePicker)((Panel)controls).Children[1]).DateTimeSelected.ToString().Replace("'", "''").ToString()).Append("', ");
+                                    FldNames.Append("Field_").Append(((FrameworkElement)((Panel)controls).Children[1]).Name.Substring(((FrameworkElement)((Panel)controls).Children[1]).Name.LastIndexOf("_") + 1)).Append("='").Append(((AC.AvalonControlsLibrary.Controls.DateTimePicker)((Panel)controls).Children[1]).DateTimeSelected.ToString().Replace("'", "''")).Append("', ");
                                 else if (((Panel)controls).Children[1].GetType() == typeof(System.Windows.Controls.Button))
                                 {
                                     try
@@ -212,8 +212,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                             {
                                                 if (DataAccess.ConnectionHelper.ActiveConnection == "Default")
                                                 {
-                                                    string dFile = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1).ToString() + "_" + ds.Tables[0].Rows[0]["Id"].ToString() + "_" + ds.Tables[0].Rows[0]["FileName"].ToString().Split('\\')[ds.Tables[0].Rows[0]["FileName"].ToString().Split('\\').Length - 1];
-                                                    FldNames.Append("Field_" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append(dFile.Replace("'", "''").ToString()).Append("', ");
+                                                    string dFile = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1) + "_" + ds.Tables[0].Rows[0]["Id"].ToString() + "_" + ds.Tables[0].Rows[0]["FileName"].ToString().Split('\\')[ds.Tables[0].Rows[0]["FileName"].ToString().Split('\\').Length - 1];
+                                                    FldNames.Append("Field_" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1)).Append("='").Append(dFile.Replace("'", "''")).Append("', ");
                                                     Model.ImageProcess.SaveImageCrop(ds.Tables[0].Rows[0], dFile);
                                                     DataRow r = FileToCopy.NewRow();
                                                     r["FromFiles"] = ds.Tables[0].Rows[0]["FileName"].ToString();
@@ -224,8 +224,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 }
                                                 else
                                                 {
-                                                    FldNames.Append("Field_" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1).ToString()).Append("=").Append("''").Append(", ");
-                                                    FldNames.Append("Field_ImgType_" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append(ds.Tables[0].Rows[0]["ImageType"].ToString().Replace("'", "''").ToString()).Append("', ");
+                                                    FldNames.Append("Field_" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1)).Append("=").Append("''").Append(", ");
+                                                    FldNames.Append("Field_ImgType_" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1)).Append("='").Append(ds.Tables[0].Rows[0]["ImageType"].ToString().Replace("'", "''")).Append("', ");
                                                     Model.ImageProcess.SaveImageCrop(ds.Tables[0].Rows[0], ds.Tables[0].Rows[0]["FileName"].ToString());
                                                 }
                                             }
@@ -243,7 +243,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 imgsig.Source = bitimg;
                                                 imgsig.Height = imgsig.Source.Height;
                                                 imgsig.Width = imgsig.Source.Width;
-                                                FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append("Signature").Append("', ");
+                                                FldNames.Append("Field_").Append(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1)).Append("='").Append("Signature").Append("', ");
                                             }
                                             else
                                             {
@@ -261,8 +261,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                                     imgNoImage.Height = imgNoImage.Source.Height;
                                                     imgNoImage.Width = imgNoImage.Source.Width;
 
-                                                    FldNames.Append("Field_" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append("Image").Append("', ");
-                                                    FldNames.Append("Field_ImgType_").Append(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append("png").Append("', ");
+                                                    FldNames.Append("Field_" + ((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1)).Append("='").Append("Image").Append("', ");
+                                                    FldNames.Append("Field_ImgType_").Append(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.Substring(((FrameworkElement)((ContentControl)((Panel)controls).Children[1]).Content).Name.LastIndexOf("_") + 1)).Append("='").Append("png").Append("', ");
                                                 }
                                             }
                                         }
@@ -278,12 +278,12 @@ namespace MITANIA.FrontEnd.ViewModel
                             foreach (UIElement controls in ((Panel)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "canBack")).Children.Cast<UIElement>())
                             {
                                 if (controls.GetType() == typeof(Controls.BarcodePanel))
-                                    FldNames.Append("Field_").Append(((FrameworkElement)controls).Name.Substring(((FrameworkElement)controls).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append(((Controls.BarcodePanel)controls).Data.Replace("'", "''").ToString()).Append("', ");
+                                    FldNames.Append("Field_").Append(((FrameworkElement)controls).Name.Substring(((FrameworkElement)controls).Name.LastIndexOf("_") + 1)).Append("='").Append(((Controls.BarcodePanel)controls).Data.Replace("'", "''")).Append("', ");
                             }
                             foreach (UIElement controls in ((Panel)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "canFront")).Children.Cast<UIElement>())
                             {
                                 if (controls.GetType() == typeof(Controls.BarcodePanel))
-                                    FldNames.Append("Field_").Append(((FrameworkElement)controls).Name.Substring(((FrameworkElement)controls).Name.LastIndexOf("_") + 1).ToString()).Append("='").Append(((Controls.BarcodePanel)controls).Data.Replace("'", "''").ToString()).Append("', ");
+                                    FldNames.Append("Field_").Append(((FrameworkElement)controls).Name.Substring(((FrameworkElement)controls).Name.LastIndexOf("_") + 1)).Append("='").Append(((Controls.BarcodePanel)controls).Data.Replace("'", "''")).Append("', ");
                             }
 
                             FldNames.Append("ModifiedDate='").Append(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));

@@ -166,7 +166,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             {
                                 // A name with more parts, such as Field_AUTONUMBER_7, passes the
                                 // second part, not the last, to GetRecordFieldNames.
-                                using (DataTable dt6 = DataEntryModel.GetRecordFieldNames(CardId, dc.ColumnName.Split('_')[1].ToString()))
+                                using (DataTable dt6 = DataEntryModel.GetRecordFieldNames(CardId, dc.ColumnName.Split('_')[1]))
                                 {
 
                                     // A field with no design row is left out of both the grid and
@@ -226,7 +226,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             // Columns with no underscore are system columns; unknown names are
                             // padded with one space on each side as the header.
-                            check = dc.ColumnName.Equals("RecId") ? "Record Id" : dc.ColumnName.Equals("AddedDate") ? "Added Date" : dc.ColumnName.Equals("AddedBy") ? "Added By" : dc.ColumnName.Equals("ModifiedDate") ? "Modified Date" : dc.ColumnName.Equals("ModifiedBy") ? "Modified By" : dc.ColumnName.Equals("Printed") ? "Print Count" : "  " + dc.ColumnName.ToString() + " ";
+                            check = dc.ColumnName.Equals("RecId") ? "Record Id" : dc.ColumnName.Equals("AddedDate") ? "Added Date" : dc.ColumnName.Equals("AddedBy") ? "Added By" : dc.ColumnName.Equals("ModifiedDate") ? "Modified Date" : dc.ColumnName.Equals("ModifiedBy") ? "Modified By" : dc.ColumnName.Equals("Printed") ? "Print Count" : "  " + dc.ColumnName + " ";
                             // IsCheckedDBCustom is kept as a zero width column, so the value stays
                             // in the row and in dtSrc while the Select checkbox shows it.
                             if (dc.ColumnName.Contains("IsCheckedDBCustom"))
@@ -389,7 +389,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // here; lines may still end with '\r', and the Trim in each comparison handles
                 // that.
                 valuefielsNames.Replace('\r', ' ');
-                string[] strprop = valuefielsNames.Split('\n').ToArray();
+                string[] strprop = valuefielsNames.Split('\n');
 
                 // Each child panel is expected to hold the edit control at index 1; a panel with
                 // fewer children throws and ends the whole scan.
@@ -412,7 +412,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         // This compares references, so it is true only when Tag
                                         // holds that very string instance.
                                         if (o2.Tag == (object)"AUTO NUMBER")
-                                            o2.Name = "Field_AUTONUMBER_" + o2.Name.ToString().Split('_')[o2.Name.ToString().Split('_').Length - 1];
+                                            o2.Name = "Field_AUTONUMBER_" + o2.Name.Split('_')[o2.Name.Split('_').Length - 1];
                                         DragDropViewModel.stkpanel = new StackPanel();
                                         o2.Tag = DragDropViewModel.stkpanel;
                                     }
@@ -516,7 +516,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 int result = 0;
 
-                string[] strPC = valuefielsId.Split('\n').ToArray();
+                string[] strPC = valuefielsId.Split('\n');
                 // If the final entry is not a number it is taken as fixed text and always fills
                 // the last slot.
                 bool checkifan = Int32.TryParse(strPC[strPC.Length - 1], out result);
@@ -569,7 +569,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 if (valuefielsId != null && valuefielsId != string.Empty)
                 {
-                    string[] strPC = valuefielsId.Split('\n').ToArray();
+                    string[] strPC = valuefielsId.Split('\n');
                     foreach (string sample in strPC)
                     {
                         // Contains matches parts of names, so id 1 also matches Field_12;
@@ -603,7 +603,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 if (valuefielsId != null && valuefielsId != string.Empty)
                 {
-                    string[] strPC = valuefielsId.Split('\n').ToArray();
+                    string[] strPC = valuefielsId.Split('\n');
                     foreach (string sample in strPC)
                     {
                         if (tx.Name.Contains(sample))

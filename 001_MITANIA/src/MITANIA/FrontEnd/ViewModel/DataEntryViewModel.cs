@@ -187,7 +187,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message.ToString());
+                    MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message);
                 }
 
             }
@@ -347,7 +347,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message.ToString());
+                    MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message);
                 }
             }
             else if (LiveLinkId["LinkedTo"].ToString() == "Access")
@@ -583,7 +583,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Could not Connect to Access" + Environment.NewLine + ex.Message.ToString());
+                    MessageBox.Show("Could not Connect to Access" + Environment.NewLine + ex.Message);
                 }
             }
             else if (LiveLinkId["LinkedTo"].ToString() == "Excel")

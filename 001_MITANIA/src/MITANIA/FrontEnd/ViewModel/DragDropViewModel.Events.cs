@@ -159,7 +159,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             ActionUndoId = newActId,
                             CardSide = currentAdornedElement.GetValue(ControlPlace).ToString(),
-                            CardControl = currentAdornedElement.Name.ToString(),
+                            CardControl = currentAdornedElement.Name,
                             ControlProperty = "Top",
                             PropertyValue = Canvas.GetTop(currentAdornedElement).ToString()
                         });
@@ -167,7 +167,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             ActionUndoId = newActId,
                             CardSide = currentAdornedElement.GetValue(ControlPlace).ToString(),
-                            CardControl = currentAdornedElement.Name.ToString(),
+                            CardControl = currentAdornedElement.Name,
                             ControlProperty = "Left",
                             PropertyValue = Canvas.GetLeft(currentAdornedElement).ToString()
                         });

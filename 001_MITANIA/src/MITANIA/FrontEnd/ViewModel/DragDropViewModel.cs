@@ -67,7 +67,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                             if (child.GetValue(ControlType).ToString() == "SMART CARD")
                             {
-                                int i = (int)MessageBox.Show("Smartcard already added.");
+                                MessageBox.Show("Smartcard already added.");
                                 return;
                             }
                         }
@@ -80,7 +80,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                             if (child.GetValue(ControlType).ToString() == "SMART CARD")
                             {
-                                int i = (int)MessageBox.Show("Smartcard already added.");
+                                MessageBox.Show("Smartcard already added.");
                                 return;
                             }
                         }
@@ -666,7 +666,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 
                 // Unlike the other draw methods, this one shows the exception's message to the
                 // user instead of swallowing it.
-                int i = (int)MessageBox.Show(ex.Message); }
+                MessageBox.Show(ex.Message); }
         }
     }
 }
