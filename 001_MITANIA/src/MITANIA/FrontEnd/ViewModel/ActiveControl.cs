@@ -42,7 +42,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
                 if (di.Printersettings != null)
                 {
-                    if (tc.CanConvertFrom(Type.GetType(di.Printersettings.GetType().ToString())))
+                    if (tc.CanConvertFrom(di.Printersettings.GetType()))
                     {
                         var x = tc.ConvertFromString(di.Printersettings.ToString());
                         pi.SetValue(CurrentControl, x, null);
@@ -68,7 +68,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (pi != null)
                 {
                     System.ComponentModel.TypeConverter tc = TypeDescriptor.GetConverter(pi.PropertyType);
-                    if (tc.CanConvertFrom(Type.GetType(ti.TextValue.GetType().ToString())))
+                    if (tc.CanConvertFrom(ti.TextValue.GetType()))
                     {
                         // While a multi-selection is being edited from the panel and no drag is in
                         // progress, the change goes through PropertyChange to every selected
@@ -358,7 +358,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             if (ci.ComboValue != null)
                             {
-                                if (tc.CanConvertFrom(Type.GetType(ci.ComboValue.GetType().ToString())))
+                                if (tc.CanConvertFrom(ci.ComboValue.GetType()))
                                 {
                                     try
                                     {
@@ -385,11 +385,11 @@ namespace MITANIA.FrontEnd.ViewModel
                                 // after them. Swapping the two below turns the card, so a 300 x
                                 // 200 card becomes 200 x 300. A NaN side means the size was never
                                 // set explicitly, and then nothing is swapped.
-                                double height = (double)CurrentControl.Height;
+                                double height = CurrentControl.Height;
                                 ((CardDesignViewModel)CurrentControl.DataContext).CardOrientation = ci.ComboValue;
                                 CardProperty.CardOrientation = ci.ComboValue;
                                 ((Controls.Card.CardTemplate)CurrentControl).CardOrientation = ci.ComboValue;
-                                double width = (double)CurrentControl.Width;
+                                double width = CurrentControl.Width;
                                 if (double.IsNaN(height) || double.IsNaN(width)) return;
                                 CurrentControl.Height = width;
                                 CurrentControl.Width = height;
@@ -635,7 +635,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 PropertyInfo pi = CurrentControl.GetType().GetProperty(cl.ActualPropertyName.ToString());
                 if (pi == null) return;
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
-                if (tc.CanConvertFrom(Type.GetType(cl.ComboValue.GetType().ToString())))
+                if (tc.CanConvertFrom(cl.ComboValue.GetType()))
                 {
                     var x = tc.ConvertFromString(cl.ComboValue.ToString());
                     pi.SetValue(CurrentControl, x, null);
@@ -654,7 +654,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 PropertyInfo pi = CurrentControl.GetType().GetProperty(di.ActualPropertyName.ToString());
                 if (pi == null) return;
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
-                if (tc.CanConvertFrom(Type.GetType(di.DateValue.GetType().ToString())))
+                if (tc.CanConvertFrom(di.DateValue.GetType()))
                 {
                     var x = tc.ConvertFromString(di.DateValue.ToString());
                     pi.SetValue(CurrentControl, x, null);
@@ -674,7 +674,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (pi != null)
                 {
                     System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
-                    if (!tc.CanConvertFrom(Type.GetType(ui.TextValue.GetType().ToString()))) return;
+                    if (!tc.CanConvertFrom(ui.TextValue.GetType())) return;
                     var x = tc.ConvertFromString(ui.TextValue);
                     // Only while the button is held (pressedbool) does a multi-selection get the
                     // value. FontSize goes through PropertyChange, and other properties are set
@@ -748,7 +748,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     return;
                 }
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
-                if (!tc.CanConvertFrom(Type.GetType(ci.FontValue.GetType().ToString()))) return;
+                if (!tc.CanConvertFrom(ci.FontValue.GetType())) return;
                 var x = tc.ConvertFromString(ci.FontValue);
                 if (DragDropViewModel.isPropHandlerInvoked && DragDropViewModel.selectedElementArray.Count > 0 && DragDropViewModel.isPropChanged)
                     PropertyChange.OnFontPropertySet(ci.PropertyName, x);
@@ -777,7 +777,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     return;
                 }
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
-                if (!tc.CanConvertFrom(Type.GetType(ci.FontValue.GetType().ToString()))) return;
+                if (!tc.CanConvertFrom(ci.FontValue.GetType())) return;
                 var x = tc.ConvertFromString(ci.FontValue);
                 if (DragDropViewModel.isPropHandlerInvoked && DragDropViewModel.selectedElementArray.Count > 0 && DragDropViewModel.isPropChanged)
                     PropertyChange.OnFontPropertySet(ci.PropertyName, x);

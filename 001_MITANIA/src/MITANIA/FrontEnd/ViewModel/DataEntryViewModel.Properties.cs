@@ -80,15 +80,15 @@ namespace MITANIA.FrontEnd.ViewModel
                             // The source name maps to a crop-dialog index: "Photo From File" 0,
                             // "TWAIN" 1, "Refer Path" 2, "Web Cameras" 3. Any other value leaves
                             // selindex unchanged.
-                            if (((ComboItem)(object)cvm).ComboValue == "Photo From File")
+                            if (((ComboItem)cvm).ComboValue == "Photo From File")
                                 CImage.selindex = 0;
-                            else if (((ComboItem)(object)cvm).ComboValue == "TWAIN")
+                            else if (((ComboItem)cvm).ComboValue == "TWAIN")
                                 CImage.selindex = 1;
 
-                            else if (((ComboItem)(object)cvm).ComboValue == "Refer Path")
+                            else if (((ComboItem)cvm).ComboValue == "Refer Path")
                                 CImage.selindex = 2;
 
-                            else if (((ComboItem)(object)cvm).ComboValue == "Web Cameras")
+                            else if (((ComboItem)cvm).ComboValue == "Web Cameras")
                                 CImage.selindex = 3;
 
                         }
@@ -109,7 +109,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             // These are static fields, so the colours and width apply to every
                             // later signature capture until another card image sets them.
-                            DalnoTia.View.Admin.SignatureCapture.pencolor = ((ColorItem)(object)cvm).ItemColor.ToString();
+                            DalnoTia.View.Admin.SignatureCapture.pencolor = ((ColorItem)cvm).ItemColor.ToString();
                         }
 
                         cvm = (from m in cv.SourceCollection as IEnumerable<ControlViewModel>
@@ -117,7 +117,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                select m).FirstOrDefault();
                         if (cvm != null)
                         {
-                            DalnoTia.View.Admin.SignatureCapture.backcolor = ((ColorItem)(object)cvm).ItemColor.ToString();
+                            DalnoTia.View.Admin.SignatureCapture.backcolor = ((ColorItem)cvm).ItemColor.ToString();
                         }
                         cvm = (from m in cv.SourceCollection as IEnumerable<ControlViewModel>
                                where m.ActualPropertyName.Equals("Pen Thickness")
@@ -126,7 +126,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             // int.Parse throws on an empty or non-numeric thickness, and the catch
                             // below then skips "Signature Source".
-                            DalnoTia.View.Admin.SignatureCapture.penwidth = int.Parse(((UpDownItem)(object)cvm).TextValue.ToString());
+                            DalnoTia.View.Admin.SignatureCapture.penwidth = int.Parse(((UpDownItem)cvm).TextValue.ToString());
                         }
 
                         cvm = (from m in cv.SourceCollection as IEnumerable<ControlViewModel>
@@ -135,9 +135,9 @@ namespace MITANIA.FrontEnd.ViewModel
 
                         if (cvm != null)
                         {
-                            if (((ComboItem)(object)cvm).ComboValue == "SIGNATURE FROM FILE")
+                            if (((ComboItem)cvm).ComboValue == "SIGNATURE FROM FILE")
                                 CImage.selindex = 0;
-                            else if (((ComboItem)(object)cvm).ComboValue == "SIGNATURE CAPTURE PAD")
+                            else if (((ComboItem)cvm).ComboValue == "SIGNATURE CAPTURE PAD")
                                 CImage.selindex = 1;
                         }
 

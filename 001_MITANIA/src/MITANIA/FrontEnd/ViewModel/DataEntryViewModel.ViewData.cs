@@ -401,7 +401,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         if (o1.GetType() == typeof(DesignControl))
                         {
-                            TextBox o3 = (TextBox)(object)o1;
+                            TextBox o3 = (TextBox)o1;
                             DesignControl o2 = (DesignControl)o3.Tag;
                             foreach (var strcolumn in strprop)
                             {
@@ -436,7 +436,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         }
                         else if (o1.GetType() == typeof(Design_Date))
                         {
-                            AC.AvalonControlsLibrary.Controls.DateTimePicker o3 = (AC.AvalonControlsLibrary.Controls.DateTimePicker)(object)o1;
+                            AC.AvalonControlsLibrary.Controls.DateTimePicker o3 = (AC.AvalonControlsLibrary.Controls.DateTimePicker)o1;
                             DesignControl o2 = (DesignControl)o3.Tag;
                             foreach (var strcolumn in strprop)
                             {
@@ -456,7 +456,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         }
                         else if (o1.GetType() == typeof(Design_Combo))
                         {
-                            ComboBox o3 = (ComboBox)(object)o1;
+                            ComboBox o3 = (ComboBox)o1;
                             DesignControl o2 = ((DesignControl)o3.Tag);
                             foreach (var strcolumn in strprop)
                             {

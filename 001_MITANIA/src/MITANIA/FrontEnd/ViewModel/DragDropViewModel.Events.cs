@@ -30,11 +30,11 @@ namespace MITANIA.FrontEnd.ViewModel
                     foreach (UIElement ui in CardDesignViewModel.canBack.Children)
                     {
                         if (ui.GetType() == typeof(MITANIA.FrontEnd.Controls.RectangleControl))
-                            ((TextBoxBase)(object)ui).IsReadOnly = true;
+                            ((TextBoxBase)ui).IsReadOnly = true;
                         if (ui.GetType() == typeof(MITANIA.FrontEnd.Controls.EllipseControl))
-                            ((TextBoxBase)(object)ui).IsReadOnly = true;
+                            ((TextBoxBase)ui).IsReadOnly = true;
                         if (ui.GetType() == typeof(MITANIA.FrontEnd.Controls.DesignControl))
-                            ((TextBoxBase)(object)ui).IsReadOnly = true;
+                            ((TextBoxBase)ui).IsReadOnly = true;
                     }
 
                 }
@@ -47,11 +47,11 @@ namespace MITANIA.FrontEnd.ViewModel
                     foreach (UIElement ui in CardDesignViewModel.canFront.Children)
                     {
                         if (ui.GetType() == typeof(MITANIA.FrontEnd.Controls.RectangleControl))
-                            ((TextBoxBase)(object)ui).IsReadOnly = true;
+                            ((TextBoxBase)ui).IsReadOnly = true;
                         if (ui.GetType() == typeof(MITANIA.FrontEnd.Controls.EllipseControl))
-                            ((TextBoxBase)(object)ui).IsReadOnly = true;
+                            ((TextBoxBase)ui).IsReadOnly = true;
                         if (ui.GetType() == typeof(MITANIA.FrontEnd.Controls.DesignControl))
-                            ((TextBoxBase)(object)ui).IsReadOnly = true;
+                            ((TextBoxBase)ui).IsReadOnly = true;
                     }
                 }
                 catch
@@ -92,7 +92,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         ControlViewModel item = (CollectionViewSource.GetDefaultView((ICollectionView)currentAdornedElement.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Position"));
                         if (item != null)
                         {
-                            if (((ComboItem)(object)item).ComboValue.ToString() == "BOTTOM")
+                            if (((ComboItem)item).ComboValue.ToString() == "BOTTOM")
                             {
                                 // A stripe wider than tall lies horizontally, so the vertical
                                 // midline of the card decides its side; a taller stripe is judged
@@ -103,12 +103,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // midpoint, e.g. on a 340 high card a BOTTOM stripe becomes
                                     // TOP when the pointer Y drops below 170.
                                     if (e.GetPosition(myCard).Y < myCard.ActualHeight / 2)
-                                        ((ComboItem)(object)item).ComboValue = "TOP";
+                                        ((ComboItem)item).ComboValue = "TOP";
                                 }
                                 else
                                 {
                                     if (e.GetPosition(myCard).X < myCard.ActualWidth / 2)
-                                        ((ComboItem)(object)item).ComboValue = "TOP";
+                                        ((ComboItem)item).ComboValue = "TOP";
                                 }
                             }
                             else
@@ -119,12 +119,12 @@ namespace MITANIA.FrontEnd.ViewModel
                                 if (currentAdornedElement.ActualHeight < currentAdornedElement.ActualWidth)
                                 {
                                     if (e.GetPosition(myCard).Y > myCard.ActualHeight / 2)
-                                        ((ComboItem)(object)item).ComboValue = "BOTTOM";
+                                        ((ComboItem)item).ComboValue = "BOTTOM";
                                 }
                                 else
                                 {
                                     if (e.GetPosition(myCard).X > myCard.ActualWidth / 2)
-                                        ((ComboItem)(object)item).ComboValue = "BOTTOM";
+                                        ((ComboItem)item).ComboValue = "BOTTOM";
                                 }
                             }
                         }
@@ -215,7 +215,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             ControlViewModel item = (dtview.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                             if (item != null)
                             {
-                                TextItem twSrc = (TextItem)(object)item;
+                                TextItem twSrc = (TextItem)item;
                                 var lleft = Canvas.GetLeft(currentAdornedElement);
                                 if (lleft == double.NaN)
                                 {
@@ -223,17 +223,15 @@ namespace MITANIA.FrontEnd.ViewModel
                                 }
                                 // Property grid values are shown rounded to whole units, e.g. 12.6
                                 // is written as "13".
-                                string what = ((double)lleft).ToString("0").ToString();
-                                twSrc.TextValue = what;
+                                twSrc.TextValue = lleft.ToString("0");
                             }
 
                             ControlViewModel item1 = (dtview.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
                             if (item1 != null)
                             {
-                                TextItem twSrc = (TextItem)(object)item1;
+                                TextItem twSrc = (TextItem)item1;
                                 var ltop = Canvas.GetTop(currentAdornedElement);
-                                string what = ((double)ltop).ToString("0").ToString();
-                                twSrc.TextValue = what;
+                                twSrc.TextValue = ltop.ToString("0");
                             }
 
                             if (panel != null)
@@ -431,11 +429,11 @@ namespace MITANIA.FrontEnd.ViewModel
                         ICollectionView dtview2 = CollectionViewSource.GetDefaultView((ICollectionView)element.Parent.GetValue(CtrPCollection));
                         ControlViewModel item2 = (dtview2.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Width"));
                         if (item2 != null)
-                            ((TextItem)(object)item2).TextValue = element.ActualWidth.ToString();
+                            ((TextItem)item2).TextValue = element.ActualWidth.ToString();
 
                         ControlViewModel item3 = (dtview2.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Height"));
                         if (item3 != null)
-                            ((TextItem)(object)item3).TextValue = element.ActualHeight.ToString();
+                            ((TextItem)item3).TextValue = element.ActualHeight.ToString();
                     }
                 }
                 else
@@ -458,14 +456,14 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         // Values are compared before writing so a size change that rounds to the
                         // same integer does not raise another property change.
-                        if (((TextItem)(object)item1).TextValue != ((int)element.ActualWidth).ToString())
-                            ((TextItem)(object)item1).TextValue = ((int)element.ActualWidth).ToString();
+                        if (((TextItem)item1).TextValue != ((int)element.ActualWidth).ToString())
+                            ((TextItem)item1).TextValue = ((int)element.ActualWidth).ToString();
                     }
                     ControlViewModel item2 = (dtview.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Height"));
                     if (item2 != null)
                     {
-                        if (((TextItem)(object)item2).TextValue != ((int)element.ActualHeight).ToString())
-                            ((TextItem)(object)item2).TextValue = ((int)element.ActualHeight).ToString();
+                        if (((TextItem)item2).TextValue != ((int)element.ActualHeight).ToString())
+                            ((TextItem)item2).TextValue = ((int)element.ActualHeight).ToString();
                     }
 
                     //Changed for barcodepanel
@@ -624,7 +622,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     isPropChanged = false;
                     ControlViewModel item = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                     if (item != null)
-                        ((TextItem)(object)item).TextValue = minLeft.ToString();
+                        ((TextItem)item).TextValue = minLeft.ToString();
                     isPropChanged = true;
                 }
                 ControlLoading = false;
@@ -655,7 +653,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     isPropChanged = false;
                     ControlViewModel item = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                     if (item != null)
-                        ((TextItem)(object)item).TextValue = (centerX - ctr.ActualWidth / 2).ToString();
+                        ((TextItem)item).TextValue = (centerX - ctr.ActualWidth / 2).ToString();
                     isPropChanged = true;
                 }
             }
@@ -681,7 +679,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // The right edge uses the first element's Left from the property grid, not from
                 // the canvas; if no Left item exists, rightEdge stays 0.
                 if (item != null)
-                    rightEdge = (double.Parse(((TextItem)(object)item).TextValue) + firstElem.ActualWidth);
+                    rightEdge = (double.Parse(((TextItem)item).TextValue) + firstElem.ActualWidth);
                 // Each element's right edge is placed on the shared line, e.g. a line at 200 puts
                 // a 50 wide element at Left 150.
                 selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetLeft(x, rightEdge - x.ActualWidth));
@@ -690,7 +688,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     isPropChanged = false;
                     ControlViewModel item1 = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                     if (item1 != null)
-                        ((TextItem)(object)item1).TextValue = (rightEdge - ctr.ActualWidth).ToString();
+                        ((TextItem)item1).TextValue = (rightEdge - ctr.ActualWidth).ToString();
                     isPropChanged = true;
                 }
             }
@@ -715,7 +713,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     isPropChanged = false;
                     ControlViewModel item = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
                     if (item != null)
-                        ((TextItem)(object)item).TextValue = minTop.ToString();
+                        ((TextItem)item).TextValue = minTop.ToString();
                     isPropChanged = true;
                 }
             }
@@ -743,7 +741,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     isPropChanged = false;
                     ControlViewModel item = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
                     if (item != null)
-                        ((TextItem)(object)item).TextValue = Canvas.GetTop(ctr).ToString();
+                        ((TextItem)item).TextValue = Canvas.GetTop(ctr).ToString();
                     isPropChanged = true;
                 }
             }
