@@ -357,7 +357,7 @@ namespace MITANIA.FrontEnd.ViewModel
             sendBuffer[6] = 0x00;            
             sendBuffer[7] = (byte)blockno;
             sendBuffer[8] = 0x60;
-            sendBuffer[9] = (byte)int.Parse("0");
+            sendBuffer[9] = 0;
 
             sendbufferlen = 10;
             receivebufferlen = 255;
@@ -402,7 +402,7 @@ namespace MITANIA.FrontEnd.ViewModel
             String key = "FFFFFFFFFFFF";
             byte[] keyData = HexToBytenByteToHex.GetBytes(key, out discarded);
 
-            keyStructure = int.Parse("0");
+            keyStructure = 0;
 
             bcla = 0xFF;
             bins = 0x82;

@@ -61,7 +61,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         c1.SetValue(ControlPlace, currentcanvas);
                         // A pasted shape always starts with DesignId 0, even when it was cut. Only
                         // the generic branch carries the source DesignId over on a cut.
-                        c1.SetValue(DesignId, Convert.ToInt64(0));
+                        c1.SetValue(DesignId, 0L);
                         c1.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
                         c1.PreviewMouseMove += txt_PreviewMouseMove;
                         c1.SizeChanged += txt_SizeChanged;
@@ -172,7 +172,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         c1.SetValue(CtrPCollection, ControlViewModel.GetControlProperty("LINE", 0));
                         c1.SetValue(ControlType, "LINE");
                         c1.SetValue(ControlPlace, currentcanvas);
-                        c1.SetValue(DesignId, Convert.ToInt64(0));
+                        c1.SetValue(DesignId, 0L);
                         c1.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
                         c1.PreviewMouseMove += txt_PreviewMouseMove;
                         c1.SizeChanged += txt_SizeChanged;
@@ -252,7 +252,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         c1.SetValue(CtrPCollection, ControlViewModel.GetControlProperty("ELLIPSE", 0));
                         c1.SetValue(ControlType, "ELLIPSE");
                         c1.SetValue(ControlPlace, currentcanvas);
-                        c1.SetValue(DesignId, Convert.ToInt64(0));
+                        c1.SetValue(DesignId, 0L);
                         c1.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
                         c1.PreviewMouseMove += txt_PreviewMouseMove;
                         c1.SizeChanged += txt_SizeChanged;
@@ -432,7 +432,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         CutCopyElement = null;
                     }
                     else if (CutCopyAction == "Copy")
-                        fr.SetValue(DesignId, Convert.ToInt64(0));
+                        fr.SetValue(DesignId, 0L);
                     ICollectionView ctlPropCollection = CollectionViewSource.GetDefaultView(fr.GetValue(CtrPCollection));
 
 

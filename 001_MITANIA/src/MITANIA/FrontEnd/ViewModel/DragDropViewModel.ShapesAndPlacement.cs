@@ -45,7 +45,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 c1.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType, 0));
                 c1.SetValue(ControlType, objType);
                 c1.SetValue(ControlPlace, place);
-                c1.SetValue(DesignId, Convert.ToInt64(0));
+                c1.SetValue(DesignId, 0L);
                 c1.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
                 c1.PreviewMouseMove += txt_PreviewMouseMove;
                 c1.SizeChanged += txt_SizeChanged;

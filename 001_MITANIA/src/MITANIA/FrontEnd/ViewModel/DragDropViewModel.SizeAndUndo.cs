@@ -304,7 +304,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     // Any other side is skipped but still gets a redo entry and is still removed
                     // from the undo list.
                     ActionUndo actUndo = ac;
-                    if (actUndo.CardSide == Convert.ToString("Front"))
+                    if (actUndo.CardSide == "Front")
                     {
                         // The element is matched by its Name against CardControl. It can be null
                         // when no child has that name, for example after a delete.

@@ -169,7 +169,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 // A design id of 0 marks an item that has not been saved yet. The property
                 // collection must be attached before SetControlPosition reads from it.
-                barcodePanel.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType.ToString(), 0));
+                barcodePanel.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType, 0));
                 barcodePanel.SetValue(ControlType, objType);
 
                 barcodePanel.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
@@ -180,7 +180,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 barcodePanel.SetValue(ControlType, objType);
                 barcodePanel.SetValue(ControlPlace, place);
-                barcodePanel.SetValue(DesignId, Convert.ToInt64(0));
+                barcodePanel.SetValue(DesignId, 0L);
 
                 // This places the item from its property collection, and it runs before the item
                 // is added to the canvas.
@@ -214,10 +214,10 @@ namespace MITANIA.FrontEnd.ViewModel
                 // Width of 70 was already assigned above.
                 ControlViewModel wNode = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Width"));
                 if (wNode != null)
-                    ((TextItem)wNode).TextValue = Convert.ToString(60);
+                    ((TextItem)wNode).TextValue = "60";
                 ControlViewModel hNode = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Height"));
                 if (hNode != null)
-                    ((TextItem)hNode).TextValue = Convert.ToString(60);
+                    ((TextItem)hNode).TextValue = "60";
             }
             catch (Exception) { }
         }
@@ -234,7 +234,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 stkpanel.Focusable = false;
                 stkpanel.RenderTransformOrigin = new Point(0.5, 0.5);
 
-                stkpanel.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType.ToString(), 0));
+                stkpanel.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType, 0));
                 stkpanel.SetValue(ControlType, objType);
 
                 stkpanel.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
@@ -245,7 +245,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 stkpanel.SetValue(ControlType, objType);
                 stkpanel.SetValue(ControlPlace, place);
-                stkpanel.SetValue(DesignId, Convert.ToInt64(0));
+                stkpanel.SetValue(DesignId, 0L);
 
                 SetControlPosition(CollectionViewSource.GetDefaultView(stkpanel.GetValue(CtrPCollection)), stkpanel);
 
@@ -479,10 +479,10 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 Canvas.SetLeft(myLine, pos.X);
                 Canvas.SetTop(myLine, pos.Y);
-                myLine.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType.ToString(), 0));
+                myLine.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType, 0));
                 myLine.SetValue(ControlType, objType);
                 myLine.SetValue(ControlPlace, place);
-                myLine.SetValue(DesignId, Convert.ToInt64(0));
+                myLine.SetValue(DesignId, 0L);
                 myLine.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(txt_PreviewMouseLeftButtonDown);
                 myLine.PreviewMouseMove += new MouseEventHandler(txt_PreviewMouseMove);
                 myLine.SizeChanged += new SizeChangedEventHandler(txt_SizeChanged);
@@ -534,7 +534,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 myAdornerLayer = AdornerLayer.GetAdornerLayer(currentAdornedElement);
 
                 if (objType == "DATE")
-                    designControl.Text = objType.ToString();
+                    designControl.Text = objType;
                 else if (objType == "MAGNETIC STRIPE")
                 {
                     designControl.Background = Brushes.Black;
@@ -604,7 +604,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 designControl.ContextMenu = GetContextMenu();
                 designControl.SetValue(ControlType, objType);
                 designControl.SetValue(ControlPlace, place);
-                designControl.SetValue(DesignId, Convert.ToInt64(0));
+                designControl.SetValue(DesignId, 0L);
                 designControl.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
                 designControl.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(txt_PreviewMouseLeftButtonDown);
                 designControl.PreviewMouseRightButtonDown += new MouseButtonEventHandler(txt_PreviewMouseRightButtonDown);
