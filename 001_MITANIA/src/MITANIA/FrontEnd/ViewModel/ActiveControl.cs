@@ -979,10 +979,6 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (ci.PropertyName == "BackColor" && CurrentBackCard != null)
                 {
                     ICollectionView view = CollectionViewSource.GetDefaultView(((Controls.Card.CardTemplate)CurrentControl).CardProperties);
-                    if (view != null)
-                    {
-                        ControlViewModel backPosition = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.PropertyName.Contains("BackImage"));
-                    }
                     // The back colour is always written to CurrentBackCard, whichever control is
                     // selected. BackgroundColor keeps the colour as text for the template.
                     pi.SetValue(CurrentBackCard, new System.Windows.Media.SolidColorBrush(ci.ItemColor), null);
@@ -992,10 +988,6 @@ namespace MITANIA.FrontEnd.ViewModel
                 else if (ci.PropertyName == "FrontColor" && CurrentControl != null)
                 {
                     ICollectionView view = CollectionViewSource.GetDefaultView(((Controls.Card.CardTemplate)CurrentControl).CardProperties);
-                    if (view != null)
-                    {
-                        ControlViewModel frontPosition = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.PropertyName.Contains("FrontImage"));
-                    }
                     pi.SetValue(CurrentControl, new System.Windows.Media.SolidColorBrush(ci.ItemColor), null);
                     if (CurrentControl.GetType() != typeof(Controls.Card.CardTemplate)) return;
                     ((Controls.Card.CardTemplate)CurrentControl).BackgroundColor = ci.ItemColor.ToString();

@@ -287,13 +287,11 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                long nBytesSaved = 0;
                 System.IO.MemoryStream ms = new System.IO.MemoryStream();
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                 bf.Serialize(ms, o);
-                nBytesSaved = ms.Length;
                 // GetBuffer returns the stream's internal array, not a trimmed copy. Trailing
-                // bytes beyond nBytesSaved are therefore also encoded and counted.
+                // bytes beyond the stream's length are therefore also encoded and counted.
                 byte[] data = ms.GetBuffer();
                 int size=data.Length;
                 return size.ToString() + ":" +
@@ -561,7 +559,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
                                     }
 
-                                    ListBoxItem listitem2 = new ListBoxItem();
                                     // The field name is wrapped in angle brackets, so this string
                                     // always has at least two characters. For example, "Name"
                                     // becomes "<Name>".
@@ -650,7 +647,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
                                     }
                                 }
-                                ListBoxItem listitem2 = new ListBoxItem();
                                 String textvalue = "<" + ((TextItem)textItem).TextValue + ">";
                                 if (textvalue != "")
                                     listDialog.wpFields.Items.Add(textvalue);

@@ -210,7 +210,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     }
                 }
                 int checkcase2barcode = 0;
-                DesignControl designctrl = new DesignControl();
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     // A failure on one design row skips only that row. The remaining rows are
@@ -429,7 +428,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ActiveControl.CurrentControl = barcode2d;
                                 barcode2d.SetValue(DragDropViewModel.CtrPCollection, ControlViewModel.GetControlProperty
                                     (barcode2d.GetValue(DragDropViewModel.ControlType).ToString(), Convert.ToInt64(dr["DesignId"])));
-                                string rootPath = AppDomain.CurrentDomain.BaseDirectory;
                                 barcode2d.Height = Convert.ToDouble(GetControlProp("Height"));
                                 barcode2d.Width = Convert.ToDouble(GetControlProp("Width"));
                                 // Any Place other than "Front" is drawn on the back canvas. The
@@ -454,7 +452,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ActiveControl.CurrentControl = barcode;
                                 barcode.SetValue(DragDropViewModel.CtrPCollection, ControlViewModel.GetControlProperty
                                     (barcode.GetValue(DragDropViewModel.ControlType).ToString(), Convert.ToInt64(dr["DesignId"])));
-                                rootPath = AppDomain.CurrentDomain.BaseDirectory;
                                 if (dr["Place"].ToString() == "Front")
                                     DragDropViewModel.DrawBarcodeWithBoder("BARCODE", FrontCVS, new Point(0, 0), "Front",barcode.Name,dr,datamembers);
                                 else
@@ -727,7 +724,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                             FrontCVS.Children.Add(bordered);
                                         else
                                             BackCVS.Children.Add(bordered);
-                                        var txtimg = new TextBox();
                                     }
                                     else
                                     {
@@ -1036,7 +1032,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                 }
                             }
 
-                            DataRow barcodedr = ds.Tables[0].Rows.Cast<DataRow>().Where(x => x["TypeName"].ToString() == "BARCODE").FirstOrDefault();
                             if (dr["TypeName"].ToString() == "AUTO NUMBER")
                             {
                            

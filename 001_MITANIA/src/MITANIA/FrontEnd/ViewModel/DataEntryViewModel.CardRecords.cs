@@ -16,7 +16,6 @@ namespace MITANIA.FrontEnd.ViewModel
 	{
 		public void LoadCardRecords(long CardId, string QueryFilter, DataRow LiveLinkId, string type, int recordcount)
 		{
-			DataTable dataTable = new DataTable();
 			try
 			{
 				if (type.Equals(string.Empty))
@@ -39,7 +38,6 @@ namespace MITANIA.FrontEnd.ViewModel
 							{
 								cardTable.Rows.Clear();
 								cardTable.AcceptChanges();
-								DataTable dataTable4 = new DataTable();
 								string dbFields = string.Join(",", (from x in linkFields.AsEnumerable()
 								select x["DbField"].ToString()).ToArray<string>());
 								string whereClause = " WHERE 1=1 ";
@@ -160,7 +158,6 @@ namespace MITANIA.FrontEnd.ViewModel
 								}
 								using (sqlDataAdapter = new SqlDataAdapter("select " + dbFields + " from " + tableName, sqlConnection))
 								{
-									DataTable dataTable6 = new DataTable();
 									string[] array4 = dbFields.Split(new char[]
 									{
 										','
@@ -241,7 +238,6 @@ namespace MITANIA.FrontEnd.ViewModel
 					}
 					else if (linkedTo == "Access")
 					{
-						OleDbDataAdapter oleDbDataAdapter = new OleDbDataAdapter();
 						OleDbConnection oleDbConnection = new OleDbConnection();
 						oleDbConnection.ConnectionString = connectionString;
 						try
@@ -251,7 +247,6 @@ namespace MITANIA.FrontEnd.ViewModel
 							{
 								cardTable.Rows.Clear();
 								cardTable.AcceptChanges();
-								DataTable dataTable7 = new DataTable();
 								OleDbDataAdapter oleDbDataAdapter2 = new OleDbDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
 								select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, oleDbConnection);
 								DataTable dataTable8 = new DataTable();
@@ -299,12 +294,11 @@ namespace MITANIA.FrontEnd.ViewModel
 										text14 += string.Format(dataRow5["name"].ToString() + " like '%" + (QueryFilter ?? string.Empty).Replace("'", "''") + "%'  or ", new object[0]);
 									}
 								}
-								dataTable = ConnectionHelper.ExecuteDataTable(text14.TrimEnd("or ".ToCharArray()));
+								ConnectionHelper.ExecuteDataTable(text14.TrimEnd("or ".ToCharArray()));
 							}
 						}
 						else
 						{
-							DataTable dataTable10 = new DataTable();
 							string connectionString = LiveLinkId["ConnectionString"].ToString();
 							string linkedTo = LiveLinkId["LinkedTo"].ToString();
 							string liveLinkIdText = LiveLinkId["LiveLinkId"].ToString();
@@ -315,7 +309,6 @@ namespace MITANIA.FrontEnd.ViewModel
 							DataTable cardTable = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId.ToString() + " limit 1");
 							if (linkedTo == "Sql Server")
 							{
-								SqlDataAdapter sqlDataAdapter2 = new SqlDataAdapter();
 								System.Data.SqlClient.SqlConnection sqlConnection2 = new System.Data.SqlClient.SqlConnection();
 								sqlConnection2.ConnectionString = connectionString;
 								try
@@ -325,7 +318,6 @@ namespace MITANIA.FrontEnd.ViewModel
 									{
 										cardTable.Rows.Clear();
 										cardTable.AcceptChanges();
-										DataTable dataTable13 = new DataTable();
 										SqlDataAdapter sqlDataAdapter3 = new SqlDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
 										select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, sqlConnection2);
 										DataTable dataTable14 = new DataTable();
@@ -352,7 +344,6 @@ namespace MITANIA.FrontEnd.ViewModel
 							}
 							else if (linkedTo == "Access")
 							{
-								OleDbDataAdapter oleDbDataAdapter3 = new OleDbDataAdapter();
 								OleDbConnection oleDbConnection2 = new OleDbConnection();
 								oleDbConnection2.ConnectionString = connectionString;
 								try
@@ -362,7 +353,6 @@ namespace MITANIA.FrontEnd.ViewModel
 									{
 										cardTable.Rows.Clear();
 										cardTable.AcceptChanges();
-										DataTable dataTable15 = new DataTable();
 										OleDbDataAdapter oleDbDataAdapter4 = new OleDbDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
 										select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, oleDbConnection2);
 										DataTable dataTable16 = new DataTable();

@@ -113,7 +113,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         ds = DataEntryModel.DataEntryLoadControls;
                     }
-                    bool isvalid;
                     try
                     {
                         // The printed marker is visible only for a positive count. An empty or
@@ -123,7 +122,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             if (drRecords["Printed"] != null)
                             {
                                 int printedvar = 0;
-                                isvalid = Int32.TryParse(drRecords["Printed"].ToString(), out printedvar);
+                                Int32.TryParse(drRecords["Printed"].ToString(), out printedvar);
                                 if (printedvar <= 0)
                                     Printed = Visibility.Hidden;
                                 else
@@ -135,7 +134,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             if (drRecords["UFLDEXCELREFNEW_U_Printed"] != null)
                             {
                                 int printedvar = 0;
-                                isvalid = Int32.TryParse(drRecords["UFLDEXCELREFNEW_U_Printed"].ToString(), out printedvar);
+                                Int32.TryParse(drRecords["UFLDEXCELREFNEW_U_Printed"].ToString(), out printedvar);
                                 if (printedvar <= 0)
                                     Printed = Visibility.Hidden;
                                 else

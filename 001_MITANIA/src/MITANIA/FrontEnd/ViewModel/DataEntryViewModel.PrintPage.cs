@@ -1345,7 +1345,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     // "front". The back uses a case-insensitive test against "back".
                     if ((mag_printed == 0) && ((magposition != "front")))
                     {
-                        var t = new List<string>();
                         try
                         {
                             // Only the first design row of type MAGNETIC STRIPE is used. With
@@ -1468,12 +1467,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                         T3start = T3.IndexOf('<', T3start);
                                         var T3end = T3.IndexOf('>', T3start);
                                         var fldname = T3.Substring(T3start, T3end - T3start + 1);
-                                        // drs is computed on each pass but not used in building
-                                        // T3.
-                                        var drs =
-                                            PropertyDataTable.AsEnumerable()
-                                                .Where(s => s["ActualPropertyName"].ToString() == "Field Name")
-                                                .ToList();
                                         var tdesignId =
                                             int.Parse(
                                                 PropertyDataTable.AsEnumerable()
@@ -2484,7 +2477,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     // neither "front" nor "back" encodes on both pages.
                     if ((mag_printed == 0) && (!magposition.ToLower().Equals("back")))
                     {
-                        var t = new List<string>();
                         try
                         {
                             var drespre = dsDEntry.Tables[0].Rows.Cast<DataRow>()
@@ -2582,10 +2574,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                         T3start = T3.IndexOf('<', T3start);
                                         var T3end = T3.IndexOf('>', T3start);
                                         var fldname = T3.Substring(T3start, T3end - T3start + 1);
-                                        var drs =
-                                            PropertyDataTable.AsEnumerable()
-                                                .Where(s => s["ActualPropertyName"].ToString() == "Field Name")
-                                                .ToList();
                                         var tdesignId =
                                             int.Parse(
                                                 PropertyDataTable.AsEnumerable()

@@ -79,7 +79,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         System.Threading.Thread.Sleep(500);
                         uint ActiveProtocol = 0;
-                        int retu;
                         // The preferred protocol T1 must agree with the dwProtocol set in every
                         // IO request below.
                         if ((SCardConnect(hContext, Reader, SCardDemo.SCard.SCARD_SHARE_SHARED, SCardDemo.SCard.SCARD_PROTOCOL_T1, out hCard, out ActiveProtocol)) == 0)
@@ -137,7 +136,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                         bins = 0xD6;
                                         bp1 = 0x00;
                                         bp2 = (byte)blockno;
-                                        byte len1 = (byte)blockno;
 
                                         sendBuffer[0] = bcla;
                                         sendBuffer[1] = bins;
@@ -158,8 +156,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                         receivebufferlen = 18;
                                         int transmitRet = SCardTransmit(hCard, ref sendRequest, sendBuffer,
                                             sendbufferlen, ref recvRequest, receiveBuffer, ref receivebufferlen);
-
-                                        string result = BitConverter.ToString(receiveBuffer, 0, receivebufferlen);
 
 
                                         if (transmitRet == 0)
@@ -275,7 +271,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         }
                         // The card handle is not disconnected on the success path; only the
                         // context is released.
-                        retu = SCardReleaseContext(hContext);
+                        SCardReleaseContext(hContext);
                     }
                     else
                     {
@@ -307,13 +303,11 @@ namespace MITANIA.FrontEnd.ViewModel
 
         /// <summary>
         /// Each character becomes its code in lowercase hex with no padding, for example "Hi" gives
-        /// "4869". The bytes variable is not used.
+        /// "4869".
         /// </summary>
         public static String ToHexString(String str)
         {
             var sb = new StringBuilder();
-
-            var bytes = System.Text.Encoding.Unicode.GetBytes(str);
 
             string stri = str;
             foreach (char t in stri)
@@ -362,7 +356,6 @@ namespace MITANIA.FrontEnd.ViewModel
             sendbufferlen = 10;
             receivebufferlen = 255;
 
-            string readHex = BitConverter.ToString(receiveBuffer, 0, receiveBuffer.Length);
             int transmitRet = SCardTransmit(hCard, ref sendRequest, sendBuffer,
             sendbufferlen, ref recvRequest, receiveBuffer, ref receivebufferlen);
 

@@ -36,8 +36,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // The first column of the selected view row holds the card id; Convert.ToInt64
                 // throws on DBNull, and the outer catch then leaves the grid unchanged.
                 long CardId = Convert.ToInt64(SelectedView.Row[0]);
-                DataTable CardViews = new DataTable();
-                CardViews = CardViews = DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType);
+                DataTable CardViews = DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType);
 
                 // The count is taken before any image rewriting, so it always matches the number
                 // of records returned by the search.
@@ -147,8 +146,6 @@ namespace MITANIA.FrontEnd.ViewModel
 
             try
             {
-                StackPanel s1 = new StackPanel();
-                s1.Orientation = Orientation.Horizontal;
                 string check = "";
 
                 foreach (DataColumn dc in cardRecordsTable.Columns)

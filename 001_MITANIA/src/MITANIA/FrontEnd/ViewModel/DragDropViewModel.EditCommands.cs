@@ -59,7 +59,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // the element.
                                     if (actRedo.FElement.Visibility.Equals(Visibility.Hidden))
                                     {
-                                        ListViewItem lstitem = new ListViewItem();
                                         ListViewItem lstRemove = ((ListView)ActiveControl.CurrentNonPritableEntry).Items.SourceCollection.Cast<ListViewItem>().
                                                Where(x => x.Tag == actRedo.FElement).FirstOrDefault();
                                         ((ListView)ActiveControl.CurrentNonPritableEntry).Items.Remove(lstRemove);
@@ -149,7 +148,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                     sval = "Del";
                                     if (actRedo.FElement.Visibility.Equals(Visibility.Hidden))
                                     {
-                                        ListViewItem lstitem = new ListViewItem();
                                         ListViewItem lstRemove = ((ListView)ActiveControl.CurrentNonPritableEntry).Items.SourceCollection.Cast<ListViewItem>().
                                                Where(x => x.Tag == actRedo.FElement).FirstOrDefault();
                                         ((ListView)ActiveControl.CurrentNonPritableEntry).Items.Remove(lstRemove);

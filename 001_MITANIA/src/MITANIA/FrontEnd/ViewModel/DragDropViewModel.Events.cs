@@ -316,8 +316,6 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (panel == null)
                     return;
                 currentAdornedElement = panel;
-                FrameworkElement parent = currentAdornedElement.Parent as FrameworkElement;
-                Point position = new Point(Canvas.GetLeft(currentAdornedElement), Canvas.GetTop(currentAdornedElement));
                 if (panel == null)
                     return;
 
@@ -505,7 +503,6 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     // Deleted elements are kept in ObjCollection so Ctrl+Z can restore them.
                     ObjCollection.Add((FrameworkElement)e.Source);
-                    UIElement uiElement = (UIElement)e.Source;
 
                     if (e.Source.GetType() == typeof(DesignControl))
                     {

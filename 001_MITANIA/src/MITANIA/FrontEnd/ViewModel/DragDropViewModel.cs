@@ -302,7 +302,6 @@ namespace MITANIA.FrontEnd.ViewModel
 
             ActiveControl.CurrentControl = barCodePanel;
 
-            Thickness ll = new Thickness(1, 1, 1, 1);
             Canvas.SetLeft(barCodePanel, pos.X);
             Canvas.SetTop(barCodePanel, pos.Y);
 
@@ -627,7 +626,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     designControl.Text = ((TextItem)FLD).TextValue;
                 }
 
-                ControlViewModel FLD6 = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("ApplyCondition"));
                 
                 SetControlPosition(_view, designControl);
                  
@@ -649,7 +647,6 @@ namespace MITANIA.FrontEnd.ViewModel
                  
                 canDrop.Children.Add(designControl);
 
-                ControlViewModel FLD5 = (_view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Text"));
                 actionUndoList.Add(new ActionUndo { FElement = (designControl), ActionUndoId = ControlViewModel.NewActId(), CardControl = designControl.Name, CardSide = place,  ElementBool = true, PropertyValue = "Add" });
 
                 // The z-order is updated after the control is on the canvas. ControlType is then

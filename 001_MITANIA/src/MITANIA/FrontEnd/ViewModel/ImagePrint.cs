@@ -30,10 +30,6 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 var encoder = new PngBitmapEncoder();
-                System.Windows.Controls.Image img = new System.Windows.Controls.Image();
-                img.Stretch = System.Windows.Media.Stretch.Uniform;
-                BitmapImage bitmap = new BitmapImage();
-                System.Windows.Controls.Image image = new System.Windows.Controls.Image();
                 if (File.Exists(dc.BackgroundImage))
                 {
                     BitmapImage bitmapLogo = new BitmapImage();
@@ -42,7 +38,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     bitmapLogo.UriSource = new Uri(dc.BackgroundImage);
                     bitmapLogo.EndInit();
                     bitmapLogo.Freeze();
-                    image.Source = bitmapLogo;
                     // dc is resized to the image's pixel size so that GetImageOfControl captures
                     // the control at the image's natural resolution; savedWidth/savedHeight
                     // are put back further down.
@@ -57,10 +52,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     // not a number, SelectLogoImg returns an uninitialised BitmapImage whose pixel
                     // sizes are zero.
                     BitmapImage bitmapLogo = SelectLogoImg(dc.Name.Split('_')[dc.Name.Split('_').Length - 1]);
-                    var img2 = new System.Windows.Controls.Image
-                    {
-                        Source = bitmapLogo
-                    };
                     dc.Height = bitmapLogo.PixelHeight;
                     dc.Width = bitmapLogo.PixelWidth;
                     encoder.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(dc) as BitmapSource));
@@ -115,11 +106,6 @@ namespace MITANIA.FrontEnd.ViewModel
                             }
                             else if (stretchMode.Equals("UniformToFill"))
                             {
-                                float Xper = (myRectangle.Width * 100f) / b.Width;
-                                float NewWidth = (float)((b.Width * Xper) / 100);
-                                float Yper = (myRectangle.Height * 100f) / b.Height;
-                                float NewHeight = (float)((b.Height * Yper) / 100);
-
                                 // UniformToFill scales by the larger of the two ratios so that the
                                 // element is fully covered, then crops the overflowing axis around
                                 // the centre. The branch order differs by orientation only in
@@ -227,9 +213,6 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 var encoder = new PngBitmapEncoder();
-                System.Windows.Controls.Image img = new System.Windows.Controls.Image();
-                img.Stretch = System.Windows.Media.Stretch.Uniform;
-                BitmapImage bitmap = new BitmapImage();
                 System.Windows.Controls.Image image = new System.Windows.Controls.Image();
                 if (File.Exists(dc.BackgroundImage))
                 {
@@ -253,10 +236,6 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
 
                     BitmapImage bitmapLogo = SelectLogoImg(dc.Name.Split('_')[dc.Name.Split('_').Length - 1]);
-                    var img2 = new System.Windows.Controls.Image
-                    {
-                        Source = bitmapLogo
-                    };
                     dc.Height = bitmapLogo.PixelHeight;
                     dc.Width = bitmapLogo.PixelWidth;
                     encoder.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(dc) as BitmapSource));
@@ -300,11 +279,6 @@ namespace MITANIA.FrontEnd.ViewModel
                             }
                             else if (stretchMode.Equals("UniformToFill"))
                             {
-                                float Xper = (myRectangle.Width * 100f) / b.Width;
-                                float NewWidth = (float)((b.Width * Xper) / 100);
-                                float Yper = (myRectangle.Height * 100f) / b.Height;
-                                float NewHeight = (float)((b.Height * Yper) / 100);
-
                                 if (b.Height > b.Width)
                                 {
                                     float width = myRectangle.Width;
