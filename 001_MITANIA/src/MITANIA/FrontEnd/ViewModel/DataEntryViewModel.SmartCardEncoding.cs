@@ -75,13 +75,13 @@ namespace MITANIA.FrontEnd.ViewModel
                     
 
                     int ret = SCardEstablishContext(0, 0, 0, out hContext);
-                    if (ret == 0)
+                    if (ret == SCardDemo.SCard.SCARD_S_SUCCESS)
                     {
                         System.Threading.Thread.Sleep(500);
                         uint ActiveProtocol = 0;
                         // The preferred protocol T1 must agree with the dwProtocol set in every
                         // IO request below.
-                        if ((SCardConnect(hContext, Reader, SCardDemo.SCard.SCARD_SHARE_SHARED, SCardDemo.SCard.SCARD_PROTOCOL_T1, out hCard, out ActiveProtocol)) == 0)
+                        if ((SCardConnect(hContext, Reader, SCardDemo.SCard.SCARD_SHARE_SHARED, SCardDemo.SCard.SCARD_PROTOCOL_T1, out hCard, out ActiveProtocol)) == SCardDemo.SCard.SCARD_S_SUCCESS)
                         {
                             System.Threading.Thread.Sleep(500);
                             int discardedChars;
@@ -158,7 +158,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                             sendbufferlen, ref recvRequest, receiveBuffer, ref receivebufferlen);
 
 
-                                        if (transmitRet == 0)
+                                        if (transmitRet == SCardDemo.SCard.SCARD_S_SUCCESS)
                                         {
                                             // The last two response bytes hold the status word; 90
                                             // 00 means success.
@@ -183,7 +183,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 transmitRet = SCardTransmit(hCard, ref sendRequest, sendBuffer,
                                                     sendbufferlen, ref recvRequest, receiveBuffer, ref receivebufferlen);
 
-                                                if (transmitRet == 0)
+                                                if (transmitRet == SCardDemo.SCard.SCARD_S_SUCCESS)
                                                 {
                                                     if (receiveBuffer[receivebufferlen - 2] == 0x90 && receiveBuffer[receivebufferlen - 1] == 0x00)
                                                     {
@@ -359,7 +359,7 @@ namespace MITANIA.FrontEnd.ViewModel
             int transmitRet = SCardTransmit(hCard, ref sendRequest, sendBuffer,
             sendbufferlen, ref recvRequest, receiveBuffer, ref receivebufferlen);
 
-            if (transmitRet == 0)
+            if (transmitRet == SCardDemo.SCard.SCARD_S_SUCCESS)
             {
                 if (receiveBuffer[receivebufferlen - 2] == 0x90 && receiveBuffer[receivebufferlen - 1] == 0x00)
                 {
@@ -419,7 +419,7 @@ namespace MITANIA.FrontEnd.ViewModel
             int transmitRet = SCardTransmit(hCard, ref sendRequest, sendBuffer,
             sendbufferlen, ref recvRequest, receiveBuffer, ref receivebufferlen);
 
-            if (transmitRet == 0)
+            if (transmitRet == SCardDemo.SCard.SCARD_S_SUCCESS)
             {
                 if (receiveBuffer[receivebufferlen - 2] == 0x90 && receiveBuffer[receivebufferlen - 1] == 0x00)
                 {
