@@ -993,8 +993,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                 rdtext.Height = Convert.ToDouble(GetControlProp("Height"));
                                 ControlViewModel logostrech = defaultView.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("Stretch"));
                                 // The logo's Stretch value is encoded in the name. For example,
-                                // "dc_Txt_Uniform_12". Line 893 keeps this name because it renames
-                                // only when the name is empty.
+                                // "dc_Txt_Uniform_12". The "Field_" naming further down keeps this
+                                // name because it renames only when the name is empty.
                                 if (logoimagepath != null)
                                     rdtext.Name = "dc_Txt_" + ((ComboItem)logostrech).ComboValue + "_" + dr["DesignId"].ToString();
                                 ControlViewModel logoimagepath2 = defaultView.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("BackgroundImage"));
@@ -1037,7 +1037,7 @@ namespace MITANIA.FrontEnd.ViewModel
                            
                                 rdtext.Tag = "AUTO NUMBER";
                                 // Auto number previews are marked by Tag, and their name is fixed
-                                // here rather than at line 893.
+                                // here rather than by the empty-name fallback further down.
                                 rdtext.Name = "Field_" + dr["DesignId"].ToString();
                             }
                             rdtext.TextChanged += new TextChangedEventHandler(t_TextChanged);

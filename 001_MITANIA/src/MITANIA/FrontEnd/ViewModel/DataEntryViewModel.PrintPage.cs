@@ -71,7 +71,8 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             area = e.PageSettings.PrintableArea;
                             // Example: canvas height 325 and printable height 345 give imghieght
-                            // 345. The check at 171 then yields topmargin (345 - 325) / 2 = 10.
+                            // 345. The centring check further down then yields topmargin
+                            // (345 - 325) / 2 = 10.
                             if (area.Height > (float) FrontCanvas.Height)
                             {
                                 area = e.PageSettings.PrintableArea;
@@ -121,7 +122,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     else
                     {
                         // This branch is reached only when Width >= Height, so the inner test is
-                        // false here and the else at 140 runs.
+                        // false here and its else branch runs.
                         if (FrontCanvas.Width < FrontCanvas.Height)
                         {
                             area = e.PageSettings.PrintableArea;
@@ -175,8 +176,9 @@ namespace MITANIA.FrontEnd.ViewModel
                     }
 
                     // Printer names starting with "pcid" or "xps" skip centring and print at the
-                    // canvas origin. PrinterName is read here before line 181 resets it, so this
-                    // test uses the value left by the caller or by the previous page.
+                    // canvas origin. PrinterName is read here before it is reset to docprinter
+                    // below, so this test uses the value left by the caller or by the previous
+                    // page.
                     if ((!PrinterName.ToLower().StartsWith("pcid")) && (!PrinterName.ToLower().StartsWith("xps")))
                     {
                         // Example: imgwidth 360 on a 340-wide canvas gives leftmargin 10. The
@@ -699,8 +701,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                 sbBack = new SolidBrush(colBack);
                                 var barCodeControl1 = new BarcodeControl();
                                 barCodeControl1.Data = bcp.Data;
-                                // ExtendedStyle starts as Yes, and line 600 sets it to No before
-                                // anything is drawn.
+                                // ExtendedStyle starts as Yes, and the drawing block below sets it
+                                // to No before anything is drawn.
                                 barCodeControl1.ExtendedStyle = Net.ConnectCode.Barcode.Barcodes.YesNoEnum.Yes;
                                 var crlinstsnce =
                                     rControlInstances.SourceCollection.Cast<ControlViewModel>()
@@ -822,7 +824,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                                     : Net.ConnectCode.Barcode.Barcodes.YesNoEnum.No);
 
                                         // The 3x bitmap is drawn into the rotated control
-                                        // rectangle. The matrix set at 552 is still in effect.
+                                        // rectangle. The rotation matrix set before the barcode
+                                        // control was created is still in effect.
                                         e.Graphics.DrawImage(cb1, ctrX, ctrY, ctrWidth, ctrHeight);
                                     }
 

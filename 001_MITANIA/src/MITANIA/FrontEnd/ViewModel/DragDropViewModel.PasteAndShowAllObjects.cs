@@ -363,7 +363,8 @@ namespace MITANIA.FrontEnd.ViewModel
                             }
                         }
                         // The property defaults are looked up by the control type copied from the
-                        // source at 286, so that value must be set before this line.
+                        // source when fr was set up above, so that value must be set before this
+                        // line.
                         fr.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(fr.GetValue(ControlType).ToString(), 0));
                         ICollectionView view1 = CollectionViewSource.GetDefaultView(fr.GetValue(CtrPCollection));
 
