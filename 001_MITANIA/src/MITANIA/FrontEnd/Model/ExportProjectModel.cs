@@ -34,9 +34,9 @@ namespace MITANIA.FrontEnd.Model
         }
 
         /// <summary>
-        /// Holds a project id despite its name; it filters Card_Master by ProjectId.
+        /// The project id; it filters Card_Master by ProjectId.
         /// </summary>
-        public string CardId { get; set; }
+        public string ProjectId { get; set; }
 
         public ICollectionView GetCardTemplates
         {
@@ -48,7 +48,7 @@ namespace MITANIA.FrontEnd.Model
                 {
                     // long.Parse throws on null or non-numeric text, which lands in the catch and
                     // returns null.
-                    query = "select CardId, CardName from Card_Master Where ProjectId = " + long.Parse(this.CardId).ToString();
+                    query = "select CardId, CardName from Card_Master Where ProjectId = " + long.Parse(this.ProjectId).ToString();
                     DataTable dt = ConnectionHelper.ExecuteDataTable(query);
                     return CollectionViewSource.GetDefaultView(dt);
                 }

@@ -46,7 +46,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 _selectedProject = value;
                 // Each selection reloads the card list using the row's first column. Assigning
                 // null throws at value[0].
-                exportProjectModel.CardId = value[0].ToString();
+                exportProjectModel.ProjectId = value[0].ToString();
                 CardTemplates = exportProjectModel.GetCardTemplates;
                 OnPropertyChanged("SelectedProject");
             }
