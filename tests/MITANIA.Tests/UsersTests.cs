@@ -28,7 +28,7 @@ namespace MITANIA.Tests
             Privileges2model rights = new Privileges2model();
             rights.insertvalues_chk(uid, 1);
             for (int rid = 1; rid <= 14; rid++)
-                if (rid == 5 || rid == 8) rights.insertvalues_chk(uid, rid); else rights.insertvalues_unchk(uid, rid);
+                if (rid == 5 || rid == 8) rights.insertvalues_chk(uid, rid); else rights.deletevalues_unchk(uid, rid);
 
             Assert.Equal(uid, new LoginModel().Validity("clerk", "pw1"));
             Project.CurrentUId = uid;

@@ -1112,7 +1112,7 @@ namespace MITANIA.FrontEnd.Model
 
                             if ((QueryFilter != ""))
                             {
-                                foreach (DataRow dr in UpdateTable(CardId).Rows)
+                                foreach (DataRow dr in GetTableColumns(CardId).Rows)
                                 {
                                     if (dr["name"].ToString().StartsWith("Field_"))
                                         strCardQuery += String.Format(dr["name"].ToString() + " like '%" + QueryFilter.Replace("'", "''") + "%'  or ");
@@ -1494,7 +1494,7 @@ namespace MITANIA.FrontEnd.Model
 
                             if ((QueryFilter != ""))
                             {
-                                foreach (DataRow dr in UpdateTable(CardId).Rows)
+                                foreach (DataRow dr in GetTableColumns(CardId).Rows)
                                 {
                                     if (dr["name"].ToString().StartsWith("Field_"))
                                         strCardQuery += String.Format(dr["name"].ToString() + " like '%" + QueryFilter.Replace("'", "''") + "%'  or ");
@@ -1659,7 +1659,7 @@ namespace MITANIA.FrontEnd.Model
                 ConnectionHelper.ExecuteNonQuery("create table Card_" + CardId + " (" + ConnectionHelper.RecId + ", " + Columns + ");" + "update Card_Master set TableName = 'Card_" + CardId + "' where CardId = " + CardId);
             }
         }
-        public DataTable UpdateTable(long CardId)
+        public DataTable GetTableColumns(long CardId)
         {
             if (ConnectionHelper.ActiveConnection.Equals("Sql Server"))
                 return ConnectionHelper.ExecuteDataTable("select * from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME='Card_" + CardId + "'");

@@ -83,7 +83,7 @@ namespace MITANIA.FrontEnd.Model
         /// Removes the user-role pair only if present; errors are swallowed, so the caller cannot
         /// tell a failed delete.
         /// </summary>
-        public void insertvalues_unchk(int ud,int rd)
+        public void deletevalues_unchk(int ud,int rd)
         {
             try
             {

@@ -182,7 +182,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     // This returns the table's current column names, read through
                     // ConnectionHelper.ColumnFieldName. The loop below compares them against every
                     // design row.
-                    DataTable existingcols = DataEntryModel.UpdateTable(cardid);
+                    DataTable existingcols = DataEntryModel.GetTableColumns(cardid);
                     foreach (DataRow rw in ds.Tables[0].Rows)
                     {
                         Int16 desginid = Convert.ToInt16(rw["DesignId"]);

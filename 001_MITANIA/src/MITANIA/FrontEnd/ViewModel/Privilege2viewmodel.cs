@@ -164,59 +164,59 @@ namespace MITANIA.FrontEnd.ViewModel
                 if (objp2.chk_adminAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 1);
                 else
-                    p2m.insertvalues_unchk(uid, 1);
+                    p2m.deletevalues_unchk(uid, 1);
                 if (objp2.chk_designtemplateAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 2);
                 else
-                    p2m.insertvalues_unchk(uid, 2);
+                    p2m.deletevalues_unchk(uid, 2);
                 if (objp2.chk_modifyAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, (int)Roles.AllowToEditCard);
                 else
-                    p2m.insertvalues_unchk(uid, (int)Roles.AllowToEditCard);
+                    p2m.deletevalues_unchk(uid, (int)Roles.AllowToEditCard);
                 if (objp2.chk_deleteTemplateAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 4);
                 else
-                    p2m.insertvalues_unchk(uid, 4);
+                    p2m.deletevalues_unchk(uid, 4);
                 if (objp2.chk_addrecordAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 5);
                 else
-                    p2m.insertvalues_unchk(uid, 5);
+                    p2m.deletevalues_unchk(uid, 5);
                 if (objp2.chk_deleterecordAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 6);
                 else
-                    p2m.insertvalues_unchk(uid, 6);
+                    p2m.deletevalues_unchk(uid, 6);
                 if (objp2.chk_editrecordAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 7);
                 else
-                    p2m.insertvalues_unchk(uid, 7);
+                    p2m.deletevalues_unchk(uid, 7);
                 if (objp2.chk_printACC.IsChecked == true)
                     p2m.insertvalues_chk(uid, 8);
                 else
-                    p2m.insertvalues_unchk(uid, 8);
+                    p2m.deletevalues_unchk(uid, 8);
                 if (objp2.chk_importAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 9);
                 else
-                    p2m.insertvalues_unchk(uid, 9);
+                    p2m.deletevalues_unchk(uid, 9);
                 if (objp2.chk_exportAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 10);
                 else
-                    p2m.insertvalues_unchk(uid, 10);
+                    p2m.deletevalues_unchk(uid, 10);
                 if (objp2.chk_viewreportAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 11);
                 else
-                    p2m.insertvalues_unchk(uid, 11);
+                    p2m.deletevalues_unchk(uid, 11);
                 if (objp2.chk_printreportAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 12);
                 else
-                    p2m.insertvalues_unchk(uid, 12);
+                    p2m.deletevalues_unchk(uid, 12);
                 if (objp2.chk_createprojectAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 13);
                 else
-                    p2m.insertvalues_unchk(uid, 13);
+                    p2m.deletevalues_unchk(uid, 13);
                 if (objp2.chk_deleteprojectAcc.IsChecked == true)
                     p2m.insertvalues_chk(uid, 14);
                 else
-                    p2m.insertvalues_unchk(uid, 14);
+                    p2m.deletevalues_unchk(uid, 14);
                 MessageBox.Show("Privileges saved.");
                 finishFlag = true;
                 MITANIA.Card.FrontEnd.GlobalServices.ModalService.GoBackward(true);
