@@ -67,14 +67,14 @@ namespace MITANIA.FrontEnd.ViewModel
 													{
 														whereClause += " AND (  ";
 													}
-													DataRow[] array = linkFields.Select("CardField='" + current.DesignId + "'");
+													DataRow[] linkRows = linkFields.Select("CardField='" + current.DesignId + "'");
 													if (conditionCount > 0)
 													{
 														whereClause = whereClause + " " + current.Operator + " ";
 													}
-													if (array.Length > 0)
+													if (linkRows.Length > 0)
 													{
-														whereClause = whereClause + "( " + array[0]["DbField"].ToString() + " " + ReportViewModel.GetOperatorText(current.OperatorString) + " '" + (ReportViewModel.FormatString(current.Search, current.ConditionString) ?? string.Empty).Replace("'", "''") + "' ) ";
+														whereClause = whereClause + "( " + linkRows[0]["DbField"].ToString() + " " + ReportViewModel.GetOperatorText(current.OperatorString) + " '" + (ReportViewModel.FormatString(current.Search, current.ConditionString) ?? string.Empty).Replace("'", "''") + "' ) ";
 													}
 													conditionCount++;
 												}
@@ -89,13 +89,13 @@ namespace MITANIA.FrontEnd.ViewModel
 											orderBy += " ORDER BY ";
 											if (primarySort != null)
 											{
-												DataRow[] array = linkFields.Select("CardField='" + primarySort.DesignId + "'");
-												orderBy = orderBy + array[0]["DbField"].ToString() + " " + primarySort.Operator + ",";
+												DataRow[] linkRows = linkFields.Select("CardField='" + primarySort.DesignId + "'");
+												orderBy = orderBy + linkRows[0]["DbField"].ToString() + " " + primarySort.Operator + ",";
 											}
 											if (secondSort != null)
 											{
-												DataRow[] array2 = linkFields.Select("CardField='" + secondSort.DesignId + "'");
-												orderBy = orderBy + array2[0]["DbField"].ToString() + " " + secondSort.Operator + ",";
+												DataRow[] linkRows = linkFields.Select("CardField='" + secondSort.DesignId + "'");
+												orderBy = orderBy + linkRows[0]["DbField"].ToString() + " " + secondSort.Operator + ",";
 											}
 											if (orderBy.EndsWith(","))
 											{
@@ -109,16 +109,16 @@ namespace MITANIA.FrontEnd.ViewModel
 										{
 											" "
 										};
-										string text8 = QueryFilter.Split(separator, StringSplitOptions.RemoveEmptyEntries)[0];
-										string cardField = text8.Split(new char[]{
+										string filterField = QueryFilter.Split(separator, StringSplitOptions.RemoveEmptyEntries)[0];
+										string cardField = filterField.Split(new char[]{
 											'_'
-										})[text8.Split(new char[]{
+										})[filterField.Split(new char[]{
 											'_'
 										}).Length - 1];
-										DataRow[] array3 = linkFields.Select("CardField='" + cardField + "'");
-										if (array3.Length > 0)
+										DataRow[] linkRows = linkFields.Select("CardField='" + cardField + "'");
+										if (linkRows.Length > 0)
 										{
-											whereClause = whereClause + " AND " + array3[0]["DbField"].ToString() + " " + QueryFilter.Replace(text8, "");
+											whereClause = whereClause + " AND " + linkRows[0]["DbField"].ToString() + " " + QueryFilter.Replace(filterField, "");
 										}
 									}
 								}
@@ -149,16 +149,16 @@ namespace MITANIA.FrontEnd.ViewModel
 								sqlConnection.Open();
 								string query = "select  DbField from Card_LiveLink_Detail where LiveLinkId = " + liveLinkIdText + " AND CardField='U'";
 								string uniqueField = "";
-								using (DataTable dataTable5 = ConnectionHelper.ExecuteDataTable(query))
+								using (DataTable uniqueFieldTable = ConnectionHelper.ExecuteDataTable(query))
 								{
-									if (dataTable5.Rows.Count > 0)
+									if (uniqueFieldTable.Rows.Count > 0)
 									{
-										uniqueField = dataTable5.Rows[0][0].ToString();
+										uniqueField = uniqueFieldTable.Rows[0][0].ToString();
 									}
 								}
 								using (sqlDataAdapter = new SqlDataAdapter("select " + dbFields + " from " + tableName, sqlConnection))
 								{
-									string[] array4 = dbFields.Split(new char[]
+									string[] dbFieldNames = dbFields.Split(new char[]
 									{
 										','
 									});
@@ -166,18 +166,17 @@ namespace MITANIA.FrontEnd.ViewModel
 									string groupFields = "";
 									foreach (DataRow dataRow in linkFields.Rows)
 									{
-										bool flag2 = false;
-										string[] array5 = array4;
-										for (int i = 0; i < array5.Length; i++)
+										bool fieldAdded = false;
+										for (int i = 0; i < dbFieldNames.Length; i++)
 										{
-											string text12 = array5[i];
-											if (dataRow["DbField"].ToString() == text12 && !flag2)
+											string dbFieldName = dbFieldNames[i];
+											if (dataRow["DbField"].ToString() == dbFieldName && !fieldAdded)
 											{
-												flag2 = true;
-												selectFields = selectFields + text12 + " as Field_" + dataRow["CardField"].ToString() + ",";
-												if (!groupFields.Contains("," + text12 + ","))
+												fieldAdded = true;
+												selectFields = selectFields + dbFieldName + " as Field_" + dataRow["CardField"].ToString() + ",";
+												if (!groupFields.Contains("," + dbFieldName + ","))
 												{
-													groupFields = ((!groupFields.EndsWith(",")) ? (groupFields + "," + text12 + ",") : (groupFields + text12 + ","));
+													groupFields = ((!groupFields.EndsWith(",")) ? (groupFields + "," + dbFieldName + ",") : (groupFields + dbFieldName + ","));
 												}
 											}
 										}
@@ -207,21 +206,21 @@ namespace MITANIA.FrontEnd.ViewModel
 									{
 										stringBuilder.Append(" GROUP BY " + groupFields + "," + uniqueField + " " + orderBy);
 									}
-									using (SqlCommand sqlCommand2 = new SqlCommand(stringBuilder.ToString(), sqlConnection))
+									using (SqlCommand recordCommand = new SqlCommand(stringBuilder.ToString(), sqlConnection))
 									{
 										try
 										{
-											IDataReader dataReader2 = sqlCommand2.ExecuteReader();
-											if (dataReader2.Read())
+											IDataReader recordReader = recordCommand.ExecuteReader();
+											if (recordReader.Read())
 											{
-												this.LoadControls(dataReader2, DataEntryViewModel.DataEntryForm.grdDataEntryAcc, "all");
+												this.LoadControls(recordReader, DataEntryViewModel.DataEntryForm.grdDataEntryAcc, "all");
 											}
-											dataReader2.Close();
+											recordReader.Close();
 											sqlConnection.Close();
 										}
-										catch (Exception ex3)
+										catch (Exception ex)
 										{
-											MessageBox.Show("Could not load records" + Environment.NewLine + ex3.Message);
+											MessageBox.Show("Could not load records" + Environment.NewLine + ex.Message);
 										}
 									}
 								}
@@ -247,18 +246,18 @@ namespace MITANIA.FrontEnd.ViewModel
 							{
 								cardTable.Rows.Clear();
 								cardTable.AcceptChanges();
-								OleDbDataAdapter oleDbDataAdapter2 = new OleDbDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
+								OleDbDataAdapter sourceAdapter = new OleDbDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
 								select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, oleDbConnection);
-								DataTable dataTable8 = new DataTable();
-								oleDbDataAdapter2.Fill(dataTable8);
-								foreach (DataRow dataRow2 in dataTable8.Rows)
+								DataTable sourceTable = new DataTable();
+								sourceAdapter.Fill(sourceTable);
+								foreach (DataRow sourceRow in sourceTable.Rows)
 								{
-									DataRow dataRow3 = cardTable.NewRow();
-									foreach (DataRow dataRow4 in linkFields.Rows)
+									DataRow cardRow = cardTable.NewRow();
+									foreach (DataRow linkField in linkFields.Rows)
 									{
-										dataRow3["Field_" + dataRow4["CardField"].ToString()] = dataRow2[dataRow4["DbField"].ToString()].ToString();
+										cardRow["Field_" + linkField["CardField"].ToString()] = sourceRow[linkField["DbField"].ToString()].ToString();
 									}
-									cardTable.Rows.Add(dataRow3);
+									cardTable.Rows.Add(cardRow);
 									cardTable.AcceptChanges();
 								}
 							}
@@ -267,9 +266,9 @@ namespace MITANIA.FrontEnd.ViewModel
 								MessageBox.Show("Could Not Connect To Access");
 							}
 						}
-						catch (Exception ex2)
+						catch (Exception ex)
 						{
-							MessageBox.Show("Could not Connect to Access" + Environment.NewLine + ex2.Message);
+							MessageBox.Show("Could not Connect to Access" + Environment.NewLine + ex.Message);
 						}
 						finally
 						{
@@ -283,18 +282,18 @@ namespace MITANIA.FrontEnd.ViewModel
 					{
 						if (LiveLinkId == null)
 						{
-							string text14 = string.Format("select * from  Card_" + CardId.ToString() + " where ", new object[0]);
+							string searchQuery = string.Format("select * from  Card_" + CardId.ToString() + " where ", new object[0]);
 							if (QueryFilter != "")
 							{
-								DataTable dataTable9 = this.GetTableColumns(CardId);
-								foreach (DataRow dataRow5 in dataTable9.Rows)
+								DataTable columns = this.GetTableColumns(CardId);
+								foreach (DataRow column in columns.Rows)
 								{
-									if (dataRow5["name"].ToString().StartsWith("Field_"))
+									if (column["name"].ToString().StartsWith("Field_"))
 									{
-										text14 += string.Format(dataRow5["name"].ToString() + " like '%" + (QueryFilter ?? string.Empty).Replace("'", "''") + "%'  or ", new object[0]);
+										searchQuery += string.Format(column["name"].ToString() + " like '%" + (QueryFilter ?? string.Empty).Replace("'", "''") + "%'  or ", new object[0]);
 									}
 								}
-								ConnectionHelper.ExecuteDataTable(text14.TrimEnd("or ".ToCharArray()));
+								ConnectionHelper.ExecuteDataTable(searchQuery.TrimEnd("or ".ToCharArray()));
 							}
 						}
 						else
@@ -309,27 +308,27 @@ namespace MITANIA.FrontEnd.ViewModel
 							DataTable cardTable = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId.ToString() + " limit 1");
 							if (linkedTo == "Sql Server")
 							{
-								System.Data.SqlClient.SqlConnection sqlConnection2 = new System.Data.SqlClient.SqlConnection();
-								sqlConnection2.ConnectionString = connectionString;
+								System.Data.SqlClient.SqlConnection sqlConnection = new System.Data.SqlClient.SqlConnection();
+								sqlConnection.ConnectionString = connectionString;
 								try
 								{
-									sqlConnection2.Open();
-									if (sqlConnection2.State == ConnectionState.Open)
+									sqlConnection.Open();
+									if (sqlConnection.State == ConnectionState.Open)
 									{
 										cardTable.Rows.Clear();
 										cardTable.AcceptChanges();
-										SqlDataAdapter sqlDataAdapter3 = new SqlDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
-										select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, sqlConnection2);
-										DataTable dataTable14 = new DataTable();
-										sqlDataAdapter3.Fill(dataTable14);
-										foreach (DataRow dataRow6 in dataTable14.Rows)
+										SqlDataAdapter sourceAdapter = new SqlDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
+										select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, sqlConnection);
+										DataTable sourceTable = new DataTable();
+										sourceAdapter.Fill(sourceTable);
+										foreach (DataRow sourceRow in sourceTable.Rows)
 										{
-											DataRow dataRow7 = cardTable.NewRow();
-											foreach (DataRow dataRow8 in linkFields.Rows)
+											DataRow cardRow = cardTable.NewRow();
+											foreach (DataRow linkField in linkFields.Rows)
 											{
-												dataRow7["Field_" + dataRow8["CardField"].ToString()] = dataRow6[dataRow8["DbField"].ToString()].ToString();
+												cardRow["Field_" + linkField["CardField"].ToString()] = sourceRow[linkField["DbField"].ToString()].ToString();
 											}
-											cardTable.Rows.Add(dataRow7);
+											cardTable.Rows.Add(cardRow);
 											cardTable.AcceptChanges();
 										}
 									}
@@ -339,32 +338,32 @@ namespace MITANIA.FrontEnd.ViewModel
 								}
 								finally
 								{
-									sqlConnection2.Dispose();
+									sqlConnection.Dispose();
 								}
 							}
 							else if (linkedTo == "Access")
 							{
-								OleDbConnection oleDbConnection2 = new OleDbConnection();
-								oleDbConnection2.ConnectionString = connectionString;
+								OleDbConnection oleDbConnection = new OleDbConnection();
+								oleDbConnection.ConnectionString = connectionString;
 								try
 								{
-									oleDbConnection2.Open();
-									if (oleDbConnection2.State == ConnectionState.Open)
+									oleDbConnection.Open();
+									if (oleDbConnection.State == ConnectionState.Open)
 									{
 										cardTable.Rows.Clear();
 										cardTable.AcceptChanges();
-										OleDbDataAdapter oleDbDataAdapter4 = new OleDbDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
-										select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, oleDbConnection2);
-										DataTable dataTable16 = new DataTable();
-										oleDbDataAdapter4.Fill(dataTable16);
-										foreach (DataRow dataRow9 in dataTable16.Rows)
+										OleDbDataAdapter sourceAdapter = new OleDbDataAdapter("select " + string.Join(",", (from x in linkFields.AsEnumerable()
+										select x["DbField"].ToString()).ToArray<string>()) + " from " + tableName, oleDbConnection);
+										DataTable sourceTable = new DataTable();
+										sourceAdapter.Fill(sourceTable);
+										foreach (DataRow sourceRow in sourceTable.Rows)
 										{
-											DataRow dataRow10 = cardTable.NewRow();
-											foreach (DataRow dataRow11 in linkFields.Rows)
+											DataRow cardRow = cardTable.NewRow();
+											foreach (DataRow linkField in linkFields.Rows)
 											{
-												dataRow10["Field_" + dataRow11["CardField"].ToString()] = dataRow9[dataRow11["DbField"].ToString()].ToString();
+												cardRow["Field_" + linkField["CardField"].ToString()] = sourceRow[linkField["DbField"].ToString()].ToString();
 											}
-											cardTable.Rows.Add(dataRow10);
+											cardTable.Rows.Add(cardRow);
 											cardTable.AcceptChanges();
 										}
 									}
@@ -374,7 +373,7 @@ namespace MITANIA.FrontEnd.ViewModel
 								}
 								finally
 								{
-									oleDbConnection2.Dispose();
+									oleDbConnection.Dispose();
 								}
 							}
 						}
