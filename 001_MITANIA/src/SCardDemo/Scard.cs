@@ -511,7 +511,7 @@ namespace SCardDemo
 
                     int mLen;
                     // A value of up to 16 bytes is copied and padded. For a longer value, mLen 21
-                    // makes the padding test (num1 > 25) never true, so only its first 16 ASCII
+                    // makes the padding test (i > 25) never true, so only its first 16 ASCII
                     // bytes are written and the rest is dropped.
                     if (Encoding.UTF8.GetBytes(dr["FieldValue"].ToString()).Length <= 16)
                     {
@@ -522,14 +522,14 @@ namespace SCardDemo
                         mLen = 21;
                     }
 
-                    for (int num1 = 5; num1 < 21; num1++)
+                    for (int i = 5; i < 21; i++)
                     {
                         try
                         {
                             // Example: "AB" gives mLen 2, so bytes 5 and 6 get 'A' and 'B' and
                             // bytes 7 to 20 get 0xDD. An exception for one byte is swallowed and
                             // leaves that slot at 0.
-                            mfgCode4Datawriting[num1] = num1 > (mLen + 4) ? (byte)0xDD : Encoding.ASCII.GetBytes(dr["FieldValue"].ToString())[num1 - 5];
+                            mfgCode4Datawriting[i] = i > (mLen + 4) ? (byte)0xDD : Encoding.ASCII.GetBytes(dr["FieldValue"].ToString())[i - 5];
                         }
                         catch (Exception ex)
                         {
@@ -741,11 +741,11 @@ namespace SCardDemo
                         mLen = 21;
                     }
 
-                    for (int num1 = 5; num1 < 21; num1++)
+                    for (int i = 5; i < 21; i++)
                     {
                         try
                         {
-                            mfgCode4Datawriting[num1] = num1 > (mLen + 4) ? (byte)0xDD : Encoding.ASCII.GetBytes(dr["FieldValue"].ToString())[num1 - 5];
+                            mfgCode4Datawriting[i] = i > (mLen + 4) ? (byte)0xDD : Encoding.ASCII.GetBytes(dr["FieldValue"].ToString())[i - 5];
                         }
                         catch (Exception ex)
                         {

@@ -62,13 +62,13 @@ namespace MITANIA.Card.FrontEnd
 
                 if (data == "int")
                 {
-                    string digit2 = tBox.Text;
-                    for (int i = 0; i < digit2.Length; i++)
+                    string text = tBox.Text;
+                    for (int i = 0; i < text.Length; i++)
                     {
-                        Char digit3 = digit2[i];
+                        Char ch = text[i];
                         // A '.' is let through, so "12.5" passes as "int"; only the first bad
                         // character raises the message.
-                        if (!Char.IsDigit(digit3) && digit3 != '.')
+                        if (!Char.IsDigit(ch) && ch != '.')
                         {
                             checkCtr++;
                             MessageBox.Show("digit only " );
@@ -86,15 +86,15 @@ namespace MITANIA.Card.FrontEnd
                 //Accepts only string or digit
                 if (data == "string")
                 {
-                    string text3 = tBox.Text;
-                    for (int i = 0; i < text3.Length; i++)
+                    string text = tBox.Text;
+                    for (int i = 0; i < text.Length; i++)
                     {
 
-                        Char text4 = text3[i];
+                        Char ch = text[i];
 
                         // Letters and digits only; unlike the "int" check, the text is left in
                         // place after the message.
-                        if (!Char.IsDigit(text4) && !Char.IsLetter(text4))
+                        if (!Char.IsDigit(ch) && !Char.IsLetter(ch))
                         {
                           MessageBox.Show("only accept string or digits " );
                         break;

@@ -60,9 +60,9 @@ namespace MITANIA.FrontEnd.ViewModel
                 using (var ms = new MemoryStream())
                 {
                     encoder.Save(ms);
-                    using (Bitmap bitmap1 = new Bitmap(ms))
+                    using (Bitmap bitmap = new Bitmap(ms))
                     {
-                        using (Bitmap b = new Bitmap(bitmap1.Width, bitmap1.Height))
+                        using (Bitmap b = new Bitmap(bitmap.Width, bitmap.Height))
                         {
                             // Restores the layout size captured before dc was resized for the
                             // capture. This must run on every path that reaches here, or the
@@ -72,7 +72,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                             using (System.Drawing.Graphics gr = Graphics.FromImage(b))
                             {
-                                gr.DrawImage(bitmap1, new System.Drawing.Point(0, 0));
+                                gr.DrawImage(bitmap, new System.Drawing.Point(0, 0));
                             }
 
 
@@ -244,9 +244,9 @@ namespace MITANIA.FrontEnd.ViewModel
                 using (var ms = new MemoryStream())
                 {
                     encoder.Save(ms);
-                    using (Bitmap bitmap1 = new Bitmap(ms))
+                    using (Bitmap bitmap = new Bitmap(ms))
                     {
-                        using (Bitmap b = new Bitmap(bitmap1.Width, bitmap1.Height))
+                        using (Bitmap b = new Bitmap(bitmap.Width, bitmap.Height))
                         {
 
                             dc.Width = savedWidth;
@@ -257,7 +257,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 // Clearing first means transparent barcode pixels come out as the
                                 // background colour, not black.
                                 gr.Clear(bgcolor);
-                                gr.DrawImage(bitmap1, new System.Drawing.Point(0, 0));
+                                gr.DrawImage(bitmap, new System.Drawing.Point(0, 0));
                             }
 
                             Rectangle myRectangle = new Rectangle((int)ctrX, (int)ctrY, (int)(ctrWidth), (int)(ctrHeight));
@@ -410,14 +410,14 @@ namespace MITANIA.FrontEnd.ViewModel
                     case System.Windows.Forms.ImageLayout.Zoom:
                         Size imageSize = backgroundImage.Size;
                         // Zoom uses the smaller ratio, so the image fits inside. For example,
-                        // bounds 200x100 with a 400x400 image give num 0.5 and num2 0.25, so the
-                        // result is 100x100 with X = 50.
-                        float num = bounds.Width / ((float)imageSize.Width);
-                        float num2 = bounds.Height / ((float)imageSize.Height);
-                        if (num >= num2)
+                        // bounds 200x100 with a 400x400 image give widthRatio 0.5 and heightRatio
+                        // 0.25, so the result is 100x100 with X = 50.
+                        float widthRatio = bounds.Width / ((float)imageSize.Width);
+                        float heightRatio = bounds.Height / ((float)imageSize.Height);
+                        if (widthRatio >= heightRatio)
                         {
                             result.Height = bounds.Height;
-                            result.Width = (int)(((imageSize.Width * num2) + 0.5));
+                            result.Width = (int)(((imageSize.Width * heightRatio) + 0.5));
                             // The centring offset is measured from zero, not from bounds.X, and it
                             // is applied only for non-negative origins; callers that draw at an
                             // offset must re-add X/Y.
@@ -428,7 +428,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             break;
                         }
                         result.Width = bounds.Width;
-                        result.Height = (int)(((imageSize.Height * num) + 0.5));
+                        result.Height = (int)(((imageSize.Height * widthRatio) + 0.5));
                         if (bounds.Y >= 0)
                         {
                             result.Y = (bounds.Height - result.Height) / 2;
