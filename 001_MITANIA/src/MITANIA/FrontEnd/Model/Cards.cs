@@ -462,7 +462,7 @@ namespace MITANIA.FrontEnd.Model
         {
             if (DragDropViewModel.NewCardId > 0L)
                 canFront.CardID = DragDropViewModel.NewCardId;
-            bool flag = false;
+            bool saved = false;
             Cards.dt1 = new DataTable();
             if (ConnectionHelper.ActiveConnection == "Oracle")
             {
@@ -514,7 +514,7 @@ namespace MITANIA.FrontEnd.Model
                     string backBgColor = canBack.Background.GetType() == typeof(ImageBrush) ? Colors.White.ToString() : canBack.Background.ToString();
                     ConnectionHelper.ExecuteNonQuery("insert into  card_graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic,Print_Sides) values(" + newCardId + ",'" + QuoteText(frontBgColor) + "','" + QuoteText(backBgColor) + "','" + QuoteText(canFront.BackgroundImage) + "','" + QuoteText(canBack.BackgroundImage) + "','" + QuoteText(canFront.PrintSides) + "')");
                     Cards.AddChildControlsSaveAs(newCardId, canFront, canBack, lstNonPrint);
-                    flag = true;
+                    saved = true;
                     canFront.CardID = newCardId;
                     DragDropViewModel.ObjCollection.Clear();
                     DragDropViewModel.actionUndoList.Clear();
@@ -528,7 +528,7 @@ namespace MITANIA.FrontEnd.Model
             catch (Exception ex)
             {
             }
-            return flag;
+            return saved;
         }
 
         protected static void AddChildControls(long newCardId, MITANIA.FrontEnd.Controls.Card.CardTemplate canFront, MITANIA.FrontEnd.Controls.Card.CardTemplate canBack, System.Windows.Controls.ListView lstNonPrint)
@@ -974,32 +974,32 @@ namespace MITANIA.FrontEnd.Model
         {
             // Returns 0 when the table is empty, because MAX yields DBNull and the conversion
             // throws. It also returns 0 on any other error.
-            int num = 0;
+            int cardId = 0;
             try
             {
                 DataTable dataTable = ConnectionHelper.ExecuteDataTable("select Max(CardId) as CardId from Card_Master");
                 if (dataTable.Rows.Count > 0)
-                    num = Convert.ToInt32(dataTable.Rows[0]["CardId"]);
+                    cardId = Convert.ToInt32(dataTable.Rows[0]["CardId"]);
             }
             catch (Exception ex)
             {
             }
-            return num;
+            return cardId;
         }
         public static int GetDefaultTemplateID()
         {
-            int num = 0;
+            int templateId = 0;
             try
             {
                 // Only the first row is used, so a single default template is assumed.
                 DataTable dataTable = ConnectionHelper.ExecuteDataTable("select CardID as CardId from DEFAULT_CARDTEMPLATE");
                 if (dataTable.Rows.Count > 0)
-                    num = Convert.ToInt32(dataTable.Rows[0]["CardId"]);
+                    templateId = Convert.ToInt32(dataTable.Rows[0]["CardId"]);
             }
             catch (Exception ex)
             {
             }
-            return num;
+            return templateId;
         }
         public DataRow GetDefaultTemplate()
         {

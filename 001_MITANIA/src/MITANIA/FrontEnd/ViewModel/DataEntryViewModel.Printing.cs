@@ -769,7 +769,7 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private bool ImageCompareArray(System.Drawing.Bitmap firstImage, System.Drawing.Bitmap secondImage)
         {
-            bool flag = true;
+            bool sameImage = true;
             if (firstImage.Width != secondImage.Width || firstImage.Height != secondImage.Height)
                 return false;
             else
@@ -780,12 +780,12 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         if (firstImage.GetPixel(row, col).ToString() != secondImage.GetPixel(row, col).ToString())
                         {
-                            flag = false;
+                            sameImage = false;
                             break;
                         }
                     }
                 }
-                return flag;
+                return sameImage;
             }
         }
 
