@@ -31,7 +31,7 @@ namespace MITANIA.FrontEnd.Model
         /// it and then writes it in one batch. Because it is static, two saves running at the same
         /// time would mix their rows.
         /// </summary>
-        private static DataTable dt1 = new DataTable();
+        private static DataTable designPropertyRows = new DataTable();
         public static long sCardID
         {
             get;
@@ -356,17 +356,17 @@ namespace MITANIA.FrontEnd.Model
             // Recreates the staging table for this save. Oracle takes its column layout from the
             // real table (1=2 returns no rows). The other databases get four untyped columns whose
             // names match the adapter's SELECT.
-            Cards.dt1 = new DataTable();
+            Cards.designPropertyRows = new DataTable();
             if (ConnectionHelper.ActiveConnection == "Oracle")
             {
-                Cards.dt1 = ConnectionHelper.ExecuteDataTable("SELECT * FROM Design_Property where 1=2");
+                Cards.designPropertyRows = ConnectionHelper.ExecuteDataTable("SELECT * FROM Design_Property where 1=2");
             }
             else
             {
-                Cards.dt1.Columns.Add("DesignId");
-                Cards.dt1.Columns.Add("TypeDetId");
-                Cards.dt1.Columns.Add("PropertyValue");
-                Cards.dt1.Columns.Add("Extras");
+                Cards.designPropertyRows.Columns.Add("DesignId");
+                Cards.designPropertyRows.Columns.Add("TypeDetId");
+                Cards.designPropertyRows.Columns.Add("PropertyValue");
+                Cards.designPropertyRows.Columns.Add("Extras");
             }
             try
             {
@@ -463,17 +463,17 @@ namespace MITANIA.FrontEnd.Model
             if (DragDropViewModel.NewCardId > 0L)
                 canFront.CardID = DragDropViewModel.NewCardId;
             bool saved = false;
-            Cards.dt1 = new DataTable();
+            Cards.designPropertyRows = new DataTable();
             if (ConnectionHelper.ActiveConnection == "Oracle")
             {
-                Cards.dt1 = ConnectionHelper.ExecuteDataTable("SELECT * FROM Design_Property where 1=2");
+                Cards.designPropertyRows = ConnectionHelper.ExecuteDataTable("SELECT * FROM Design_Property where 1=2");
             }
             else
             {
-                Cards.dt1.Columns.Add("DesignId");
-                Cards.dt1.Columns.Add("TypeDetId");
-                Cards.dt1.Columns.Add("PropertyValue");
-                Cards.dt1.Columns.Add("Extras");
+                Cards.designPropertyRows.Columns.Add("DesignId");
+                Cards.designPropertyRows.Columns.Add("TypeDetId");
+                Cards.designPropertyRows.Columns.Add("PropertyValue");
+                Cards.designPropertyRows.Columns.Add("Extras");
             }
             bool replace = false;
             try
@@ -694,21 +694,21 @@ namespace MITANIA.FrontEnd.Model
                         }
                         if (extras.Equals(""))
                         {
-                            DataRow row = Cards.dt1.NewRow();
+                            DataRow row = Cards.designPropertyRows.NewRow();
                             row["DesignId"] = designId.ToString();
                             row["TypeDetId"] = TypeDetId1;
                             row["PropertyValue"] = PropertyValue1.ToString();
                             row["Extras"] = "";
-                            Cards.dt1.Rows.Add(row);
+                            Cards.designPropertyRows.Rows.Add(row);
                         }
                         else
                         {
-                            DataRow dataRow = Cards.dt1.NewRow();
+                            DataRow dataRow = Cards.designPropertyRows.NewRow();
                             dataRow["DesignId"] = designId.ToString();
                             dataRow["TypeDetId"] = TypeDetId1;
                             dataRow["PropertyValue"] = PropertyValue1.ToString();
                             dataRow["Extras"] = extras;
-                            Cards.dt1.Rows.Add(dataRow);
+                            Cards.designPropertyRows.Rows.Add(dataRow);
                         }
                     }
                     if (!stringBuilder.ToString().Equals(""))
@@ -720,22 +720,22 @@ namespace MITANIA.FrontEnd.Model
                 {
                     // The "where 1=2" query returns no rows but gives the command builder the
                     // Design_Property schema, from which it generates the INSERT. Update then
-                    // inserts every row of dt1 that is in the Added state.
+                    // inserts every row of designPropertyRows that is in the Added state.
                     SQLiteDataAdapter sqLiteDataAdapter = new SQLiteDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.sqlCon());
                     SQLiteCommandBuilder sqLiteCommandBuilder = new SQLiteCommandBuilder(sqLiteDataAdapter);
-                    sqLiteDataAdapter.Update(Cards.dt1);
+                    sqLiteDataAdapter.Update(Cards.designPropertyRows);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Sql Server")
                 {
                     System.Data.SqlClient.SqlDataAdapter sqlDataAdapter = new System.Data.SqlClient.SqlDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.sqlServerCon());
                     System.Data.SqlClient.SqlCommandBuilder sqlCommandBuilder = new System.Data.SqlClient.SqlCommandBuilder(sqlDataAdapter);
-                    sqlDataAdapter.Update(Cards.dt1);
+                    sqlDataAdapter.Update(Cards.designPropertyRows);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Access")
                 {
                     System.Data.OleDb.OleDbDataAdapter adpt = new System.Data.OleDb.OleDbDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.AccessCon());
                     System.Data.OleDb.OleDbCommandBuilder bldr = new System.Data.OleDb.OleDbCommandBuilder(adpt);
-                    adpt.Update(Cards.dt1);
+                    adpt.Update(Cards.designPropertyRows);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Oracle")
                 {
@@ -743,12 +743,12 @@ namespace MITANIA.FrontEnd.Model
                     // DataRow lookup by column name falls back to a case-insensitive match, so
                     // "DESIGNID" finds a "DesignId" column as well as Oracle's upper-case schema
                     // column.
-                    foreach (DataRow row in Cards.dt1.Rows)
+                    foreach (DataRow row in Cards.designPropertyRows.Rows)
                         ConnectionHelper.ExecuteNonQuery("INSERT INTO DESIGN_PROPERTY(DESIGNID, PROPERTYVALUE, TYPEDETID, EXTRAS)VALUES(" + row["DESIGNID"].ToString() + ", '" + row["PROPERTYVALUE"].ToString().Replace("'", "''") + "', " + row["TYPEDETID"].ToString() + ",'" + row["EXTRAS"].ToString().Replace("'", "''") + "')");
                 }
                 // Resets the staging table to an empty Design_Property schema, so the next save
                 // starts with no leftover rows.
-                Cards.dt1 = ConnectionHelper.ExecuteDataTable("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2");
+                Cards.designPropertyRows = ConnectionHelper.ExecuteDataTable("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2");
             }
             catch (Exception ex)
             {
@@ -896,21 +896,21 @@ namespace MITANIA.FrontEnd.Model
                         }
                         if (extras.Equals(""))
                         {
-                            DataRow row = Cards.dt1.NewRow();
+                            DataRow row = Cards.designPropertyRows.NewRow();
                             row["DesignId"] = designId.ToString();
                             row["TypeDetId"] = TypeDetId1;
                             row["PropertyValue"] = PropertyValue1.ToString();
                             row["Extras"] = "";
-                            Cards.dt1.Rows.Add(row);
+                            Cards.designPropertyRows.Rows.Add(row);
                         }
                         else
                         {
-                            DataRow dataRow = Cards.dt1.NewRow();
+                            DataRow dataRow = Cards.designPropertyRows.NewRow();
                             dataRow["DesignId"] = designId.ToString();
                             dataRow["TypeDetId"] = TypeDetId1;
                             dataRow["PropertyValue"] = PropertyValue1.ToString();
                             dataRow["Extras"] = extras;
-                            Cards.dt1.Rows.Add(dataRow);
+                            Cards.designPropertyRows.Rows.Add(dataRow);
                         }
                     }
                     if (!stringBuilder.ToString().Equals(""))
@@ -920,26 +920,26 @@ namespace MITANIA.FrontEnd.Model
                 {
                     SQLiteDataAdapter sqLiteDataAdapter = new SQLiteDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.sqlCon());
                     SQLiteCommandBuilder sqLiteCommandBuilder = new SQLiteCommandBuilder(sqLiteDataAdapter);
-                    sqLiteDataAdapter.Update(Cards.dt1);
+                    sqLiteDataAdapter.Update(Cards.designPropertyRows);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Sql Server")
                 {
                     System.Data.SqlClient.SqlDataAdapter sqlDataAdapter = new System.Data.SqlClient.SqlDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.sqlServerCon());
                     System.Data.SqlClient.SqlCommandBuilder sqlCommandBuilder = new System.Data.SqlClient.SqlCommandBuilder(sqlDataAdapter);
-                    sqlDataAdapter.Update(Cards.dt1);
+                    sqlDataAdapter.Update(Cards.designPropertyRows);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Access")
                 {
                     System.Data.OleDb.OleDbDataAdapter adpt = new System.Data.OleDb.OleDbDataAdapter("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2", ConnectionHelper.AccessCon());
                     System.Data.OleDb.OleDbCommandBuilder bldr = new System.Data.OleDb.OleDbCommandBuilder(adpt);
-                    adpt.Update(Cards.dt1);
+                    adpt.Update(Cards.designPropertyRows);
                 }
                 else if (ConnectionHelper.ActiveConnection == "Oracle")
                 {
-                    foreach (DataRow row in Cards.dt1.Rows)
+                    foreach (DataRow row in Cards.designPropertyRows.Rows)
                         ConnectionHelper.ExecuteNonQuery("INSERT INTO DESIGN_PROPERTY(DESIGNID, PROPERTYVALUE, TYPEDETID, EXTRAS)VALUES(" + row["DESIGNID"].ToString() + ", '" + row["PROPERTYVALUE"].ToString().Replace("'", "''") + "', " + row["TYPEDETID"].ToString() + ",'" + row["EXTRAS"].ToString().Replace("'", "''") + "')");
                 }
-                Cards.dt1 = ConnectionHelper.ExecuteDataTable("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2");
+                Cards.designPropertyRows = ConnectionHelper.ExecuteDataTable("SELECT DesignId, TypeDetId, PropertyValue, extras FROM Design_Property where 1=2");
             }
             catch (Exception ex)
             {
