@@ -178,12 +178,12 @@ namespace MITANIA.FrontEnd.Model
                 {
                     if (ConnectionHelper.ActiveConnection == "Oracle" || ConnectionHelper.ActiveConnection == "Access")
                     {
-                        DataSet dt = new DataSet();
+                        DataSet ds = new DataSet();
                         
-                        ConnectionHelper.ExecuteDataSet(dt, "select dm.DesignId, dm.ControlUniqueName, ftm.TypeName, dm.Place, ftm.AllowInput, dm.NonPrintEntry,dm.ZIndex from Design_Master dm inner join FieldType_Master ftm on dm.TypeId = ftm.TypeId where dm.CardId = " + CardId + " order by dm.ZIndex");
-                        ConnectionHelper.ExecuteDataSet(dt, "select dp.DesignId, dp.PropertyValue, ftd.ActualPropertyName from (Design_Property dp inner join Design_Master dm on dp.DesignId = dm.DesignId ) inner join FieldType_Details ftd on dp.TypeDetId = ftd.TypeDetId where CardId = " + CardId + " and ActualPropertyName in ('Field Name', 'Height', 'Width', 'Left', 'Top','Text','Data','Symbology','BorderThickness','BorderBrush','Number','Step','Track1','Track2','Track3','Position','Interpretation','Foreground','MaxLength','DataType','Mandatory','CharacterCasing','FillUnusedLeadingSpaceWith','AutoReduceText','List','Format', 'ApplyCondition', 'Condition', 'ConditionField', 'ConditionCriteria', 'ConditionValue','CustomFormat','DeviceName', 'Track1StartSentinal', 'Track1EndSentinal', 'Track2StartSentinal', 'Track2EndSentinal', 'Track3StartSentinal', 'Track3EndSentinal', 'Unique')");
-                        ConnectionHelper.ExecuteDataSet(dt, "select cm.CardWidth, cm.CardHeight, FrontBgColor, FrontBgPic, BackBgColor, BackBgPic, PrinterSettings, Print_Sides from Card_Master cm inner join Card_Graphic cg on cm.CardId = cg.CardId where cm.CardId = " + CardId);
-                        return dt;
+                        ConnectionHelper.ExecuteDataSet(ds, "select dm.DesignId, dm.ControlUniqueName, ftm.TypeName, dm.Place, ftm.AllowInput, dm.NonPrintEntry,dm.ZIndex from Design_Master dm inner join FieldType_Master ftm on dm.TypeId = ftm.TypeId where dm.CardId = " + CardId + " order by dm.ZIndex");
+                        ConnectionHelper.ExecuteDataSet(ds, "select dp.DesignId, dp.PropertyValue, ftd.ActualPropertyName from (Design_Property dp inner join Design_Master dm on dp.DesignId = dm.DesignId ) inner join FieldType_Details ftd on dp.TypeDetId = ftd.TypeDetId where CardId = " + CardId + " and ActualPropertyName in ('Field Name', 'Height', 'Width', 'Left', 'Top','Text','Data','Symbology','BorderThickness','BorderBrush','Number','Step','Track1','Track2','Track3','Position','Interpretation','Foreground','MaxLength','DataType','Mandatory','CharacterCasing','FillUnusedLeadingSpaceWith','AutoReduceText','List','Format', 'ApplyCondition', 'Condition', 'ConditionField', 'ConditionCriteria', 'ConditionValue','CustomFormat','DeviceName', 'Track1StartSentinal', 'Track1EndSentinal', 'Track2StartSentinal', 'Track2EndSentinal', 'Track3StartSentinal', 'Track3EndSentinal', 'Unique')");
+                        ConnectionHelper.ExecuteDataSet(ds, "select cm.CardWidth, cm.CardHeight, FrontBgColor, FrontBgPic, BackBgColor, BackBgPic, PrinterSettings, Print_Sides from Card_Master cm inner join Card_Graphic cg on cm.CardId = cg.CardId where cm.CardId = " + CardId);
+                        return ds;
                     }
                     String strSql = "select dm.DesignId, dm.ControlUniqueName, ftm.TypeName, dm.Place, ftm.AllowInput, dm.NonPrintEntry,dm.ZIndex from Design_Master dm inner join FieldType_Master ftm on dm.TypeId = ftm.TypeId where dm.CardId = " + CardId + " order by dm.ZIndex;";
                     String strSql2 = "select dp.DesignId, dp.PropertyValue, ftd.ActualPropertyName from Design_Property dp inner join Design_Master dm on dp.DesignId = dm.DesignId inner join FieldType_Details ftd on dp.TypeDetId = ftd.TypeDetId where CardId = " + CardId + " and ActualPropertyName in ('Field Name', 'Height', 'Width', 'Left', 'Top','Text','Data','Symbology','BorderThickness','BorderBrush','Number','Step','Track1','Track2','Track3','Position','Interpretation','Foreground','MaxLength','DataType','Mandatory','CharacterCasing','FillUnusedLeadingSpaceWith','AutoReduceText','List','Format', 'ApplyCondition', 'Condition', 'ConditionField', 'ConditionCriteria', 'ConditionValue','CustomFormat','DeviceName', 'Track1StartSentinal', 'Track1EndSentinal', 'Track2StartSentinal', 'Track2EndSentinal', 'Track3StartSentinal', 'Track3EndSentinal', 'Unique');";
@@ -241,10 +241,10 @@ namespace MITANIA.FrontEnd.Model
             DataTable dt = ConnectionHelper.ExecuteDataTable("select dp.DesignId, dp.PropertyValue, ftd.ActualPropertyName, dm.TypeID from (Design_Property dp inner join Design_Master dm on dp.DesignId = dm.DesignId) inner join FieldType_Details ftd on dp.TypeDetId = ftd.TypeDetId where CardId =" + CardId + " and ActualPropertyName in ('Field Name','Text') and dp.DesignId=" + DesignId);
             if (dt.Rows.Count == 0)
                 dt = ConnectionHelper.ExecuteDataTable("select dp.DesignId, dp.PropertyValue, ftd.ActualPropertyName from Design_Property dp inner join Design_Master dm on dp.DesignId = dm.DesignId inner join FieldType_Details ftd on dp.TypeDetId = ftd.TypeDetId where CardId ='" + CardId + "' and ActualPropertyName in ('Text') and dp.DesignId=" + DesignId);
-            DataTable dt1 = ConnectionHelper.ExecuteDataTable("Select AllowInput FROM FieldType_Master WHERE TypeId=(Select TypeId FROM Design_Master WHERE DesignId=" + DesignId + ")");
-            if (dt1.Rows.Count > 0)
+            DataTable dtAllowInput = ConnectionHelper.ExecuteDataTable("Select AllowInput FROM FieldType_Master WHERE TypeId=(Select TypeId FROM Design_Master WHERE DesignId=" + DesignId + ")");
+            if (dtAllowInput.Rows.Count > 0)
             {
-                if (dt1.Rows[0][0].ToString() != "1")
+                if (dtAllowInput.Rows[0][0].ToString() != "1")
                     dt.Rows.Clear();
             }
             return dt;
@@ -322,7 +322,7 @@ namespace MITANIA.FrontEnd.Model
             }
         }
 
-        public DataRow LoadCardRecords(long CardId, string QueryFilter, DataRow LiveLinkId, string type, int recordcount)
+        public DataRow LoadCardRecords(long CardId, string QueryFilter, DataRow liveLinkRow, string type, int recordcount)
         {
             DataTable dt = new DataTable();
             SearchType = type;
@@ -331,7 +331,7 @@ namespace MITANIA.FrontEnd.Model
                     if (type.Equals(string.Empty))
                     {
                         string strDbQuery;
-                        if (LiveLinkId == null)
+                        if (liveLinkRow == null)
                         {
                             if (QueryFilter.IndexOf("Order") == 1)
                             {
@@ -425,8 +425,8 @@ namespace MITANIA.FrontEnd.Model
                         else
                         {
                             DataTable dtLink = new DataTable();
-                            string strLiveLinkId = LiveLinkId["LiveLinkId"].ToString();
-                            string strTable = LiveLinkId["TableName"].ToString();
+                            string strLiveLinkId = liveLinkRow["LiveLinkId"].ToString();
+                            string strTable = liveLinkRow["TableName"].ToString();
 
 
                             string detailQuery = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
@@ -442,11 +442,11 @@ namespace MITANIA.FrontEnd.Model
                                 dt = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId+ " limit 1");
 
                                 #region Sql Server
-                                if (LiveLinkId["LinkedTo"].ToString() == "Sql Server")
+                                if (liveLinkRow["LinkedTo"].ToString() == "Sql Server")
                                 {
                                     livelinktype = "Sql Server";
                                     SqlConnection sqlCon = new SqlConnection();
-                                    sqlCon.ConnectionString = LiveLinkId["ConnectionString"].ToString() + ";Connection Timeout=5000";
+                                    sqlCon.ConnectionString = liveLinkRow["ConnectionString"].ToString() + ";Connection Timeout=5000";
                                     try
                                     {
                                         sqlCon.Open();
@@ -505,7 +505,7 @@ namespace MITANIA.FrontEnd.Model
                                             if (!(sqlCon.State == ConnectionState.Open))
                                                 sqlCon.Open();
 
-                                            string strcoluniquevalue = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " AND CardField='U'").Rows[0][0].ToString(); ;
+                                            string strcoluniquevalue = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + liveLinkRow["LiveLinkId"].ToString() + " AND CardField='U'").Rows[0][0].ToString(); ;
                                             DataTable dtdata = new DataTable();
                                             string[] colsel = strcolvalue.Split(',');
                                             string colvalue = "";
@@ -602,11 +602,11 @@ namespace MITANIA.FrontEnd.Model
                                 #endregion
 
                                 #region Oracle
-                                else if (LiveLinkId["LinkedTo"].ToString() == "Oracle")
+                                else if (liveLinkRow["LinkedTo"].ToString() == "Oracle")
                                 {
                                     livelinktype = "Oracle";
                                     System.Data.OracleClient.OracleConnection sqlCon = new System.Data.OracleClient.OracleConnection();
-                                    sqlCon.ConnectionString = LiveLinkId["ConnectionString"].ToString();
+                                    sqlCon.ConnectionString = liveLinkRow["ConnectionString"].ToString();
                                     try
                                     {
                                         sqlCon.Open();
@@ -665,7 +665,7 @@ namespace MITANIA.FrontEnd.Model
                                             if (!(sqlCon.State == ConnectionState.Open))
                                                 sqlCon.Open();
 
-                                            string strcoluniquevalue = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " AND CardField='U'").Rows[0][0].ToString(); ;
+                                            string strcoluniquevalue = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + liveLinkRow["LiveLinkId"].ToString() + " AND CardField='U'").Rows[0][0].ToString(); ;
                                             DataTable dtdata = new DataTable();
                                             string[] colsel = strcolvalue.Split(',');
                                             string colvalue = "";
@@ -763,12 +763,12 @@ namespace MITANIA.FrontEnd.Model
                                 #endregion
 
                                 #region Access
-                                else if (LiveLinkId["LinkedTo"].ToString() == "Access")
+                                else if (liveLinkRow["LinkedTo"].ToString() == "Access")
                                 {
                                     livelinktype = "Access";
                                     OleDbDataAdapter oledbAdapter = new OleDbDataAdapter();
                                     OleDbConnection OleDbCon = new OleDbConnection();
-                                    OleDbCon.ConnectionString = LiveLinkId["ConnectionString"].ToString();
+                                    OleDbCon.ConnectionString = liveLinkRow["ConnectionString"].ToString();
                                     try
                                     {
                                         OleDbCon.Open();
@@ -845,7 +845,7 @@ namespace MITANIA.FrontEnd.Model
 
                                             if (!(OleDbCon.State == ConnectionState.Open))
                                                 OleDbCon.Open();
-                                            string strcoluniquevalue = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " AND CardField='U'").Rows[0][0].ToString(); ;
+                                            string strcoluniquevalue = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + liveLinkRow["LiveLinkId"].ToString() + " AND CardField='U'").Rows[0][0].ToString(); ;
                                             using (oledbAdapter = new OleDbDataAdapter("select " + strcolvalue + " from " + strTable, OleDbCon))
                                             {
                                                 DataTable dtdata = new DataTable();
@@ -1020,7 +1020,7 @@ namespace MITANIA.FrontEnd.Model
                                 #endregion
 
                                 #region Excel
-                                else if (LiveLinkId["LinkedTo"].ToString() == "Excel")
+                                else if (liveLinkRow["LinkedTo"].ToString() == "Excel")
                                 {
                                     try
                                     {
@@ -1106,7 +1106,7 @@ namespace MITANIA.FrontEnd.Model
                     {
                         string strQuery;
                         string strCardQuery;
-                        if (LiveLinkId == null)
+                        if (liveLinkRow == null)
                         {
                             strCardQuery = "select * from  Card_" + CardId + " where ";
 
@@ -1123,10 +1123,10 @@ namespace MITANIA.FrontEnd.Model
                         else
                         {
                             DataTable dtLink = new DataTable();
-                            string strConnection = LiveLinkId["ConnectionString"].ToString();
-                            string strLinkedTo = LiveLinkId["LinkedTo"].ToString();
-                            string strLiveLinkId = LiveLinkId["LiveLinkId"].ToString();
-                            string strTable = LiveLinkId["TableName"].ToString();
+                            string strConnection = liveLinkRow["ConnectionString"].ToString();
+                            string strLinkedTo = liveLinkRow["LinkedTo"].ToString();
+                            string strLiveLinkId = liveLinkRow["LiveLinkId"].ToString();
+                            string strTable = liveLinkRow["TableName"].ToString();
 
                             strQuery = "select CardField, DbField, LiveLinkDetId from Card_LiveLink_Detail where LiveLinkId = " + strLiveLinkId;
 
@@ -1219,7 +1219,7 @@ namespace MITANIA.FrontEnd.Model
                     return null;
                 return recordcount==0?dt.Rows[0]:dt.Rows[0];
         }
-        public DataTable LoadCardRecords(long CardId, string QueryFilter, DataRow LiveLinkId, string type)
+        public DataTable LoadCardRecords(long CardId, string QueryFilter, DataRow liveLinkRow, string type)
         {
             DataTable dt = new DataTable();
             SearchType = type;
@@ -1229,7 +1229,7 @@ namespace MITANIA.FrontEnd.Model
                     if (type.Equals(string.Empty))
                     {
                         string strDbQuery;
-                        if (LiveLinkId == null)
+                        if (liveLinkRow == null)
                         {
                             if (QueryFilter.IndexOf("Order") == 1)
                                 strDbQuery = "select * from Card_" + CardId + QueryFilter;
@@ -1248,10 +1248,10 @@ namespace MITANIA.FrontEnd.Model
                         else
                         {
                             DataTable dtLink = new DataTable();
-                            string strConnection = LiveLinkId["ConnectionString"].ToString();
-                            string strLinkedTo = LiveLinkId["LinkedTo"].ToString();
-                            string strLiveLinkId = LiveLinkId["LiveLinkId"].ToString();
-                            string strTable = LiveLinkId["TableName"].ToString();
+                            string strConnection = liveLinkRow["ConnectionString"].ToString();
+                            string strLinkedTo = liveLinkRow["LinkedTo"].ToString();
+                            string strLiveLinkId = liveLinkRow["LiveLinkId"].ToString();
+                            string strTable = liveLinkRow["TableName"].ToString();
 
 
                             string detailQuery = "select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + strLiveLinkId;
@@ -1488,7 +1488,7 @@ namespace MITANIA.FrontEnd.Model
                     {
                         string strQuery;
                         string strCardQuery;
-                        if (LiveLinkId == null)
+                        if (liveLinkRow == null)
                         {
                             strCardQuery = "select * from  Card_" + CardId + " where ";
 
@@ -1504,10 +1504,10 @@ namespace MITANIA.FrontEnd.Model
                         }
                         else
                         {
-                            string strConnection = LiveLinkId["ConnectionString"].ToString();
-                            string strLinkedTo = LiveLinkId["LinkedTo"].ToString();
-                            string strLiveLinkId = LiveLinkId["LiveLinkId"].ToString();
-                            string strTable = LiveLinkId["TableName"].ToString();
+                            string strConnection = liveLinkRow["ConnectionString"].ToString();
+                            string strLinkedTo = liveLinkRow["LinkedTo"].ToString();
+                            string strLiveLinkId = liveLinkRow["LiveLinkId"].ToString();
+                            string strTable = liveLinkRow["TableName"].ToString();
 
                             strQuery = "select CardField, DbField, LiveLinkDetId from Card_LiveLink_Detail where LiveLinkId = " + strLiveLinkId;
 
