@@ -254,15 +254,15 @@ namespace MITANIA.FrontEnd.Model
                         else
                         {
                             DataTable dtCards = ConnectionHelper.ExecuteDataTable("SELECT * FROM Card_" + newCardId);
-                            string str = "INSERT INTO Card_" + newCardId + "(";
+                            string insertHead = "INSERT INTO Card_" + newCardId + "(";
                             if (ConnectionHelper.ActiveConnection == "Oracle")
-                                str += "RecId, ";
+                                insertHead += "RecId, ";
                             foreach (DataColumn dc in dtCards.Columns)
                             {
                                 if (dc.ColumnName.ToLower() != "recid" && !dc.ColumnName.Contains("Field_Bg_"))
-                                    str = str + dc.ColumnName + ", ";
+                                    insertHead = insertHead + dc.ColumnName + ", ";
                             }
-                            str = str.Remove(str.LastIndexOf(',')) + ")VALUES(";
+                            insertHead = insertHead.Remove(insertHead.LastIndexOf(',')) + ")VALUES(";
 
                             foreach (DataRow dr1 in dtCopy.Rows)
                             {
@@ -282,8 +282,8 @@ namespace MITANIA.FrontEnd.Model
                                     if (dc.ColumnName != "RecId" && !dc.ColumnName.Contains("Field_Bg_"))
                                         strColumns = strColumns + "'" + dr1[dc.ColumnName].ToString().Replace("'", "''") + "', ";
                                 }
-                                string str1 = strColumns.Remove(strColumns.LastIndexOf(',')) + ")";
-                                ConnectionHelper.ExecuteNonQuery(str + str1);
+                                string valueList = strColumns.Remove(strColumns.LastIndexOf(',')) + ")";
+                                ConnectionHelper.ExecuteNonQuery(insertHead + valueList);
                             }
                         }
 

@@ -373,18 +373,18 @@ namespace MITANIA.FrontEnd.Model.Admin
                     #region unique
                     // A separate copy is needed because the prompt row must not end up in the list
                     // bound to the field drop-down.
-                    DataTable dtfrmf = new DataTable();
-                    dtfrmf.Columns.Add("FieldName");
+                    DataTable dtUniqueFields = new DataTable();
+                    dtUniqueFields.Columns.Add("FieldName");
                     foreach (DataRow dr in dtFields.Rows)
                     {
-                        DataRow drfrfrm = dtfrmf.NewRow();
-                        drfrfrm["FieldName"] = dr["FieldName"];
-                        dtfrmf.Rows.Add(drfrfrm);
+                        DataRow drUniqueField = dtUniqueFields.NewRow();
+                        drUniqueField["FieldName"] = dr["FieldName"];
+                        dtUniqueFields.Rows.Add(drUniqueField);
                     }
-                    DataRow dRow1 = dtfrmf.NewRow();
+                    DataRow dRow1 = dtUniqueFields.NewRow();
                     dRow1["FieldName"] = "Please select Primary/Unique Field";
-                    dtfrmf.Rows.InsertAt(dRow1, 0);
-                    ObjExcelCntrls.SqlUniqueFields = CollectionViewSource.GetDefaultView(dtfrmf);
+                    dtUniqueFields.Rows.InsertAt(dRow1, 0);
+                    ObjExcelCntrls.SqlUniqueFields = CollectionViewSource.GetDefaultView(dtUniqueFields);
                     #endregion
                     
                     _GetExcelFieldSql = dtFields;

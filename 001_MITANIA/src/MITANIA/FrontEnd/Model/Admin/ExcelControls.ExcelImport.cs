@@ -32,10 +32,10 @@ namespace MITANIA.FrontEnd.Model.Admin
 
             foreach (ExcelColumnValue1 x in tControl2.FindAll(c => c.Type != "AUTO NUMBER"))
             {
-                string iValidateError = (!((x.Validation == false) && (x.Mandatory == "YES" || x.DataType == "Int")) ? "" : "Validation Failed for " + x.CardFieldName);
-                if (iValidateError != "")
+                string validateError = (!((x.Validation == false) && (x.Mandatory == "YES" || x.DataType == "Int")) ? "" : "Validation Failed for " + x.CardFieldName);
+                if (validateError != "")
                 {
-                    MessageBox.Show(iValidateError, "LORVOTO");
+                    MessageBox.Show(validateError, "LORVOTO");
                     return;
                 }
             }

@@ -680,20 +680,20 @@ namespace MITANIA.FrontEnd.Model.Admin
             // Static, so it sets the source type for every ExcelColumnValue1 instance, not just
             // the ones built here.
             ExcelColumnValue1.strDbType = "ActDir";
-            System.Data.DataTable dt2 = new System.Data.DataTable();
-            dt2.Columns.Add("FieldName");
+            System.Data.DataTable dtUniqueFields = new System.Data.DataTable();
+            dtUniqueFields.Columns.Add("FieldName");
             foreach (System.Data.DataRow item in dt.Rows)
             {
-                System.Data.DataRow dt1 = dt2.NewRow();
-                dt1["FieldName"] = item["FieldName"];
-                dt2.Rows.Add(dt1);
+                System.Data.DataRow drField = dtUniqueFields.NewRow();
+                drField["FieldName"] = item["FieldName"];
+                dtUniqueFields.Rows.Add(drField);
             }
                                 // The prompt row goes first, so the picker's current item starts
                                 // as the prompt rather than a real field.
-                                System.Data.DataRow dtrow = dt2.NewRow();
+                                System.Data.DataRow dtrow = dtUniqueFields.NewRow();
                     dtrow["FieldName"] = "Please select Primary/Unique Field";
-                    dt2.Rows.InsertAt(dtrow, 0);
-            MITANIA.Card.FrontEnd.Admin.ImportFromExcel.ObjExcelCntrls.ActDirUniqueFields = CollectionViewSource.GetDefaultView(dt2);
+                    dtUniqueFields.Rows.InsertAt(dtrow, 0);
+            MITANIA.Card.FrontEnd.Admin.ImportFromExcel.ObjExcelCntrls.ActDirUniqueFields = CollectionViewSource.GetDefaultView(dtUniqueFields);
             MITANIA.Card.FrontEnd.Admin.ImportFromExcel.ObjExcelCntrls.ActDirUniqueFieldsView = (DataRowView)MITANIA.Card.FrontEnd.Admin.ImportFromExcel.ObjExcelCntrls.ActDirUniqueFields.CurrentItem;
             if (dt != null)
             {
