@@ -424,7 +424,6 @@ namespace MITANIA.FrontEnd.Model
                         }
                         else
                         {
-                            DataTable dtLink = new DataTable();
                             string strLiveLinkId = liveLinkRow["LiveLinkId"].ToString();
                             string strTable = liveLinkRow["TableName"].ToString();
 
@@ -454,7 +453,6 @@ namespace MITANIA.FrontEnd.Model
                                         {
                                             dt.Rows.Clear();
                                             dt.AcceptChanges();
-                                            dtLink = new DataTable();
 
                                             string strcolvalue = "";
                                             foreach (DataRow dr in dtlinkdetail.Rows)
@@ -509,7 +507,6 @@ namespace MITANIA.FrontEnd.Model
                                             DataTable dtdata = new DataTable();
                                             string[] colsel = strcolvalue.Split(',');
                                             string colvalue = "";
-                                            string gcolvalue = "";
 
 
                                             foreach (DataRow dr in dtlinkdetail.Rows)
@@ -528,8 +525,6 @@ namespace MITANIA.FrontEnd.Model
                                                     {
                                                         gcolforomat = true;
                                                         colvalue = colvalue + s + " as Field_" + dr["CardField"].ToString() + ",";
-                                                        if (!gcolvalue.Contains("," + s + ","))
-                                                            gcolvalue = !gcolvalue.EndsWith(",") ? gcolvalue + "," + s + "," : gcolvalue + s + ",";
                                                     }
                                                 }
                                             }
@@ -614,7 +609,6 @@ namespace MITANIA.FrontEnd.Model
                                         {
                                             dt.Rows.Clear();
                                             dt.AcceptChanges();
-                                            dtLink = new DataTable();
 
                                             string strcolvalue = "";
                                             foreach (DataRow dr in dtlinkdetail.Rows)
@@ -669,7 +663,6 @@ namespace MITANIA.FrontEnd.Model
                                             DataTable dtdata = new DataTable();
                                             string[] colsel = strcolvalue.Split(',');
                                             string colvalue = "";
-                                            string gcolvalue = "";
 
 
                                             foreach (DataRow dr in dtlinkdetail.Rows)
@@ -688,8 +681,6 @@ namespace MITANIA.FrontEnd.Model
                                                     {
                                                         gcolforomat = true;
                                                         colvalue = colvalue + s + " as Field_" + dr["CardField"].ToString() + ",";
-                                                        if (!gcolvalue.Contains("," + s + ","))
-                                                            gcolvalue = !gcolvalue.EndsWith(",") ? gcolvalue + "," + s + "," : gcolvalue + s + ",";
                                                     }
                                                 }
                                             }
@@ -776,7 +767,6 @@ namespace MITANIA.FrontEnd.Model
                                         {
                                             dt.Rows.Clear();
                                             dt.AcceptChanges();
-                                            dtLink = new DataTable();
 
                                             string strcolvalue = "";
 
@@ -851,7 +841,6 @@ namespace MITANIA.FrontEnd.Model
                                                 DataTable dtdata = new DataTable();
                                                 string[] arrstrcolvalue = strcolvalue.Split(',');
                                                 string strvlue = "";
-                                                string strvlue1 = "";
 
 
                                                 foreach (DataRow dr in dtlinkdetail.Rows)
@@ -870,16 +859,12 @@ namespace MITANIA.FrontEnd.Model
                                                         {
                                                             gcolforomat = true;
                                                             strvlue = strvlue + s + " as Field_" + dr["CardField"].ToString() + ",";
-                                                            if (!strvlue1.Contains("," + s + ","))
-                                                                strvlue1 = !strvlue1.EndsWith(",") ? strvlue1 + "," + s + "," : strvlue1 + s + ",";
 
                                                         }
                                                     }
                                                 }
 
                                                 if (strvlue.EndsWith(",")) strvlue = strvlue.Remove(strvlue.LastIndexOf(','));
-                                                if (strvlue1.EndsWith(",")) strvlue1 = strvlue1.Remove(strvlue1.LastIndexOf(','));
-                                                if (strvlue1.StartsWith(",")) strvlue1.Substring(1);
                                                 string strrecvalue = " order by " + strcoluniquevalue;
 
                                                 if(QryBuildSort!="")
@@ -1122,7 +1107,6 @@ namespace MITANIA.FrontEnd.Model
                         }
                         else
                         {
-                            DataTable dtLink = new DataTable();
                             string strConnection = liveLinkRow["ConnectionString"].ToString();
                             string strLinkedTo = liveLinkRow["LinkedTo"].ToString();
                             string strLiveLinkId = liveLinkRow["LiveLinkId"].ToString();
@@ -1146,7 +1130,6 @@ namespace MITANIA.FrontEnd.Model
                                     {
                                         dt.Rows.Clear();
                                         dt.AcceptChanges();
-                                        dtLink = new DataTable();
                                         sqlAdapter = new SqlDataAdapter("select " + string.Join(",", dtLiveLinkDetail.AsEnumerable().Select(x => x["DbField"].ToString()).ToArray()) + " from " + strTable, sqlCon);
 
                                         DataTable dtdata = new DataTable();
@@ -1185,7 +1168,6 @@ namespace MITANIA.FrontEnd.Model
                                     {
                                         dt.Rows.Clear();
                                         dt.AcceptChanges();
-                                        dtLink = new DataTable();
                                         oledbAdapter = new OleDbDataAdapter("select " + string.Join(",", dtLiveLinkDetail.AsEnumerable().Select(x => x["DbField"].ToString()).ToArray()) + " from " + strTable, OleDbCon);
 
                                         DataTable dtdata = new DataTable();
@@ -1247,7 +1229,6 @@ namespace MITANIA.FrontEnd.Model
                         }
                         else
                         {
-                            DataTable dtLink = new DataTable();
                             string strConnection = liveLinkRow["ConnectionString"].ToString();
                             string strLinkedTo = liveLinkRow["LinkedTo"].ToString();
                             string strLiveLinkId = liveLinkRow["LiveLinkId"].ToString();
@@ -1272,7 +1253,6 @@ namespace MITANIA.FrontEnd.Model
                                     {
                                         dt.Rows.Clear();
                                         dt.AcceptChanges();
-                                        dtLink = new DataTable();
 
                                         string strcolvalue = string.Join(",", dtlinkdetail.AsEnumerable().Select(x => x["DbField"].ToString()).ToArray());
                                         string strcoluniquevalue = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + strLiveLinkId + " AND CardField='U'").Rows[0][0].ToString(); ;
@@ -1351,7 +1331,6 @@ namespace MITANIA.FrontEnd.Model
                                     {
                                         dt.Rows.Clear();
                                         dt.AcceptChanges();
-                                        dtLink = new DataTable();
                                         string strvlue = "";
                                         string strvlue1 = "";
                                         foreach (DataRow dr1 in dtlinkdetail.Rows)
