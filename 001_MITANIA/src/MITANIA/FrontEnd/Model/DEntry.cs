@@ -757,7 +757,7 @@ namespace MITANIA.FrontEnd.Model
                                 else if (liveLinkRow["LinkedTo"].ToString() == "Access")
                                 {
                                     livelinktype = "Access";
-                                    OleDbDataAdapter oledbAdapter = new OleDbDataAdapter();
+                                    OleDbDataAdapter oledbAdapter;
                                     OleDbConnection OleDbCon = new OleDbConnection();
                                     OleDbCon.ConnectionString = liveLinkRow["ConnectionString"].ToString();
                                     try
@@ -1120,7 +1120,7 @@ namespace MITANIA.FrontEnd.Model
                             #region Sql Server
                             if (strLinkedTo == "Sql Server")
                             {
-                                SqlDataAdapter sqlAdapter = new SqlDataAdapter();
+                                SqlDataAdapter sqlAdapter;
                                 SqlConnection sqlCon = new SqlConnection();
                                 sqlCon.ConnectionString = strConnection;
                                 try
@@ -1158,7 +1158,7 @@ namespace MITANIA.FrontEnd.Model
                             #region Access
                             else if (strLinkedTo == "Access")
                             {
-                                OleDbDataAdapter oledbAdapter = new OleDbDataAdapter();
+                                OleDbDataAdapter oledbAdapter;
                                 OleDbConnection OleDbCon = new OleDbConnection();
                                 OleDbCon.ConnectionString = strConnection;
                                 try
@@ -1199,7 +1199,7 @@ namespace MITANIA.FrontEnd.Model
 
                 if (dt.Rows.Count == 0)
                     return null;
-                return recordcount==0?dt.Rows[0]:dt.Rows[0];
+                return dt.Rows[0];
         }
         public DataTable LoadCardRecords(long CardId, string QueryFilter, DataRow liveLinkRow, string type)
         {
@@ -1243,7 +1243,7 @@ namespace MITANIA.FrontEnd.Model
                             #region Sql Server
                             if (strLinkedTo == "Sql Server")
                             {
-                                SqlDataAdapter sqlAdapter = new SqlDataAdapter();
+                                SqlDataAdapter sqlAdapter;
                                 SqlConnection sqlCon = new SqlConnection();
                                 sqlCon.ConnectionString = strConnection+";Connection Timeout=5000";
                                 try
@@ -1256,7 +1256,6 @@ namespace MITANIA.FrontEnd.Model
 
                                         string strcolvalue = string.Join(",", dtlinkdetail.AsEnumerable().Select(x => x["DbField"].ToString()).ToArray());
                                         string strcoluniquevalue = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + strLiveLinkId + " AND CardField='U'").Rows[0][0].ToString(); ;
-                                        sqlAdapter = new SqlDataAdapter("select " + strcolvalue + " from " + strTable, sqlCon);
 
                                         DataTable dtdata = new DataTable();
                                         string[] arrstrcolvalue = strcolvalue.Split(',');
@@ -1321,7 +1320,7 @@ namespace MITANIA.FrontEnd.Model
                             #region Access
                             else if (strLinkedTo == "Access")
                             {
-                                OleDbDataAdapter oledbAdapter = new OleDbDataAdapter();
+                                OleDbDataAdapter oledbAdapter;
                                 OleDbConnection OleDbCon = new OleDbConnection();
                                 OleDbCon.ConnectionString = strConnection;
                                 try
@@ -1495,7 +1494,7 @@ namespace MITANIA.FrontEnd.Model
 
                             if (strLinkedTo == "Sql Server")
                             {
-                                SqlDataAdapter sqlAdapter = new SqlDataAdapter();
+                                SqlDataAdapter sqlAdapter;
                                 SqlConnection sqlCon = new SqlConnection();
                                 sqlCon.ConnectionString = strConnection;
                                 try
@@ -1531,7 +1530,7 @@ namespace MITANIA.FrontEnd.Model
                             }
                             else if (strLinkedTo == "Access")
                             {
-                                OleDbDataAdapter oledbAdapter = new OleDbDataAdapter();
+                                OleDbDataAdapter oledbAdapter;
                                 OleDbConnection OleDbCon = new OleDbConnection();
                                 OleDbCon.ConnectionString = strConnection;
                                 try
