@@ -585,7 +585,6 @@ namespace MITANIA.FrontEnd.Model
                     }
                     else
                         ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + place + "', Zindex='" + zindex + "', NonPrintEntry ='" + nonPrintEntry + "' where DesignId =" + designId + " and CardId =" + newCardId);
-                    StringBuilder stringBuilder = new StringBuilder();
                     foreach (var data in collectionView)
                     {
                         string TypeDetId1 = "";
@@ -641,7 +640,7 @@ namespace MITANIA.FrontEnd.Model
                                 // A FileItem with no path keeps an empty PropertyValue.
                                 if (((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath != null && ((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath != "")
                                 {
-                                    PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath.ToString();
+                                    PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath;
                                     break;
                                 }
                                 break;
@@ -652,7 +651,7 @@ namespace MITANIA.FrontEnd.Model
                                 // is left empty.
                                 if (((MITANIA.FrontEnd.ViewModel.EffectItem)data).Brightness != "" && ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Contrast != "" && ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Contrast != null && ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Brightness != null)
                                 {
-                                    PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Brightness.ToString() + "," + ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Contrast.ToString();
+                                    PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Brightness + "," + ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Contrast;
                                     break;
                                 }
                                 break;
@@ -711,8 +710,6 @@ namespace MITANIA.FrontEnd.Model
                             Cards.designPropertyRows.Rows.Add(dataRow);
                         }
                     }
-                    if (!stringBuilder.ToString().Equals(""))
-                        ConnectionHelper.ExecuteNonQuery(stringBuilder.ToString());
                 }
                 // "Default" is the SQLite connection. Each provider gets its own adapter and
                 // command builder type.
@@ -800,7 +797,6 @@ namespace MITANIA.FrontEnd.Model
                     }
                     else
                         ConnectionHelper.ExecuteDataTable("update Design_Master set place='" + place + "', Zindex='" + zindex + "', NonPrintEntry ='" + nonPrintEntry + "' where DesignId =" + designId + " and CardId =" + newCardId);
-                    StringBuilder stringBuilder = new StringBuilder();
                     foreach (var data in collectionView)
                     {
                         string TypeDetId1 = "";
@@ -850,7 +846,7 @@ namespace MITANIA.FrontEnd.Model
                                 TypeDetId1 = ((MITANIA.FrontEnd.ViewModel.ControlViewModel)data).TypeDetId.ToString();
                                 if (((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath != null && ((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath != "")
                                 {
-                                    PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath.ToString();
+                                    PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.FileItem)data).SelectedPath;
                                     break;
                                 }
                                 break;
@@ -858,7 +854,7 @@ namespace MITANIA.FrontEnd.Model
                                 TypeDetId1 = ((MITANIA.FrontEnd.ViewModel.ControlViewModel)data).TypeDetId.ToString();
                                 if (((MITANIA.FrontEnd.ViewModel.EffectItem)data).Brightness != "" && ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Contrast != "" && ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Contrast != null && ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Brightness != null)
                                 {
-                                    PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Brightness.ToString() + "," + ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Contrast.ToString();
+                                    PropertyValue1 = ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Brightness + "," + ((MITANIA.FrontEnd.ViewModel.EffectItem)data).Contrast;
                                     break;
                                 }
                                 break;
@@ -913,8 +909,6 @@ namespace MITANIA.FrontEnd.Model
                             Cards.designPropertyRows.Rows.Add(dataRow);
                         }
                     }
-                    if (!stringBuilder.ToString().Equals(""))
-                        ConnectionHelper.ExecuteNonQuery(stringBuilder.ToString());
                 }
                 if (ConnectionHelper.ActiveConnection == "Default")
                 {
@@ -1051,8 +1045,8 @@ namespace MITANIA.FrontEnd.Model
                         list = !(ConnectionHelper.ActiveConnection == "Access") ? ((IEnumerable<DataRow>)data.AsEnumerable()).Select<DataRow, Cards>(row => new Cards()
                         {
                             CardID = long.Parse(row["CardId"].ToString()),
-                            CardName = row.Field<string>("CardName") == null ? null : row.Field<string>("CardName"),
-                            CardOrientation = row.Field<string>("Orientation") == null ? null : row.Field<string>("Orientation"),
+                            CardName = row.Field<string>("CardName"),
+                            CardOrientation = row.Field<string>("Orientation"),
                             CardWidth = (double)row.Field<Decimal?>("CardWidth").GetValueOrDefault(),
                             CardHeight = (double)row.Field<Decimal?>("CardHeight").GetValueOrDefault(),
                             FrontBgImage = row.Field<string>("FrontBgPic") == DBNull.Value.ToString() ? null : row.Field<string>("FrontBgPic"),
@@ -1068,8 +1062,8 @@ namespace MITANIA.FrontEnd.Model
                         }).ToList<Cards>() : ((IEnumerable<DataRow>)data.AsEnumerable()).Select<DataRow, Cards>(row => new Cards()
                         {
                             CardID = long.Parse(row["CardId"].ToString()),
-                            CardName = row.Field<string>("CardName") == null ? null : row.Field<string>("CardName"),
-                            CardOrientation = row.Field<string>("Orientation") == null ? null : row.Field<string>("Orientation"),
+                            CardName = row.Field<string>("CardName"),
+                            CardOrientation = row.Field<string>("Orientation"),
                             CardWidth = double.Parse(row["CardWidth"].ToString()),
                             CardHeight = double.Parse(row["CardHeight"].ToString()),
                             FrontBgImage = row.Field<string>("FrontBgPic") == DBNull.Value.ToString() ? null : row.Field<string>("FrontBgPic"),
