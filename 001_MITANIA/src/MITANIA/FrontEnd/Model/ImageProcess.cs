@@ -948,10 +948,9 @@ namespace MITANIA.FrontEnd.Model
                             bmp.UriSource = new Uri(row["FileName"].ToString());
                             bmp.EndInit();
                             img1.Source = bmp;
-                            System.Drawing.Imaging.ImageFormat imgformattoSaveIn = System.Drawing.Imaging.ImageFormat.Jpeg;
                             // The format is chosen by file extension: jpg, png, gif, bmp or tif.
                             // Anything else, including "jpeg" and "tiff", falls back to Jpeg.
-                            imgformattoSaveIn = row["FileName"].ToString().ToLower().EndsWith("jpg") ? System.Drawing.Imaging.ImageFormat.Jpeg : row["FileName"].ToString().ToLower().EndsWith("png") ? System.Drawing.Imaging.ImageFormat.Png : row["FileName"].ToString().ToLower().EndsWith("gif") ? System.Drawing.Imaging.ImageFormat.Gif : row["FileName"].ToString().ToLower().EndsWith("bmp") ? System.Drawing.Imaging.ImageFormat.Bmp : row["FileName"].ToString().ToLower().EndsWith("tif") ? System.Drawing.Imaging.ImageFormat.Tiff : System.Drawing.Imaging.ImageFormat.Jpeg;
+                            System.Drawing.Imaging.ImageFormat imgformattoSaveIn = row["FileName"].ToString().ToLower().EndsWith("jpg") ? System.Drawing.Imaging.ImageFormat.Jpeg : row["FileName"].ToString().ToLower().EndsWith("png") ? System.Drawing.Imaging.ImageFormat.Png : row["FileName"].ToString().ToLower().EndsWith("gif") ? System.Drawing.Imaging.ImageFormat.Gif : row["FileName"].ToString().ToLower().EndsWith("bmp") ? System.Drawing.Imaging.ImageFormat.Bmp : row["FileName"].ToString().ToLower().EndsWith("tif") ? System.Drawing.Imaging.ImageFormat.Tiff : System.Drawing.Imaging.ImageFormat.Jpeg;
 
                             ConnectionHelper.ExecuteNonQuery("UPDATE imageSource SET FileName = '" + ViewModel.DataEntryViewModel.ImageToBase64(img1, imgformattoSaveIn).Replace("'", "''") + "' WHERE RecId=" + NumericId(RecordId) + " and CardID=" + CardID.ToString() + " and DesignId = " + row["DesignId"].ToString() + "");
                         }

@@ -117,7 +117,7 @@ namespace MITANIA.FrontEnd.Model
                     SQLiteDataAdapter daDimension = new SQLiteDataAdapter("select CardWidth, CardHeight, Orientation from CTemplate.Card_Master;", dbCon);
                     DataTable dtDimension = new DataTable();
                     daDimension.Fill(dtDimension);
-                    ConnectionHelper.ExecuteNonQuery("INSERT INTO Card_Master(CardName,ProjectId,CardWidth,CardHeight, Orientation)VALUES('" + CardName.Replace("'", "''") + "'," + ProjectId.ToString() + "," + SqlNumber(dtDimension.Rows[0]["CardWidth"]) + ", " + SqlNumber(dtDimension.Rows[0]["CardHeight"]) + ", '" + dtDimension.Rows[0]["Orientation"].ToString().Replace("'", "''") + "')");
+                    ConnectionHelper.ExecuteNonQuery("INSERT INTO Card_Master(CardName,ProjectId,CardWidth,CardHeight, Orientation)VALUES('" + CardName.Replace("'", "''") + "'," + ProjectId + "," + SqlNumber(dtDimension.Rows[0]["CardWidth"]) + ", " + SqlNumber(dtDimension.Rows[0]["CardHeight"]) + ", '" + dtDimension.Rows[0]["Orientation"].ToString().Replace("'", "''") + "')");
                     dtActualCardInfo = ConnectionHelper.ExecuteDataTable("SELECT MAX(CardId) FROM Card_Master");
                 }
 
