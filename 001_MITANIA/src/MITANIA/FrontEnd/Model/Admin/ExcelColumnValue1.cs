@@ -628,8 +628,6 @@ namespace MITANIA.FrontEnd.Model.Admin
             }
         }
 
-        private DataRowView _cardSelectImgExtWithion;
-
         private DataRowView _cardSelection;
 
         public DataRowView CardSelection
@@ -651,9 +649,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                         Validation = false;
                     if (msge == "" && DataType == "Int" && !Common_Functions.IsInteger(valu))
                     {
-                        // ItemArray returns a copy of the values, so this assignment does not
-                        // change the row.
-                        value.Row.ItemArray[0] = null;
                         msge = "This field accepts only digits, " + valu + " Is not a digits value";
                         Validation = false;
                     }
@@ -772,7 +767,6 @@ namespace MITANIA.FrontEnd.Model.Admin
                         Validation = false;
                     if (msge == "" && DataType == "Int" && !Common_Functions.IsInteger(valu))
                     {
-                        value.Row.ItemArray[0] = null;
                         msge = "This field accepts only digits, " + valu + " Is not a digits value";
                         Validation = false;
                     }

@@ -676,7 +676,7 @@ namespace MITANIA.FrontEnd.Model.Admin
             // control property is looked up below.
             DEVM.PropertyDataTable = DataEntryModel.DataEntryLoadControls.Tables[1];
             ICollectionView PropertyViewActImp = CardFieldsActDir;
-            System.Data.DataTable dt = GetActiveDirectoryTable(2);
+            System.Data.DataTable dt = GetActiveDirectoryTable((int)System.DirectoryServices.SearchScope.Subtree);
             // Static, so it sets the source type for every ExcelColumnValue1 instance, not just
             // the ones built here.
             ExcelColumnValue1.strDbType = "ActDir";
