@@ -1680,7 +1680,7 @@ namespace MITANIA.FrontEnd.Model
                 ConnectionHelper.ExecuteNonQuery("alter table Card_" + CardId + " add column Field_ImgType_" + Columns + ConnectionHelper.DataTypeStringShort);
         }
 
-        //Method to execute an insert query
+        //Runs the given statement (inserts or updates); always returns 0
         public long SaveDataEntry(string query)
         {
             ConnectionHelper.ExecuteNonQuery(query);

@@ -219,7 +219,8 @@ namespace MITANIA.FrontEnd.Model
             }
         }
         /// <summary>
-        /// Deletes all images associated with a CardId.
+        /// Deletes the card's unsaved (recid 0) image rows, then copies the saved crops of the current
+        /// record back into ImageSource.
         /// </summary>
         public static void DeleteCardIDImages(long cardid)
         {

@@ -277,7 +277,7 @@ namespace MITANIA.FrontEnd.Model
         }
 
         /// <summary>
-        /// This function is used for selecting the projectid of specific project
+        /// Returns the highest ProjectID in Project_Master
         /// </summary>
         /// <returns>ProjectID</returns>
         private static long GetProjectID()

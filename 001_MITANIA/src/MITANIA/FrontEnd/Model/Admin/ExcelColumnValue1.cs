@@ -185,9 +185,9 @@ namespace MITANIA.FrontEnd.Model.Admin
             {
                 return _GetExcelFieldACC;
             }
-            // The incoming table is replaced by a filtered copy holding only FieldName, so
-            // data_type is gone afterwards. Code reading this property later must not expect that
-            // column.
+            // For DATE, PHOTO and SIGNATURE the incoming table is replaced by a filtered copy
+            // holding only FieldName, so data_type is gone afterwards; other types keep the table
+            // as given. Code reading this property later must not count on that column.
             set
             {
                 _GetExcelFieldACC = value;
