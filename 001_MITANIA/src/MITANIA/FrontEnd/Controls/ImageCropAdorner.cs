@@ -206,7 +206,6 @@ namespace MITANIA.FrontEnd.Controls
             Thumb hitThumb = sender as Thumb;
 
             if (adornedElement == null || hitThumb == null) return;
-            FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 
             // Ensure that the Width and Height are properly initialized after the resize.
             EnforceSize(adornedElement);
@@ -255,7 +254,6 @@ namespace MITANIA.FrontEnd.Controls
                 Thumb hitThumb = sender as Thumb;
 
                 if (adornedElement == null || hitThumb == null) return;
-                FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 
                 // Ensure that the Width and Height are properly initialized after the resize.
                 EnforceSize(adornedElement);
@@ -290,14 +288,6 @@ namespace MITANIA.FrontEnd.Controls
 
                 // Ensure that the Width and Height are properly initialized after the resize.
                 EnforceSize(adornedElement);
-
-                double redh = adornedElement.Height;
-                double newheight = Math.Max(adornedElement.Height - args.VerticalChange, hitThumb.DesiredSize.Height);
-
-
-
-                double top = Canvas.GetTop(adornedElement);
-
             }
             catch (Exception) { }
         }
@@ -349,7 +339,6 @@ namespace MITANIA.FrontEnd.Controls
                 Thumb hitThumb = sender as Thumb;
 
                 if (adornedElement == null || hitThumb == null) return;
-                FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 
                 // Ensure that the Width and Height are properly initialized after the resize.
                 EnforceSize(adornedElement);
@@ -376,7 +365,6 @@ namespace MITANIA.FrontEnd.Controls
             Thumb hitThumb = sender as Thumb;
 
             if (adornedElement == null || hitThumb == null) return;
-            FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 
             // Ensure that the Width and Height are properly initialized after the resize.
             EnforceSize(adornedElement);
@@ -653,7 +641,6 @@ namespace MITANIA.FrontEnd.Controls
 
         void midLeft_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            FrameworkElement adornedElement = AdornedElement as FrameworkElement;
         }
 
         void midRight_PreviewMouseUp(object sender, MouseButtonEventArgs e)
@@ -662,7 +649,6 @@ namespace MITANIA.FrontEnd.Controls
 
         void midRight_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            FrameworkElement adornedElement = AdornedElement as FrameworkElement;
         }
 
 
