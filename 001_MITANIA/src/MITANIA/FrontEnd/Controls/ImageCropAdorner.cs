@@ -305,7 +305,7 @@ namespace MITANIA.FrontEnd.Controls
                 // Ensure that the Width and Height are properly initialized after the resize.
                 EnforceSize(adornedElement);
 
-                double redw = adornedElement.Width;
+                double width0 = adornedElement.Width;
                 double newwidth = Math.Max(adornedElement.Width - args.HorizontalChange, hitThumb.DesiredSize.Width);
 
                 double left = Canvas.GetLeft(adornedElement);
@@ -313,12 +313,12 @@ namespace MITANIA.FrontEnd.Controls
                 // Widening to the left moves the left edge by the same amount, so the right edge
                 // stays put. For example, left 50, width 100 and a drag of -20 gives left 30,
                 // width 120. The step is ignored if the new left would pass ImageCrop._ImgLeft.
-                if (left - (newwidth - redw) >= ImageCrop._ImgLeft)
+                if (left - (newwidth - width0) >= ImageCrop._ImgLeft)
                 {
                     
                     adornedElement.Width = newwidth;
 
-                    Canvas.SetLeft(adornedElement, left - (newwidth - redw));
+                    Canvas.SetLeft(adornedElement, left - (newwidth - width0));
                 }
                 
 
