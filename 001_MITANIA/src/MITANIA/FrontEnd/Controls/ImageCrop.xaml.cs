@@ -172,7 +172,6 @@ namespace MITANIA.FrontEnd.Controls
             if (image.Height < MITANIA.Card.FrontEnd.CropImage.ImgHeight)
                 MITANIA.Card.FrontEnd.CropImage.ImgHeight = image.Height;
 
-            Point p3 = Mouse.GetPosition(rectangle);
             Point point = image.TransformToVisual(this).Transform(new Point(0, 0));
             Size size = new Size(image.ActualWidth, image.ActualHeight);
             // Restores the saved position, clamped inside the image. For an image at X 20 and 300
@@ -412,7 +411,6 @@ namespace MITANIA.FrontEnd.Controls
                 Size s1 = new Size(image.ActualWidth == 0 ? 100 : image.ActualWidth, image.ActualHeight == 0 ? 100 : image.ActualHeight);
 
                 Point p2 = new Point(Canvas.GetLeft(rectangle), Canvas.GetTop(rectangle));
-                Size s2 = new Size(rectangle.Width, rectangle.Height);
 
                 double _widthRatio = _bi.Width / s1.Width;
                 double _heightRatio = _bi.Height / s1.Height;
@@ -438,11 +436,10 @@ namespace MITANIA.FrontEnd.Controls
                 Int32Rect rect = CropRectangle;
 
                 SizeF _bi = new SizeF(bi.PixelWidth, bi.PixelHeight);
-                Int32Rect rect2 = CropRectangle;
 
                 // Crops only a frame of nonzero width and height, at a non-negative position, that
                 // lies fully inside the bitmap's pixels. Anything else gives null.
-                if (((rect2.Width > 0) && (CropRectangle.Height > 0) & (CropRectangle.X >= 0) && (CropRectangle.Y >= 0)) && (_bi.Width >= (rect.X + rect.Width)) && (_bi.Height >= (rect.Y + rect.Height)))
+                if (((rect.Width > 0) && (CropRectangle.Height > 0) & (CropRectangle.X >= 0) && (CropRectangle.Y >= 0)) && (_bi.Width >= (rect.X + rect.Width)) && (_bi.Height >= (rect.Y + rect.Height)))
                 {
                     try
                     {
