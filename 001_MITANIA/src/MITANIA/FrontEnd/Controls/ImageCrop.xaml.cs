@@ -394,30 +394,30 @@ namespace MITANIA.FrontEnd.Controls
                 if (bi == null)
                     return new Int32Rect();
 
-                SizeF _bi = new SizeF(bi.PixelWidth, bi.PixelHeight);
+                SizeF pixelSize = new SizeF(bi.PixelWidth, bi.PixelHeight);
 
                 // Before layout, assumes the image sits at 100,100 with size 100x100, so the
                 // division never uses a zero size.
-                Point p1 = new Point(100, 100);
+                Point imageOrigin = new Point(100, 100);
                 try
                 {
                     if (ActualHeight > 0)
-                        p1 = image.TransformToVisual(this).Transform(new Point(0, 0));
+                        imageOrigin = image.TransformToVisual(this).Transform(new Point(0, 0));
                 }
                 catch
                 {
                     
                 }
-                Size s1 = new Size(image.ActualWidth == 0 ? 100 : image.ActualWidth, image.ActualHeight == 0 ? 100 : image.ActualHeight);
+                Size imageSize = new Size(image.ActualWidth == 0 ? 100 : image.ActualWidth, image.ActualHeight == 0 ? 100 : image.ActualHeight);
 
-                Point p2 = new Point(Canvas.GetLeft(rectangle), Canvas.GetTop(rectangle));
+                Point framePosition = new Point(Canvas.GetLeft(rectangle), Canvas.GetTop(rectangle));
 
-                double _widthRatio = _bi.Width / s1.Width;
-                double _heightRatio = _bi.Height / s1.Height;
+                double _widthRatio = pixelSize.Width / imageSize.Width;
+                double _heightRatio = pixelSize.Height / imageSize.Height;
 
                 Int32Rect rect = new Int32Rect(
-                   (int)((p2.X - p1.X) * _widthRatio),
-                   (int)((p2.Y - p1.Y) * _heightRatio),
+                   (int)((framePosition.X - imageOrigin.X) * _widthRatio),
+                   (int)((framePosition.Y - imageOrigin.Y) * _heightRatio),
                     (int)(rectangle.Width * _widthRatio),
                     (int)(rectangle.Height * _heightRatio));
 
@@ -435,11 +435,11 @@ namespace MITANIA.FrontEnd.Controls
 
                 Int32Rect rect = CropRectangle;
 
-                SizeF _bi = new SizeF(bi.PixelWidth, bi.PixelHeight);
+                SizeF pixelSize = new SizeF(bi.PixelWidth, bi.PixelHeight);
 
                 // Crops only a frame of nonzero width and height, at a non-negative position, that
                 // lies fully inside the bitmap's pixels. Anything else gives null.
-                if (((rect.Width > 0) && (CropRectangle.Height > 0) & (CropRectangle.X >= 0) && (CropRectangle.Y >= 0)) && (_bi.Width >= (rect.X + rect.Width)) && (_bi.Height >= (rect.Y + rect.Height)))
+                if (((rect.Width > 0) && (CropRectangle.Height > 0) & (CropRectangle.X >= 0) && (CropRectangle.Y >= 0)) && (pixelSize.Width >= (rect.X + rect.Width)) && (pixelSize.Height >= (rect.Y + rect.Height)))
                 {
                     try
                     {
