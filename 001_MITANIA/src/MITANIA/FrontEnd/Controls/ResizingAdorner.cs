@@ -382,8 +382,6 @@ namespace MITANIA.FrontEnd.Controls
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
 				if (adornedElement == null) return;
 
-				FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
-				
 				Point dragDelta = new Point(args.HorizontalChange, args.VerticalChange);
 				// The drag offset is turned through the element's own rotation, so the movement
 				// follows the rotated axes.
@@ -432,7 +430,6 @@ namespace MITANIA.FrontEnd.Controls
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
 				Thumb thumb = sender as Thumb;
 				if (adornedElement == null || thumb == null) return;
-				FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 				EnforceSize(adornedElement);
 				// The height never goes below the thumb's own desired height, so the element
 				// cannot collapse or invert.
@@ -440,7 +437,7 @@ namespace MITANIA.FrontEnd.Controls
                
 					if (ctrType != "LINE")
 					{
-						adornedElement.Height = Math.Max(args.VerticalChange + adornedElement.Height, thumb.DesiredSize.Height);
+						adornedElement.Height = height;
 						if (adornedElement.GetType() == typeof(StackPanel))
 							((FrameworkElement)((StackPanel)adornedElement).Children[0]).Height = (int)adornedElement.Height;
 					}
@@ -514,7 +511,6 @@ namespace MITANIA.FrontEnd.Controls
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
 				Thumb middleRight = sender as Thumb;
 				if (adornedElement == null || middleRight == null) return;
-				FrameworkElement designerCanvas = adornedElement.Parent as FrameworkElement;
 				EnforceSize(adornedElement);
 				// Dragging the right edge only grows the width. Left stays unchanged, so nothing
 				// needs to be stored at mouse-down beyond the old width.
@@ -537,7 +533,6 @@ namespace MITANIA.FrontEnd.Controls
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
 				Thumb dotRight = sender as Thumb;
 				if (adornedElement == null || dotRight == null) return;
-				FrameworkElement designerCanvas = adornedElement.Parent as FrameworkElement;
 				EnforceSize(adornedElement);
 				double width = Math.Max(adornedElement.Width + args.HorizontalChange, dotRight.DesiredSize.Width);
 
@@ -564,7 +559,6 @@ namespace MITANIA.FrontEnd.Controls
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
 				Thumb topRight = sender as Thumb;
 				if (adornedElement == null || topRight == null) return;
-				FrameworkElement designerCanvas = adornedElement.Parent as FrameworkElement;
 				EnforceSize(adornedElement);
 				// Change the size by the amount the user drags the mouse, as long as it's larger 
 				// than the width or height of an adorner, respectively.
@@ -596,7 +590,6 @@ namespace MITANIA.FrontEnd.Controls
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
 				Thumb dotLeft = sender as Thumb;
 				if (adornedElement == null || dotLeft == null) return;
-				FrameworkElement designerCanvas = adornedElement.Parent as FrameworkElement;
 				EnforceSize(adornedElement);
 				// Change the size by the amount the user drags the mouse, as long as it's larger 
 				// than the width or height of an adorner, respectively.
@@ -636,7 +629,6 @@ namespace MITANIA.FrontEnd.Controls
 				FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
 				Thumb dotLeft = sender as Thumb;
 				if (adornedElement == null || dotLeft == null) return;
-				FrameworkElement designerCanvas = adornedElement.Parent as FrameworkElement;
 				EnforceSize(adornedElement);
 				double width, left;
 				if (ctrType != "LINE")
