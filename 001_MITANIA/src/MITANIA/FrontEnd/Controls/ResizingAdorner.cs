@@ -460,13 +460,11 @@ namespace MITANIA.FrontEnd.Controls
 				// The new top is otop minus the growth since mouse-down, so the bottom edge stays
 				// put. For example, with oheight 100 and otop 50, a height of 120 gives a top of
 				// 30, and the bottom stays at 150.
-				double changeRemeber = oheight;
 				double height = Math.Max(adornedElement.Height - args.VerticalChange, thumb.DesiredSize.Height);
-				double topRemember = otop;
 					if (ctrType != "LINE")
 					{
 						adornedElement.Height = height;
-						Canvas.SetTop(adornedElement, topRemember - (height - changeRemeber));
+						Canvas.SetTop(adornedElement, otop - (height - oheight));
 					}
 					HandleDragSize();
 				Dragged = true;
@@ -484,19 +482,17 @@ namespace MITANIA.FrontEnd.Controls
 				Thumb thumb = sender as Thumb;
 				if (adornedElement == null || thumb == null) return;
 				EnforceSize(adornedElement);
-				double changeRemeber = owidth;
 				double width = Math.Max(adornedElement.Width - args.HorizontalChange, thumb.DesiredSize.Width);
-				double leftRemember = oleft;
 				adornedElement.Width = width;
 				// Same anchoring as the top edge, applied horizontally: the right edge stays fixed
 				// while the width changes.
-				Canvas.SetLeft(adornedElement, leftRemember - (width - changeRemeber));
+				Canvas.SetLeft(adornedElement, oleft - (width - owidth));
                 // Shows the new Left value in the property row when that row exists.
                 // FirstOrDefault allows it to be absent.
                 ControlViewModel PCtrl = (System.Windows.Data.CollectionViewSource.
                     GetDefaultView(adornedElement.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
 				if (PCtrl != null)
-					((TextItem)PCtrl).TextValue = (leftRemember - (width - changeRemeber)).ToString();
+					((TextItem)PCtrl).TextValue = (oleft - (width - owidth)).ToString();
 				Dragged = true;
 			}
 			catch (Exception e)
@@ -564,15 +560,13 @@ namespace MITANIA.FrontEnd.Controls
 				// than the width or height of an adorner, respectively.
 				double width = Math.Max(adornedElement.Width + args.HorizontalChange, topRight.DesiredSize.Width);
 				adornedElement.Width = width;
-				double changeRemeber = oheight;
 				// The height is computed outside the LINE check but applied only inside it, so a
 				// line's height and top never change.
 				double height = Math.Max(adornedElement.Height - args.VerticalChange, topRight.DesiredSize.Height);
-				double topRemember = otop;
 				if (ctrType != "LINE")
 				{
 					adornedElement.Height = height;
-				Canvas.SetTop(adornedElement, topRemember - (height - changeRemeber));
+				Canvas.SetTop(adornedElement, otop - (height - oheight));
 				}
 				HandleDragSize();
 				Dragged = true;
@@ -593,26 +587,18 @@ namespace MITANIA.FrontEnd.Controls
 				EnforceSize(adornedElement);
 				// Change the size by the amount the user drags the mouse, as long as it's larger 
 				// than the width or height of an adorner, respectively.
-				double changeWidth = owidth;
-				// The new left is computed from the width before it is assigned. The assignment on
-				// the next lines uses that same pre-assignment width, so both values agree.
+				// The new left is computed from the width before it is assigned.
 				double width = Math.Max(adornedElement.Width - args.HorizontalChange, dotLeft.DesiredSize.Width);
-				double leftRemember = oleft;
-				Canvas.SetLeft(adornedElement, leftRemember - (width - changeWidth));
+				Canvas.SetLeft(adornedElement, oleft - (width - owidth));
 
-				double adwideChange = Math.Max((adornedElement.Width) - args.HorizontalChange, dotLeft.DesiredSize.Width);
-				adornedElement.Width = adwideChange;
+				adornedElement.Width = width;
 
-				double changeRemeber = oheight;
 				double height = Math.Max((adornedElement.Height) - args.VerticalChange, dotLeft.DesiredSize.Height);
-				double topRemember = otop;
-
-				double heightC = Math.Max((adornedElement.Height) - args.VerticalChange, dotLeft.DesiredSize.Height);
 
 				if (ctrType != "LINE")
 				{
-					Canvas.SetTop(adornedElement, topRemember - (height - changeRemeber));
-					adornedElement.Height = heightC;
+					Canvas.SetTop(adornedElement, otop - (height - oheight));
+					adornedElement.Height = height;
 				}
 				HandleDragSize();
 				Dragged = true;
@@ -630,7 +616,6 @@ namespace MITANIA.FrontEnd.Controls
 				Thumb dotLeft = sender as Thumb;
 				if (adornedElement == null || dotLeft == null) return;
 				EnforceSize(adornedElement);
-				double width, left;
 				if (ctrType != "LINE")
 				{
 					double heightC = Math.Max(args.VerticalChange + adornedElement.Height, dotLeft.DesiredSize.Height);
@@ -640,11 +625,9 @@ namespace MITANIA.FrontEnd.Controls
 
 				// Left is anchored on oleft and owidth from mouse-down, so the right edge stays
 				// fixed while the height grows downward.
-				width = owidth;
 				double widthC = Math.Max(adornedElement.Width - args.HorizontalChange, dotLeft.DesiredSize.Width);
-				left = oleft;
 				adornedElement.Width = widthC;
-				Canvas.SetLeft(adornedElement, left - (widthC - width));
+				Canvas.SetLeft(adornedElement, oleft - (widthC - owidth));
 
 				HandleDragSize();
 				Dragged = true;
