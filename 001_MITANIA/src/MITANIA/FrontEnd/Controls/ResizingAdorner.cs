@@ -45,8 +45,6 @@ namespace MITANIA.FrontEnd.Controls
 		{
 			visualChildren = new VisualCollection(this);
 
-			// Call a helper method to initialize the Thumbs
-			// with a customized cursors.
 			ctrType = adornedElement.GetValue(DragDropViewModel.ControlType).ToString();
 
 			// Corner thumbs are 10 by 10. Edge thumbs are 2 wide and stretch along the element's
@@ -508,7 +506,7 @@ namespace MITANIA.FrontEnd.Controls
 				Thumb middleRight = sender as Thumb;
 				if (adornedElement == null || middleRight == null) return;
 				EnforceSize(adornedElement);
-				// Dragging the right edge only grows the width. Left stays unchanged, so nothing
+				// Dragging the right edge only changes the width. Left stays unchanged, so nothing
 				// needs to be stored at mouse-down beyond the old width.
 				double width = Math.Max(adornedElement.Width + args.HorizontalChange, middleRight.DesiredSize.Width);
 					adornedElement.Width = width;
