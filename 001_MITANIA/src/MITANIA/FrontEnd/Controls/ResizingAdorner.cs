@@ -97,7 +97,7 @@ namespace MITANIA.FrontEnd.Controls
 
 			// Rotation needs DragStarted to capture the starting vector and angle before any
 			// DragDelta arrives.
-			rotateControl.DragDelta += new DragDeltaEventHandler(this.HandleRoatateControl);
+			rotateControl.DragDelta += new DragDeltaEventHandler(this.HandleRotateControl);
 			rotateControl.DragStarted += new DragStartedEventHandler(this.HandleRotateControlDragStarted);
 		}
 
@@ -324,7 +324,7 @@ namespace MITANIA.FrontEnd.Controls
 				this.initialAngle = this.rotateTransform.Angle;
 		}
 
-		private void HandleRoatateControl(object sender, DragDeltaEventArgs e)
+		private void HandleRotateControl(object sender, DragDeltaEventArgs e)
 		{
 			try
 			{
