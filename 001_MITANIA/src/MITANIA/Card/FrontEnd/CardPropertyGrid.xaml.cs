@@ -48,13 +48,11 @@ namespace MITANIA.Card.FrontEnd
 
             
 
-           // The format checkings to be used when we know the format that we  notices from cbbitpattern
             try
             {
                 // A TextBox with no Tag throws here, and the empty catch below leaves its text as
                 // typed.
                 string data = tBox.Tag.ToString();
-                char[] digit = tBox.Text.ToCharArray();
                 int checkCtr = 0;
 
                 //Accepts only integer
