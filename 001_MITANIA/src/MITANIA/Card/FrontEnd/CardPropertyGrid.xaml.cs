@@ -52,13 +52,13 @@ namespace MITANIA.Card.FrontEnd
             {
                 // A TextBox with no Tag throws here, and the empty catch below leaves its text as
                 // typed.
-                string data = tBox.Tag.ToString();
+                string format = tBox.Tag.ToString();
                 int checkCtr = 0;
 
                 //Accepts only integer
 
 
-                if (data == "int")
+                if (format == "int")
                 {
                     string text = tBox.Text;
                     for (int i = 0; i < text.Length; i++)
@@ -82,7 +82,7 @@ namespace MITANIA.Card.FrontEnd
                     tBox.Text = "0";
 
                 //Accepts only string or digit
-                if (data == "string")
+                if (format == "string")
                 {
                     string text = tBox.Text;
                     for (int i = 0; i < text.Length; i++)
