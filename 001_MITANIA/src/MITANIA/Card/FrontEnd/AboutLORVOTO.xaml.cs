@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using MITANIA.FrontEnd.Model;
@@ -29,10 +28,6 @@ namespace MITANIA.Card.FrontEnd
             {
                 label21.Content = "";
                 label5.Content = "";
-            }
-
-            using (Stream imagestream = new MemoryStream())
-                {
             }
 
         }
