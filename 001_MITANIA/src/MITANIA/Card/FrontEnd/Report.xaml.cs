@@ -417,13 +417,6 @@ namespace MITANIA.Card.FrontEnd
                     foreach (System.Data.DataColumn dcol in dtActivities.Columns)
                     {
                         spanel.Orientation = Orientation.Horizontal;
-                        String cName = "";
-
-                        // cName keeps the text after the last underscore, for example
-                        // "tbl_UserName" gives "UserName", and stays empty when there is no
-                        // underscore; it does not feed the cell text.
-                        if (dcol.ColumnName.Contains('_'))
-                            cName = dcol.ColumnName.Substring(dcol.ColumnName.LastIndexOf('_') + 1);
 
                         TextBlock eText = new TextBlock();
                         eText.Width = 100;
