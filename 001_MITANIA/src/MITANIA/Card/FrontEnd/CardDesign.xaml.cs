@@ -267,11 +267,9 @@ namespace MITANIA.Card.FrontEnd
                 source.CompositionTarget.RenderMode = System.Windows.Interop.RenderMode.SoftwareOnly;
                 // These menu steps share the try with the render-mode lines, so they are skipped
                 // whenever the control is not yet in a window and the lines above throw.
-                MenuItem itemNew = new MenuItem();
-                // Items.Add returns the new index, so Tag is 0 on the first load of an empty Open
-                // menu. Loaded can fire again when the control re-enters the visual tree, and then
-                // both entries are added again and Tag becomes 2.
-                itemNew.Header = "123"; itemNew.Tag = OpenMenu.Items.Add("CARD 1"); OpenMenu.Items.Add("CARD TWO");
+                // Loaded can fire again when the control re-enters the visual tree, and then both
+                // entries are added again.
+                OpenMenu.Items.Add("CARD 1"); OpenMenu.Items.Add("CARD TWO");
             }
             catch { }
         }//ENDCardDesignUserControl_Loaded().
