@@ -145,11 +145,9 @@ namespace MITANIA.FrontEnd.Controls.Card
 
                 if (value != null && value != "")
                 {
-                    ImageBrush img = new ImageBrush();
-                    img.ImageSource = new BitmapImage(new Uri(value));
                     // A plain image brush is shown first. It is replaced below by the version
                     // padded and centred on BackgroundColor.
-                    this.Background = new ImageBrush(img.ImageSource);
+                    this.Background = new ImageBrush(new BitmapImage(new Uri(value)));
                     System.Drawing.Color clr = System.Drawing.ColorTranslator.FromHtml(BackgroundColor);
                     // Re-encode through WPF to PNG so that System.Drawing can load any format WPF
                     // decodes.
