@@ -82,7 +82,7 @@ namespace MITANIA.FrontEnd.Controls.Card
                 _BackgroundColor = value;
                 if (SelectedPath != "" && File.Exists(SelectedPath))
                 {
-                    Bitmap b1 = new Bitmap(SelectedPath);
+                    Bitmap image = new Bitmap(SelectedPath);
                     // The backdrop is sized to the active control, so that control must be set
                     // before this setter runs.
                     double BorderWidth = ActiveControl.CurrentControl.Width;
@@ -92,30 +92,30 @@ namespace MITANIA.FrontEnd.Controls.Card
                     // Centre the image on the colour. A 200 px image on a 300 px border gets xx =
                     // 150 - 100 = 50. An image wider than the border grows the border instead and
                     // is drawn at x = 0.
-                    if (b1.Width > BorderWidth)
-                        BorderWidth = b1.Width;
+                    if (image.Width > BorderWidth)
+                        BorderWidth = image.Width;
                     else
-                        xx = (int)((BorderWidth / 2) - (b1.Width / 2));
-                    if (b1.Height > BorderHeight)
-                        BorderHeight = b1.Height;
+                        xx = (int)((BorderWidth / 2) - (image.Width / 2));
+                    if (image.Height > BorderHeight)
+                        BorderHeight = image.Height;
                     else
-                        yy = (int)((BorderHeight / 2) - (b1.Height / 2));
+                        yy = (int)((BorderHeight / 2) - (image.Height / 2));
                     // One extra pixel each way, so a border whose fractional width is truncated
                     // still covers the centred image.
-                    Bitmap b = new Bitmap((int)(BorderWidth) + 1, (int)(BorderHeight) + 1);
-                    using (Graphics g = Graphics.FromImage(b))
+                    Bitmap backdrop = new Bitmap((int)(BorderWidth) + 1, (int)(BorderHeight) + 1);
+                    using (Graphics g = Graphics.FromImage(backdrop))
                     {
                         // FromHtml throws on a string it cannot parse, so a bad colour aborts the
                         // repaint after the field is already updated.
                         g.Clear(System.Drawing.ColorTranslator.FromHtml(BackgroundColor));
-                        g.DrawImage(b1, new Rectangle(xx, yy, b1.Width, b1.Height), new Rectangle(0, 0, b1.Width, b1.Height), GraphicsUnit.Pixel);
+                        g.DrawImage(image, new Rectangle(xx, yy, image.Width, image.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
                     }
-                    b1.Dispose();
+                    image.Dispose();
                     // This stream is not disposed because the BitmapImage reads its pixels from
                     // it. Closing it early would leave the brush without data.
                     MemoryStream memoryStream = new MemoryStream();
-                    b.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
-                    b.Dispose();
+                    backdrop.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+                    backdrop.Dispose();
                     BitmapImage bitmapImage = new BitmapImage();
                     bitmapImage.BeginInit();
                     bitmapImage.StreamSource = memoryStream;
@@ -156,28 +156,28 @@ namespace MITANIA.FrontEnd.Controls.Card
                     MemoryStream mem = new MemoryStream();
                     png.Save(mem);
 
-                    Bitmap b1 = new Bitmap(mem);
+                    Bitmap image = new Bitmap(mem);
                     double BorderWidth = ActiveControl.CurrentControl.Width;
                     double BorderHeight = ActiveControl.CurrentControl.Height;
                     int xx = 0;
                     int yy = 0;
-                    if (b1.Width > BorderWidth)
-                        BorderWidth = b1.Width;
+                    if (image.Width > BorderWidth)
+                        BorderWidth = image.Width;
                     else
-                        xx = (int)((BorderWidth / 2) - (b1.Width / 2));
-                    if (b1.Height > BorderHeight)
-                        BorderHeight = b1.Height;
+                        xx = (int)((BorderWidth / 2) - (image.Width / 2));
+                    if (image.Height > BorderHeight)
+                        BorderHeight = image.Height;
                     else
-                        yy = (int)((BorderHeight / 2) - (b1.Height / 2));
+                        yy = (int)((BorderHeight / 2) - (image.Height / 2));
                     // Unlike the colour setter, no extra pixel is added here.
-                    Bitmap b = new Bitmap((int)(BorderWidth), (int)(BorderHeight));
-                    using (Graphics g = Graphics.FromImage(b))
+                    Bitmap backdrop = new Bitmap((int)(BorderWidth), (int)(BorderHeight));
+                    using (Graphics g = Graphics.FromImage(backdrop))
                     {
                         g.Clear(clr);
-                        g.DrawImage(b1, new Rectangle(xx, yy, b1.Width, b1.Height), new Rectangle(0, 0, b1.Width, b1.Height), GraphicsUnit.Pixel);
+                        g.DrawImage(image, new Rectangle(xx, yy, image.Width, image.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
                     }
                     MemoryStream memoryStream = new MemoryStream();
-                    b.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+                    backdrop.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
                     BitmapImage bitmapImage = new BitmapImage();
                     bitmapImage.BeginInit();
                     bitmapImage.StreamSource = memoryStream;
