@@ -32,16 +32,16 @@ namespace MITANIA.FrontEnd.Controls
         }
         private PointCollection CreateArrow(double width, double height, bool isUp)
         {
-            var p1 = height * 0.2;
+            var inset = height * 0.2;
             double top;
             double bottom;
             if (isUp)
-            { top = p1; bottom = height - p1; }
+            { top = inset; bottom = height - inset; }
             else
-            { bottom = p1; top = height - p1; }
-            // Example: width 100, height 50, up, no margin gives p1 10 and points (10,40),
+            { bottom = inset; top = height - inset; }
+            // Example: width 100, height 50, up, no margin gives inset 10 and points (10,40),
             // (50,10), (90,40).
-            return new PointCollection { new Point(p1, bottom), new Point(width / 2, top), new Point(width - p1, bottom) };
+            return new PointCollection { new Point(inset, bottom), new Point(width / 2, top), new Point(width - inset, bottom) };
         }
     }
 }
