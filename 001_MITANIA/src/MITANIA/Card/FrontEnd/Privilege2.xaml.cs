@@ -16,10 +16,10 @@ namespace MITANIA.Card.FrontEnd
         /// <summary>
         /// uid is stored before the view model is created because the view model is built with it.
         /// </summary>
-        public Privilege2(int ud, Privilge1 objpr)
+        public Privilege2(int userId, Privilge1 objpr)
         {
             InitializeComponent();
-            this.uid = ud; objpr1 = objpr;
+            this.uid = userId; objpr1 = objpr;
             this.DataContext = new Privilege2viewmodel(this, uid);
            
 

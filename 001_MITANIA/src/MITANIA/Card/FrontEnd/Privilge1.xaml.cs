@@ -90,10 +90,10 @@ namespace MITANIA.Card.FrontEnd
         /// uid and type are assigned before the view model is created because Privilege1viewmodel
         /// receives this control and may read them while it is built.
         /// </summary>
-        public Privilge1(int uids, String tpe)
+        public Privilge1(int userId, String tpe)
         {
             InitializeComponent();
-            uid = uids;
+            uid = userId;
             type = tpe;
             this.DataContext = new Privilege1viewmodel(this);
         }
