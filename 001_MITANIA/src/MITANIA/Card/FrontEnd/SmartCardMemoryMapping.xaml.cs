@@ -10,8 +10,6 @@ namespace MITANIA.Card.FrontEnd
     /// </summary>
     public partial class SmartCardMemoryMapping : UserControl
     {
-        List<string> children1 = new List<string>();
-
         public SmartCardMemoryMapping()
         {
             InitializeComponent();
