@@ -6,7 +6,7 @@ using System.Windows.Threading;
 namespace MITANIA.Card.FrontEnd
 {
     /// <summary>
-    /// Interaction logic for ImageCapture.xaml
+    /// Interaction logic for ImageCapture.2.xaml
     /// </summary>
     public partial class ImageCapture : UserControl
     {

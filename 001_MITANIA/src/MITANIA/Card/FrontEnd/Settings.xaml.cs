@@ -8,7 +8,7 @@ using MITANIA.FrontEnd.ViewModel;
 namespace MITANIA.Card.FrontEnd
 {
     /// <summary>
-    /// Interaction logic for DataentrySettings.xaml
+    /// Interaction logic for Settings.xaml
     /// </summary>
     public partial class DataentrySettings : UserControl
     {

@@ -9,7 +9,7 @@ using System.Windows.Media.Animation;
 namespace MITANIA.Card.FrontEnd
 {
     /// <summary>
-    /// Interaction logic for CardDataFieldDialog.xaml
+    /// Interaction logic for datafielddialog.xaml
     /// </summary>
     public partial class DataFieldDialog : UserControl
     {
