@@ -60,7 +60,6 @@ namespace DalnoTia.View.Admin
                         {
                             ch();
                         }));
-                        DataRow _dr = dr;
 
                         SB.Append("Insert into card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]) + "(AddedDate, AddedBy,");
                         if (ConnectionHelper.ActiveConnection.Equals("Oracle"))
@@ -109,11 +108,11 @@ namespace DalnoTia.View.Admin
                                     if (index != -1)
                                     {
                                         if ((CharCasing == "Normal") && (index >= 0))
-                                            Designvalue = _dr[index].ToString();
+                                            Designvalue = dr[index].ToString();
                                         if ((CharCasing == "Upper") && (index >= 0))
-                                            Designvalue = _dr[index].ToString().ToUpper();
+                                            Designvalue = dr[index].ToString().ToUpper();
                                         if ((CharCasing == "Lower") && (index >= 0))
-                                            Designvalue = _dr[index].ToString().ToLower();
+                                            Designvalue = dr[index].ToString().ToLower();
                                     }
                                     SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                 }
@@ -128,7 +127,7 @@ namespace DalnoTia.View.Admin
                                             IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                             if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                         }
-                                        String JPGpath = IMGpath + _dr[index].ToString();
+                                        String JPGpath = IMGpath + dr[index].ToString();
                                         if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                             JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                         if (File.Exists(JPGpath))
@@ -192,7 +191,7 @@ namespace DalnoTia.View.Admin
                                 {
                                     try
                                     {
-                                        Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
+                                        Designvalue = DateTime.Parse(dr[index].ToString()).ToString();
                                     }
                                     catch { }
                                     SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
@@ -201,7 +200,7 @@ namespace DalnoTia.View.Admin
                                 {
                                     try
                                     {
-                                        Designvalue = _dr[index].ToString();
+                                        Designvalue = dr[index].ToString();
                                     }
                                     catch { }
                                     SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
@@ -246,8 +245,7 @@ namespace DalnoTia.View.Admin
                         {
                             ch();
                         }));
-                        DataRow _dr = dr;
-                        string key = _dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
+                        string key = dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
                         if (!Cards.IsExistsCardId(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
                                     int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key))
                         {
@@ -296,11 +294,11 @@ namespace DalnoTia.View.Admin
                                         if (index != -1)
                                         {
                                             if ((CharCasing == "Normal") && (index >= 0))
-                                                Designvalue = _dr[index].ToString();
+                                                Designvalue = dr[index].ToString();
                                             if ((CharCasing == "Upper") && (index >= 0))
-                                                Designvalue = _dr[index].ToString().ToUpper();
+                                                Designvalue = dr[index].ToString().ToUpper();
                                             if ((CharCasing == "Lower") && (index >= 0))
-                                                Designvalue = _dr[index].ToString().ToLower();
+                                                Designvalue = dr[index].ToString().ToLower();
                                         }
                                         SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                     }
@@ -315,7 +313,7 @@ namespace DalnoTia.View.Admin
                                                 IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                                 if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                             }
-                                            String JPGpath = IMGpath + _dr[index].ToString();
+                                            String JPGpath = IMGpath + dr[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                                 JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                             if (File.Exists(JPGpath))
@@ -378,7 +376,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
+                                            Designvalue = DateTime.Parse(dr[index].ToString()).ToString();
                                         }
                                         catch { }
                                         SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
@@ -387,7 +385,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[index].ToString();
+                                            Designvalue = dr[index].ToString();
                                         }
                                         catch { }
                                         SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
@@ -435,8 +433,7 @@ namespace DalnoTia.View.Admin
                         {
                             ch();
                         }));
-                        DataRow _dr = dr;
-                        string key = _dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
+                        string key = dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
                         if (Cards.IsExistsCardId(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
                                     int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key))
                         {
@@ -455,11 +452,11 @@ namespace DalnoTia.View.Admin
                                         if (index != -1)
                                         {
                                             if ((CharCasing == "Normal") && (index >= 0))
-                                                Designvalue = _dr[index].ToString();
+                                                Designvalue = dr[index].ToString();
                                             if ((CharCasing == "Upper") && (index >= 0))
-                                                Designvalue = _dr[index].ToString().ToUpper();
+                                                Designvalue = dr[index].ToString().ToUpper();
                                             if ((CharCasing == "Lower") && (index >= 0))
-                                                Designvalue = _dr[index].ToString().ToLower();
+                                                Designvalue = dr[index].ToString().ToLower();
                                         }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                     }
@@ -474,7 +471,7 @@ namespace DalnoTia.View.Admin
                                                 IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                                 if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                             }
-                                            String JPGpath = IMGpath + _dr[index].ToString();
+                                            String JPGpath = IMGpath + dr[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                                 JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                             if (File.Exists(JPGpath))
@@ -538,7 +535,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
+                                            Designvalue = DateTime.Parse(dr[index].ToString()).ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
@@ -548,7 +545,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[index].ToString();
+                                            Designvalue = dr[index].ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
@@ -600,9 +597,8 @@ namespace DalnoTia.View.Admin
                         {
                             ch();
                         }));
-                        DataRow _dr = dr;
                         bool inserted = false;
-                        string key = _dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
+                        string key = dr[DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().Substring(DataEntryViewModel.ec.ExcelLinkFieldsView[0].ToString().LastIndexOf('>') + 1)].ToString();
                         if (Cards.IsExistsCardId(Convert.ToInt32(DataEntryViewModel.ec.SelectedView[0]),
                                     int.Parse(DataEntryViewModel.ec.ExcelLinkFieldsView[1].ToString()), key))
                         {
@@ -622,11 +618,11 @@ namespace DalnoTia.View.Admin
                                         if (index != -1)
                                         {
                                             if ((CharCasing == "Normal") && (index >= 0))
-                                                Designvalue = _dr[index].ToString();
+                                                Designvalue = dr[index].ToString();
                                             if ((CharCasing == "Upper") && (index >= 0))
-                                                Designvalue = _dr[index].ToString().ToUpper();
+                                                Designvalue = dr[index].ToString().ToUpper();
                                             if ((CharCasing == "Lower") && (index >= 0))
-                                                Designvalue = _dr[index].ToString().ToLower();
+                                                Designvalue = dr[index].ToString().ToLower();
                                         }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " + ((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',")));
                                     }
@@ -641,7 +637,7 @@ namespace DalnoTia.View.Admin
                                                 IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                                 if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                             }
-                                            String JPGpath = IMGpath + _dr[index].ToString();
+                                            String JPGpath = IMGpath + dr[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                                 JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                             if (File.Exists(JPGpath))
@@ -713,7 +709,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
+                                            Designvalue = DateTime.Parse(dr[index].ToString()).ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
@@ -723,7 +719,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[index].ToString();
+                                            Designvalue = dr[index].ToString();
                                         }
                                         catch { }
                                         SB.Append("Field_" + DataEntryViewModel.ec.tControl2[j].CardId + " = " +
@@ -788,11 +784,11 @@ namespace DalnoTia.View.Admin
                                         if (index != -1)
                                         {
                                             if ((CharCasing == "Normal") && (index >= 0))
-                                                Designvalue = _dr[index].ToString();
+                                                Designvalue = dr[index].ToString();
                                             if ((CharCasing == "Upper") && (index >= 0))
-                                                Designvalue = _dr[index].ToString().ToUpper();
+                                                Designvalue = dr[index].ToString().ToUpper();
                                             if ((CharCasing == "Lower") && (index >= 0))
-                                                Designvalue = _dr[index].ToString().ToLower();
+                                                Designvalue = dr[index].ToString().ToLower();
                                         }
                                         SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
                                     }
@@ -807,7 +803,7 @@ namespace DalnoTia.View.Admin
                                                 IMGpath += DataEntryViewModel.ec.tControl2[j].FolderString;
                                                 if (!IMGpath.EndsWith("\\")) IMGpath += "\\";
                                             }
-                                            String JPGpath = IMGpath + _dr[index].ToString();
+                                            String JPGpath = IMGpath + dr[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[j].imgformat != null)
                                                 JPGpath = JPGpath + DataEntryViewModel.ec.tControl2[j].imgformat[0].ToString();
                                             if (File.Exists(JPGpath))
@@ -870,7 +866,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = DateTime.Parse(_dr[index].ToString()).ToString();
+                                            Designvalue = DateTime.Parse(dr[index].ToString()).ToString();
                                         }
                                         catch { }
                                         SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
@@ -879,7 +875,7 @@ namespace DalnoTia.View.Admin
                                     {
                                         try
                                         {
-                                            Designvalue = _dr[index].ToString();
+                                            Designvalue = dr[index].ToString();
                                         }
                                         catch { }
                                         SB.Append((index == -1) ? "''," : ("'" + Designvalue.Replace("'", "''") + "',"));
