@@ -781,7 +781,7 @@ namespace DalnoTia.View.Admin
                                         if (MITANIA.FrontEnd.DataAccess.ConnectionHelper.ActiveConnection == "Default")
                                             builder.Append("Field_" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + " = " + (idx1 == -1 ? "''," : ("'" + value.Replace("'", "''") + "',")));
                                         else
-                                            builder.Append("Field_" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + " = " + (idx1 == -1 ? "''," : ("'" + value.ToString().Replace("'", "''") + "',")));
+                                            builder.Append("Field_" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + " = " + (idx1 == -1 ? "''," : ("'" + value.Replace("'", "''") + "',")));
 
                                         builder.Append("Field_ImgType_" + DataEntryViewModel.ec.CardDbFieldLink[i].CardId + " = " + (idx1 == -1 ? "''," : ("'" + imgType + "',")));
 
@@ -977,7 +977,6 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             try
                                                             {
-                                                                value = fNameDest;
                                                                 client.DownloadFile(sourcePath, fNameDest);
                                                             }
                                                             catch
@@ -1179,7 +1178,6 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             try
                                                             {
-                                                                value = fNameDest;
                                                                 client.DownloadFile(sourcePath, fNameDest);
                                                             }
                                                             catch
