@@ -694,12 +694,12 @@ namespace DalnoTia.View.Admin
                                                     try
                                                     {
                                                         string returnStr = ImageProcess.GetBitmapFromByte((byte[])dr[idx1], fNameDest);
-                                                        foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
+                                                        foreach (DataRow recRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                         {
-                                                            ImageProcess.InsertImagePath(fNameDest, DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), filename.Split('.')[filename.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                            ImageProcess.InsertImagePath(fNameDest, DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(recRow["recid"].ToString()), filename.Split('.')[filename.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                             imgType = filename.Split('.')[filename.Split('.').Length - 1];
                                                             value = fNameDest;
-                                                            img.DefaultImageSave(fNameDest, imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), Int32.Parse(returnStr.Split('#')[0]), Int32.Parse(returnStr.Split('#')[1]));
+                                                            img.DefaultImageSave(fNameDest, imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(recRow["recid"].ToString()), Int32.Parse(returnStr.Split('#')[0]), Int32.Parse(returnStr.Split('#')[1]));
                                                         }
                                                     }
                                                     catch
@@ -713,13 +713,13 @@ namespace DalnoTia.View.Admin
                                                     {
                                                         GetFValueFromMS();
                                                     }));
-                                                    foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
+                                                    foreach (DataRow recRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                     {
-                                                        ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), "png", 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                        ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(recRow["recid"].ToString()), "png", 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                         imgType = imageFolder.Split('.')[imageFolder.Split('.').Length - 1];
                                                         try
                                                         {
-                                                            img.DefaultImageSave(FValue.ToString(), "png", Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), true);
+                                                            img.DefaultImageSave(FValue.ToString(), "png", Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(recRow["recid"].ToString()), true);
                                                         }
                                                         catch
                                                         {
@@ -754,11 +754,11 @@ namespace DalnoTia.View.Admin
                                                                 value = fNameDest = sourcePath;
                                                             }
                                                         }
-                                                        foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
+                                                        foreach (DataRow recRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                         {
-                                                            ImageProcess.InsertImagePath(fNameDest, DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), filename.Split('.')[filename.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                            ImageProcess.InsertImagePath(fNameDest, DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(recRow["recid"].ToString()), filename.Split('.')[filename.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                             imgType = filename.Split('.')[filename.Split('.').Length - 1];
-                                                            img.DefaultImageSave(fNameDest, imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), true);
+                                                            img.DefaultImageSave(fNameDest, imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(recRow["recid"].ToString()), true);
                                                         }
                                                     }
                                                     else
@@ -768,11 +768,11 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             GetFValue();
                                                         }));
-                                                        foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
+                                                        foreach (DataRow recRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                         {
-                                                            ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                            ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(recRow["recid"].ToString()), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                             imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
-                                                            img.DefaultImageSave(FValue.ToString(), imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), true);
+                                                            img.DefaultImageSave(FValue.ToString(), imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(recRow["recid"].ToString()), true);
                                                         }
                                                     }
                                                 }
@@ -932,11 +932,11 @@ namespace DalnoTia.View.Admin
                                                     {
                                                         string returnStr = ImageProcess.GetBitmapFromByte((byte[])dr[idx1], fNameDest);
                                                         value = fNameDest;
-                                                        foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
+                                                        foreach (DataRow recRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                         {
-                                                            ImageProcess.InsertImagePath(fNameDest, DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), filename.Split('.')[filename.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                            ImageProcess.InsertImagePath(fNameDest, DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(recRow["recid"].ToString()), filename.Split('.')[filename.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                             imgType = filename.Split('.')[filename.Split('.').Length - 1];
-                                                            img.DefaultImageSave(fNameDest, imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), Int32.Parse(returnStr.Split('#')[0]), Int32.Parse(returnStr.Split('#')[1]));
+                                                            img.DefaultImageSave(fNameDest, imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(recRow["recid"].ToString()), Int32.Parse(returnStr.Split('#')[0]), Int32.Parse(returnStr.Split('#')[1]));
                                                         }
                                                     }
                                                     catch
@@ -951,10 +951,10 @@ namespace DalnoTia.View.Admin
                                                     {
                                                         GetFValueFromMS();
                                                     }));
-                                                    foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
+                                                    foreach (DataRow recRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                     {
-                                                        ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), "png", 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                        img.DefaultImageSave(FValue.ToString(), "png", Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), Int32.Parse(returnStr.Split('#')[0]), Int32.Parse(returnStr.Split('#')[1]));
+                                                        ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(recRow["recid"].ToString()), "png", 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                        img.DefaultImageSave(FValue.ToString(), "png", Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(recRow["recid"].ToString()), Int32.Parse(returnStr.Split('#')[0]), Int32.Parse(returnStr.Split('#')[1]));
                                                     }
                                                 }
                                             }
@@ -985,13 +985,13 @@ namespace DalnoTia.View.Admin
                                                             }
                                                         }
                                                         value = fNameDest;
-                                                        foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
+                                                        foreach (DataRow recRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                         {
-                                                            ImageProcess.InsertImagePath(fNameDest, DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), filename.Split('.')[filename.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                            ImageProcess.InsertImagePath(fNameDest, DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(recRow["recid"].ToString()), filename.Split('.')[filename.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                             imgType = filename.Split('.')[filename.Split('.').Length - 1];
                                                             try
                                                             {
-                                                                img.DefaultImageSave(fNameDest, imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), true);
+                                                                img.DefaultImageSave(fNameDest, imgType, Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(recRow["recid"].ToString()), true);
                                                             }
                                                             catch
                                                             {
@@ -1005,13 +1005,13 @@ namespace DalnoTia.View.Admin
                                                         {
                                                             GetFValue();
                                                         }));
-                                                        foreach (DataRow rims in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
+                                                        foreach (DataRow recRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewACC[0]), Int32.Parse(DataEntryViewModel.ec.AccessLinkFieldsView[1].ToString()), key).Rows)
                                                         {
-                                                            ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(rims["recid"].ToString()), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                            ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.CardDbFieldLink[i].CardId.ToString(), Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(recRow["recid"].ToString()), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0.0, 0.0, 1.0, 0, 0, 1.0, 0, 0, 0, 0, 0, 0, 0, 0, true);
                                                             imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                             try
                                                             {
-                                                                img.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(rims["recid"].ToString()), true);
+                                                                img.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1], Int32.Parse(DataEntryViewModel.ec.SelectedViewACC[0].ToString()), Int32.Parse(DataEntryViewModel.ec.CardDbFieldLink[i].CardId), Int32.Parse(recRow["recid"].ToString()), true);
                                                             }
                                                             catch
                                                             {
