@@ -25,7 +25,6 @@ namespace DalnoTia.View.Admin
     {
         private void onImportFromActDir()
         {
-            int count = ExcelControls.lstActDirColsdb.Rows.Count;
             DataTable recrow = ConnectionHelper.ExecuteDataTable("SELECT MAX(RecId) FROM card_" + Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]).ToString());
             int Id = 1;
             try
@@ -41,7 +40,6 @@ namespace DalnoTia.View.Admin
             if (recCount > 0)
             {
                 ImageProcess image = new ImageProcess();
-                string colName;
                 string cardId;
                 if (DataEntryViewModel.ec.ActDirOverritesView[0].ToString().Equals("Import All Records As New Records"))
                 {
@@ -59,7 +57,6 @@ namespace DalnoTia.View.Admin
                         {
                             if (e != null)
                             {
-                                colName = e.CardFieldName;
                                 cardId = e.CardId;
                                 str.Append("Field_" + cardId.ToString() + ",");
                                 if (e.Type == "PHOTO" || e.Type == "SIGNATURE")
@@ -220,7 +217,6 @@ namespace DalnoTia.View.Admin
                             {
                                 if (e != null)
                                 {
-                                    colName = e.CardFieldName;
                                     cardId = e.CardId;
                                     str.Append("Field_" + cardId.ToString() + ",");
                                     if (e.Type == "PHOTO" || e.Type == "SIGNATURE")
@@ -651,7 +647,6 @@ namespace DalnoTia.View.Admin
                             {
                                 if (e != null)
                                 {
-                                    colName = e.CardFieldName;
                                     cardId = e.CardId;
                                     str.Append("Field_" + cardId.ToString() + ",");
                                     if (e.Type == "PHOTO" || e.Type == "SIGNATURE")
