@@ -105,40 +105,40 @@ namespace DalnoTia.View.Admin
                                 }
                                 else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                 {
-                                    string strval1 = "";
-                                    string strval2 = "";
+                                    string imageFolder = "";
+                                    string imgType = "";
                                     if (index != -1)
                                     {
                                         if (!DataEntryViewModel.ec.tControl2[k].FolderString.Equals(""))
                                         {
-                                            strval1 = strval1 + DataEntryViewModel.ec.tControl2[k].FolderString;
-                                            if (!strval1.EndsWith(@"\"))
-                                                strval1 = strval1 + @"\";
+                                            imageFolder = imageFolder + DataEntryViewModel.ec.tControl2[k].FolderString;
+                                            if (!imageFolder.EndsWith(@"\"))
+                                                imageFolder = imageFolder + @"\";
                                         }
-                                        string val2d = strval1 + row[index].ToString();
+                                        string sourcePath = imageFolder + row[index].ToString();
                                         if (DataEntryViewModel.ec.tControl2[k].imgformat != null)
-                                            val2d = val2d + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
-                                        if (File.Exists(val2d))
+                                            sourcePath = sourcePath + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
+                                        if (File.Exists(sourcePath))
                                         {
                                             if (ConnectionHelper.ActiveConnection == "Default")
                                             {
-                                                string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + val2d.Split('\\')[val2d.Split('\\').Length - 1];
+                                                string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + sourcePath.Split('\\')[sourcePath.Split('\\').Length - 1];
                                                 string finalphotoname = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + newphotoname;
                                                 using (WebClient wc = new WebClient())
                                                 {
                                                     try
                                                     {
-                                                        wc.DownloadFile(val2d, finalphotoname);
+                                                        wc.DownloadFile(sourcePath, finalphotoname);
                                                     }
-                                                    catch { finalphotoname = val2d; }
+                                                    catch { finalphotoname = sourcePath; }
                                                 }
                                                 strval = finalphotoname;
                                                 ImageProcess.InsertImagePath(finalphotoname, DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
                                                      int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), 0, newphotoname.Split('.')[newphotoname.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                strval2 = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
+                                                imgType = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
                                                 try
                                                 {
-                                                    image.DefaultImageSave(finalphotoname, strval2
+                                                    image.DefaultImageSave(finalphotoname, imgType
                                                         , int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString())
                                                         , int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), 0, true);
                                                 }
@@ -146,14 +146,14 @@ namespace DalnoTia.View.Admin
                                             }
                                             else
                                             {
-                                                fName = val2d;
+                                                fName = sourcePath;
                                                 Application.Current.Dispatcher.Invoke(new Action(() => { GetFValue(); }));
                                                 ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
-                                                     int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), 0, val2d.Split('.')[val2d.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                strval2 = val2d.Split('.')[val2d.Split('.').Length - 1];
+                                                     int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), 0, sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                 try
                                                 {
-                                                    image.DefaultImageSave(FValue.ToString(), val2d.Split('.')[val2d.Split('.').Length - 1]
+                                                    image.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1]
                                                        , int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), 0, true);
                                                 }
                                                 catch { }
@@ -165,7 +165,7 @@ namespace DalnoTia.View.Admin
                                     else
                                         str.Append(((index == -1) ? "''," : "'',"));
 
-                                    str.Append(((index == -1) ? "''," : "'" + strval2.Replace("'", "''") + "',"));                                       
+                                    str.Append(((index == -1) ? "''," : "'" + imgType.Replace("'", "''") + "',"));                                       
                                 }
                                 else if (DataEntryViewModel.ec.tControl2[k].Type == "DATE")
                                 {
@@ -265,40 +265,40 @@ namespace DalnoTia.View.Admin
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                     {
-                                        string strval1 = "";
-                                        string strval2 = "";
+                                        string imageFolder = "";
+                                        string imgType = "";
                                         if (index != -1)
                                         {
                                             if (!DataEntryViewModel.ec.tControl2[k].FolderString.Equals(""))
                                             {
-                                                strval1 = strval1 + DataEntryViewModel.ec.tControl2[k].FolderString;
-                                                if (!strval1.EndsWith(@"\"))
-                                                    strval1 = strval1 + @"\";
+                                                imageFolder = imageFolder + DataEntryViewModel.ec.tControl2[k].FolderString;
+                                                if (!imageFolder.EndsWith(@"\"))
+                                                    imageFolder = imageFolder + @"\";
                                             }
-                                            string val2d = strval1 + row[index].ToString();
+                                            string sourcePath = imageFolder + row[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[k].imgformat != null)
-                                                val2d = val2d + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
-                                            if (File.Exists(val2d))
+                                                sourcePath = sourcePath + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
+                                            if (File.Exists(sourcePath))
                                             {
                                                 if (ConnectionHelper.ActiveConnection == "Default")
                                                 {
-                                                    string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + val2d.Split('\\')[val2d.Split('\\').Length - 1];
+                                                    string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + sourcePath.Split('\\')[sourcePath.Split('\\').Length - 1];
                                                     string finalphotoname = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + newphotoname;
                                                     using (WebClient wc = new WebClient())
                                                     {
                                                         try
                                                         {
-                                                            wc.DownloadFile(val2d, finalphotoname);
+                                                            wc.DownloadFile(sourcePath, finalphotoname);
                                                         }
-                                                        catch { finalphotoname = val2d; }
+                                                        catch { finalphotoname = sourcePath; }
                                                     }
                                                     strval = finalphotoname;
                                                     ImageProcess.InsertImagePath(finalphotoname, DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
                                                          int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), 0, newphotoname.Split('.')[newphotoname.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                    strval2 = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
+                                                    imgType = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
                                                     try
                                                     {
-                                                        image.DefaultImageSave(finalphotoname, strval2
+                                                        image.DefaultImageSave(finalphotoname, imgType
                                                             , int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString())
                                                             , int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), 0, true);
                                                     }
@@ -306,14 +306,14 @@ namespace DalnoTia.View.Admin
                                                 }
                                                 else
                                                 {
-                                                    fName = val2d;
+                                                    fName = sourcePath;
                                                     Application.Current.Dispatcher.Invoke(new Action(() => { GetFValue(); }));
                                                     ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
-                                                         int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), 0, val2d.Split('.')[val2d.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                    strval2 = val2d.Split('.')[val2d.Split('.').Length - 1];
+                                                         int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), 0, sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                    imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                     try
                                                     {
-                                                        image.DefaultImageSave(FValue.ToString(), val2d.Split('.')[val2d.Split('.').Length - 1]
+                                                        image.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1]
                                                            , int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), 0, true);
                                                     }
                                                     catch { }
@@ -325,7 +325,7 @@ namespace DalnoTia.View.Admin
                                         else
                                             str.Append(((index == -1) ? "''," : "'',"));
 
-                                        str.Append(((index == -1) ? "''," : "'" + strval2.Replace("'", "''") + "',"));
+                                        str.Append(((index == -1) ? "''," : "'" + imgType.Replace("'", "''") + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[k].Type == "DATE")
                                     {
@@ -399,32 +399,32 @@ namespace DalnoTia.View.Admin
                                         }
                                         else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                         {
-                                            string strval1 = "";
-                                            string strval2 = "";
+                                            string imageFolder = "";
+                                            string imgType = "";
                                             if (index != -1)
                                             {
                                                 if (!DataEntryViewModel.ec.tControl2[k].FolderString.Equals(""))
                                                 {
-                                                    strval1 = strval1 + DataEntryViewModel.ec.tControl2[k].FolderString;
-                                                    if (!strval1.EndsWith(@"\"))
-                                                        strval1 = strval1 + @"\";
+                                                    imageFolder = imageFolder + DataEntryViewModel.ec.tControl2[k].FolderString;
+                                                    if (!imageFolder.EndsWith(@"\"))
+                                                        imageFolder = imageFolder + @"\";
                                                 }
-                                                string val2d = strval1 + row[index].ToString();
+                                                string sourcePath = imageFolder + row[index].ToString();
                                                 if (DataEntryViewModel.ec.tControl2[k].imgformat != null)
-                                                    val2d = val2d + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
-                                                if (File.Exists(val2d))
+                                                    sourcePath = sourcePath + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
+                                                if (File.Exists(sourcePath))
                                                 {
                                                     if (ConnectionHelper.ActiveConnection == "Default")
                                                     {
-                                                        string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + val2d.Split('\\')[val2d.Split('\\').Length - 1];
+                                                        string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + sourcePath.Split('\\')[sourcePath.Split('\\').Length - 1];
                                                         string finalphotoname = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + newphotoname;
                                                         using (WebClient wc = new WebClient())
                                                         {
                                                             try
                                                             {
-                                                                wc.DownloadFile(val2d, finalphotoname);
+                                                                wc.DownloadFile(sourcePath, finalphotoname);
                                                             }
-                                                            catch { finalphotoname = val2d; }
+                                                            catch { finalphotoname = sourcePath; }
                                                         }
                                                         strval = finalphotoname;
                                                         foreach (DataRow photoRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]), int.Parse(DataEntryViewModel.ec.ActDirFieldsView[1].ToString()), colValue).Rows)
@@ -432,23 +432,23 @@ namespace DalnoTia.View.Admin
                                                             ImageProcess.InsertImagePath(finalphotoname, DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
                                                                  int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(photoRow["recid"].ToString()), newphotoname.Split('.')[newphotoname.Split('.').Length - 1],
                                                                  0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                            strval2 = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
-                                                            image.DefaultImageSave(finalphotoname, strval2
+                                                            imgType = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
+                                                            image.DefaultImageSave(finalphotoname, imgType
                                                                 , int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString())
                                                                 , int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), int.Parse(photoRow["recid"].ToString()), true);
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        fName = val2d;
+                                                        fName = sourcePath;
                                                         Application.Current.Dispatcher.Invoke(new Action(() => { GetFValue(); }));
                                                         foreach (DataRow photoRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]), int.Parse(DataEntryViewModel.ec.ActDirFieldsView[1].ToString()), colValue).Rows)
                                                         {
                                                             ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
-                                                                   int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(photoRow["recid"].ToString()), val2d.Split('.')[val2d.Split('.').Length - 1],
+                                                                   int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(photoRow["recid"].ToString()), sourcePath.Split('.')[sourcePath.Split('.').Length - 1],
                                                                     0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                            strval2 = val2d.Split('.')[val2d.Split('.').Length - 1];
-                                                            image.DefaultImageSave(FValue.ToString(), val2d.Split('.')[val2d.Split('.').Length - 1]
+                                                            imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
+                                                            image.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1]
                                                                 , int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), int.Parse(photoRow["recid"].ToString()), true);
                                                         }
 
@@ -460,7 +460,7 @@ namespace DalnoTia.View.Admin
                                             else
                                                 str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'',"));
 
-                                            str.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval2.Replace("'", "''") + "',"));
+                                            str.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + imgType.Replace("'", "''") + "',"));
                                         }
                                         else if (DataEntryViewModel.ec.tControl2[k].Type == "DATE")
                                         {
@@ -537,33 +537,33 @@ namespace DalnoTia.View.Admin
                                         }
                                         else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                         {
-                                            string strval1 = "";
-                                            string strval2 = "";
+                                            string imageFolder = "";
+                                            string imgType = "";
                                             if (index != -1)
                                             {
                                                 if (!DataEntryViewModel.ec.tControl2[k].FolderString.Equals(""))
                                                 {
-                                                    strval1 = strval1 + DataEntryViewModel.ec.tControl2[k].FolderString;
-                                                    if (!strval1.EndsWith(@"\"))
-                                                        strval1 = strval1 + @"\";
+                                                    imageFolder = imageFolder + DataEntryViewModel.ec.tControl2[k].FolderString;
+                                                    if (!imageFolder.EndsWith(@"\"))
+                                                        imageFolder = imageFolder + @"\";
                                                 }
-                                                string val2d = strval1 + row[index].ToString();
+                                                string sourcePath = imageFolder + row[index].ToString();
                                                 if (DataEntryViewModel.ec.tControl2[k].imgformat != null)
-                                                    val2d = val2d + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
-                                                if (File.Exists(val2d))
+                                                    sourcePath = sourcePath + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
+                                                if (File.Exists(sourcePath))
                                                 {
                                                     if (ConnectionHelper.ActiveConnection == "Default")
                                                     {
 
-                                                        string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + val2d.Split('\\')[val2d.Split('\\').Length - 1];
+                                                        string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + sourcePath.Split('\\')[sourcePath.Split('\\').Length - 1];
                                                         string finalphotoname = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + newphotoname;
                                                         using (WebClient wc = new WebClient())
                                                         {
                                                             try
                                                             {
-                                                                wc.DownloadFile(val2d, finalphotoname);
+                                                                wc.DownloadFile(sourcePath, finalphotoname);
                                                             }
-                                                            catch { finalphotoname = val2d; }
+                                                            catch { finalphotoname = sourcePath; }
                                                         }
                                                         strval = finalphotoname;
                                                         foreach (DataRow photoRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]), int.Parse(DataEntryViewModel.ec.ActDirFieldsView[1].ToString()), colValue).Rows)
@@ -571,27 +571,27 @@ namespace DalnoTia.View.Admin
                                                             ImageProcess.InsertImagePath(finalphotoname, DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
                                                                  int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(photoRow["recid"].ToString()), newphotoname.Split('.')[newphotoname.Split('.').Length - 1],
                                                                  0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                            strval2 = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
+                                                            imgType = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
                                                             try
                                                             {
-                                                                image.DefaultImageSave(finalphotoname, strval2, int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), int.Parse(photoRow["recid"].ToString()), true);
+                                                                image.DefaultImageSave(finalphotoname, imgType, int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), int.Parse(photoRow["recid"].ToString()), true);
                                                             }
                                                             catch { }
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        fName = val2d;
+                                                        fName = sourcePath;
                                                         Application.Current.Dispatcher.Invoke(new Action(() => { GetFValue(); }));
                                                         foreach (DataRow photoRow in Cards.SelectRecs(Convert.ToInt32(DataEntryViewModel.ec.SelectedViewAccDir[0]), int.Parse(DataEntryViewModel.ec.ActDirFieldsView[1].ToString()), colValue).Rows)
                                                         {
                                                             ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
-                                                                   int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(photoRow["recid"].ToString()), val2d.Split('.')[val2d.Split('.').Length - 1],
+                                                                   int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(photoRow["recid"].ToString()), sourcePath.Split('.')[sourcePath.Split('.').Length - 1],
                                                                     0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                            strval2 = val2d.Split('.')[val2d.Split('.').Length - 1];
+                                                            imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                             try
                                                             {
-                                                                image.DefaultImageSave(FValue.ToString(), val2d.Split('.')[val2d.Split('.').Length - 1]
+                                                                image.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1]
                                                                     , int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), int.Parse(photoRow["recid"].ToString()), true);
                                                             }
                                                             catch { }
@@ -605,7 +605,7 @@ namespace DalnoTia.View.Admin
                                             else
                                                 str.Append("Field_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'',"));
 
-                                            str.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + strval2.Replace("'", "''") + "',"));
+                                            str.Append("Field_ImgType_" + DataEntryViewModel.ec.tControl2[k].CardId + " = " + ((index == -1) ? "''," : "'" + imgType.Replace("'", "''") + "',"));
                                         }
                                         else if (DataEntryViewModel.ec.tControl2[k].Type == "DATE")
                                         {
@@ -695,40 +695,40 @@ namespace DalnoTia.View.Admin
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[k].Type == "PHOTO" || DataEntryViewModel.ec.tControl2[k].Type == "SIGNATURE")
                                     {
-                                        string strval1 = "";
-                                        string strval2 = "";
+                                        string imageFolder = "";
+                                        string imgType = "";
                                         if (index != -1)
                                         {
                                             if (!DataEntryViewModel.ec.tControl2[k].FolderString.Equals(""))
                                             {
-                                                strval1 = strval1 + DataEntryViewModel.ec.tControl2[k].FolderString;
-                                                if (!strval1.EndsWith(@"\"))
-                                                    strval1 = strval1 + @"\";
+                                                imageFolder = imageFolder + DataEntryViewModel.ec.tControl2[k].FolderString;
+                                                if (!imageFolder.EndsWith(@"\"))
+                                                    imageFolder = imageFolder + @"\";
                                             }
-                                            string val2d = strval1 + row[index].ToString();
+                                            string sourcePath = imageFolder + row[index].ToString();
                                             if (DataEntryViewModel.ec.tControl2[k].imgformat != null)
-                                                val2d = val2d + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
-                                            if (File.Exists(val2d))
+                                                sourcePath = sourcePath + DataEntryViewModel.ec.tControl2[k].imgformat[0].ToString();
+                                            if (File.Exists(sourcePath))
                                             {
                                                 if (ConnectionHelper.ActiveConnection == "Default")
                                                 {
-                                                    string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + val2d.Split('\\')[val2d.Split('\\').Length - 1];
+                                                    string newphotoname = Id.ToString() + "-" + DataEntryViewModel.ec.tControl2[k].CardId + "-" + sourcePath.Split('\\')[sourcePath.Split('\\').Length - 1];
                                                     string finalphotoname = AppDomain.CurrentDomain.BaseDirectory + "Photos\\" + newphotoname;
                                                     using (WebClient wc = new WebClient())
                                                     {
                                                         try
                                                         {
-                                                            wc.DownloadFile(val2d, finalphotoname);
+                                                            wc.DownloadFile(sourcePath, finalphotoname);
                                                         }
-                                                        catch { finalphotoname = val2d; }
+                                                        catch { finalphotoname = sourcePath; }
                                                     }
                                                     strval = finalphotoname;
                                                     ImageProcess.InsertImagePath(finalphotoname, DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
                                                          int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), 0, newphotoname.Split('.')[newphotoname.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                    strval2 = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
+                                                    imgType = newphotoname.Split('.')[newphotoname.Split('.').Length - 1];
                                                     try
                                                     {
-                                                        image.DefaultImageSave(finalphotoname, strval2
+                                                        image.DefaultImageSave(finalphotoname, imgType
                                                             , int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString())
                                                             , int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), 0, true);
                                                     }
@@ -736,14 +736,14 @@ namespace DalnoTia.View.Admin
                                                 }
                                                 else
                                                 {
-                                                    fName = val2d;
+                                                    fName = sourcePath;
                                                     Application.Current.Dispatcher.Invoke(new Action(() => { GetFValue(); }));
                                                     ImageProcess.InsertImagePath(FValue.ToString(), DataEntryViewModel.ec.tControl2[k].CardId.ToString(),
-                                                         int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), 0, val2d.Split('.')[val2d.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
-                                                    strval2 = val2d.Split('.')[val2d.Split('.').Length - 1];
+                                                         int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), 0, sourcePath.Split('.')[sourcePath.Split('.').Length - 1], 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, true);
+                                                    imgType = sourcePath.Split('.')[sourcePath.Split('.').Length - 1];
                                                     try
                                                     {
-                                                        image.DefaultImageSave(FValue.ToString(), val2d.Split('.')[val2d.Split('.').Length - 1]
+                                                        image.DefaultImageSave(FValue.ToString(), sourcePath.Split('.')[sourcePath.Split('.').Length - 1]
                                                            , int.Parse(DataEntryViewModel.ec.SelectedViewAccDir[0].ToString()), int.Parse(DataEntryViewModel.ec.tControl2[k].CardId), 0, true);
                                                     }
                                                     catch { }
@@ -755,7 +755,7 @@ namespace DalnoTia.View.Admin
                                         else
                                             str.Append(((index == -1) ? "''," : "'',"));
 
-                                        str.Append(((index == -1) ? "''," : "'" + strval2.Replace("'", "''") + "',"));
+                                        str.Append(((index == -1) ? "''," : "'" + imgType.Replace("'", "''") + "',"));
                                     }
                                     else if (DataEntryViewModel.ec.tControl2[k].Type == "DATE")
                                     {
