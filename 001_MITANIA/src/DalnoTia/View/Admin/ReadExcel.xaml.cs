@@ -100,8 +100,6 @@ namespace DalnoTia.View.Admin
                         ws = wstt;
                 }
 
-                StringBuilder sb = new StringBuilder();
-
                 int RowCount = ws.UsedRange.Cells.Rows.Count;
                 int ColCount = ws.UsedRange.Cells.Columns.Count;
                 if (RowCount > 0)
@@ -118,12 +116,7 @@ namespace DalnoTia.View.Admin
 
                     //start Mapping Columns
 
-                    System.Data.DataTable dtExcelColumn = new DataTable();
-                    dtExcelColumn.Columns.Add("CardOrder", typeof(int));
-                    dtExcelColumn.Columns.Add("DBColumn", typeof(string));
-                    dtExcelColumn.Columns.Add("ExcelColumn", typeof(string));
-
-                    string UnqFieldExcelColumn = "";
+                    string UnqFieldExcelColumn;
 
                     long liveLinkId;
                     // An unparsable linkid leaves liveLinkId at 0.
