@@ -145,7 +145,7 @@ namespace DalnoTia.View.Admin
                     }
                     // Holds each row's text from the unique-key Excel column.
                     DEntry.dsExcel.Columns.Add("UFLDEXCELREFNEW_U");
-                    string[] dblType = new string[1] { "1####<Folderstring>####1" };
+                    string[] folderSeparator = new string[1] { "1####<Folderstring>####1" };
 
                     delChangeVl chh = new delChangeVl(ChangePValue);
                     // Starts at 2 to skip the header row.
@@ -162,7 +162,7 @@ namespace DalnoTia.View.Admin
                                    chh();
                                }));
 
-                        DataRow dr_1 = DEntry.dsExcel.NewRow();
+                        DataRow excelRow = DEntry.dsExcel.NewRow();
                         foreach (DataRow drLiveLinkDetail in dtLiveLinkDetail.Rows)
                         {
                             // A failing mapping leaves only that field unset, and the row is still
@@ -181,15 +181,15 @@ namespace DalnoTia.View.Admin
                                     if (drLiveLinkDetail["DbField"].ToString().StartsWith("1####<Folderstring>####1"))
                                     {
 
-                                        string folder = drLiveLinkDetail["DbField"].ToString().Split(dblType, StringSplitOptions.RemoveEmptyEntries)[0];
+                                        string folder = drLiveLinkDetail["DbField"].ToString().Split(folderSeparator, StringSplitOptions.RemoveEmptyEntries)[0];
                                         // A header that is not found makes IndexOf return -1, so
                                         // column 0 is used, which Excel rejects. The catch below
                                         // leaves the field unset.
                                         Microsoft.Office.Interop.Excel.Range xlsRange2 = ((Microsoft.Office.Interop.Excel.Range)ws.Cells[i, ExceldsCol.Columns.IndexOf(folder) + 1]);
                                         
-                                        dr_1["Field_" + drLiveLinkDetail["CardField"].ToString()] = ((string)xlsRange2.Text).ToString();
+                                        excelRow["Field_" + drLiveLinkDetail["CardField"].ToString()] = ((string)xlsRange2.Text).ToString();
 
-                                        dr_1["Field_" + drLiveLinkDetail["CardField"].ToString()] = dr_1["Field_" + drLiveLinkDetail["CardField"].ToString()].ToString() + drLiveLinkDetail["DbField"].ToString().Split(dblType, StringSplitOptions.RemoveEmptyEntries)[1];
+                                        excelRow["Field_" + drLiveLinkDetail["CardField"].ToString()] = excelRow["Field_" + drLiveLinkDetail["CardField"].ToString()].ToString() + drLiveLinkDetail["DbField"].ToString().Split(folderSeparator, StringSplitOptions.RemoveEmptyEntries)[1];
 
                                     }
                                     else
@@ -198,12 +198,12 @@ namespace DalnoTia.View.Admin
 
                                         // Otherwise "Img sep Photo sep .jpg" splits to [Img,
                                         // Photo, .jpg], giving "Img\" + cell text + ".jpg".
-                                        string folder = drLiveLinkDetail["DbField"].ToString().Split(dblType, StringSplitOptions.RemoveEmptyEntries)[1];
+                                        string folder = drLiveLinkDetail["DbField"].ToString().Split(folderSeparator, StringSplitOptions.RemoveEmptyEntries)[1];
                                         Microsoft.Office.Interop.Excel.Range xlsRange2 = ((Microsoft.Office.Interop.Excel.Range)ws.Cells[i, ExceldsCol.Columns.IndexOf(folder) + 1]);
-                                        dr_1["Field_" + drLiveLinkDetail["CardField"].ToString()] = ((string)xlsRange2.Text).ToString();
+                                        excelRow["Field_" + drLiveLinkDetail["CardField"].ToString()] = ((string)xlsRange2.Text).ToString();
 
 
-                                        dr_1["Field_" + drLiveLinkDetail["CardField"].ToString()] = drLiveLinkDetail["DbField"].ToString().Split(dblType, StringSplitOptions.RemoveEmptyEntries)[0] + "\\" + dr_1["Field_" + drLiveLinkDetail["CardField"].ToString()].ToString() + drLiveLinkDetail["DbField"].ToString().Split(dblType, StringSplitOptions.RemoveEmptyEntries)[2];
+                                        excelRow["Field_" + drLiveLinkDetail["CardField"].ToString()] = drLiveLinkDetail["DbField"].ToString().Split(folderSeparator, StringSplitOptions.RemoveEmptyEntries)[0] + "\\" + excelRow["Field_" + drLiveLinkDetail["CardField"].ToString()].ToString() + drLiveLinkDetail["DbField"].ToString().Split(folderSeparator, StringSplitOptions.RemoveEmptyEntries)[2];
 
 
                                     }
@@ -217,7 +217,7 @@ namespace DalnoTia.View.Admin
 
                                     Microsoft.Office.Interop.Excel.Range xlsRange = ((Microsoft.Office.Interop.Excel.Range)ws.Cells[i, ExceldsCol.Columns.IndexOf(drLiveLinkDetail["DbField"].ToString()) + 1]);
 
-                                    dr_1["Field_" + drLiveLinkDetail["CardField"].ToString()] = ((string)xlsRange.Text).ToString();
+                                    excelRow["Field_" + drLiveLinkDetail["CardField"].ToString()] = ((string)xlsRange.Text).ToString();
 
                                 }
                             }
@@ -230,9 +230,9 @@ namespace DalnoTia.View.Admin
                         // the outer catch and fails the whole import.
                         Microsoft.Office.Interop.Excel.Range xlsRangess = ((Microsoft.Office.Interop.Excel.Range)ws.Cells[i, ExceldsCol.Columns.IndexOf(UnqFieldExcelColumn) + 1]);
                         
-                            dr_1["UFLDEXCELREFNEW_U"] = xlsRangess.Text.ToString();
+                            excelRow["UFLDEXCELREFNEW_U"] = xlsRangess.Text.ToString();
                         
-                        DEntry.dsExcel.Rows.Add(dr_1);
+                        DEntry.dsExcel.Rows.Add(excelRow);
                     }
                     // Closes the Excel instance before the dialog is told of success.
                     if (oXL != null) oXL.Quit();
