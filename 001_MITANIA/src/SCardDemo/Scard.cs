@@ -444,7 +444,7 @@ namespace SCardDemo
                 // This value is sent as the key number in both the load-key and the authenticate
                 // commands, so changing it changes both together.
                 int block = 0;
-                // Five header bytes, then Lc 6 and six key bytes: 11 bytes in all.
+                // A 5-byte header ending with Lc 6, then six key bytes: 11 bytes in all.
                 byte[] password = new byte[] { 255, 130, 0x20, (byte)block, 6, 255,255,255,255,255,255 };
 
                 m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
