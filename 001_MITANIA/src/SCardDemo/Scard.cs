@@ -1071,7 +1071,7 @@ namespace SCardDemo
             ASCIIEncoding ASCI = new ASCIIEncoding();
             int retVal = 0;
 
-            if (retVal != 0)
+            if (retVal != SCARD_S_SUCCESS)
             {
                 return (string.Format("Error {0:X} in SCardGetAttrib for {1:X}", retVal, dwAttribID));
             }
