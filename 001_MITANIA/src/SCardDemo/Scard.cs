@@ -833,17 +833,10 @@ namespace SCardDemo
         /// </summary>
         public bool ReadSmartCard1(IntPtr hcard)
         {
-            byte[] command = new byte[5];
             byte[] outpandm = new byte[255];
 
             SCard.SCARD_IO_REQUEST m_pioSendPci = new SCard.SCARD_IO_REQUEST();
             SCard.SCARD_IO_REQUEST m_pioRecvPci = new SCard.SCARD_IO_REQUEST();
-
-            command[0] = 255;
-            command[1] = 0xCA;
-            command[2] = 0x00;
-            command[3] = 0x00;
-            command[4] = 0x00;
 
 
             byte[] apdu = new byte[] { 255, 130, 0,  96, 6, 255, 255, 255, 255, 255, 255 };
