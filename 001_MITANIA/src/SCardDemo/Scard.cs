@@ -475,7 +475,7 @@ namespace SCardDemo
                         sectorno = SCard.GetFargoSectorNO(0, int.Parse(dr["Sector"].ToString())) + int.Parse(dr["BlockNo"].ToString());
                         // The block number travels as one byte, so numbers above 255 wrap, for
                         // example 260 becomes 4.
-                        byte[] readcommond = new byte[] { 255, 134, 0, 0, 5, 0x01, 0x00, (byte)sectorno, 0x60,(byte) block};
+                        byte[] authCommand = new byte[] { 255, 134, 0, 0, 5, 0x01, 0x00, (byte)sectorno, 0x60,(byte) block};
                         m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                         m_pioSendPci.cbPciLength = 8;
                         m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
@@ -485,8 +485,8 @@ namespace SCardDemo
                         result = SCard.SCardTransmit(
                             hcard,
                             m_pioSendPci,
-                            readcommond,
-                            readcommond.Length,
+                            authCommand,
+                            authCommand.Length,
                             IntPtr.Zero,
                             outpandm,
                             ref length1);
@@ -695,7 +695,7 @@ namespace SCardDemo
                 if (!cardtype.Contains("ULTRALIGHT"))
                 {
                     // Authenticates block 6 with key number 1, once for all rows.
-                    byte[] readcommond = new byte[] { 255, 134, 0, 0, 5, 0x01, 0x00, 0x06, 0x60, 0x01 };
+                    byte[] authCommand = new byte[] { 255, 134, 0, 0, 5, 0x01, 0x00, 0x06, 0x60, 0x01 };
                     m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioSendPci.cbPciLength = 8;
                     m_pioRecvPci.dwProtocol = SCARD_PROTOCOL_T0;
@@ -705,8 +705,8 @@ namespace SCardDemo
                     result = SCard.SCardTransmit(
                         hcard,
                         m_pioSendPci,
-                        readcommond,
-                        readcommond.Length,
+                        authCommand,
+                        authCommand.Length,
                         IntPtr.Zero,
                         outpandm,
                         ref length1);
@@ -772,7 +772,7 @@ namespace SCardDemo
 
                     // Reads back the 16 bytes just written at the same Sector and BlockNo. Each
                     // row shows two message boxes.
-                    byte[] password1 = new byte[] { 255, 176, (byte)int.Parse(dr["Sector"].ToString()), (byte)int.Parse(dr["BlockNo"].ToString()), 16 };
+                    byte[] readBackCommand = new byte[] { 255, 176, (byte)int.Parse(dr["Sector"].ToString()), (byte)int.Parse(dr["BlockNo"].ToString()), 16 };
 
                     m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioSendPci.cbPciLength = 8;
@@ -783,8 +783,8 @@ namespace SCardDemo
                     result = SCardTransmit(
                         hcard,
                         m_pioSendPci,
-                        password1,
-                        password1.Length,
+                        readBackCommand,
+                        readBackCommand.Length,
                         IntPtr.Zero,
                         outpandm,
                         ref length);
@@ -1086,18 +1086,18 @@ namespace SCardDemo
         public int GetVersion(ref GET_VERSION verinfo)
         {
             int dwStructsize = Marshal.SizeOf(verinfo);
-            uint inlength;
-            inlength = (uint)dwStructsize;
+            uint outBufferSize;
+            outBufferSize = (uint)dwStructsize;
             uint outputlen = (uint)dwStructsize; ;
             // This buffer receives the driver's output and is sized to GET_VERSION.
-            IntPtr inputbuf = Marshal.AllocHGlobal((int)inlength);
-            int retVal = SCardControl(mhCard, IOCTL_SCM_GET_VERSION, IntPtr.Zero, 0, inputbuf, inlength, out outputlen);
+            IntPtr outputBuf = Marshal.AllocHGlobal((int)outBufferSize);
+            int retVal = SCardControl(mhCard, IOCTL_SCM_GET_VERSION, IntPtr.Zero, 0, outputBuf, outBufferSize, out outputlen);
             if (retVal == SCARD_S_SUCCESS)
             {
-                verinfo = (GET_VERSION)Marshal.PtrToStructure(inputbuf, typeof(GET_VERSION));
+                verinfo = (GET_VERSION)Marshal.PtrToStructure(outputBuf, typeof(GET_VERSION));
             }
             // Freed on both the success and the failure path once the copy is done.
-            Marshal.FreeHGlobal(inputbuf);
+            Marshal.FreeHGlobal(outputBuf);
             return (retVal);
         }
     }
