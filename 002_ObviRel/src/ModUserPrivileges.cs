@@ -31,7 +31,6 @@ namespace ObviRel
                 else
                 {
                     DataTable Tempdt;
-                    Tempdt = new DataTable();
 
                     Tempdt = GlobalVariablesFunctions.ReturnDataTable("Select * From UserSecurity Where FormName='" + SqlText(Frm.Name) + "' and userid='" + SqlText(GlobalVariablesFunctions.GblUser) + "'", null);
 
