@@ -309,9 +309,9 @@ namespace ObviRel
         static public bool CheckFieldValueExist(string TableName, string FieldName, string Value = "", string Condition = "")
         {
             bool functionReturnValue = false;
-            string WhereCondition = "";
-            string ReturnValue = "";
-            string QueryString = "";
+            string WhereCondition;
+            string ReturnValue;
+            string QueryString;
             try
             {
                 if ((GblConn.State != System.Data.ConnectionState.Open))
@@ -416,7 +416,6 @@ namespace ObviRel
             var Adapter = new SqlDataAdapter(SQLStr, GblConn);
             bool found = false;
             var DT = new System.Data.DataTable();
-            found = false;
             short index = 0;
             Adapter.Fill(DT);
             cmb.Items.Clear();
@@ -479,7 +478,7 @@ namespace ObviRel
 
         static public System.Data.DataTable ReturnDataTable(string SQLStr, SqlTransaction Tr = null)
         {
-            SqlDataAdapter ad = new SqlDataAdapter();
+            SqlDataAdapter ad;
             if (Tr==null)
             { ad = new SqlDataAdapter(SQLStr, GblConn); }
             else
@@ -573,7 +572,7 @@ namespace ObviRel
 
             if (ListOfFiles.Length > 0)
             {
-                short LastFile = Conversions.ToShort(unchecked(ListOfFiles.Length - 1)), i = default(short);
+                short LastFile = Conversions.ToShort(unchecked(ListOfFiles.Length - 1)), i;
                 for (i = 0; i <= LastFile; i++)
                 {
                     System.IO.StreamReader SR = new System.IO.StreamReader(TextFilePath + "\\" + System.IO.Path.GetFileName(ListOfFiles[i]));
