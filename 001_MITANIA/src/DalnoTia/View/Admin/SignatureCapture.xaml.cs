@@ -503,10 +503,9 @@ namespace DalnoTia.View.Admin
         {
             MITANIA.FrontEnd.ViewModel.SignatureViewModel.IsSigCrop = true;
 
-            bool clearResult = false;
             try
             {
-                clearResult = control.Clear();
+                control.Clear();
             }
             catch(InvalidOperationException)
             {
