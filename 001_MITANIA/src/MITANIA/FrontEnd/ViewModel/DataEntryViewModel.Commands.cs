@@ -186,10 +186,10 @@ namespace MITANIA.FrontEnd.ViewModel
 
                                                     DataRow dr1 = cropimage.NewRow();
 
-                                                    using (Bitmap photo2 = new Bitmap(strpath))
+                                                    using (Bitmap sourceBitmap = new Bitmap(strpath))
                                                     {
-                                                        dr1["ImgWidth"] = photo2.Width;
-                                                        dr1["ImgHeight"] = photo2.Height;
+                                                        dr1["ImgWidth"] = sourceBitmap.Width;
+                                                        dr1["ImgHeight"] = sourceBitmap.Height;
                                                         dr1["TopPoint"] = 0;
                                                         dr1["LeftPoint"] = 0;
                                                         using (System.Drawing.Bitmap bmp = new Bitmap(int.Parse(dr1["ImgWidth"].ToString()), int.Parse(dr1["ImgHeight"].ToString())))
@@ -198,7 +198,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                             System.Drawing.Rectangle sourceRectangle = new System.Drawing.Rectangle(int.Parse(dr1["LeftPoint"].ToString()), int.Parse(dr1["TopPoint"].ToString()), int.Parse(dr1["ImgWidth"].ToString()), int.Parse(dr1["ImgHeight"].ToString()));
                                                             using (var grp = System.Drawing.Graphics.FromImage(bmp))
                                                             {
-                                                                grp.DrawImage(photo2, destinationRectangle, sourceRectangle, System.Drawing.GraphicsUnit.Pixel);
+                                                                grp.DrawImage(sourceBitmap, destinationRectangle, sourceRectangle, System.Drawing.GraphicsUnit.Pixel);
                                                             }
 
                                                             MemoryStream ms1 = new MemoryStream();
@@ -221,19 +221,19 @@ namespace MITANIA.FrontEnd.ViewModel
                                             DataRow row = MITANIA.FrontEnd.Model.ImageProcess.SelectCroppedImage((int)CardID, int.Parse(RecordId), int.Parse(dr["DesignId"].ToString()));
                                             if (row != null)
                                             {
-                                                using (Bitmap photo2 = new Bitmap(strpath))
+                                                using (Bitmap sourceBitmap = new Bitmap(strpath))
                                                 {
                                                     if (row["ImgWidth"].ToString().Equals("0"))
-                                                        row["ImgWidth"] = photo2.Width;
+                                                        row["ImgWidth"] = sourceBitmap.Width;
                                                     if (row["ImgHeight"].ToString().Equals("0"))
-                                                        row["ImgHeight"] = photo2.Height;
+                                                        row["ImgHeight"] = sourceBitmap.Height;
                                                     using (Bitmap bmp = new Bitmap(int.Parse(row["ImgWidth"].ToString()), int.Parse(row["ImgHeight"].ToString())))
                                                     {
                                                         System.Drawing.Rectangle destinationRectangle = new System.Drawing.Rectangle(0, 0, int.Parse(row["ImgWidth"].ToString()), int.Parse(row["ImgHeight"].ToString()));
                                                         System.Drawing.Rectangle sourceRectangle = new System.Drawing.Rectangle(int.Parse(row["LeftPoint"].ToString()), int.Parse(row["TopPoint"].ToString()), int.Parse(row["ImgWidth"].ToString()), int.Parse(row["ImgHeight"].ToString()));
                                                         using (var gr1 = System.Drawing.Graphics.FromImage(bmp))
                                                         {
-                                                            gr1.DrawImage(photo2, destinationRectangle, sourceRectangle, System.Drawing.GraphicsUnit.Pixel);
+                                                            gr1.DrawImage(sourceBitmap, destinationRectangle, sourceRectangle, System.Drawing.GraphicsUnit.Pixel);
                                                         }
 
                                                         using (MemoryStream ms = new MemoryStream())
@@ -336,64 +336,64 @@ namespace MITANIA.FrontEnd.ViewModel
         private string GetSearchCriteria(object param)
         {
             string strSearch = "";
-            MITANIA.Card.FrontEnd.QuickSearch k = (MITANIA.Card.FrontEnd.QuickSearch)param;
+            MITANIA.Card.FrontEnd.QuickSearch searchForm = (MITANIA.Card.FrontEnd.QuickSearch)param;
             lstSearch = new List<searchcriteria>();
-            if (k.comboBox1.SelectedIndex != -1)
+            if (searchForm.comboBox1.SelectedIndex != -1)
             {
-                string str = GetOperatorText(k.comboBox2.Text);
+                string operatorText = GetOperatorText(searchForm.comboBox2.Text);
                 lstSearch.Add(new searchcriteria()
                 {
-                    ConditionString = k.txtSearch.Text,
-                    DbFld = "Field_" + k.comboBox1.SelectedValue.ToString(),
-                    DesignId = k.comboBox1.SelectedValue.ToString(),
-                    OperatorString = str,
-                    Search = k.comboBox2.Text
+                    ConditionString = searchForm.txtSearch.Text,
+                    DbFld = "Field_" + searchForm.comboBox1.SelectedValue.ToString(),
+                    DesignId = searchForm.comboBox1.SelectedValue.ToString(),
+                    OperatorString = operatorText,
+                    Search = searchForm.comboBox2.Text
                 });
-                if (str.Contains("LIKE"))
+                if (operatorText.Contains("LIKE"))
                 {
-                    if (k.comboBox2.Text == "End With")
+                    if (searchForm.comboBox2.Text == "End With")
                     {
                         if (ConnectionHelper.ActiveConnection == "Oracle")
-                            strSearch += "LOWER(Field_" + k.comboBox1.SelectedValue.ToString() + ") " + str + " LOWER('%" + k.txtSearch.Text.Replace("'", "''") + "') ";
+                            strSearch += "LOWER(Field_" + searchForm.comboBox1.SelectedValue.ToString() + ") " + operatorText + " LOWER('%" + searchForm.txtSearch.Text.Replace("'", "''") + "') ";
                         else
-                            strSearch += " Field_" + k.comboBox1.SelectedValue.ToString() + str + " '%" + k.txtSearch.Text.Replace("'", "''") + "' ";
+                            strSearch += " Field_" + searchForm.comboBox1.SelectedValue.ToString() + operatorText + " '%" + searchForm.txtSearch.Text.Replace("'", "''") + "' ";
                     }
-                    else if (k.comboBox2.Text == "Starts With")
+                    else if (searchForm.comboBox2.Text == "Starts With")
                     {
                         if (ConnectionHelper.ActiveConnection == "Oracle")
-                            strSearch += " LOWER(Field_" + k.comboBox1.SelectedValue.ToString() + ") " + str + " LOWER('" + k.txtSearch.Text.Replace("'", "''") + "%') ";
+                            strSearch += " LOWER(Field_" + searchForm.comboBox1.SelectedValue.ToString() + ") " + operatorText + " LOWER('" + searchForm.txtSearch.Text.Replace("'", "''") + "%') ";
                         else
-                            strSearch += " Field_" + k.comboBox1.SelectedValue.ToString() + str + " '" + k.txtSearch.Text.Replace("'", "''") + "%' ";
+                            strSearch += " Field_" + searchForm.comboBox1.SelectedValue.ToString() + operatorText + " '" + searchForm.txtSearch.Text.Replace("'", "''") + "%' ";
                     }
-                    else if (k.comboBox2.Text == "Contains")
+                    else if (searchForm.comboBox2.Text == "Contains")
                     {
                         if (ConnectionHelper.ActiveConnection == "Oracle")
-                            strSearch += " LOWER(Field_" + k.comboBox1.SelectedValue.ToString() + ") " + str + " LOWER('%" + k.txtSearch.Text.Replace("'", "''") + "%') ";
+                            strSearch += " LOWER(Field_" + searchForm.comboBox1.SelectedValue.ToString() + ") " + operatorText + " LOWER('%" + searchForm.txtSearch.Text.Replace("'", "''") + "%') ";
                         else
-                            strSearch += " Field_" + k.comboBox1.SelectedValue.ToString() + str + " '%" + k.txtSearch.Text.Replace("'", "''") + "%' ";
+                            strSearch += " Field_" + searchForm.comboBox1.SelectedValue.ToString() + operatorText + " '%" + searchForm.txtSearch.Text.Replace("'", "''") + "%' ";
                     }
                     else
                     {
                         if (ConnectionHelper.ActiveConnection == "Oracle")
-                            strSearch += " LOWER(Field_" + k.comboBox1.SelectedValue.ToString() + ") " + str + " LOWER('" + k.txtSearch.Text.Replace("'", "''") + "') ";
+                            strSearch += " LOWER(Field_" + searchForm.comboBox1.SelectedValue.ToString() + ") " + operatorText + " LOWER('" + searchForm.txtSearch.Text.Replace("'", "''") + "') ";
                         else
-                            strSearch += " Field_" + k.comboBox1.SelectedValue.ToString() + str + " '" + k.txtSearch.Text.Replace("'", "''") + "' ";
+                            strSearch += " Field_" + searchForm.comboBox1.SelectedValue.ToString() + operatorText + " '" + searchForm.txtSearch.Text.Replace("'", "''") + "' ";
                     }
                 }
                 else
                 {
                     if (ConnectionHelper.ActiveConnection == "Oracle")
-                        strSearch += " LOWER(Field_" + k.comboBox1.SelectedValue.ToString() + ") " + str + " LOWER('" + k.txtSearch.Text.Replace("'", "''") + "')";
+                        strSearch += " LOWER(Field_" + searchForm.comboBox1.SelectedValue.ToString() + ") " + operatorText + " LOWER('" + searchForm.txtSearch.Text.Replace("'", "''") + "')";
                     else
-                        strSearch += " Field_" + k.comboBox1.SelectedValue.ToString() + str + "'" + k.txtSearch.Text.Replace("'", "''") + "'";
+                        strSearch += " Field_" + searchForm.comboBox1.SelectedValue.ToString() + operatorText + "'" + searchForm.txtSearch.Text.Replace("'", "''") + "'";
                 }
 
             }
-            if (!strSearch.Equals("") && !(bool)k.radioButton1.IsChecked)
+            if (!strSearch.Equals("") && !(bool)searchForm.radioButton1.IsChecked)
                 strSearch += " And ";
-            if ((bool)k.radioButton2.IsChecked)
+            if ((bool)searchForm.radioButton2.IsChecked)
                 strSearch += " Printed!=0";
-            else if ((bool)k.radioButton3.IsChecked)
+            else if ((bool)searchForm.radioButton3.IsChecked)
                 strSearch += " Printed=0";
             return strSearch;
 
