@@ -146,7 +146,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
             try
             {
-                string check = "";
+                string header = "";
 
                 foreach (DataColumn dc in cardRecordsTable.Columns)
                 {
@@ -163,45 +163,45 @@ namespace MITANIA.FrontEnd.ViewModel
                             {
                                 // A name with more parts, such as Field_AUTONUMBER_7, passes the
                                 // second part, not the last, to GetRecordFieldNames.
-                                using (DataTable dt6 = DataEntryModel.GetRecordFieldNames(CardId, dc.ColumnName.Split('_')[1]))
+                                using (DataTable fieldRows = DataEntryModel.GetRecordFieldNames(CardId, dc.ColumnName.Split('_')[1]))
                                 {
 
                                     // A field with no design row is left out of both the grid and
                                     // dtSrc.
-                                    if (dt6.Rows.Count > 0)
+                                    if (fieldRows.Rows.Count > 0)
                                     {
                                         // For underscore columns the friendly header is normally
                                         // PropertyValue from the design row; the fixed names here
                                         // never contain an underscore, so they never match in this
                                         // branch.
-                                        check = dc.ColumnName.Equals("RecId") ? "Record Id" : dc.ColumnName.Equals("AddedDate") ? "Added Date" : dc.ColumnName.Equals("AddedBy") ? "Added By" : dc.ColumnName.Equals("ModifiedDate") ? "Modified Date" : dc.ColumnName.Equals("Modified By") ? "ModifiedBy" : dc.ColumnName.Equals("Printed") ? "Print Count" : dt6.Rows[0]["PropertyValue"].ToString();
+                                        header = dc.ColumnName.Equals("RecId") ? "Record Id" : dc.ColumnName.Equals("AddedDate") ? "Added Date" : dc.ColumnName.Equals("AddedBy") ? "Added By" : dc.ColumnName.Equals("ModifiedDate") ? "Modified Date" : dc.ColumnName.Equals("Modified By") ? "ModifiedBy" : dc.ColumnName.Equals("Printed") ? "Print Count" : fieldRows.Rows[0]["PropertyValue"].ToString();
 
                                         // TypeID 3 marks an image field; only these get an Image
                                         // template and an entry in imgcolumns.
-                                        if (dt6.Rows[0]["TypeID"].ToString().Equals("3"))
+                                        if (fieldRows.Rows[0]["TypeID"].ToString().Equals("3"))
                                         {
                                             // The column name replaces the PHOTO$$$$ placeholder,
                                             // so each image column binds to its own data column.
                                             // IsAsync keeps the grid from waiting on file loading.
-                                            System.IO.MemoryStream dttxml2 = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(@"<DataTemplate xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""
+                                            System.IO.MemoryStream imageTemplateXaml = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(@"<DataTemplate xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""
                                                                  xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml""                                                                             
                                                                  xmlns:c=""clr-namespace:MyApp.Converters;assembly=MyApp"">
                                                         
                                                      <Image  Source = ""{Binding PHOTO$$$$, IsAsync=True}""  Cursor=""Hand"" Width=""40"" Height=""40"" ToolTip=""PHOTO"" /> </DataTemplate>".Replace("PHOTO$$$$", dc.ColumnName)));
-                                            var template12 = (DataTemplate)XamlReader.Load(dttxml2);
-                                            DataEntryForm.Grv.Columns.Add(new GridViewColumn { Header = check, Width = 100, CellTemplate = template12 });
+                                            var imageTemplate = (DataTemplate)XamlReader.Load(imageTemplateXaml);
+                                            DataEntryForm.Grv.Columns.Add(new GridViewColumn { Header = header, Width = 100, CellTemplate = imageTemplate });
 
                                             // The entry is rebuilt from DesignId, so it matches
                                             // the data column only when the column is named Field_
                                             // followed by that id.
-                                            imgcolumns = imgcolumns + (imgcolumns == "" ? "" : ",") + "Field_" + dt6.Rows[0]["DesignId"].ToString();
+                                            imgcolumns = imgcolumns + (imgcolumns == "" ? "" : ",") + "Field_" + fieldRows.Rows[0]["DesignId"].ToString();
                                         }
                                         else
                                         {
                                             // The column name replaces the MySpecialBinding
                                             // placeholder, giving a text cell bound to that
                                             // column.
-                                            System.IO.MemoryStream dtt1 = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(@"<DataTemplate xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""
+                                            System.IO.MemoryStream textTemplateXaml = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(@"<DataTemplate xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""
                                                                  xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml""                                                                             
                                                                  xmlns:c=""clr-namespace:MyApp.Converters;assembly=MyApp"">
                                                            <Border  HorizontalAlignment=""Stretch"" BorderBrush=""#FF000000""  Width=""100"" BorderThickness=""0,0,0,0"" Margin=""0,0,0,0"">
@@ -210,8 +210,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                                  </StackPanel>
                                                     </Border>
                                               </DataTemplate>".Replace("MySpecialBinding", dc.ColumnName)));
-                                            var template1 = (DataTemplate)XamlReader.Load(dtt1);
-                                            DataEntryForm.Grv.Columns.Add(new GridViewColumn { Header = check, Width = 100, CellTemplate = template1 });
+                                            var textTemplate = (DataTemplate)XamlReader.Load(textTemplateXaml);
+                                            DataEntryForm.Grv.Columns.Add(new GridViewColumn { Header = header, Width = 100, CellTemplate = textTemplate });
                                         }
                                         dtSrc.Columns.Add(new DataColumn { ColumnName = dc.ColumnName });
                                     }
@@ -223,14 +223,14 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             // Columns with no underscore are system columns; unknown names are
                             // padded with one space on each side as the header.
-                            check = dc.ColumnName.Equals("RecId") ? "Record Id" : dc.ColumnName.Equals("AddedDate") ? "Added Date" : dc.ColumnName.Equals("AddedBy") ? "Added By" : dc.ColumnName.Equals("ModifiedDate") ? "Modified Date" : dc.ColumnName.Equals("ModifiedBy") ? "Modified By" : dc.ColumnName.Equals("Printed") ? "Print Count" : "  " + dc.ColumnName + " ";
+                            header = dc.ColumnName.Equals("RecId") ? "Record Id" : dc.ColumnName.Equals("AddedDate") ? "Added Date" : dc.ColumnName.Equals("AddedBy") ? "Added By" : dc.ColumnName.Equals("ModifiedDate") ? "Modified Date" : dc.ColumnName.Equals("ModifiedBy") ? "Modified By" : dc.ColumnName.Equals("Printed") ? "Print Count" : "  " + dc.ColumnName + " ";
                             // IsCheckedDBCustom is kept as a zero width column, so the value stays
                             // in the row and in dtSrc while the Select checkbox shows it.
                             if (dc.ColumnName.Contains("IsCheckedDBCustom"))
                             {
                                 DataEntryForm.Grv.Columns.Add(new GridViewColumn
                                 {
-                                    Header = check,
+                                    Header = header,
                                     Width = 0,
                                     DisplayMemberBinding = new Binding(dc.ColumnName),
                                 });
@@ -239,7 +239,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             {
                                 DataEntryForm.Grv.Columns.Add(new GridViewColumn
                                 {
-                                    Header = check,
+                                    Header = header,
                                     Width = 100,
                                     DisplayMemberBinding = new Binding(dc.ColumnName),
                                 });
@@ -390,28 +390,28 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 // Each child panel is expected to hold the edit control at index 1; a panel with
                 // fewer children throws and ends the whole scan.
-                foreach (Panel o in DataEntryForm.wpanelTextAcc.Children.Cast<UIElement>().Union(DataEntryForm.wpanelImageACC.Children.Cast<UIElement>()))
+                foreach (Panel row in DataEntryForm.wpanelTextAcc.Children.Cast<UIElement>().Union(DataEntryForm.wpanelImageACC.Children.Cast<UIElement>()))
                 {
-                    UIElement o1 = o.Children[1];
+                    UIElement input = row.Children[1];
 
-                    if (o1.GetType() == typeof(DesignControl) || o1.GetType() == typeof(Design_Date) || o1.GetType() == typeof(Design_Combo))
+                    if (input.GetType() == typeof(DesignControl) || input.GetType() == typeof(Design_Date) || input.GetType() == typeof(Design_Combo))
                     {
-                        if (o1.GetType() == typeof(DesignControl))
+                        if (input.GetType() == typeof(DesignControl))
                         {
-                            TextBox o3 = (TextBox)o1;
-                            DesignControl o2 = (DesignControl)o3.Tag;
+                            TextBox textBox = (TextBox)input;
+                            DesignControl preview = (DesignControl)textBox.Tag;
                             foreach (var strcolumn in strprop)
                             {
-                                if (strcolumn.Trim() == o2.FieldName)
+                                if (strcolumn.Trim() == preview.FieldName)
                                 {
                                     try
                                     {
                                         // This compares references, so it is true only when Tag
                                         // holds that very string instance.
-                                        if (o2.Tag == (object)"AUTO NUMBER")
-                                            o2.Name = "Field_AUTONUMBER_" + o2.Name.Split('_')[o2.Name.Split('_').Length - 1];
+                                        if (preview.Tag == (object)"AUTO NUMBER")
+                                            preview.Name = "Field_AUTONUMBER_" + preview.Name.Split('_')[preview.Name.Split('_').Length - 1];
                                         DragDropViewModel.stkpanel = new StackPanel();
-                                        o2.Tag = DragDropViewModel.stkpanel;
+                                        preview.Tag = DragDropViewModel.stkpanel;
                                     }
                                     catch
                                     {
@@ -419,9 +419,9 @@ namespace MITANIA.FrontEnd.ViewModel
 
                                     // Entries are only added when the control name ends in an id
                                     // after its last underscore, for example Field_12 gives 12.
-                                    if (o3.Name.Split('_').Last() != "")
+                                    if (textBox.Name.Split('_').Last() != "")
                                     {
-                                        PropertyDesignId = Convert.ToInt32(o3.Name.Split('_').Last());
+                                        PropertyDesignId = Convert.ToInt32(textBox.Name.Split('_').Last());
                                         txtprop = txtprop + PropertyDesignId + "\n";
 
                                         // break stops at the first matching line, so each control
@@ -431,17 +431,17 @@ namespace MITANIA.FrontEnd.ViewModel
                                 }
                             }
                         }
-                        else if (o1.GetType() == typeof(Design_Date))
+                        else if (input.GetType() == typeof(Design_Date))
                         {
-                            AC.AvalonControlsLibrary.Controls.DateTimePicker o3 = (AC.AvalonControlsLibrary.Controls.DateTimePicker)o1;
-                            DesignControl o2 = (DesignControl)o3.Tag;
+                            AC.AvalonControlsLibrary.Controls.DateTimePicker datePicker = (AC.AvalonControlsLibrary.Controls.DateTimePicker)input;
+                            DesignControl preview = (DesignControl)datePicker.Tag;
                             foreach (var strcolumn in strprop)
                             {
-                                if (strcolumn.Trim() == o2.FieldName)
+                                if (strcolumn.Trim() == preview.FieldName)
                                 {
-                                    if (o3.Name.Split('_').Last() != "")
+                                    if (datePicker.Name.Split('_').Last() != "")
                                     {
-                                        PropertyDesignId = Convert.ToInt32(o3.Name.Split('_').Last());
+                                        PropertyDesignId = Convert.ToInt32(datePicker.Name.Split('_').Last());
 
                                         txtprop = txtprop + PropertyDesignId + "\n";
 
@@ -451,24 +451,24 @@ namespace MITANIA.FrontEnd.ViewModel
                                 }
                             }
                         }
-                        else if (o1.GetType() == typeof(Design_Combo))
+                        else if (input.GetType() == typeof(Design_Combo))
                         {
-                            ComboBox o3 = (ComboBox)o1;
-                            DesignControl o2 = ((DesignControl)o3.Tag);
+                            ComboBox comboBox = (ComboBox)input;
+                            DesignControl preview = ((DesignControl)comboBox.Tag);
                             foreach (var strcolumn in strprop)
                             {
-                                if (strcolumn.Trim() == o2.FieldName)
+                                if (strcolumn.Trim() == preview.FieldName)
                                 {
                                     try
                                     {
-                                        o2.Tag = DragDropViewModel.stkpanel;
+                                        preview.Tag = DragDropViewModel.stkpanel;
                                     }
                                     catch
                                     {
                                     }
-                                    if (o3.Name.Split('_').Last() != "")
+                                    if (comboBox.Name.Split('_').Last() != "")
                                     {
-                                        PropertyDesignId = Convert.ToInt32(o3.Name.Split('_').Last());
+                                        PropertyDesignId = Convert.ToInt32(comboBox.Name.Split('_').Last());
                                         txtprop = txtprop + PropertyDesignId + "\n";
 
                                         break;
@@ -516,8 +516,8 @@ namespace MITANIA.FrontEnd.ViewModel
                 string[] strPC = valuefielsId.Split('\n');
                 // If the final entry is not a number it is taken as fixed text and always fills
                 // the last slot.
-                bool checkifan = Int32.TryParse(strPC[strPC.Length - 1], out result);
-                if (!checkifan)
+                bool lastIsNumber = Int32.TryParse(strPC[strPC.Length - 1], out result);
+                if (!lastIsNumber)
                     barcodevalues[strPC.Length - 1] = strPC[strPC.Length - 1];
 
                 int iCount = 0;
