@@ -487,7 +487,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // added as literal text; GetBarcodeString later treats a final entry that is not a
                 // number as fixed barcode text.
                 if (txtprop.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length < strprop.Length)
-                    txtprop += string.Format(strprop[strprop.Length - 1].ToString());
+                    txtprop += string.Format(strprop[strprop.Length - 1]);
 
                 valuefielsId = txtprop;
                 // The value array is recreated with one slot per field line, so any values typed
