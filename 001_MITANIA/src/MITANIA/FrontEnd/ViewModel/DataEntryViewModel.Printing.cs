@@ -587,7 +587,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                string vlaue = "";
+                string barcodeValue = "";
                 DataRow drBarcode = dsDEntry.Tables[0].Rows.Cast<DataRow>().FirstOrDefault(x => x["TypeName"].ToString() == "BARCODE");
                 if (drBarcode != null)
                 {
@@ -598,22 +598,22 @@ namespace MITANIA.FrontEnd.ViewModel
                         // field or literal text. For example, "<A>\n/\n<B>" gives A's record
                         // value, then "/", then B's value.
                         string sValue = MainRow[1].ToString().Replace("<", "").Replace(">", "");
-                        foreach (var sVal in sValue.Split('\n'))
+                        foreach (var part in sValue.Split('\n'))
                         {
-                            DataRow dr = PropertyDataTable.AsEnumerable().Where(s => s["PropertyValue"].ToString() == sVal.Trim()).FirstOrDefault();
+                            DataRow dr = PropertyDataTable.AsEnumerable().Where(s => s["PropertyValue"].ToString() == part.Trim()).FirstOrDefault();
                             if (dr != null)
                             {
                                 PropertyDesignId = Convert.ToDecimal(dr["DesignId"]);
                                 // Record columns are named "Field_" followed by the field's
                                 // DesignId.
-                                vlaue += drValue["Field_" + PropertyDesignId.ToString()].ToString();
+                                barcodeValue += drValue["Field_" + PropertyDesignId.ToString()].ToString();
                             }
                             else
                             {
                                 // Blank lines add nothing to the barcode string.
-                                if (sVal != "")
+                                if (part != "")
                                 {
-                                    vlaue += sVal;
+                                    barcodeValue += part;
                                 }
                             }
 
@@ -627,7 +627,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     if (item.GetType() == typeof(BarcodePanel))
                     {
-                        ((BarcodePanel)item).Data = vlaue;
+                        ((BarcodePanel)item).Data = barcodeValue;
                     }
                 }
 
@@ -635,7 +635,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     if (item.GetType() == typeof(BarcodePanel))
                     {
-                        ((BarcodePanel)item).Data = vlaue;
+                        ((BarcodePanel)item).Data = barcodeValue;
                     }
                 }
             }
