@@ -554,14 +554,13 @@ namespace MITANIA.FrontEnd.ViewModel
                             UtilityFunctions.UpdatePrintCount(string.Join("-", Value_split));
                         }
 
-                        long Cardid = CardId;
                         string RecId = RecordId.ToString();
                         saveChangesFlag = false;
                         // Records without a live link mark the print on the card record. Records
                         // with a live link raise the live link print count and refresh its table.
                         if (LiveLinkId == null)
                         {
-                            DataEntryModel.SetPrintFields(Cardid.ToString(), RecId, "print");
+                            DataEntryModel.SetPrintFields(CardId.ToString(), RecId, "print");
                         }
                         else
                         {
@@ -729,7 +728,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     #region Image Validation
                     // Required images are checked only for records that have not been saved yet.
-                    if ((object)RecordId == null)
+                    if (RecordId == null)
                     {
                         try
                         {
