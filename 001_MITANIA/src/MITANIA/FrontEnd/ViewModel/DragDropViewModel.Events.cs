@@ -424,12 +424,12 @@ namespace MITANIA.FrontEnd.ViewModel
                         ((StackPanel)element.Parent).Width = e.NewSize.Width;
                         ((FrameworkElement)element.Parent).Height = element.ActualHeight + 20;
 
-                        ICollectionView dtview2 = CollectionViewSource.GetDefaultView((ICollectionView)element.Parent.GetValue(CtrPCollection));
-                        ControlViewModel item2 = (dtview2.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Width"));
+                        ICollectionView dtview = CollectionViewSource.GetDefaultView((ICollectionView)element.Parent.GetValue(CtrPCollection));
+                        ControlViewModel item2 = (dtview.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Width"));
                         if (item2 != null)
                             ((TextItem)item2).TextValue = element.ActualWidth.ToString();
 
-                        ControlViewModel item3 = (dtview2.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Height"));
+                        ControlViewModel item3 = (dtview.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Height"));
                         if (item3 != null)
                             ((TextItem)item3).TextValue = element.ActualHeight.ToString();
                     }
@@ -602,13 +602,13 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                double minLeft = 0;
+                double firstLeft = 0;
                 if (selectedElementArray.Count == 0)
                     return;
                 // All selected elements take the left edge of the first element selected, not the
                 // smallest left.
-                minLeft = Canvas.GetLeft((FrameworkElement)selectedElementArray[0]);
-                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetLeft(x, minLeft));
+                firstLeft = Canvas.GetLeft((FrameworkElement)selectedElementArray[0]);
+                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetLeft(x, firstLeft));
 
                 ControlLoading = true;
 
@@ -619,7 +619,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     isPropChanged = false;
                     ControlViewModel item = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Left"));
                     if (item != null)
-                        ((TextItem)item).TextValue = minLeft.ToString();
+                        ((TextItem)item).TextValue = firstLeft.ToString();
                     isPropChanged = true;
                 }
                 ControlLoading = false;
@@ -700,17 +700,17 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             try
             {
-                double minTop = 0;
+                double firstTop = 0;
                 if (selectedElementArray.Count == 0)
                     return;
-                minTop = Canvas.GetTop((FrameworkElement)selectedElementArray[0]);
-                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetTop(x, minTop));
+                firstTop = Canvas.GetTop((FrameworkElement)selectedElementArray[0]);
+                selectedElementArray.Cast<FrameworkElement>().ToList().ForEach(x => Canvas.SetTop(x, firstTop));
                 foreach (FrameworkElement ctr in selectedElementArray)
                 {
                     isPropChanged = false;
                     ControlViewModel item = (CollectionViewSource.GetDefaultView(ctr.GetValue(CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Top"));
                     if (item != null)
-                        ((TextItem)item).TextValue = minTop.ToString();
+                        ((TextItem)item).TextValue = firstTop.ToString();
                     isPropChanged = true;
                 }
             }
