@@ -312,25 +312,24 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 ControlLoading = true;
-                FrameworkElement panel = flem;
-                if (panel == null)
+                if (flem == null)
                     return;
-                currentAdornedElement = panel;
-                if (panel == null)
+                currentAdornedElement = flem;
+                if (flem == null)
                     return;
 
                 //adorner
-                myAdornerLayer = AdornerLayer.GetAdornerLayer(panel);
+                myAdornerLayer = AdornerLayer.GetAdornerLayer(flem);
                 // Unlike the mouse-down path, this one tolerates an element that is not yet in a
                 // visual tree with an adorner layer, as happens for elements selected from the
                 // trees.
-                if (myAdornerLayer != null && myAdornerLayer.GetAdorners(panel) == null)
+                if (myAdornerLayer != null && myAdornerLayer.GetAdorners(flem) == null)
                 {
-                    myAdornerLayer.Add(new ResizingAdorner(panel));
+                    myAdornerLayer.Add(new ResizingAdorner(flem));
                     selectedElementArray.Add(currentAdornedElement);
                 }
                 //adorner
-                ActiveControl.CurrentControl = panel;
+                ActiveControl.CurrentControl = flem;
                 if (currentAdornedElement.GetType() == typeof(MITANIA.FrontEnd.Controls.DesignControl))
                     CardDesignViewModel.cardPropertyGrid.lvPropertyACC.ItemsSource = (IEnumerable)currentAdornedElement.GetValue(CtrPCollection);
                 else
