@@ -192,7 +192,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         Canvas.SetLeft(currentAdornedElement, left);
                         Canvas.SetTop(currentAdornedElement, top);
 
-                        //Aligns the remaining elements with current element
+                        // The other selected elements move by the same offset.
                         selectedElementArray.Cast<FrameworkElement>().Where(ce => ce != currentAdornedElement).ToList().ForEach(fe => Canvas.SetLeft(fe, Canvas.GetLeft(fe) - (oleft - left)));
 
                         selectedElementArray.Cast<FrameworkElement>().Where(ce => ce != currentAdornedElement).ToList().ForEach(fe => Canvas.SetTop(fe, Canvas.GetTop(fe) - (otop - top)));
@@ -463,7 +463,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             ((TextItem)item2).TextValue = ((int)element.ActualHeight).ToString();
                     }
 
-                    //Changed for barcodepanel
+                    // A barcode's host StackPanel passes its size on to the BarcodePanel inside it.
 
                     if (element.GetType() == typeof(StackPanel))
                     {
