@@ -30,41 +30,41 @@ namespace MITANIA.FrontEnd.ViewModel
         /// <summary>
         /// Puts a new 150 x 150 shape on the canvas at the drop point, with its handlers and its undo entry.
         /// </summary>
-        private static void DrawShape(RichTextBox c1, string objType, Canvas canDrop, Point pos, string place)
+        private static void DrawShape(RichTextBox shape, string objType, Canvas canDrop, Point pos, string place)
         {
             try
             {
-                c1.Name = "dc_" + CardDesignViewModel.GetMaxID;
-                c1.Cursor = Cursors.SizeAll;
-                c1.Height = 150;
-                c1.Width = 150;
-                c1.AllowDrop = true;
-                Canvas.SetLeft(c1, pos.X);
-                Canvas.SetTop(c1, pos.Y);
-                ActiveControl.CurrentControl = c1;
-                c1.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType, 0));
-                c1.SetValue(ControlType, objType);
-                c1.SetValue(ControlPlace, place);
-                c1.SetValue(DesignId, 0L);
-                c1.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
-                c1.PreviewMouseMove += txt_PreviewMouseMove;
-                c1.SizeChanged += txt_SizeChanged;
-                c1.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
-                c1.PreviewKeyDown += Shape_PreviewKeyDown;
-                SetControlPosition(CollectionViewSource.GetDefaultView(c1.GetValue(CtrPCollection)), c1);
+                shape.Name = "dc_" + CardDesignViewModel.GetMaxID;
+                shape.Cursor = Cursors.SizeAll;
+                shape.Height = 150;
+                shape.Width = 150;
+                shape.AllowDrop = true;
+                Canvas.SetLeft(shape, pos.X);
+                Canvas.SetTop(shape, pos.Y);
+                ActiveControl.CurrentControl = shape;
+                shape.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(objType, 0));
+                shape.SetValue(ControlType, objType);
+                shape.SetValue(ControlPlace, place);
+                shape.SetValue(DesignId, 0L);
+                shape.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
+                shape.PreviewMouseMove += txt_PreviewMouseMove;
+                shape.SizeChanged += txt_SizeChanged;
+                shape.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
+                shape.PreviewKeyDown += Shape_PreviewKeyDown;
+                SetControlPosition(CollectionViewSource.GetDefaultView(shape.GetValue(CtrPCollection)), shape);
 
-                canDrop.Children.Add(c1);
-                c1.PreviewDrop += Cntr_Drop;
-                c1.DragEnter += Cntr_DragEnter;
+                canDrop.Children.Add(shape);
+                shape.PreviewDrop += Cntr_Drop;
+                shape.DragEnter += Cntr_DragEnter;
 
                 actionUndoList.Add(new ActionUndo
                 {
-                    FElement = c1, ActionUndoId = ControlViewModel.NewActId(),
-                    CardControl = c1.Name, CardSide = place, ElementBool = true, PropertyValue = "Add"
+                    FElement = shape, ActionUndoId = ControlViewModel.NewActId(),
+                    CardControl = shape.Name, CardSide = place, ElementBool = true, PropertyValue = "Add"
                 });
-                UpdateZOrder(c1, true);
+                UpdateZOrder(shape, true);
                 propertyNameHead = objType;
-                ControlDropped(c1);
+                ControlDropped(shape);
             }
             catch (Exception) { }
         }
