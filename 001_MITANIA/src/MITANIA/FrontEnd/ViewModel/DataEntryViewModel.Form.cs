@@ -324,7 +324,7 @@ namespace MITANIA.FrontEnd.ViewModel
         // The drawing state of Print_PrintPage for the element being drawn.
         private float ctrX, ctrY, ctrWidth, ctrHeight;
         private RectangleF drawRect;
-        private Rectangle rectF;
+        private Rectangle backgroundRect;
         private RotateTransform rt;
         private System.Drawing.Drawing2D.Matrix matrix;
         private Font drawFont;

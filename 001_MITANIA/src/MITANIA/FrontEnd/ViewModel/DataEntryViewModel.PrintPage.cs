@@ -215,7 +215,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     color = Color.White;
                     // The extra pixel on each side keeps the background reaching the edge after
                     // the float-to-int truncation.
-                    rectF = new Rectangle(0, 0, (int) imgwidth + 1, (int) imghieght + 1);
+                    backgroundRect = new Rectangle(0, 0, (int) imgwidth + 1, (int) imghieght + 1);
                     if (FrontCanvas.Background.GetType() == typeof (ImageBrush))
                     {
                         // The WPF image is re-encoded as GIF into memory so System.Drawing can
@@ -229,7 +229,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                             using (var imgsource = new Bitmap(stream))
                             {
-                                e.Graphics.DrawImage(imgsource, rectF);
+                                e.Graphics.DrawImage(imgsource, backgroundRect);
                             }
                         }
                     }
@@ -237,9 +237,9 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         color = ColorTranslator.FromHtml(FrontCanvas.Background.ToString());
                         // A solid background of exactly this ARGB value is left unpainted. Every
-                        // other solid colour is filled across rectF.
+                        // other solid colour is filled across backgroundRect.
                         if (!(color.ToString().Equals("Color [A=255, R=196, G=189, B=151]")))
-                            e.Graphics.FillRegion(new SolidBrush(color), new Region(rectF));
+                            e.Graphics.FillRegion(new SolidBrush(color), new Region(backgroundRect));
                     }
 
                     // Children are drawn in collection order, so later elements print over earlier
@@ -252,9 +252,9 @@ namespace MITANIA.FrontEnd.ViewModel
                         // that control and the rest of the card still prints.
                         try
                         {
-                            // rectF is set for every element but not used by the branches below.
+                            // backgroundRect is set for every element but not used by the branches below.
                             // The background fill above has already used it.
-                            rectF = new Rectangle(0, 0, (int) element.ActualWidth, (int) element.ActualHeight);
+                            backgroundRect = new Rectangle(0, 0, (int) element.ActualWidth, (int) element.ActualHeight);
                             Rectangle dest;
                             if (element.GetType() == typeof (DesignControl))
                             {
@@ -614,8 +614,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                             // Convert.ToInt64 of a fractional thickness such as
                                             // "1.5" throws. The catch then skips only the border
                                             // and keeps the text already drawn.
-                                            var with = Convert.ToInt64(((Control) element).BorderThickness.Left.ToString());
-                                            var pen = new Pen(clr, with);
+                                            var penWidth = Convert.ToInt64(((Control) element).BorderThickness.Left.ToString());
+                                            var pen = new Pen(clr, penWidth);
                                             // Inset alignment keeps the border stroke inside the
                                             // control's bounds.
                                             pen.Alignment = PenAlignment.Inset;
@@ -1104,7 +1104,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 encoder.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(imgdest) as BitmapSource));
                                 using (var ms = new MemoryStream())
                                 {
-                                    var srcImg = ((FrameworkElement) ((Border) element).Child).Name.Substring(
+                                    var imageId = ((FrameworkElement) ((Border) element).Child).Name.Substring(
                                         ((FrameworkElement) ((Border) element).Child).Name.LastIndexOf('_') + 1);
 
                                     encoder.Save(ms);
@@ -1113,18 +1113,18 @@ namespace MITANIA.FrontEnd.ViewModel
                                     if (LiveLinkId == null)
                                     {
                                         using (
-                                            var query = ImageProcess.SelectImageSources(srcImg, int.Parse(RecordIDSt),
+                                            var imageSources = ImageProcess.SelectImageSources(imageId, int.Parse(RecordIDSt),
                                                 CardID.ToString()))
                                         {
                                             // A stored type ending in jpg, png or gif uses the JPG
                                             // crop path. Any other type uses the PNG path.
-                                            if (query.Tables[0].Rows.Count > 0)
+                                            if (imageSources.Tables[0].Rows.Count > 0)
                                             {
-                                                if (query.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith(
+                                                if (imageSources.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith(
                                                     "jpg") ||
-                                                    query.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith(
+                                                    imageSources.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith(
                                                         "png") ||
-                                                    query.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith
+                                                    imageSources.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith
                                                         (
                                                             "gif"))
                                                     CropImageSave.PrintJpgImageCropped((Border) element, rt, dest,
@@ -1564,7 +1564,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     color = Color.White;
                     // The back background uses the front canvas's ActualWidth and ActualHeight
                     // plus 3px. No centring offset is applied to it.
-                    rectF = new Rectangle(0, 0, (int) FrontCanvas.ActualWidth + 3, (int) FrontCanvas.ActualHeight + 3);
+                    backgroundRect = new Rectangle(0, 0, (int) FrontCanvas.ActualWidth + 3, (int) FrontCanvas.ActualHeight + 3);
                     if (BackCanvas.Background.GetType() == typeof (ImageBrush))
                     {
                         using (var stream = new MemoryStream())
@@ -1575,7 +1575,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                             using (var imgsource = new Bitmap(stream))
                             {
-                                e.Graphics.DrawImage(imgsource, rectF);
+                                e.Graphics.DrawImage(imgsource, backgroundRect);
                             }
                         }
                     }
@@ -1584,7 +1584,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         color = ColorTranslator.FromHtml(BackCanvas.Background.ToString());
                         // Unlike the front, the back fills every solid colour, including the one
                         // the front skips.
-                        e.Graphics.FillRegion(new SolidBrush(color), new Region(rectF));
+                        e.Graphics.FillRegion(new SolidBrush(color), new Region(backgroundRect));
                     }
                     // The back canvas is drawn with the same per-element rules as the front. Only
                     // the differences are noted below.
@@ -1594,7 +1594,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         try
                         {
-                            rectF = new Rectangle(0, 0, (int) element.ActualWidth, (int) element.ActualHeight);
+                            backgroundRect = new Rectangle(0, 0, (int) element.ActualWidth, (int) element.ActualHeight);
                             Rectangle dest;
                             if (element.GetType() == typeof (DesignControl))
                             {
@@ -1863,9 +1863,9 @@ namespace MITANIA.FrontEnd.ViewModel
                                         {
                                             var clr =
                                                 ColorTranslator.FromHtml(((Control) element).BorderBrush.ToString());
-                                            var with =
+                                            var penWidth =
                                                 Convert.ToInt64(((Control) element).BorderThickness.Left.ToString());
-                                            var pen = new Pen(clr, with);
+                                            var pen = new Pen(clr, penWidth);
                                             pen.Alignment = PenAlignment.Inset;
                                             dest = new Rectangle((int) ctrX, (int) ctrY, (int) ctrWidth, (int) ctrHeight);
                                             e.Graphics.DrawRectangle(pen, dest);
@@ -2255,7 +2255,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 encoder.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(imgdest) as BitmapSource));
                                 using (var ms = new MemoryStream())
                                 {
-                                    var srcImg =
+                                    var imageId =
                                         ((FrameworkElement) ((Border) element).Child).Name.Substring(
                                             ((FrameworkElement) ((Border) element).Child).Name.LastIndexOf('_') + 1);
 
@@ -2263,16 +2263,16 @@ namespace MITANIA.FrontEnd.ViewModel
                                     if (LiveLinkId == null)
                                     {
                                         using (
-                                            var query = ImageProcess.SelectImageSources(srcImg, int.Parse(RecordIDSt),
+                                            var imageSources = ImageProcess.SelectImageSources(imageId, int.Parse(RecordIDSt),
                                                 CardId.ToString()))
                                         {
-                                            if (query.Tables[0].Rows.Count > 0)
+                                            if (imageSources.Tables[0].Rows.Count > 0)
                                             {
-                                                if (query.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith(
+                                                if (imageSources.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith(
                                                     "jpg") ||
-                                                    query.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith(
+                                                    imageSources.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith(
                                                         "png") ||
-                                                    query.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith
+                                                    imageSources.Tables[0].Rows[0]["ImageType"].ToString().ToLower().EndsWith
                                                         (
                                                             "gif"))
                                                     CropImageSave.PrintJpgImageCropped((Border) element, rt, dest,
