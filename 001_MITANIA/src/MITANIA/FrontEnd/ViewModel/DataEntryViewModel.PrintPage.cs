@@ -76,7 +76,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             if (area.Height > (float) FrontCanvas.Height)
                             {
                                 area = e.PageSettings.PrintableArea;
-                                imghieght = (float) area.Height;
+                                imghieght = area.Height;
                             }
                             else
                             {
@@ -126,7 +126,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         if (FrontCanvas.Width < FrontCanvas.Height)
                         {
                             area = e.PageSettings.PrintableArea;
-                            if ((float) area.Width > (float) FrontCanvas.Height)
+                            if (area.Width > (float) FrontCanvas.Height)
                             {
                                 area = e.PageSettings.PrintableArea;
                                 imghieght = (float) FrontCanvas.Width;
@@ -137,7 +137,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             }
 
                             area = e.PageSettings.PrintableArea;
-                            if ((float) area.Height > (float) FrontCanvas.Width)
+                            if (area.Height > (float) FrontCanvas.Width)
                             {
                                 area = e.PageSettings.PrintableArea;
                                 imgwidth = (float) FrontCanvas.Height;
@@ -342,8 +342,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                                         // name.
                                                         image = ImagePrint.SelectLogoImg(
                                                             element.Name.Split('_')[element.Name.Split('_').Length - 1]);
-                                                        var im = new Image();
-                                                        im.Source = image;
                                                         // If no logo is found, no frame is added. Saving an
                                                         // encoder with no frames fails, and the catch at the
                                                         // end of this block then drops the element.
@@ -516,7 +514,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // sFormat ends up as the shared GenericDefault instance. The
                                     // alignment settings below are written onto that shared
                                     // object.
-                                    sFormat = new StringFormat();
                                     sFormat = StringFormat.GenericDefault;
                                     try
                                     {
@@ -597,7 +594,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 var dwidth = g.MeasureString(((TextBox) element).GetLineText(i),
                                                     drawFont);
                                                 var width = Convert.ToDouble(dwidth.Width);
-                                                var height = Convert.ToDouble(dwidth.Height);
                                                 if (width > drawRect.Width)
                                                     drawRect.Width = ((float) width) + 2;
                                             }
@@ -1661,8 +1657,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                                     {
                                                         image = ImagePrint.SelectLogoImg(
                                                             element.Name.Split('_')[element.Name.Split('_').Length - 1]);
-                                                        var im = new Image();
-                                                        im.Source = image;
                                                         // Here a missing logo gives a null image, which
                                                         // throws and skips the element.
                                                         element.Height = image.PixelHeight;
@@ -1787,7 +1781,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                             FontStyle.Regular, GraphicsUnit.Pixel, 1);
                                     var font_italic = false;
                                     if (((Control) element).FontStyle.ToString().Equals("Italic")) font_italic = true;
-                                    sFormat = new StringFormat();
                                     sFormat = StringFormat.GenericDefault;
                                     try
                                     {
@@ -1848,7 +1841,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 var dwidth = g.MeasureString(((TextBox) element).GetLineText(i),
                                                     drawFont);
                                                 var width = Convert.ToDouble(dwidth.Width);
-                                                var height = Convert.ToDouble(dwidth.Height);
                                                 if (width > drawRect.Width)
                                                     drawRect.Width = ((float) width) + 2;
                                             }
@@ -2235,7 +2227,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         Int32.Parse(
                                             ((FrameworkElement) ((Border) element).Child).Name
                                                 .Substring(((FrameworkElement) ((Border) element).Child).Name
-                                                    .LastIndexOf('_') + 1).ToString()));
+                                                    .LastIndexOf('_') + 1)));
                                     if (imgdr != null)
                                     {
                                         bVal = Double.Parse(imgdr["Brightness"].ToString());
