@@ -133,8 +133,8 @@ namespace MITANIA.FrontEnd.ViewModel
                 // The shown code handles two of the states this returns. "NOTCREATED" builds the
                 // whole table. "UPDATED" adds only the columns for designs added since. Any other
                 // value leaves the table as it is.
-                string hasTableCreated = DataEntryModel.TableCreated(cardid).ToString();
-                if (hasTableCreated == "NOTCREATED")
+                string tableState = DataEntryModel.TableCreated(cardid).ToString();
+                if (tableState == "NOTCREATED")
                 {
 
                     // These are the fixed columns every card table starts with. Added and modified
@@ -177,7 +177,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     // type". The design columns are appended to the fixed ones above.
                     DataEntryModel.CreateTable(cardid, FieldNames);
                 }
-                else if (hasTableCreated == "UPDATED")
+                else if (tableState == "UPDATED")
                 {
                     // This returns the table's current column names, read through
                     // ConnectionHelper.ColumnFieldName. The loop below compares them against every
@@ -209,7 +209,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         }
                     }
                 }
-                int checkcase2barcode = 0;
+                int barcodeSeen = 0;
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     // A failure on one design row skips only that row. The remaining rows are
@@ -436,7 +436,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     DragDropViewModel.Draw2DBarcodeWithBoder("2D BARCODE", FrontCVS, new Point(0, 0), "Front", barcode2d.Name, dr, datamembers2d);
                                 else
                                     DragDropViewModel.Draw2DBarcodeWithBoder("2D BARCODE", BackCVS, new Point(0, 0), "Back", barcode2d.Name, dr, datamembers2d);
-                                checkcase2barcode = 1;
+                                barcodeSeen = 1;
                                 break;
                             case "BARCODE":
                                 DesignControl barcode = new DesignControl();
@@ -456,7 +456,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     DragDropViewModel.DrawBarcodeWithBoder("BARCODE", FrontCVS, new Point(0, 0), "Front",barcode.Name,dr,datamembers);
                                 else
                                     DragDropViewModel.DrawBarcodeWithBoder("BARCODE", BackCVS, new Point(0, 0), "Back", barcode.Name, dr, datamembers);
-                                checkcase2barcode = 1;
+                                barcodeSeen = 1;
                                 break;
                             case "PHOTO":
                                 Design_Image image = new Design_Image();
@@ -891,7 +891,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ActiveControl.CurrentControl = smartcard;
                                 ActiveControl.CurrentControl = smartcard;
                                 smartcard.SetValue(DragDropViewModel.CtrPCollection, ControlViewModel.GetControlProperty(smartcard.GetValue(DragDropViewModel.ControlType).ToString(), Convert.ToInt64(dr["DesignId"])));
-                                ICollectionView defaultView1 = CollectionViewSource.GetDefaultView(smartcard.GetValue(DragDropViewModel.CtrPCollection));
+                                ICollectionView smartCardProps = CollectionViewSource.GetDefaultView(smartcard.GetValue(DragDropViewModel.CtrPCollection));
                                 // The table is rebuilt for each SMART CARD row, so when a design
                                 // has more than one, only the last one's fields remain. Every
                                 // FieldValue starts empty.
@@ -900,7 +900,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 dtSmartCardCntrls.Columns.Add("FieldValue");
                                 dtSmartCardCntrls.Columns.Add("BlockNo");
                                 dtSmartCardCntrls.Columns.Add("Sector");
-                                ControlViewModel dataFieldProp = defaultView1.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("DataField"));
+                                ControlViewModel dataFieldProp = smartCardProps.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("DataField"));
                                 // A DataField with an empty TextValue leaves the table with
                                 // columns but no rows.
                                 if (!((DataFieldItem)dataFieldProp).TextValue.Equals(""))
@@ -1091,10 +1091,10 @@ namespace MITANIA.FrontEnd.ViewModel
                                     BackCVS.Children.Add(rdtext);
                             }
                         }
-                        // Once any barcode row has been seen, checkcase2barcode stays 1.
+                        // Once any barcode row has been seen, barcodeSeen stays 1.
                         // GetBarcodeFieldIDS therefore runs after that row and after every row
                         // that follows it.
-                        if (checkcase2barcode.Equals(1))
+                        if (barcodeSeen.Equals(1))
                             GetBarcodeFieldIDS();
                     }
                     catch (Exception ee) {}
