@@ -133,7 +133,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // The shown code handles two of the states this returns. "NOTCREATED" builds the
                 // whole table. "UPDATED" adds only the columns for designs added since. Any other
                 // value leaves the table as it is.
-                string tableState = DataEntryModel.TableCreated(cardid).ToString();
+                string tableState = DataEntryModel.TableCreated(cardid);
                 if (tableState == "NOTCREATED")
                 {
 
@@ -252,7 +252,6 @@ namespace MITANIA.FrontEnd.ViewModel
                             case "LIST":
                                 txt = new DesignControl();
                                 cmb = new Design_Combo();
-                                dp = null;
                                 // Fields without entry allowed create no input control here. They
                                 // still get a read-only preview below if their type is listed
                                 // there.
@@ -345,7 +344,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         txt.TextChanged += new TextChangedEventHandler(txt_TextChanged);
                                         txt.LostFocus += new RoutedEventHandler(txt_LostFocus);
                                         if (GetControlProp("MaxLength") != "" && GetControlProp("MaxLength")!=null)
-                                            txt.MaxLength = Convert.ToInt32(GetControlProp("MaxLength").ToString());
+                                            txt.MaxLength = Convert.ToInt32(GetControlProp("MaxLength"));
                                         stp.Children.Add(txt);
                                         stp.VerticalAlignment = VerticalAlignment.Center;
                                         wrappaneltext.Children.Add(stp);
@@ -395,7 +394,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         txt.TextChanged += new TextChangedEventHandler(txt_TextChanged);
                                         txt.LostFocus += new RoutedEventHandler(txt_LostFocus);
                                         if (GetControlProp("MaxLength") != "" && GetControlProp("MaxLength")!=null)
-                                            txt.MaxLength = Convert.ToInt32(GetControlProp("MaxLength").ToString());
+                                            txt.MaxLength = Convert.ToInt32(GetControlProp("MaxLength"));
                                         stp.Children.Add(txt);
                                         txt.Height = 20;
                                         txt.VerticalAlignment = VerticalAlignment.Center;
