@@ -24,13 +24,9 @@ namespace MITANIA.FrontEnd.ViewModel
 
             #region livelink
 
-            DataTable dtsearching = new DataTable();
             DataTable dtlivelinkfld = ConnectionHelper.ActiveConnection == "Sql Server" ? ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON CONVERT(VARCHAR,Design_Master.DesignId) = Card_LiveLink_Detail.CardField  where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString())
                 : (ConnectionHelper.ActiveConnection == "Access" ? ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId =cint(Card_LiveLink_Detail.CardField)  where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " and Card_LiveLink_Detail.CardField<>'U'") : ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString()));
-            string strclientfield = string.Empty;
-            string strclientfields = string.Empty;
 
-            string strClientSort = string.Empty;
             if (LiveLinkId["LinkedTo"].ToString() == "Sql Server")
             {
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
@@ -41,14 +37,10 @@ namespace MITANIA.FrontEnd.ViewModel
                     olecon.Open();
                     if (olecon.State == System.Data.ConnectionState.Open)
                     {
-                        dtsearching = new DataTable();
                         string strclient = " WHERE 1=1 ";
                         List<object> whereValues = new List<object>();
 
                         string strclientsort = "";
-                        string strInsertTableSQL = "";
-                        if (strInsertTableSQL.EndsWith(","))
-                            strclientfield = strInsertTableSQL.Remove(strInsertTableSQL.LastIndexOf(','));
                         DataTable dtclientfld;
                         if (DataEntryViewModel.searchCriteria != "" && DataEntryViewModel.lstSearch.Count > 0)
                         {
@@ -107,19 +99,10 @@ namespace MITANIA.FrontEnd.ViewModel
                         dtclientfld = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " AND CardField='U'");
                         using (dataAdapter = new SqlDataAdapter("select " + dtclientfld.Rows[0][0].ToString() + " from " + LiveLinkId["TableName"].ToString(), olecon))
                         {
-                            string strclientfieldstemp = "";
-
-                            if (strclientfieldstemp.EndsWith(","))
-                                strclientfields = strclientfieldstemp.Remove(strclientfieldstemp.LastIndexOf(','));
-
                             if (strclientsort.EndsWith(","))
                                 strclientsort = strclientsort.Remove(strclientsort.LastIndexOf(','));
                             if (strclientsort.StartsWith(","))
                                 strclientsort = strclientsort.Substring(1);
-
-                            strClientSort = " order by " + dtclientfld.Rows[0][0].ToString();
-                            if (strclientsort != "")
-                                strClientSort = strclientsort;
 
                             StringBuilder strQry1 = new StringBuilder();
                             strQry1.Append("Select CONVERT(VARCHAR(200)," + dtclientfld.Rows[0][0].ToString() + ") AS UFLDEXCELREFNEW_U from ");
@@ -201,14 +184,10 @@ namespace MITANIA.FrontEnd.ViewModel
                     olecon.Open();
                     if (olecon.State == System.Data.ConnectionState.Open)
                     {
-                        dtsearching = new DataTable();
                         string strclient = " WHERE 1=1 ";
                         List<object> whereValues = new List<object>();
 
                         string strclientsort = "";
-                        string strInsertTableSQL = "";
-                        if (strInsertTableSQL.EndsWith(","))
-                            strclientfield = strInsertTableSQL.Remove(strInsertTableSQL.LastIndexOf(','));
                         DataTable dtclientfld;
                         if (DataEntryViewModel.searchCriteria != "" && DataEntryViewModel.lstSearch.Count > 0)
                         {
@@ -267,19 +246,10 @@ namespace MITANIA.FrontEnd.ViewModel
                         dtclientfld = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " AND CardField='U'");
                         using (dataAdapter = new OracleDataAdapter("select " + dtclientfld.Rows[0][0].ToString() + " from " + LiveLinkId["TableName"].ToString(), olecon))
                         {
-                            string strclientfieldstemp = "";
-
-                            if (strclientfieldstemp.EndsWith(","))
-                                strclientfields = strclientfieldstemp.Remove(strclientfieldstemp.LastIndexOf(','));
-
                             if (strclientsort.EndsWith(","))
                                 strclientsort = strclientsort.Remove(strclientsort.LastIndexOf(','));
                             if (strclientsort.StartsWith(","))
                                 strclientsort = strclientsort.Substring(1);
-
-                            strClientSort = " order by " + dtclientfld.Rows[0][0].ToString();
-                            if (strclientsort != "")
-                                strClientSort = strclientsort;
 
                             StringBuilder strQry1 = new StringBuilder();
                             strQry1.Append("Select TO_CHAR(" + dtclientfld.Rows[0][0].ToString() + ") AS UFLDEXCELREFNEW_U from ");
@@ -362,7 +332,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     if (olecon.State == System.Data.ConnectionState.Open)
                     {
 
-                        DataTable dt3 = new DataTable();
                         string strclientfield1 = "";
                         List<object> whereValues = new List<object>();
 
@@ -431,19 +400,6 @@ namespace MITANIA.FrontEnd.ViewModel
                         string strQuanlified = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " AND CardField='U'").Rows[0][0].ToString();
                         using (dataAdapter = new OleDbDataAdapter("select " + strclientfield1 + " from " + LiveLinkId["TableName"].ToString(), olecon))
                         {
-
-                            DataTable dtlivelnk3 = new DataTable();
-                            strclientfield1.Split(new char[] { ',' });
-
-
-                            string strclientfieldstemp = "";
-
-                            if (strclientfieldstemp.EndsWith(","))
-                                strclientfields = strclientfieldstemp.Remove(strclientfieldstemp.LastIndexOf(','));
-
-                            strClientSort = " order by " + strQuanlified;
-                            if (strclientsort != "")
-                                strClientSort = strclientsort;
 
                             StringBuilder strQry1 = new StringBuilder();
                             strQry1.Append("Select " + strQuanlified + " from " + LiveLinkId["TableName"].ToString() + " " + strclient);
