@@ -196,9 +196,9 @@ namespace MITANIA.FrontEnd.ViewModel
                         // encoded as PNG into memory.
                         using (MemoryStream ms = new MemoryStream())
                         {
-                            PngBitmapEncoder e2 = new PngBitmapEncoder();
-                            e2.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(ImgSrc) as BitmapSource));
-                            e2.Save(ms);   // ms contains the PNG raw data
+                            PngBitmapEncoder encoder = new PngBitmapEncoder();
+                            encoder.Frames.Add(BitmapFrame.Create(ControlToImage.GetImageOfControl(ImgSrc) as BitmapSource));
+                            encoder.Save(ms);   // ms contains the PNG raw data
                             using (new System.Drawing.Bitmap(ms))
                             {
                                 System.Drawing.Imaging.ImageFormat m_frmt = System.Drawing.Imaging.ImageFormat.Jpeg;
@@ -246,8 +246,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                        CImage.bVal.Value, CImage.cVal.Value, CImage.SValAcc.Value, CImage.SharpValAcc.Value, CImage.Chroma_Val.Value, CImage.Transp_Val.Value, CImage.imageCrop1Acc.CropRectangle.X, CImage.imageCrop1Acc.CropRectangle.Y, CropImage.ImgHeight, CropImage.ImgWidth, CropImage.ImgLeft, ImgTopOld, CImage.imageCrop1Acc.CropRectangle.Height, CImage.imageCrop1Acc.CropRectangle.Width);
                                     else
                                     {
-                                        string file_Id = ImageToBase64(new Image() { Width = CImage.imageCrop1Acc.Source.Width, Height = CImage.imageCrop1Acc.Source.Height, Source = CImage.imageCrop1Acc.Source }, m_frmt);
-                                    ImageProcess.UpdateImagePath(file_Id, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
+                                        string imageBase64 = ImageToBase64(new Image() { Width = CImage.imageCrop1Acc.Source.Width, Height = CImage.imageCrop1Acc.Source.Height, Source = CImage.imageCrop1Acc.Source }, m_frmt);
+                                    ImageProcess.UpdateImagePath(imageBase64, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
                                         CImage.imageCrop1.Source.ToString().Split(new char[] { '.' })[CImage.imageCrop1.Source.ToString().Split(new char[] { '.' }).Length - 1],                                                         
                                      CImage.bVal.Value, CImage.cVal.Value, CImage.SValAcc.Value, CImage.SharpValAcc.Value, CImage.Chroma_Val.Value, CImage.Transp_Val.Value, CImage.imageCrop1Acc.CropRectangle.X, CImage.imageCrop1Acc.CropRectangle.Y, CropImage.ImgHeight, CropImage.ImgWidth, CropImage.ImgLeft, ImgTopOld, CImage.imageCrop1Acc.CropRectangle.Height, CImage.imageCrop1Acc.CropRectangle.Width);
                                     }
@@ -255,21 +255,21 @@ namespace MITANIA.FrontEnd.ViewModel
                                 else
                                 {
                                     double ImgTopOld = CropImage.ImgTop;
-                                    string s = "";
+                                    string sourcePath = "";
                                     // When the crop source has no UriSource, the insert stores an
                                     // empty path rather than throwing.
                                     if (((BitmapImage)CImage.imageCrop1.Source).UriSource != null)
-                                        s = ((BitmapImage)CImage.imageCrop1.Source).UriSource.LocalPath;
+                                        sourcePath = ((BitmapImage)CImage.imageCrop1.Source).UriSource.LocalPath;
                                     // (int)CardIDSt narrows a long. In the default unchecked
                                     // context, an id above int.MaxValue wraps instead of throwing.
                                     if (ConnectionHelper.ActiveConnection == "Default")
-                                        ImageProcess.InsertImagePath(s, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
+                                        ImageProcess.InsertImagePath(sourcePath, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
                                             CImage.imageCrop1.Source.ToString().Split(new char[] { '.' })[CImage.imageCrop1.Source.ToString().Split(new char[] { '.' }).Length - 1],
                                             CImage.bVal.Value, CImage.cVal.Value, CImage.SValAcc.Value, CImage.SharpValAcc.Value, CImage.Chroma_Val.Value, CImage.Transp_Val.Value, CImage.imageCrop1Acc.CropRectangle.X, CImage.imageCrop1Acc.CropRectangle.Y, CropImage.ImgHeight, CropImage.ImgWidth, CropImage.ImgLeft, ImgTopOld, CImage.imageCrop1Acc.CropRectangle.Height, CImage.imageCrop1Acc.CropRectangle.Width);
                                     else
                                     {
-                                        string file_Id = ImageToBase64(new Image() { Source = CImage.imageCrop1Acc.Source, Width = CImage.imageCrop1Acc.Source.Width, Height = CImage.imageCrop1Acc.Source.Height }, m_frmt);
-                                        ImageProcess.InsertImagePath(file_Id, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
+                                        string imageBase64 = ImageToBase64(new Image() { Source = CImage.imageCrop1Acc.Source, Width = CImage.imageCrop1Acc.Source.Width, Height = CImage.imageCrop1Acc.Source.Height }, m_frmt);
+                                        ImageProcess.InsertImagePath(imageBase64, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
                                                CImage.imageCrop1.Source.ToString().Split(new char[] { '.' })[CImage.imageCrop1.Source.ToString().Split(new char[] { '.' }).Length - 1],
                                                  CImage.bVal.Value, CImage.cVal.Value, CImage.SValAcc.Value, CImage.SharpValAcc.Value, CImage.Chroma_Val.Value, CImage.Transp_Val.Value, CImage.imageCrop1Acc.CropRectangle.X, CImage.imageCrop1Acc.CropRectangle.Y, CropImage.ImgHeight, CropImage.ImgWidth, CropImage.ImgLeft, ImgTopOld, CImage.imageCrop1Acc.CropRectangle.Height, CImage.imageCrop1Acc.CropRectangle.Width);
                                     }
