@@ -226,7 +226,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 // An existing image row for this photo id, record and card means
                                 // the row is updated; otherwise a new one is inserted. A null
                                 // DataSet or an empty first table counts as no row.
-                                if (ImageProcess.SelectImageSources(photoid.ToString(), int.Parse(RecordIDSt), CardID.ToString()) != null && ImageProcess.SelectImageSources(photoid.ToString(), int.Parse(RecordIDSt), CardID.ToString()).Tables[0].Rows.Count > 0)
+                                if (ImageProcess.SelectImageSources(photoid, int.Parse(RecordIDSt), CardID.ToString()) != null && ImageProcess.SelectImageSources(photoid, int.Parse(RecordIDSt), CardID.ToString()).Tables[0].Rows.Count > 0)
                                 {
                                     chkRecordResult = true;
                                 }
@@ -241,13 +241,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // path of the crop source. Any other connection stores the
                                     // cropped accessory image as Base64 text in the same argument.
                                     if(ConnectionHelper.ActiveConnection== "Default")
-                                    ImageProcess.UpdateImagePath(((BitmapImage)CImage.imageCrop1.Source).UriSource != null ? ((BitmapImage)CImage.imageCrop1.Source).UriSource.LocalPath : "", photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
+                                    ImageProcess.UpdateImagePath(((BitmapImage)CImage.imageCrop1.Source).UriSource != null ? ((BitmapImage)CImage.imageCrop1.Source).UriSource.LocalPath : "", photoid, (int)CardIDSt, int.Parse(RecordIDSt),
                                         CImage.imageCrop1.Source.ToString().Split(new char[] { '.' })[CImage.imageCrop1.Source.ToString().Split(new char[] { '.' }).Length - 1],
                                        CImage.bVal.Value, CImage.cVal.Value, CImage.SValAcc.Value, CImage.SharpValAcc.Value, CImage.Chroma_Val.Value, CImage.Transp_Val.Value, CImage.imageCrop1Acc.CropRectangle.X, CImage.imageCrop1Acc.CropRectangle.Y, CropImage.ImgHeight, CropImage.ImgWidth, CropImage.ImgLeft, ImgTopOld, CImage.imageCrop1Acc.CropRectangle.Height, CImage.imageCrop1Acc.CropRectangle.Width);
                                     else
                                     {
                                         string imageBase64 = ImageToBase64(new Image() { Width = CImage.imageCrop1Acc.Source.Width, Height = CImage.imageCrop1Acc.Source.Height, Source = CImage.imageCrop1Acc.Source }, m_frmt);
-                                    ImageProcess.UpdateImagePath(imageBase64, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
+                                    ImageProcess.UpdateImagePath(imageBase64, photoid, (int)CardIDSt, int.Parse(RecordIDSt),
                                         CImage.imageCrop1.Source.ToString().Split(new char[] { '.' })[CImage.imageCrop1.Source.ToString().Split(new char[] { '.' }).Length - 1],                                                         
                                      CImage.bVal.Value, CImage.cVal.Value, CImage.SValAcc.Value, CImage.SharpValAcc.Value, CImage.Chroma_Val.Value, CImage.Transp_Val.Value, CImage.imageCrop1Acc.CropRectangle.X, CImage.imageCrop1Acc.CropRectangle.Y, CropImage.ImgHeight, CropImage.ImgWidth, CropImage.ImgLeft, ImgTopOld, CImage.imageCrop1Acc.CropRectangle.Height, CImage.imageCrop1Acc.CropRectangle.Width);
                                     }
@@ -263,13 +263,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // (int)CardIDSt narrows a long. In the default unchecked
                                     // context, an id above int.MaxValue wraps instead of throwing.
                                     if (ConnectionHelper.ActiveConnection == "Default")
-                                        ImageProcess.InsertImagePath(sourcePath, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
+                                        ImageProcess.InsertImagePath(sourcePath, photoid, (int)CardIDSt, int.Parse(RecordIDSt),
                                             CImage.imageCrop1.Source.ToString().Split(new char[] { '.' })[CImage.imageCrop1.Source.ToString().Split(new char[] { '.' }).Length - 1],
                                             CImage.bVal.Value, CImage.cVal.Value, CImage.SValAcc.Value, CImage.SharpValAcc.Value, CImage.Chroma_Val.Value, CImage.Transp_Val.Value, CImage.imageCrop1Acc.CropRectangle.X, CImage.imageCrop1Acc.CropRectangle.Y, CropImage.ImgHeight, CropImage.ImgWidth, CropImage.ImgLeft, ImgTopOld, CImage.imageCrop1Acc.CropRectangle.Height, CImage.imageCrop1Acc.CropRectangle.Width);
                                     else
                                     {
                                         string imageBase64 = ImageToBase64(new Image() { Source = CImage.imageCrop1Acc.Source, Width = CImage.imageCrop1Acc.Source.Width, Height = CImage.imageCrop1Acc.Source.Height }, m_frmt);
-                                        ImageProcess.InsertImagePath(imageBase64, photoid.ToString(), (int)CardIDSt, int.Parse(RecordIDSt),
+                                        ImageProcess.InsertImagePath(imageBase64, photoid, (int)CardIDSt, int.Parse(RecordIDSt),
                                                CImage.imageCrop1.Source.ToString().Split(new char[] { '.' })[CImage.imageCrop1.Source.ToString().Split(new char[] { '.' }).Length - 1],
                                                  CImage.bVal.Value, CImage.cVal.Value, CImage.SValAcc.Value, CImage.SharpValAcc.Value, CImage.Chroma_Val.Value, CImage.Transp_Val.Value, CImage.imageCrop1Acc.CropRectangle.X, CImage.imageCrop1Acc.CropRectangle.Y, CropImage.ImgHeight, CropImage.ImgWidth, CropImage.ImgLeft, ImgTopOld, CImage.imageCrop1Acc.CropRectangle.Height, CImage.imageCrop1Acc.CropRectangle.Width);
                                     }
@@ -740,12 +740,10 @@ namespace MITANIA.FrontEnd.ViewModel
             Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
             openFileDialog.InitialDirectory = this._defaultPath;
 
-            Microsoft.Win32.OpenFileDialog dlg = openFileDialog;
-
             // The dialog result is ignored. If the dialog is cancelled with no file chosen,
             // FileName is empty, and SelectedPath becomes empty.
-            dlg.ShowDialog();
-            this.SelectedPath = dlg.FileName;
+            openFileDialog.ShowDialog();
+            this.SelectedPath = openFileDialog.FileName;
         }
     }
 
