@@ -102,7 +102,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         ClearControls();
                         return;
                     }
-                    DataSet ds = new DataSet();
+                    DataSet ds;
                     // "Quick" loads the design rows for the current card only. Other modes use the
                     // rows DataEntryModel already holds.
                     if (Types.Equals("Quick"))

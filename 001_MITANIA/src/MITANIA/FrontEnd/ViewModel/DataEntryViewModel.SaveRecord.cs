@@ -305,7 +305,7 @@ namespace MITANIA.FrontEnd.ViewModel
                         else
                         {
                             Model.ImageProcess.UpdateCroppedImage((int)CardID, int.Parse(RecordId));
-                            DataEntryModel.SetPrintFields(CardId.ToString(), RecordId.ToString(), "save");
+                            DataEntryModel.SetPrintFields(CardId.ToString(), RecordId, "save");
                             Model.ImageProcess.UpdateImageSources(CardID, RecordId);
                         }
                         Printed = Visibility.Hidden;
