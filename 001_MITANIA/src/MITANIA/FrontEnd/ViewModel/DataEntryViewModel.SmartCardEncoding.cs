@@ -114,7 +114,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                     {
                                         System.Threading.Thread.Sleep(500);
                                         sendBuffer = new byte[255];
-                                        sendBuffer = new byte[255];
 
                                         HiDWinscard.SCARD_IO_REQUEST sendRequest = new HiDWinscard.SCARD_IO_REQUEST();
                                         HiDWinscard.SCARD_IO_REQUEST recvRequest = new HiDWinscard.SCARD_IO_REQUEST();
@@ -309,8 +308,7 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             var sb = new StringBuilder();
 
-            string stri = str;
-            foreach (char t in stri)
+            foreach (char t in str)
             {
                 sb.Append(Convert.ToInt32(t).ToString("x"));
             }
