@@ -374,18 +374,16 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private bool CheckMagneticStripeDependancy()
         {
-            FrameworkElement BarElem = null;
             string strPropVal = "";
             System.ComponentModel.ICollectionView Barview = null;
             ControlViewModel TmpCVM = null;
 
-            foreach (FrameworkElement tmp in CardDesignViewModel.canFront.Children.Cast<FrameworkElement>().Where(x => x.GetValue(DragDropViewModel.ControlType).ToString() == "MAGNETIC STRIPE")
+            foreach (FrameworkElement stripe in CardDesignViewModel.canFront.Children.Cast<FrameworkElement>().Where(x => x.GetValue(DragDropViewModel.ControlType).ToString() == "MAGNETIC STRIPE")
                 .Union(CardDesignViewModel.canBack.Children.Cast<FrameworkElement>().Where(x => x.GetValue(DragDropViewModel.ControlType).ToString() == "MAGNETIC STRIPE")))
             {
-                BarElem = tmp;
                 strPropVal = "";
 
-                Barview = (ICollectionView)BarElem.GetValue(DragDropViewModel.CtrPCollection);
+                Barview = (ICollectionView)stripe.GetValue(DragDropViewModel.CtrPCollection);
                 TmpCVM = Barview.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.PropertyName.Contains("MS Field1- Track1"));
                 if (TmpCVM != null) strPropVal = ((DataFieldItem)TmpCVM).TextValue;
@@ -430,18 +428,16 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private bool CheckBarcodeDependancy()
         {
-            FrameworkElement BarElem = null;
             string strPropVal = "";
             System.ComponentModel.ICollectionView Barview = null;
             ControlViewModel TmpCVM = null;
 
-            foreach (FrameworkElement tmp in CardDesignViewModel.canFront.Children.Cast<FrameworkElement>().Where(x => x.GetValue(DragDropViewModel.ControlType).ToString() == "BARCODE")
+            foreach (FrameworkElement barcode in CardDesignViewModel.canFront.Children.Cast<FrameworkElement>().Where(x => x.GetValue(DragDropViewModel.ControlType).ToString() == "BARCODE")
                 .Union(CardDesignViewModel.canBack.Children.Cast<FrameworkElement>().Where(x => x.GetValue(DragDropViewModel.ControlType).ToString() == "BARCODE")))
             {
-                BarElem = tmp;
                 strPropVal = "";
 
-                Barview = (ICollectionView)BarElem.GetValue(DragDropViewModel.CtrPCollection);
+                Barview = (ICollectionView)barcode.GetValue(DragDropViewModel.CtrPCollection);
                 TmpCVM = Barview.SourceCollection.Cast<ControlViewModel>()
                                         .FirstOrDefault(m => m.PropertyName.Contains("DATA FIELD"));
                 if (TmpCVM != null) strPropVal = ((DataFieldItem)TmpCVM).TextValue;
