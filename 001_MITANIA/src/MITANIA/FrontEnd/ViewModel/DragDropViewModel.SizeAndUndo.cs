@@ -298,12 +298,11 @@ namespace MITANIA.FrontEnd.ViewModel
                 // steps. Redo can then re-apply the undone change.
                 string PropVal = "";
                 //Using linq to get last added item in the list
-                foreach (var ac in actionUndoList.Where(x => x.ActionUndoId == actionUndoList.Max(y => y.ActionUndoId)))
+                foreach (ActionUndo actUndo in actionUndoList.Where(x => x.ActionUndoId == actionUndoList.Max(y => y.ActionUndoId)))
                 {
                     // CardSide picks the canvas: "Front" uses canFront and "Back" uses canBack.
                     // Any other side is skipped but still gets a redo entry and is still removed
                     // from the undo list.
-                    ActionUndo actUndo = ac;
                     if (actUndo.CardSide == "Front")
                     {
                         // The element is matched by its Name against CardControl. It can be null
