@@ -12,7 +12,7 @@ using MITANIA.FrontEnd.Controls;
 namespace MITANIA.FrontEnd.ViewModel
 {
     /// <summary>
-    /// This viewmodel provides the instance of the MITANIA Manipulationpad Control
+    /// The card designer's drag-and-drop, selection, clipboard, size/align and undo/redo handling.
     /// </summary>
     public partial class DragDropViewModel : ViewModelBase
     {
@@ -297,7 +297,8 @@ namespace MITANIA.FrontEnd.ViewModel
                 // steps, or the property value in force just before it is restored for property
                 // steps. Redo can then re-apply the undone change.
                 string PropVal = "";
-                //Using linq to get last added item in the list
+                // Every entry with the highest ActionUndoId is undone; one step can hold several
+                // entries, such as the Top and Left of a move.
                 foreach (ActionUndo actUndo in actionUndoList.Where(x => x.ActionUndoId == actionUndoList.Max(y => y.ActionUndoId)))
                 {
                     // CardSide picks the canvas: "Front" uses canFront and "Back" uses canBack.
@@ -562,7 +563,7 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             finally
             {
-                //Removing last entry from Actionlist
+                // Every entry with the highest ActionUndoId is removed from the undo list.
                 actionUndoList.RemoveAll(x => x.ActionUndoId == actionUndoList.Max(y => y.ActionUndoId));
                 // Runs whether or not anything above throws.
                 isPropChanged = true;
