@@ -37,58 +37,58 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     try
                     {
-                        RectangleControl c1 = new RectangleControl();
+                        RectangleControl rectangle = new RectangleControl();
 
                         // Shape names come from CardDesignViewModel.GetMaxID. The generic branch
                         // instead uses GetMaxID(myCard), so the two kinds of paste take their
                         // names from different sources.
-                        c1.Name = "dc_" + CardDesignViewModel.GetMaxID.ToString();
-                        c1.Cursor = System.Windows.Input.Cursors.SizeAll;
-                        c1.Height = 150;
-                        c1.Width = 150;
-                        c1.RectangleStroke = new SolidColorBrush(Colors.Black);
-                        c1.StrokeThickness = 1;
-                        c1.AllowDrop = true;
-                        c1.Drop += canFront_Drop;
-                        Canvas.SetLeft(c1, mpoint.X);
-                        Canvas.SetTop(c1, mpoint.Y);
-                        ActiveControl.CurrentControl = c1;
+                        rectangle.Name = "dc_" + CardDesignViewModel.GetMaxID.ToString();
+                        rectangle.Cursor = System.Windows.Input.Cursors.SizeAll;
+                        rectangle.Height = 150;
+                        rectangle.Width = 150;
+                        rectangle.RectangleStroke = new SolidColorBrush(Colors.Black);
+                        rectangle.StrokeThickness = 1;
+                        rectangle.AllowDrop = true;
+                        rectangle.Drop += canFront_Drop;
+                        Canvas.SetLeft(rectangle, mpoint.X);
+                        Canvas.SetTop(rectangle, mpoint.Y);
+                        ActiveControl.CurrentControl = rectangle;
                         // The new element gets its own default property set for the type. Values
                         // from the source are then copied into it by property name, so the two
                         // collections never share items.
-                        c1.SetValue(CtrPCollection, ControlViewModel.GetControlProperty("RECTANGLE", 0));
-                        c1.SetValue(ControlType, "RECTANGLE");
-                        c1.SetValue(ControlPlace, currentcanvas);
+                        rectangle.SetValue(CtrPCollection, ControlViewModel.GetControlProperty("RECTANGLE", 0));
+                        rectangle.SetValue(ControlType, "RECTANGLE");
+                        rectangle.SetValue(ControlPlace, currentcanvas);
                         // A pasted shape always starts with DesignId 0, even when it was cut. Only
                         // the generic branch carries the source DesignId over on a cut.
-                        c1.SetValue(DesignId, 0L);
-                        c1.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
-                        c1.PreviewMouseMove += txt_PreviewMouseMove;
-                        c1.SizeChanged += txt_SizeChanged;
-                        c1.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
-                        c1.PreviewKeyDown += Shape_PreviewKeyDown;
+                        rectangle.SetValue(DesignId, 0L);
+                        rectangle.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
+                        rectangle.PreviewMouseMove += txt_PreviewMouseMove;
+                        rectangle.SizeChanged += txt_SizeChanged;
+                        rectangle.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
+                        rectangle.PreviewKeyDown += Shape_PreviewKeyDown;
 
                         // The position is taken from the fresh default property collection before
                         // any values are copied from the source.
-                        SetControlPosition(CollectionViewSource.GetDefaultView(c1.GetValue(CtrPCollection)), c1);
-                        ICollectionView view = CollectionViewSource.GetDefaultView(c1.GetValue(CtrPCollection));
+                        SetControlPosition(CollectionViewSource.GetDefaultView(rectangle.GetValue(CtrPCollection)), rectangle);
+                        ICollectionView view = CollectionViewSource.GetDefaultView(rectangle.GetValue(CtrPCollection));
 
                         // Each source property is matched to the target by PropertyName, not by
                         // position, so the two collections may list their properties in different
                         // orders.
-                        foreach (ControlViewModel cl in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
+                        foreach (ControlViewModel sourceItem in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
                         {
-                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
-                            if (cl.GetType().Name == "TextItem")
+                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == sourceItem.PropertyName);
+                            if (sourceItem.GetType().Name == "TextItem")
                             {
                                 // The copy gets a new field name: the first word of the source
                                 // name plus a fresh counter value. For example, "Photo 3" with cnt
                                 // at 7 becomes "Photo 8", and 8 is recorded in cntAddField. The
                                 // value appended is always the one just added, because Add puts it
                                 // last.
-                                if (cl.PropertyName.Equals("FIELD NAME"))
+                                if (sourceItem.PropertyName.Equals("FIELD NAME"))
                                 {
-                                    string tf = ((TextItem)cl).TextValue;
+                                    string tf = ((TextItem)sourceItem).TextValue;
                                     // The counter is static and shared across all pastes, so every
                                     // pasted FIELD NAME gets a number that no earlier paste in
                                     // this session used.
@@ -97,58 +97,58 @@ namespace MITANIA.FrontEnd.ViewModel
                                     ((TextItem)target).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
                                 }
                                 else
-                                    ((TextItem)target).TextValue = ((TextItem)cl).TextValue;
+                                    ((TextItem)target).TextValue = ((TextItem)sourceItem).TextValue;
                             }
-                            else if (cl.GetType().Name == "ComboItem")
-                                ((ComboItem)target).ComboValue = ((ComboItem)cl).ComboValue;
-                            else if (cl.GetType().Name == "ColorItem")
-                                ((ColorItem)target).ItemColor = ((ColorItem)cl).ItemColor;
-                            else if (cl.GetType().Name == "FontItem")
-                                ((FontItem)target).FontValue = ((FontItem)cl).FontValue;
-                            else if (cl.GetType().Name == "UpDownItem")
+                            else if (sourceItem.GetType().Name == "ComboItem")
+                                ((ComboItem)target).ComboValue = ((ComboItem)sourceItem).ComboValue;
+                            else if (sourceItem.GetType().Name == "ColorItem")
+                                ((ColorItem)target).ItemColor = ((ColorItem)sourceItem).ItemColor;
+                            else if (sourceItem.GetType().Name == "FontItem")
+                                ((FontItem)target).FontValue = ((FontItem)sourceItem).FontValue;
+                            else if (sourceItem.GetType().Name == "UpDownItem")
                             {
-                                ((UpDownItem)target).TextValue = ((UpDownItem)cl).TextValue;
+                                ((UpDownItem)target).TextValue = ((UpDownItem)sourceItem).TextValue;
                             }
-                            else if (cl.GetType().Name == "CListItem")
-                                ((CListItem)target).ComboValue = ((CListItem)cl).ComboValue;
-                            else if (cl.GetType().Name == "ListItem")
-                                ((ListItem)target).TextValue = ((ListItem)cl).TextValue;
+                            else if (sourceItem.GetType().Name == "CListItem")
+                                ((CListItem)target).ComboValue = ((CListItem)sourceItem).ComboValue;
+                            else if (sourceItem.GetType().Name == "ListItem")
+                                ((ListItem)target).TextValue = ((ListItem)sourceItem).TextValue;
                         }
 
                         // The paste point is applied again after the source values are copied.
                         // This puts the element at the mouse position whatever the copied values
                         // set.
-                        Canvas.SetLeft(c1, mpoint.X);
-                        Canvas.SetTop(c1, mpoint.Y);
+                        Canvas.SetLeft(rectangle, mpoint.X);
+                        Canvas.SetTop(rectangle, mpoint.Y);
 
 
                         // The element is added to the card before its drop handlers and undo
                         // entry, so the undo entry always refers to an element that is already on
                         // the card.
-                        myCard.Children.Add(c1);
+                        myCard.Children.Add(rectangle);
 
-                        c1.PreviewDrop += Cntr_Drop;
-                        c1.DragEnter += Cntr_DragEnter;
+                        rectangle.PreviewDrop += Cntr_Drop;
+                        rectangle.DragEnter += Cntr_DragEnter;
 
                         // The undo record is marked "Add", while the generic branch marks its
                         // record "Paste". Undo code that tells the two apart depends on this
                         // string.
                         actionUndoList.Add(new ActionUndo()
                         {
-                            FElement = c1,
+                            FElement = rectangle,
                             ActionUndoId = ControlViewModel.NewActId(),
-                            CardControl = c1.Name,
+                            CardControl = rectangle.Name,
                             CardSide = currentcanvas,
                             ElementBool = true,
                             PropertyValue = "Add"
                         });
                         // Only the rectangle branch updates the z-order here. The line and ellipse
                         // branches leave it unchanged.
-                        UpdateZOrder(c1, true);
+                        UpdateZOrder(rectangle, true);
                         propertyNameHead = "RECTANGLE";
                         // propertyNameHead is set just before ControlDropped, so the header
                         // matches the new element when the drop logic runs.
-                        ControlDropped(c1);
+                        ControlDropped(rectangle);
                     }
                     catch (Exception ex) { }
                 }
@@ -158,78 +158,78 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         // Unlike the rectangle and ellipse branches, a pasted line does not set
                         // AllowDrop and gets no drop or drag-enter handlers.
-                        LineControl c1 = new LineControl();
+                        LineControl line = new LineControl();
 
-                        c1.Name = "dc_" + CardDesignViewModel.GetMaxID.ToString();
-                        c1.Cursor = System.Windows.Input.Cursors.SizeAll;
+                        line.Name = "dc_" + CardDesignViewModel.GetMaxID.ToString();
+                        line.Cursor = System.Windows.Input.Cursors.SizeAll;
                         // A new line starts at 150 by 12, before any copied values are applied.
-                        c1.Height = 12;
-                        c1.Width = 150;
-                        c1.LineStroke = new SolidColorBrush(Colors.Black);
-                        c1.StrokeThickness = 1;
-                        Canvas.SetLeft(c1, mpoint.X);
-                        Canvas.SetTop(c1, mpoint.Y);
-                        c1.SetValue(CtrPCollection, ControlViewModel.GetControlProperty("LINE", 0));
-                        c1.SetValue(ControlType, "LINE");
-                        c1.SetValue(ControlPlace, currentcanvas);
-                        c1.SetValue(DesignId, 0L);
-                        c1.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
-                        c1.PreviewMouseMove += txt_PreviewMouseMove;
-                        c1.SizeChanged += txt_SizeChanged;
-                        c1.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
-                        c1.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
+                        line.Height = 12;
+                        line.Width = 150;
+                        line.LineStroke = new SolidColorBrush(Colors.Black);
+                        line.StrokeThickness = 1;
+                        Canvas.SetLeft(line, mpoint.X);
+                        Canvas.SetTop(line, mpoint.Y);
+                        line.SetValue(CtrPCollection, ControlViewModel.GetControlProperty("LINE", 0));
+                        line.SetValue(ControlType, "LINE");
+                        line.SetValue(ControlPlace, currentcanvas);
+                        line.SetValue(DesignId, 0L);
+                        line.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
+                        line.PreviewMouseMove += txt_PreviewMouseMove;
+                        line.SizeChanged += txt_SizeChanged;
+                        line.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
+                        line.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
 
-                        SetControlPosition(CollectionViewSource.GetDefaultView(c1.GetValue(CtrPCollection)), c1);
-                        ActiveControl.CurrentControl = c1;
-                        ICollectionView view = CollectionViewSource.GetDefaultView(c1.GetValue(CtrPCollection));
+                        SetControlPosition(CollectionViewSource.GetDefaultView(line.GetValue(CtrPCollection)), line);
+                        ActiveControl.CurrentControl = line;
+                        ICollectionView view = CollectionViewSource.GetDefaultView(line.GetValue(CtrPCollection));
 
-                        foreach (ControlViewModel cl in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
+                        foreach (ControlViewModel sourceItem in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
                         {
-                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
-                            if (cl.GetType().Name == "TextItem")
+                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == sourceItem.PropertyName);
+                            if (sourceItem.GetType().Name == "TextItem")
                             {
-                                if (cl.PropertyName.Equals("FIELD NAME"))
+                                if (sourceItem.PropertyName.Equals("FIELD NAME"))
                                 {
-                                    string tf = ((TextItem)cl).TextValue;
+                                    string tf = ((TextItem)sourceItem).TextValue;
                                     ControlViewModel.cnt++;
                                     ControlViewModel.cntAddField.Add(ControlViewModel.cnt);
                                     ((TextItem)target).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
                                 }
                                 else
-                                    ((TextItem)target).TextValue = ((TextItem)cl).TextValue;
+                                    ((TextItem)target).TextValue = ((TextItem)sourceItem).TextValue;
                             }
-                            else if (cl.GetType().Name == "ComboItem")
-                                ((ComboItem)target).ComboValue = ((ComboItem)cl).ComboValue;
-                            else if (cl.GetType().Name == "ColorItem")
-                                ((ColorItem)target).ItemColor = ((ColorItem)cl).ItemColor;
-                            else if (cl.GetType().Name == "FontItem")
-                                ((FontItem)target).FontValue = ((FontItem)cl).FontValue;
-                            else if (cl.GetType().Name == "UpDownItem")
-                                ((UpDownItem)target).TextValue = ((UpDownItem)cl).TextValue;
-                            else if (cl.GetType().Name == "CListItem")
-                                ((CListItem)target).ComboValue = ((CListItem)cl).ComboValue;
-                            else if (cl.GetType().Name == "ListItem")
-                                ((ListItem)target).TextValue = ((ListItem)cl).TextValue;
+                            else if (sourceItem.GetType().Name == "ComboItem")
+                                ((ComboItem)target).ComboValue = ((ComboItem)sourceItem).ComboValue;
+                            else if (sourceItem.GetType().Name == "ColorItem")
+                                ((ColorItem)target).ItemColor = ((ColorItem)sourceItem).ItemColor;
+                            else if (sourceItem.GetType().Name == "FontItem")
+                                ((FontItem)target).FontValue = ((FontItem)sourceItem).FontValue;
+                            else if (sourceItem.GetType().Name == "UpDownItem")
+                                ((UpDownItem)target).TextValue = ((UpDownItem)sourceItem).TextValue;
+                            else if (sourceItem.GetType().Name == "CListItem")
+                                ((CListItem)target).ComboValue = ((CListItem)sourceItem).ComboValue;
+                            else if (sourceItem.GetType().Name == "ListItem")
+                                ((ListItem)target).TextValue = ((ListItem)sourceItem).TextValue;
                         }
 
-                        Canvas.SetLeft(c1, mpoint.X);
-                        Canvas.SetTop(c1, mpoint.Y);
+                        Canvas.SetLeft(line, mpoint.X);
+                        Canvas.SetTop(line, mpoint.Y);
 
-                        myCard.Children.Add(c1);
+                        myCard.Children.Add(line);
                         actionUndoList.Add(new ActionUndo()
                         {
-                            FElement = c1,
+                            FElement = line,
                             ActionUndoId = ControlViewModel.NewActId(),
-                            CardControl = c1.Name,
+                            CardControl = line.Name,
                             CardSide = currentcanvas,
                             ElementBool = true,
                             PropertyValue = "Add"
                         });
                         // The new line takes keyboard focus, so the key handlers attached above
                         // respond to it right away.
-                        c1.Focus();
+                        line.Focus();
                         propertyNameHead = "LINE";
-                        ControlDropped(c1);
+                        ControlDropped(line);
                     }
                     catch (Exception ex) { }
                 }
@@ -237,84 +237,84 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     try
                     {
-                        EllipseControl c1 = new EllipseControl();
+                        EllipseControl ellipse = new EllipseControl();
                         // The ellipse accepts drops in the same way as the rectangle, through the
                         // Cntr_Drop and Cntr_DragEnter handlers attached after it is added to the
                         // card.
-                        c1.AllowDrop = true;
-                        c1.Name = "dc_" + CardDesignViewModel.GetMaxID.ToString();
-                        c1.Cursor = System.Windows.Input.Cursors.SizeAll;
-                        c1.Height = 150;
-                        c1.Width = 150;
-                        c1.EllipseStroke = new SolidColorBrush(Colors.Black);
-                        c1.StrokeThickness = 1;
+                        ellipse.AllowDrop = true;
+                        ellipse.Name = "dc_" + CardDesignViewModel.GetMaxID.ToString();
+                        ellipse.Cursor = System.Windows.Input.Cursors.SizeAll;
+                        ellipse.Height = 150;
+                        ellipse.Width = 150;
+                        ellipse.EllipseStroke = new SolidColorBrush(Colors.Black);
+                        ellipse.StrokeThickness = 1;
 
-                        c1.SetValue(CtrPCollection, ControlViewModel.GetControlProperty("ELLIPSE", 0));
-                        c1.SetValue(ControlType, "ELLIPSE");
-                        c1.SetValue(ControlPlace, currentcanvas);
-                        c1.SetValue(DesignId, 0L);
-                        c1.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
-                        c1.PreviewMouseMove += txt_PreviewMouseMove;
-                        c1.SizeChanged += txt_SizeChanged;
-                        c1.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
-                        c1.PreviewKeyDown += Shape_PreviewKeyDown;
+                        ellipse.SetValue(CtrPCollection, ControlViewModel.GetControlProperty("ELLIPSE", 0));
+                        ellipse.SetValue(ControlType, "ELLIPSE");
+                        ellipse.SetValue(ControlPlace, currentcanvas);
+                        ellipse.SetValue(DesignId, 0L);
+                        ellipse.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
+                        ellipse.PreviewMouseMove += txt_PreviewMouseMove;
+                        ellipse.SizeChanged += txt_SizeChanged;
+                        ellipse.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
+                        ellipse.PreviewKeyDown += Shape_PreviewKeyDown;
 
-                        SetControlPosition(CollectionViewSource.GetDefaultView(c1.GetValue(CtrPCollection)), c1);
-                        ActiveControl.CurrentControl = c1;
-                        ICollectionView view = CollectionViewSource.GetDefaultView(c1.GetValue(CtrPCollection));
+                        SetControlPosition(CollectionViewSource.GetDefaultView(ellipse.GetValue(CtrPCollection)), ellipse);
+                        ActiveControl.CurrentControl = ellipse;
+                        ICollectionView view = CollectionViewSource.GetDefaultView(ellipse.GetValue(CtrPCollection));
 
-                        foreach (ControlViewModel cl in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
+                        foreach (ControlViewModel sourceItem in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
                         {
-                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
-                            if (cl.GetType().Name == "TextItem")
+                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == sourceItem.PropertyName);
+                            if (sourceItem.GetType().Name == "TextItem")
                             {
-                                if (cl.PropertyName.Equals("FIELD NAME"))
+                                if (sourceItem.PropertyName.Equals("FIELD NAME"))
                                 {
-                                    string tf = ((TextItem)cl).TextValue;
+                                    string tf = ((TextItem)sourceItem).TextValue;
                                     ControlViewModel.cnt++;
                                     ControlViewModel.cntAddField.Add(ControlViewModel.cnt);
 
                                     ((TextItem)target).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
                                 }
                                 else
-                                    ((TextItem)target).TextValue = ((TextItem)cl).TextValue;
+                                    ((TextItem)target).TextValue = ((TextItem)sourceItem).TextValue;
                             }
-                            else if (cl.GetType().Name == "ComboItem")
-                                ((ComboItem)target).ComboValue = ((ComboItem)cl).ComboValue;
-                            else if (cl.GetType().Name == "ColorItem")
-                                ((ColorItem)target).ItemColor = ((ColorItem)cl).ItemColor;
-                            else if (cl.GetType().Name == "FontItem")
-                                ((FontItem)target).FontValue = ((FontItem)cl).FontValue;
-                            else if (cl.GetType().Name == "UpDownItem")
-                                ((UpDownItem)target).TextValue = ((UpDownItem)cl).TextValue;
-                            else if (cl.GetType().Name == "CListItem")
-                                ((CListItem)target).ComboValue = ((CListItem)cl).ComboValue;
-                            else if (cl.GetType().Name == "ListItem")
-                                ((ListItem)target).TextValue = ((ListItem)cl).TextValue;
+                            else if (sourceItem.GetType().Name == "ComboItem")
+                                ((ComboItem)target).ComboValue = ((ComboItem)sourceItem).ComboValue;
+                            else if (sourceItem.GetType().Name == "ColorItem")
+                                ((ColorItem)target).ItemColor = ((ColorItem)sourceItem).ItemColor;
+                            else if (sourceItem.GetType().Name == "FontItem")
+                                ((FontItem)target).FontValue = ((FontItem)sourceItem).FontValue;
+                            else if (sourceItem.GetType().Name == "UpDownItem")
+                                ((UpDownItem)target).TextValue = ((UpDownItem)sourceItem).TextValue;
+                            else if (sourceItem.GetType().Name == "CListItem")
+                                ((CListItem)target).ComboValue = ((CListItem)sourceItem).ComboValue;
+                            else if (sourceItem.GetType().Name == "ListItem")
+                                ((ListItem)target).TextValue = ((ListItem)sourceItem).TextValue;
                         }
-                        Canvas.SetLeft(c1, mpoint.X);
-                        Canvas.SetTop(c1, mpoint.Y);
+                        Canvas.SetLeft(ellipse, mpoint.X);
+                        Canvas.SetTop(ellipse, mpoint.Y);
 
-                        myCard.Children.Add(c1);
+                        myCard.Children.Add(ellipse);
 
-                        c1.PreviewDrop += Cntr_Drop;
-                        c1.DragEnter += Cntr_DragEnter;
+                        ellipse.PreviewDrop += Cntr_Drop;
+                        ellipse.DragEnter += Cntr_DragEnter;
 
                         actionUndoList.Add(new ActionUndo()
                         {
-                            FElement = c1,
+                            FElement = ellipse,
                             ActionUndoId = ControlViewModel.NewActId(),
-                            CardControl = c1.Name,
+                            CardControl = ellipse.Name,
                             CardSide = currentcanvas,
                             ElementBool = true,
                             PropertyValue = "Add"
                         });
-                        c1.Focus();
+                        ellipse.Focus();
                         // The ellipse branch sets an empty header, whereas the rectangle and line
                         // branches use their type names.
                         propertyNameHead = "";
 
-                        ControlDropped(c1);
+                        ControlDropped(ellipse);
 
                     }
                     catch (Exception ex) { }
@@ -324,37 +324,37 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     // Every element that is not one of the three shapes is cloned from the source,
                     // and the clone keeps the source's control type.
-                    FrameworkElement fr = (FrameworkElement)CloneObject(CutCopyElement);
-                    Canvas.SetLeft(fr, mpoint.X);
-                    Canvas.SetTop(fr, mpoint.Y);
-                    fr.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
-                    fr.PreviewMouseMove += txt_PreviewMouseMove;
-                    fr.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
-                    fr.KeyUp += txt_KeyUp;
-                    fr.SizeChanged += txt_SizeChanged;
-                    fr.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
+                    FrameworkElement clone = (FrameworkElement)CloneObject(CutCopyElement);
+                    Canvas.SetLeft(clone, mpoint.X);
+                    Canvas.SetTop(clone, mpoint.Y);
+                    clone.PreviewMouseLeftButtonDown += txt_PreviewMouseLeftButtonDown;
+                    clone.PreviewMouseMove += txt_PreviewMouseMove;
+                    clone.PreviewMouseRightButtonDown += shape_PreviewMouseRightButtonDown;
+                    clone.KeyUp += txt_KeyUp;
+                    clone.SizeChanged += txt_SizeChanged;
+                    clone.PreviewKeyDown += new KeyEventHandler(Shape_PreviewKeyDown);
                     // Cloned elements get their own context menu and a KeyUp handler, which the
                     // three shape branches do not attach.
-                    fr.ContextMenu = GetContextMenu();
-                    ActiveControl.CurrentControl = fr;
-                    fr.SetValue(ControlType, CutCopyElement.GetValue(ControlType));
+                    clone.ContextMenu = GetContextMenu();
+                    ActiveControl.CurrentControl = clone;
+                    clone.SetValue(ControlType, CutCopyElement.GetValue(ControlType));
                     // A cut hands the source's own property collection to the clone. A copy builds
                     // a new collection and copies the values into it below.
                     if (CutCopyAction == "Cut")
                     {
-                        fr.SetValue(CtrPCollection, CutCopyElement.GetValue(CtrPCollection));
+                        clone.SetValue(CtrPCollection, CutCopyElement.GetValue(CtrPCollection));
                     }
                     else
                     {
                         // A StackPanel is treated as a barcode holder. In a copy, a BarcodePanel
                         // with preset data is added before the property set is built, and any
                         // error here is ignored so the paste can continue.
-                        if (fr.GetType() == typeof(StackPanel))
+                        if (clone.GetType() == typeof(StackPanel))
                         {
                             try
                             {
                                 BarcodePanel child = new BarcodePanel();
-                                ((StackPanel)fr).Children.Add(child);
+                                ((StackPanel)clone).Children.Add(child);
                                 child.Data = "12345678";
                             }
                             catch
@@ -363,53 +363,53 @@ namespace MITANIA.FrontEnd.ViewModel
                             }
                         }
                         // The property defaults are looked up by the control type copied from the
-                        // source when fr was set up above, so that value must be set before this
+                        // source when clone was set up above, so that value must be set before this
                         // line.
-                        fr.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(fr.GetValue(ControlType).ToString(), 0));
-                        ICollectionView view1 = CollectionViewSource.GetDefaultView(fr.GetValue(CtrPCollection));
+                        clone.SetValue(CtrPCollection, ControlViewModel.GetControlProperty(clone.GetValue(ControlType).ToString(), 0));
+                        ICollectionView view = CollectionViewSource.GetDefaultView(clone.GetValue(CtrPCollection));
 
 
 
-                        foreach (ControlViewModel cl in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
+                        foreach (ControlViewModel sourceItem in CollectionViewSource.GetDefaultView(CutCopyElement.GetValue(CtrPCollection)).SourceCollection)
                         {
-                            ControlViewModel target = view1.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == cl.PropertyName);
-                            if (cl.GetType().Name == "TextItem")
+                            ControlViewModel target = view.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.PropertyName == sourceItem.PropertyName);
+                            if (sourceItem.GetType().Name == "TextItem")
                             {
-                                if (cl.PropertyName.Equals("FIELD NAME"))
+                                if (sourceItem.PropertyName.Equals("FIELD NAME"))
                                 {
-                                    string tf = ((TextItem)cl).TextValue;
+                                    string tf = ((TextItem)sourceItem).TextValue;
                                     ControlViewModel.cnt++;
                                     ControlViewModel.cntAddField.Add(ControlViewModel.cnt);
                                     ((TextItem)target).TextValue = tf.Split(' ')[0] + " " + ControlViewModel.cntAddField.Last().ToString();
                                 }
                                 else
-                                    ((TextItem)target).TextValue = ((TextItem)cl).TextValue;
+                                    ((TextItem)target).TextValue = ((TextItem)sourceItem).TextValue;
                             }
-                            else if (cl.GetType().Name == "ComboItem")
-                                ((ComboItem)target).ComboValue = ((ComboItem)cl).ComboValue;
-                            else if (cl.GetType().Name == "ColorItem")
-                                ((ColorItem)target).ItemColor = ((ColorItem)cl).ItemColor;
-                            else if (cl.GetType().Name == "FontItem")
-                                ((FontItem)target).FontValue = ((FontItem)cl).FontValue;
-                            else if (cl.GetType().Name == "UpDownItem")
-                                ((UpDownItem)target).TextValue = ((UpDownItem)cl).TextValue;
-                            else if (cl.GetType().Name == "CListItem")
-                                ((CListItem)target).ComboValue = ((CListItem)cl).ComboValue;
-                            else if (cl.GetType().Name == "ListItem")
-                                ((ListItem)target).TextValue = ((ListItem)cl).TextValue;
+                            else if (sourceItem.GetType().Name == "ComboItem")
+                                ((ComboItem)target).ComboValue = ((ComboItem)sourceItem).ComboValue;
+                            else if (sourceItem.GetType().Name == "ColorItem")
+                                ((ColorItem)target).ItemColor = ((ColorItem)sourceItem).ItemColor;
+                            else if (sourceItem.GetType().Name == "FontItem")
+                                ((FontItem)target).FontValue = ((FontItem)sourceItem).FontValue;
+                            else if (sourceItem.GetType().Name == "UpDownItem")
+                                ((UpDownItem)target).TextValue = ((UpDownItem)sourceItem).TextValue;
+                            else if (sourceItem.GetType().Name == "CListItem")
+                                ((CListItem)target).ComboValue = ((CListItem)sourceItem).ComboValue;
+                            else if (sourceItem.GetType().Name == "ListItem")
+                                ((ListItem)target).TextValue = ((ListItem)sourceItem).TextValue;
                         }
 
                     }
                     // The side comes from the canvas currently in use, not from the source, so a
                     // paste can move an element to the other side of the card.
-                    fr.SetValue(ControlPlace, currentcanvas);
+                    clone.SetValue(ControlPlace, currentcanvas);
                     // The barcode settings are read from the source panel's first child. If that
                     // child is not a BarcodePanel, the cast throws and the outer catch ends the
                     // paste before the clone is added to the card.
-                    if (fr.GetType() == typeof(StackPanel))
+                    if (clone.GetType() == typeof(StackPanel))
                     {
-                        ((StackPanel)fr).Children.Clear();
-                        ((StackPanel)fr).Children.Add(new BarcodePanel
+                        ((StackPanel)clone).Children.Clear();
+                        ((StackPanel)clone).Children.Add(new BarcodePanel
                         {
                             Data = ((BarcodePanel)((StackPanel)CutCopyElement).Children[0]).Data,
                             BarcodeFont = ((BarcodePanel)((StackPanel)CutCopyElement).Children[0]).BarcodeFont,
@@ -428,29 +428,29 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         // A cut keeps the source DesignId, removes the source from ObjCollection
                         // and clears CutCopyElement. This makes a cut paste exactly once.
-                        fr.SetValue(DesignId, CutCopyElement.GetValue(DesignId));
+                        clone.SetValue(DesignId, CutCopyElement.GetValue(DesignId));
                         ObjCollection.Remove(CutCopyElement);
                         CutCopyElement = null;
                     }
                     else if (CutCopyAction == "Copy")
-                        fr.SetValue(DesignId, 0L);
-                    ICollectionView ctlPropCollection = CollectionViewSource.GetDefaultView(fr.GetValue(CtrPCollection));
+                        clone.SetValue(DesignId, 0L);
+                    ICollectionView ctlPropCollection = CollectionViewSource.GetDefaultView(clone.GetValue(CtrPCollection));
 
 
                     // The name is assigned after the values are copied and before the element is
                     // added, so the undo entry records the final name.
-                    fr.Name = "dc_" + GetMaxID(myCard).ToString();
+                    clone.Name = "dc_" + GetMaxID(myCard).ToString();
                     // This overload takes the paste point as well, so the position comes from the
                     // property collection together with mpoint.
-                    SetControlPosition(ctlPropCollection, fr, mpoint);
-                    myCard.Children.Add(fr);
+                    SetControlPosition(ctlPropCollection, clone, mpoint);
+                    myCard.Children.Add(clone);
 
 
                     actionUndoList.Add(new ActionUndo()
                     {
-                        FElement = fr,
+                        FElement = clone,
                         ActionUndoId = ControlViewModel.NewActId(),
-                        CardControl = fr.Name,
+                        CardControl = clone.Name,
                         CardSide = currentcanvas,
                         ElementBool = true,
                         PropertyValue = "Paste"
