@@ -101,9 +101,9 @@ namespace MITANIA.FrontEnd.ViewModel
             CardDesignViewModel.IsCardDesign = false;
             CardDesignViewModel.saveFlag = 0;
             // The admin menu (it opens on View.Admin.AdminForm); the grid is cleared again here, so it is the only child.
-            AdminView template = new AdminView();
+            AdminView adminView = new AdminView();
             grdMain.Children.Clear();
-            grdMain.Children.Add(template);
+            grdMain.Children.Add(adminView);
 
             DefaultModule.UpdateDefaultModuleMaster("Admin");
         }
@@ -343,8 +343,8 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private void AddControls(Grid grdMain, string ctrType)
         {
-            MITANIA.Card.FrontEnd.CardDesign o = (MITANIA.Card.FrontEnd.CardDesign)grdMain.Children.OfType<Control>().FirstOrDefault(m => m.Name.Equals("CardDesignUserControl"));
-            if (o == null)
+            MITANIA.Card.FrontEnd.CardDesign cardDesign = (MITANIA.Card.FrontEnd.CardDesign)grdMain.Children.OfType<Control>().FirstOrDefault(m => m.Name.Equals("CardDesignUserControl"));
+            if (cardDesign == null)
                 return;
 
             ActiveControl.CurrentControl = null;
@@ -391,13 +391,13 @@ namespace MITANIA.FrontEnd.ViewModel
             DataTable dtPrivileges = Cards.getprivileges();
             if (dtPrivileges.Rows.Count > 0)
             {
-                int flag = 0;
+                int hasEditCardRole = 0;
                 foreach (DataRow dtrow in dtPrivileges.Rows)
                 {
                     if (Convert.ToInt32(dtrow["Rid"]) == (int)Roles.AllowToEditCard)
-                        flag = 1;
+                        hasEditCardRole = 1;
                 }
-                if (flag == 0)
+                if (hasEditCardRole == 0)
                     CardDesignViewModel.saveFlag = 0;
             }
             Grid grdMain = (Grid)parameter;
@@ -461,8 +461,8 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             if (lastchildctrl != null)
                 grdMain.Children.Clear();
-            DataEntry template = new DataEntry();
-            grdMain.Children.Add(template);
+            DataEntry dataEntry = new DataEntry();
+            grdMain.Children.Add(dataEntry);
             CardDesignViewModel.saveFlag = 0;
         }
         #endregion
