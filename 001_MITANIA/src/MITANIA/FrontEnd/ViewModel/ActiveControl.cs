@@ -252,7 +252,7 @@ namespace MITANIA.FrontEnd.ViewModel
         }
         public static void AssignControlProperty(ComboItem ci)
         {
-            FrameworkElement tempControl = null;
+            FrameworkElement savedControl = null;
             try
             {
                 CardDesignViewModel.saveFlag = 1;
@@ -294,7 +294,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
                 else
                 {
-                    tempControl = CurrentControl;
+                    savedControl = CurrentControl;
 
                     #region Barcode Settings
                     if (CurrentControl.GetType() == typeof(StackPanel))
@@ -317,7 +317,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             // This points CurrentControl at the inner BarcodePanel so the
                             // reflection step below looks up the property on the panel, not the
                             // StackPanel. The finally block at the end restores the original
-                            // selection from tempControl, so the swap only lasts for this call.
+                            // selection from savedControl, so the swap only lasts for this call.
                             CurrentControl = ((StackPanel)CurrentControl).Children[0] as FrameworkElement;
                             ((Controls.BarcodePanel)CurrentControl).BarcodeFont = ci.ComboValue;
                         }
@@ -415,15 +415,15 @@ namespace MITANIA.FrontEnd.ViewModel
                                 ICollectionView view = CollectionViewSource.GetDefaultView(((Controls.Card.CardTemplate)CurrentControl).CardProperties);
                                 if (view != null)
                                 {
-                                    ControlViewModel tempControl1 = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Height"));
+                                    ControlViewModel heightItem = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Height"));
 
                                     // The Height and Width rows in the panel take the swapped
                                     // values, so the panel stays in step with the card that was
                                     // just turned.
-                                    if (tempControl1 != null) ((TextItem)tempControl1).TextValue = width.ToString();
-                                    ControlViewModel tempControl2 = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Width"));
+                                    if (heightItem != null) ((TextItem)heightItem).TextValue = width.ToString();
+                                    ControlViewModel widthItem = (view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Width"));
 
-                                    if (tempControl2 != null) ((TextItem)tempControl2).TextValue = height.ToString();
+                                    if (widthItem != null) ((TextItem)widthItem).TextValue = height.ToString();
                                     CardDesignViewModel.SetRowColumnVis(width, height, ((CardDesignViewModel)CurrentControl.DataContext).MinWidth);
                                     // Only one magnetic stripe per side is allowed here.
                                     // SingleOrDefault throws if there are two, and the catch below
@@ -431,10 +431,10 @@ namespace MITANIA.FrontEnd.ViewModel
                                     UIElement frontStripe = CardDesignViewModel.canFront.Children.Cast<UIElement>().Where(x => (x.GetValue(DragDropViewModel.ControlType).ToString() == "MAGNETIC STRIPE")).SingleOrDefault();
                                     if (frontStripe != null)
                                     {
-                                        ControlViewModel tempControl3 = (CollectionViewSource.GetDefaultView(frontStripe.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Position"));
-                                        if (tempControl3 != null)
+                                        ControlViewModel positionItem = (CollectionViewSource.GetDefaultView(frontStripe.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Position"));
+                                        if (positionItem != null)
                                         {
-                                            if (((ComboItem)tempControl3).ComboValue == "BOTTOM")
+                                            if (((ComboItem)positionItem).ComboValue == "BOTTOM")
                                                 Canvas.SetTop(frontStripe, CardDesignViewModel.canFront.Height - 55);
                                             else
                                                 Canvas.SetTop(frontStripe, 15);
@@ -444,10 +444,10 @@ namespace MITANIA.FrontEnd.ViewModel
                                     UIElement backStripe = CardDesignViewModel.canBack.Children.Cast<UIElement>().Where(x => (x.GetValue(DragDropViewModel.ControlType).ToString() == "MAGNETIC STRIPE")).SingleOrDefault();
                                     if (backStripe != null)
                                     {
-                                        ControlViewModel tempControl3 = (CollectionViewSource.GetDefaultView(backStripe.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Position"));
-                                        if (tempControl3 != null)
+                                        ControlViewModel positionItem = (CollectionViewSource.GetDefaultView(backStripe.GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Position"));
+                                        if (positionItem != null)
                                         {
-                                            if (((ComboItem)tempControl3).ComboValue == "BOTTOM")
+                                            if (((ComboItem)positionItem).ComboValue == "BOTTOM")
                                                 Canvas.SetTop(backStripe, CardDesignViewModel.canFront.Height - 55);
                                             else
                                                 Canvas.SetTop(backStripe, 15);
@@ -469,7 +469,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             {
                                 try
                                 {
-                                    Controls.DesignControl temp = (Controls.DesignControl)CurrentControl;
+                                    Controls.DesignControl designControl = (Controls.DesignControl)CurrentControl;
                                     ICollectionView view = CollectionViewSource.GetDefaultView(CurrentControl.GetValue(DragDropViewModel.CtrPCollection));
                                     if (ci.ComboValue.Equals("Custom"))
                                     {
@@ -482,7 +482,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 DateTime tempDt = DateTime.Parse(
                                                     ((DateItem)(view.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Text"))).DateValue.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US")),
                                                     System.Globalization.CultureInfo.GetCultureInfo("en-US"));
-                                                temp.Text = tempDt.ToString((customFormat as TextItem).TextValue);
+                                                designControl.Text = tempDt.ToString((customFormat as TextItem).TextValue);
                                             }
                                         }
                                     }
@@ -506,7 +506,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 + ':'
                                                 + DateTime.Now.Second
                                                 );
-                                            temp.Text = tempDt.ToString(ci.ComboValue);
+                                            designControl.Text = tempDt.ToString(ci.ComboValue);
                                         }
                                     }
                                 }
@@ -600,8 +600,8 @@ namespace MITANIA.FrontEnd.ViewModel
                 // Restores the selection saved before any of the swaps to a barcode child. It runs
                 // on every path, including early returns and swallowed exceptions, so the panel
                 // never stays pointed at the child.
-                if (tempControl != null)
-                    CurrentControl = tempControl;
+                if (savedControl != null)
+                    CurrentControl = savedControl;
             }
         }
         public static void li_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -610,16 +610,16 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 // The list entry's Tag holds the hidden element. Its property rows go into the
                 // panel, and it becomes the current and adorned element.
-                var temp1 = (FrameworkElement)((FrameworkElement)sender).Tag;
+                var hiddenElement = (FrameworkElement)((FrameworkElement)sender).Tag;
 
-                if (temp1 == null) return;
+                if (hiddenElement == null) return;
 
-                ICollectionView view = CollectionViewSource.GetDefaultView(temp1.GetValue(DragDropViewModel.CtrPCollection));
+                ICollectionView view = CollectionViewSource.GetDefaultView(hiddenElement.GetValue(DragDropViewModel.CtrPCollection));
 
                 if (view != null)
                 {
                     CardDesignViewModel.cardPropertyGrid.lvPropertyACC.ItemsSource = view;
-                    CurrentControl = temp1;
+                    CurrentControl = hiddenElement;
                 }
                 DragDropViewModel.currentAdornedElement = CurrentControl;
             }
@@ -944,7 +944,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 CardDesignViewModel.saveFlag = 1;
                 PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName.ToString());
-                bool showMessage = true;
+                bool setOnControl = true;
                 if (ci.ActualPropertyName.Equals("Data") && CurrentControl.GetType().Name.Equals("StackPanel"))
                 {
                     pi = ((StackPanel)CurrentControl).Children[0].GetType().GetProperty("Text");
@@ -956,9 +956,9 @@ namespace MITANIA.FrontEnd.ViewModel
                     ((TextBlock)sPanel.Children[1]).Text = ci.TextValue.Replace("\r", "").Replace("\n", "");
                     ((Controls.BarcodePanel)sPanel.Children[0]).Data = ci.TextValue.Replace("\r", "").Replace("\n", "");
                     sPanel.Width = ((FrameworkElement)sPanel.Children[0]).Width + 30;
-                    showMessage = false;
+                    setOnControl = false;
                 }
-                if ((pi != null && showMessage != false) && ci.TextValue != null)
+                if ((pi != null && setOnControl != false) && ci.TextValue != null)
                     pi.SetValue(CurrentControl, ci.TextValue, null);
             }
             catch (Exception ex)
@@ -968,11 +968,11 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public static void AssignControlProperty(ColorItem ci)
         {
-            FrameworkElement temp = null;
+            FrameworkElement savedControl = null;
             try
             {
                 CardDesignViewModel.saveFlag = 1;
-                temp = CurrentControl;
+                savedControl = CurrentControl;
                 if (CurrentControl.GetType() == typeof(StackPanel))
                     CurrentControl = ((StackPanel)CurrentControl).Children[1] as FrameworkElement;
                 PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName.ToString());
@@ -1015,8 +1015,8 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 // Undoes the swap to the barcode text child, even after an early return or an
                 // exception.
-                if (temp != null)
-                    CurrentControl = temp;
+                if (savedControl != null)
+                    CurrentControl = savedControl;
             }
         }
         internal static void AssignControlProperty(EffectItem ei)
