@@ -37,14 +37,14 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 // Any edit marks the design as changed, even if the value then fails to convert.
                 CardDesignViewModel.saveFlag = 1;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(di.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(di.ActualPropertyName);
                 if (pi == null) return;
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
                 if (di.Printersettings != null)
                 {
                     if (tc.CanConvertFrom(di.Printersettings.GetType()))
                     {
-                        var x = tc.ConvertFromString(di.Printersettings.ToString());
+                        var x = tc.ConvertFromString(di.Printersettings);
                         pi.SetValue(CurrentControl, x, null);
                     }
                 }
@@ -61,7 +61,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 CardDesignViewModel.saveFlag = 1;
                 object o = null;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(ti.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(ti.ActualPropertyName);
                 // The card's name is saved from the design view model.
                 if (CurrentControl.GetType() == typeof(Controls.Card.CardTemplate) && ti.ActualPropertyName == "Name")
                     ((CardDesignViewModel)CurrentControl.DataContext).CardName = ti.TextValue;
@@ -135,7 +135,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     if (ti.TextValue != "")
                     {
-                        if (ti.ActualPropertyName.ToString() == "Left")
+                        if (ti.ActualPropertyName == "Left")
                         {
                             // "NaN" comes from a Left that was never set, and it is ignored so
                             // Canvas.Left stays unset.
@@ -150,13 +150,13 @@ namespace MITANIA.FrontEnd.ViewModel
 
 
                         }
-                        if (ti.ActualPropertyName.ToString() == "Top")
+                        if (ti.ActualPropertyName == "Top")
                         {
                             if (ti.TextValue.Contains('.')) ti.TextValue = ti.TextValue.Split('.')[0];
                             if (DragDropViewModel.isPropHandlerInvoked && DragDropViewModel.selectedElementArray.Count > 0 && DragDropViewModel.isPropChanged) PropertyChange.OnTextPropertySet(ti.ActualPropertyName, ti.TextValue);
                             else Canvas.SetTop(CurrentControl, Convert.ToDouble(ti.TextValue));
                         }
-                        if (ti.ActualPropertyName.ToString() == "CustomFormat")
+                        if (ti.ActualPropertyName == "CustomFormat")
                         {
                             ICollectionView view1 = CollectionViewSource.GetDefaultView(CurrentControl.GetValue(DragDropViewModel.CtrPCollection));
                             if (((ComboItem)(view1.SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Format"))).ComboValue.Equals("Custom"))
@@ -171,7 +171,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             }
 
                         }
-                        if (ti.ActualPropertyName.ToString() == "Custom")
+                        if (ti.ActualPropertyName == "Custom")
                         {
                             ICollectionView view = CollectionViewSource.GetDefaultView(CurrentControl.GetValue(DragDropViewModel.CtrPCollection));
                             if (view == null) return;
@@ -190,7 +190,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 }
                             }
                         }
-                        if (ti.ActualPropertyName.ToString() == "Rotation")
+                        if (ti.ActualPropertyName == "Rotation")
                         {
                             try
                             {
@@ -350,7 +350,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     }
                     #endregion
 
-                    PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName.ToString());
+                    PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName);
                     if (pi != null)
                     {
                         System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
@@ -377,7 +377,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 }
                             }
                         }
-                        if (ci.ActualPropertyName.ToString() == "CardOrientation")
+                        if (ci.ActualPropertyName == "CardOrientation")
                         {
                             try
                             {
@@ -515,7 +515,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 }
                             }
                         }
-                        if (ci.ActualPropertyName.ToString() == "Stretch")
+                        if (ci.ActualPropertyName == "Stretch")
                         {
                             ImageBrush brush = (ImageBrush)((Control)CurrentControl).Background;
                             if (brush != null)
@@ -550,7 +550,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             else if (ci.ComboValue.Equals("QR Code")) ((Controls.TwoDBarcodePanel)CurrentControl).BarcodeType = TXTextControl.Barcode.BarcodeType.QRCode;
                             else if (ci.ComboValue.Equals("DataMatrix")) ((Controls.TwoDBarcodePanel)CurrentControl).BarcodeType = TXTextControl.Barcode.BarcodeType.DataMatrix;
                         }
-                        if (ci.ActualPropertyName.ToString() == "Position")
+                        if (ci.ActualPropertyName == "Position")
                         {
                             if (ci.ComboValue.ToString() == "TOP" || ci.ComboValue.ToString() == "BOTTOM")
                             {
@@ -632,12 +632,12 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 CardDesignViewModel.saveFlag = 1;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(cl.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(cl.ActualPropertyName);
                 if (pi == null) return;
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
                 if (tc.CanConvertFrom(cl.ComboValue.GetType()))
                 {
-                    var x = tc.ConvertFromString(cl.ComboValue.ToString());
+                    var x = tc.ConvertFromString(cl.ComboValue);
                     pi.SetValue(CurrentControl, x, null);
                 }
             }
@@ -651,7 +651,7 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 CardDesignViewModel.saveFlag = 1;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(di.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(di.ActualPropertyName);
                 if (pi == null) return;
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
                 if (tc.CanConvertFrom(di.DateValue.GetType()))
@@ -670,7 +670,7 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 CardDesignViewModel.saveFlag = 1;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(ui.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(ui.ActualPropertyName);
                 if (pi != null)
                 {
                     System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(pi.PropertyType);
@@ -735,7 +735,7 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 CardDesignViewModel.saveFlag = 1;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName);
                 if (pi == null)
                 {
                     if (CurrentControl.GetType() == typeof(StackPanel))
@@ -764,7 +764,7 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 CardDesignViewModel.saveFlag = 1;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName);
                 if (pi == null)
                 {
                     if (CurrentControl.GetType() == typeof(StackPanel))
@@ -795,7 +795,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 CardDesignViewModel.saveFlag = 1;
                 if (ci.ActualPropertyName == null) return;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName);
                 if (pi == null) return;
                 if (ci.TextValue == null) return;
                 try
@@ -821,7 +821,7 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 CardDesignViewModel.saveFlag = 1;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName);
                 if (pi != null)
                 {
                     if (CurrentControl.GetType() == typeof(Controls.Card.CardTemplate))
@@ -943,7 +943,7 @@ namespace MITANIA.FrontEnd.ViewModel
             try
             {
                 CardDesignViewModel.saveFlag = 1;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName);
                 bool setOnControl = true;
                 if (ci.ActualPropertyName.Equals("Data") && CurrentControl.GetType().Name.Equals("StackPanel"))
                 {
@@ -975,7 +975,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 savedControl = CurrentControl;
                 if (CurrentControl.GetType() == typeof(StackPanel))
                     CurrentControl = ((StackPanel)CurrentControl).Children[1] as FrameworkElement;
-                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName.ToString());
+                PropertyInfo pi = CurrentControl.GetType().GetProperty(ci.ActualPropertyName);
                 if (ci.PropertyName == "BackColor" && CurrentBackCard != null)
                 {
                     ICollectionView view = CollectionViewSource.GetDefaultView(((Controls.Card.CardTemplate)CurrentControl).CardProperties);
@@ -1027,8 +1027,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // string. Without a comma, the contrast comes from its own field.
                 if (ei.Brightness.Contains(","))
                 {
-                    FrameworkElement imageCurrent = CurrentControl;
-                    imageCurrent.Effect = new Controls.BrightContrastEffect() { Contrast = Convert.ToDouble(ei.Brightness.Split(',')[1]), Brightness = Convert.ToDouble(ei.Brightness.Split(',')[0])
+                    CurrentControl.Effect = new Controls.BrightContrastEffect() { Contrast = Convert.ToDouble(ei.Brightness.Split(',')[1]), Brightness = Convert.ToDouble(ei.Brightness.Split(',')[0])
                     };
                 }
                 else
