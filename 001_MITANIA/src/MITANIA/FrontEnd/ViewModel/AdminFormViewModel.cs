@@ -177,7 +177,7 @@ namespace MITANIA.FrontEnd.ViewModel
         //On Edit User
         public void onnedituser()
         {
-            string restrictaccess = "edit";
+            string mode = "edit";
             try
             {
                 if (SelectedView == null)
@@ -192,7 +192,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     // otherwise, so the column layout differs by backend.
                     GlobalServices.ModalService.NavigateTo(
                         new EditUser(
-                            ConnectionHelper.ActiveConnection == "Access" ? Convert.ToInt32(row[0]) : Convert.ToInt32(row[2]), restrictaccess),
+                            ConnectionHelper.ActiveConnection == "Access" ? Convert.ToInt32(row[0]) : Convert.ToInt32(row[2]), mode),
                         returnValue => { });
                 }
             }

@@ -92,21 +92,21 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 if (_txtusrname != null && _txtdescripion != null)
                     objedu.btn_privilagesAcc.IsEnabled = true;
-                char[] arr2 = _txtusrname.ToCharArray();
+                char[] nameChars = _txtusrname.ToCharArray();
 
-                if (char.IsDigit(arr2[0]) == true)
+                if (char.IsDigit(nameChars[0]) == true)
                 {
                     MessageBox.Show("cannot enter  digit first");
                     objedu.txt_unameAcc.Clear();
                 }
-                foreach (char arrs1 in _txtusrname)
+                foreach (char ch in _txtusrname)
                 {
-                    if (char.IsDigit(arr2[0]) == false && char.IsLetter(arr2[0]) == false)
+                    if (char.IsDigit(nameChars[0]) == false && char.IsLetter(nameChars[0]) == false)
                     {
                         MessageBox.Show("user name cannot support this character");
                         objedu.txt_unameAcc.Clear();
                     }
-                    else if (char.IsDigit(arrs1) == false && char.IsLetter(arrs1) == false)
+                    else if (char.IsDigit(ch) == false && char.IsLetter(ch) == false)
                         MessageBox.Show("user name must accept string or digits");
                 }
             }
@@ -115,15 +115,15 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 if (_txtusrname != null && _txtdescripion != null)
                     objedu.btn_privilagesAcc.IsEnabled = true;
-                char[] arr = _txtdescripion.ToCharArray();
-                foreach (char arrs in _txtdescripion)
+                char[] descriptionChars = _txtdescripion.ToCharArray();
+                foreach (char ch in _txtdescripion)
                 {
-                    if (char.IsDigit(arr[0]) == false && char.IsLetter(arr[0]) == false)
+                    if (char.IsDigit(descriptionChars[0]) == false && char.IsLetter(descriptionChars[0]) == false)
                     {
                         MessageBox.Show("user name cannot support this character");
                         objedu.txt_descriptionAcc.Clear();
                     }
-                    else if (char.IsDigit(arrs) == false && char.IsLetter(arrs) == false)
+                    else if (char.IsDigit(ch) == false && char.IsLetter(ch) == false)
                         MessageBox.Show(" user name must accept string or digits");
                 }
 
@@ -194,10 +194,10 @@ namespace MITANIA.FrontEnd.ViewModel
                     }
                     else
                     {
-                        int n = 0;
+                        int mayEdit = 0;
                         if ((uid == 1 && Project.CurrentUId == 1) || uid != 1)
-                            n = 1;
-                        if (n == 1)
+                            mayEdit = 1;
+                        if (mayEdit == 1)
                         {
                             // Saved only once the account may be edited: Uid 1 by Uid 1 alone.
                             if (editusers() == 1)

@@ -99,11 +99,11 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public void onnedituser()
         {
-            string str = "edit";
+            string mode = "edit";
             try
             {
                 DataRow row = SelectedView.Row;
-                ModalService.NavigateTo(new EditUser((ConnectionHelper.ActiveConnection == "Access")?Convert.ToInt32(row[0]):Convert.ToInt32(row[2]), str), (returnValue) =>
+                ModalService.NavigateTo(new EditUser((ConnectionHelper.ActiveConnection == "Access")?Convert.ToInt32(row[0]):Convert.ToInt32(row[2]), mode), (returnValue) =>
                 {
                     Objusers = MainWindowModel.GetUserlist;
                 });
