@@ -225,8 +225,8 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private void onAddDataItem(object param)
         {
-            var mw = (DataFieldDialog)param;
-            foreach (object item in mw.wpFields.SelectedItems)
+            var dialog = (DataFieldDialog)param;
+            foreach (object item in dialog.wpFields.SelectedItems)
             {
                 if (item.ToString().Equals("<Static Text>"))
                 {
@@ -239,16 +239,16 @@ namespace MITANIA.FrontEnd.ViewModel
                         {
                             if (!selectedOption.textBox1.Text.Equals(""))
                             {
-                                mw.wpFields1.Items.Add(new ListBoxItem { Content = selectedOption.textBox1.Text });
+                                dialog.wpFields1.Items.Add(new ListBoxItem { Content = selectedOption.textBox1.Text });
                                 int startCounter = 0;
-                                foreach (ListBoxItem item1 in mw.wpFields1.Items)
+                                foreach (ListBoxItem item1 in dialog.wpFields1.Items)
                                 {
                                     if (startCounter == 0)
                                     {
                                         startCounter++;
-                                        mw.StaticText.Text = "";
+                                        dialog.StaticText.Text = "";
                                     }
-                                    mw.StaticText.Text += (string)item1.Content;
+                                    dialog.StaticText.Text += (string)item1.Content;
                                 }
                             }
                         }
@@ -258,18 +258,18 @@ namespace MITANIA.FrontEnd.ViewModel
                 {
                     ListBoxItem listItem = new ListBoxItem();
                     listItem.Content = item.ToString();
-                    mw.wpFields1.Items.Add(listItem);
+                    dialog.wpFields1.Items.Add(listItem);
                 }
             }
             int counter = 0;
-            foreach (ListBoxItem item in mw.wpFields1.Items)
+            foreach (ListBoxItem item in dialog.wpFields1.Items)
             {
                 if (counter == 0)
                 {
                     counter++;
-                    mw.StaticText.Text = "";
+                    dialog.StaticText.Text = "";
                 }
-                mw.StaticText.Text += (string)item.Content;
+                dialog.StaticText.Text += (string)item.Content;
             }
         }
 
@@ -349,24 +349,24 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private void onRemoveDataItem(object param)
         {
-            var mw = (DataFieldDialog)param;
+            var dialog = (DataFieldDialog)param;
             List<object> listToRemove = new List<object>();
-            foreach (object item in mw.wpFields1.SelectedItems)
+            foreach (object item in dialog.wpFields1.SelectedItems)
                 listToRemove.Add(item);
             foreach (object item in listToRemove)
-                mw.wpFields1.Items.Remove(item);
+                dialog.wpFields1.Items.Remove(item);
             int counter = 0;
             // The loop below never runs on an empty list, so the text is cleared here.
-            if (mw.wpFields1.Items.Count == 0)
-                mw.StaticText.Text = "";
-            foreach (ListBoxItem item in mw.wpFields1.Items)
+            if (dialog.wpFields1.Items.Count == 0)
+                dialog.StaticText.Text = "";
+            foreach (ListBoxItem item in dialog.wpFields1.Items)
             {
                 if (counter == 0)
                 {
                     counter++;
-                    mw.StaticText.Text = "";
+                    dialog.StaticText.Text = "";
                 }
-                mw.StaticText.Text += (string)item.Content;
+                dialog.StaticText.Text += (string)item.Content;
             }
         }
 
@@ -390,9 +390,9 @@ namespace MITANIA.FrontEnd.ViewModel
         /// Loads the card types for an encoding with a "--Select--" row with id "0" at index 0. A
         /// null or "0" encoding loads id 0; an id that fails to parse also becomes 0.
         /// </summary>
-        private static ICollectionView SelectCardtype(DataRowView _EncodingView)
+        private static ICollectionView SelectCardtype(DataRowView encodingView)
         {
-            if (_EncodingView == null)
+            if (encodingView == null)
             {
                 DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT * FROM Encoding_CardType WHERE EncodingTypeID=0");
                 DataRow dr = dt.NewRow();
@@ -401,7 +401,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 dt.Rows.InsertAt(dr, 0);
                 return CollectionViewSource.GetDefaultView(dt);
             }
-            else if (_EncodingView["ID"].ToString() == "0")
+            else if (encodingView["ID"].ToString() == "0")
             {
                 DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT * FROM Encoding_CardType WHERE EncodingTypeID=0");
                 DataRow dr = dt.NewRow();
@@ -413,7 +413,7 @@ namespace MITANIA.FrontEnd.ViewModel
             else
             {
                 int encodingTypeId;
-                int.TryParse(_EncodingView["ID"].ToString(), out encodingTypeId);
+                int.TryParse(encodingView["ID"].ToString(), out encodingTypeId);
                 DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT * FROM Encoding_CardType WHERE EncodingTypeID=" + encodingTypeId.ToString());
                 DataRow dr = dt.NewRow();
                 dr["CardType_Name"] = "--Select--";
