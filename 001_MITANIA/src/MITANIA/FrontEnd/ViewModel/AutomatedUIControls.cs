@@ -753,10 +753,10 @@ namespace MITANIA.FrontEnd.ViewModel
         }
         public int IntVal = 0;
 
-        private int TryParseInt(string _textvalue)
+        private int TryParseInt(string text)
         {
             var x = 0;
-            int.TryParse(_textvalue, out x);
+            int.TryParse(text, out x);
             return x;
         }
         /// <summary>

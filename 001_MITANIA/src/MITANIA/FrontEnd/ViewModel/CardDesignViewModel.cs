@@ -253,13 +253,13 @@ namespace MITANIA.FrontEnd.ViewModel
                     if (!returnValue)
                         return;
                     CardSettingsViewModel settings = (CardSettingsViewModel)cardSettings.DataContext;
-                    double first = double.Parse(settings.TextHeight);
-                    double second = double.Parse(settings.TextWidth);
+                    double typedHeight = double.Parse(settings.TextHeight);
+                    double typedWidth = double.Parse(settings.TextWidth);
                     CardProperty.CardName = settings.CardName;
                     CardProperty.CardOrientation = settings.PortraitChecked ? "Portrait" : "Landscape";
                     // A landscape card is wider than high, a portrait card higher than wide.
-                    CardProperty.CardWidth = settings.PortraitChecked ? Math.Min(first, second) : Math.Max(first, second);
-                    CardProperty.CardHeight = settings.PortraitChecked ? Math.Max(first, second) : Math.Min(first, second);
+                    CardProperty.CardWidth = settings.PortraitChecked ? Math.Min(typedHeight, typedWidth) : Math.Max(typedHeight, typedWidth);
+                    CardProperty.CardHeight = settings.PortraitChecked ? Math.Max(typedHeight, typedWidth) : Math.Min(typedHeight, typedWidth);
                     LoadCard(0);
                     saveFlag = 1;
                 });

@@ -72,9 +72,9 @@ namespace MITANIA.FrontEnd.ViewModel
         private static DrawFontSelection[] GetAvailableFonts()
         {
             List<DrawFontSelection> fonts = new List<DrawFontSelection>();
-            foreach (var fontFamilyGlyph in new InstalledFontCollection().Families)
+            foreach (var family in new InstalledFontCollection().Families)
             {
-                fonts.Add(new DrawFontSelection() { Name = fontFamilyGlyph.Name });
+                fonts.Add(new DrawFontSelection() { Name = family.Name });
             }
 
             return fonts.ToArray();
