@@ -270,7 +270,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                 // The settings are cloned first, so the stored string does not follow later
                 // changes made to the dialog's own PrinterSettings object.
-                Printersettings = Convert.ToString(SerializeBase64(printDialog.PrinterSettings.Clone()));
+                Printersettings = SerializeBase64(printDialog.PrinterSettings.Clone());
             }
             catch
             {
@@ -400,15 +400,14 @@ namespace MITANIA.FrontEnd.ViewModel
                 // The dialog opens in _defaultPath. This class never sets that field, so the
                 // dialog's own default folder is used.
                 fileDialog.InitialDirectory = _defaultPath;
-                System.Windows.Forms.OpenFileDialog oDialog = fileDialog;
                 // Cancelling the dialog leaves SelectedPath unchanged and adds no undo step.
-                if (oDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                if (fileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     
                     return;
                 }
 
-                SelectedPath = oDialog.FileName; 
+                SelectedPath = fileDialog.FileName; 
         }
 
          
@@ -539,8 +538,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
                                     itemData = data.SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Contains("Text"));
                                 }
-                                var textItem = itemData;
-                                if (textItem != null)
+                                if (itemData != null)
                                 {
                                     // For Track2 or Track3 with an ISO property type, only
                                     // elements whose DataType combo is "Number" are listed. This
@@ -562,7 +560,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     // The field name is wrapped in angle brackets, so this string
                                     // always has at least two characters. For example, "Name"
                                     // becomes "<Name>".
-                                    String textvalue = "<" + ((TextItem)textItem).TextValue + ">";
+                                    String textvalue = "<" + ((TextItem)itemData).TextValue + ">";
                                     if (textvalue != "")
                                     {
                                         DataRow dr = dataTableFields.NewRow();
@@ -629,9 +627,8 @@ namespace MITANIA.FrontEnd.ViewModel
                             {
                                 itemData = data.SourceCollection.Cast<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Contains("Text"));
                             }
-                            var textItem = itemData;
                             
-                            if (textItem != null)
+                            if (itemData != null)
                             {
 
                                 if (ActualPropertyName == "Track2" || ActualPropertyName == "Track3")
@@ -647,7 +644,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
                                     }
                                 }
-                                String textvalue = "<" + ((TextItem)textItem).TextValue + ">";
+                                String textvalue = "<" + ((TextItem)itemData).TextValue + ">";
                                 if (textvalue != "")
                                     listDialog.wpFields.Items.Add(textvalue);
 

@@ -326,8 +326,8 @@ namespace MITANIA.FrontEnd.ViewModel
 
         public void TextNumericCheck(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            e.Handled = !char.IsDigit(new System.Windows.Input.KeyConverter().ConvertToString(e.Key).ToString()[0]);
-            if (new System.Windows.Input.KeyConverter().ConvertToString(e.Key).ToString().Contains("NumPad"))
+            e.Handled = !char.IsDigit(new System.Windows.Input.KeyConverter().ConvertToString(e.Key)[0]);
+            if (new System.Windows.Input.KeyConverter().ConvertToString(e.Key).Contains("NumPad"))
                 e.Handled = !char.IsDigit(new System.Windows.Input.KeyConverter().ConvertToString(e.Key).Replace("NumPad", "")[0]);
             if (e.Key == System.Windows.Input.Key.Back || e.Key == System.Windows.Input.Key.Delete || e.Key == System.Windows.Input.Key.Tab || e.Key == System.Windows.Input.Key.Left || e.Key == System.Windows.Input.Key.Right || e.Key == System.Windows.Input.Key.Up || e.Key == System.Windows.Input.Key.Down || e.Key == System.Windows.Input.Key.Home || e.Key == System.Windows.Input.Key.End)
                 e.Handled = false;

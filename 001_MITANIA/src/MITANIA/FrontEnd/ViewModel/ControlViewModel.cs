@@ -178,8 +178,8 @@ namespace MITANIA.FrontEnd.ViewModel
                     lstProp.Add(new FileItem { ActualPropertyName = "BackgroundImage", PropertyName = "BackImage", SelectedPath = card.BackBgImage, Category = "Background" });
                     // An empty stored color means white. Any other text must be a color string WPF
                     // can parse, or the load stops here.
-                    lstProp.Add(new ColorItem { ActualPropertyName = "Background", PropertyName = "FrontColor", ItemColor = card.FrontBgColor.ToString()== "" ? Colors.White : (Color)ColorConverter.ConvertFromString(card.FrontBgColor.ToString()), Category = "Background" });
-                    lstProp.Add(new ColorItem { ActualPropertyName = "Background", PropertyName = "BackColor", ItemColor = card.BackBgColor.ToString() == "" ? Colors.White : (Color)ColorConverter.ConvertFromString(card.BackBgColor.ToString()), Category = "Background" });
+                    lstProp.Add(new ColorItem { ActualPropertyName = "Background", PropertyName = "FrontColor", ItemColor = card.FrontBgColor== "" ? Colors.White : (Color)ColorConverter.ConvertFromString(card.FrontBgColor), Category = "Background" });
+                    lstProp.Add(new ColorItem { ActualPropertyName = "Background", PropertyName = "BackColor", ItemColor = card.BackBgColor == "" ? Colors.White : (Color)ColorConverter.ConvertFromString(card.BackBgColor), Category = "Background" });
 
                     // Adding printer properties to control
                     lstProp.Add(new PrinterItem { ActualPropertyName = "PrinterSettings", PropertyName = "PrinterSettings", Category = "General", Printersettings = card.PrinterSettings });

@@ -181,7 +181,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 // CalculateBackgroundImageRectangle centres relative to the
                                 // origin, so the position is recomputed here as an offset from the
                                 // element's own X/Y.
-                                Rectangle dr = CalculateBackgroundImageRectangle(new Rectangle(myRectangle.X, myRectangle.Y, myRectangle.Width, myRectangle.Height), b, System.Windows.Forms.ImageLayout.Zoom);
+                                Rectangle dr = CalculateBackgroundImageRectangle(myRectangle, b, System.Windows.Forms.ImageLayout.Zoom);
                                 dr.Y = myRectangle.Height <= dr.Height ? myRectangle.Y : myRectangle.Y + (myRectangle.Height / 2 - dr.Height / 2);
                                 // When the zoomed width fills the element, the left edge uses ctrX
                                 // untruncated, which the int cast in the Rectangle constructor
@@ -337,7 +337,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             }
                             else
                             {
-                                Rectangle dr = CalculateBackgroundImageRectangle(new Rectangle(myRectangle.X, myRectangle.Y, myRectangle.Width, myRectangle.Height), b, System.Windows.Forms.ImageLayout.Zoom);
+                                Rectangle dr = CalculateBackgroundImageRectangle(myRectangle, b, System.Windows.Forms.ImageLayout.Zoom);
                                 dr.Y = myRectangle.Height <= dr.Height ? myRectangle.Y : myRectangle.Y + (myRectangle.Height / 2 - dr.Height / 2);
                                 dr.X = myRectangle.Width <= dr.Width ? myRectangle.X : myRectangle.X + (myRectangle.Width / 2 - dr.Width / 2);
                                 g.DrawImage(b, dr);

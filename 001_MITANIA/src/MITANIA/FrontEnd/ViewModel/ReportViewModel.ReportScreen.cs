@@ -62,12 +62,12 @@ namespace MITANIA.FrontEnd.ViewModel
                 new[] { objReport.rdoOr1Acc, objReport.rdOr2Acc }, new[] { objReport.rdoAnd1Acc, objReport.rdAnd2Acc },
                 (bool)objReport.PrimarySortVisibleACC.IsChecked, objReport.psFieldAcc, objReport.rdPSDescAcc,
                 (bool)objReport.SecondarySortVisibleAcc.IsChecked, objReport.ssFieldAcc, objReport.rdSSDescAcc));
-            DataTable dt = dtReport = ConnectionHelper.ExecuteDataTable("select * from Card_" + objReport.ListCardsAcc.SelectedValue + (filter.IndexOf("Order") == 1 || filter == "" ? "" : " where") + filter, false);
+            dtReport = ConnectionHelper.ExecuteDataTable("select * from Card_" + objReport.ListCardsAcc.SelectedValue + (filter.IndexOf("Order") == 1 || filter == "" ? "" : " where") + filter, false);
             StackPanel header = new StackPanel() { Orientation = Orientation.Horizontal };
             foreach (DataRow field in ReportFields())
                 header.Children.Add(new TextBlock() { Width = 100, Foreground = Brushes.White, Background = Brushes.DarkBlue, TextWrapping = System.Windows.TextWrapping.Wrap, Text = "  " + field["PropertyValue"] + "  " });
             objReport.wpanelTextAcc.Children.Add(header);
-            foreach (DataRow row in dt.Rows)
+            foreach (DataRow row in dtReport.Rows)
             {
                 StackPanel spanel = new StackPanel() { Orientation = Orientation.Horizontal };
                 foreach (DataRow field in ReportFields())
