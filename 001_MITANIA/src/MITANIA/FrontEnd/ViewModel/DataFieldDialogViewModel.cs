@@ -292,9 +292,8 @@ namespace MITANIA.FrontEnd.ViewModel
                     if (dr.Length != 0)
                         EncodingView = ((DataView)_Encoding.SourceCollection).Table.DefaultView[((DataView)_Encoding.SourceCollection).Table.Rows.IndexOf(dr[0])];
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
-                    string Msg = exp.Message;
                 }
             }
             ControlViewModel ctrlCardType = col.SourceCollection.OfType<ControlViewModel>().FirstOrDefault(m => m.ActualPropertyName.Equals("Card Type"));

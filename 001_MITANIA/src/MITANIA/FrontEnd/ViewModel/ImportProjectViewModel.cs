@@ -111,7 +111,6 @@ namespace MITANIA.FrontEnd.ViewModel
                 sqlCommand.CommandText = "insert into Project_Master (ProjectName) VaLUES('" + projectname.Replace("'", "''") + "'); " + ConnectionHelper.GetLastInsertRowID;
 
                 System.Data.SQLite.SQLiteDataAdapter sqlDataAdap = new System.Data.SQLite.SQLiteDataAdapter(sqlCommand);
-                DataTable dt = new DataTable();
 
                 string ProjectId = "";
                 // Oracle inserts and reads the id in two calls. Other connections append
@@ -142,7 +141,6 @@ namespace MITANIA.FrontEnd.ViewModel
                     cmd.CommandText = "insert into Card_Graphic (CardId,FrontBgColor,BackBgColor,FrontBgPic,BackBgPic) select " + CardId + ",FrontBgColor,BackBgColor,FrontBgPic,BackBgPic from CTemplate.Card_Graphic where CardId = " + dr["CardId"].ToString();
                     ConnectionHelper.ExecuteNonQuery(cmd);
 
-                    dt = new DataTable();
                     DataTable dtDesignList = ConnectionHelper.ExecuteDataTable("select * from CTemplate.Design_Master where CardId = " + dr["CardId"].ToString());
                     string columnNames = "";
                     // The template's field column of each design and the new card's one.

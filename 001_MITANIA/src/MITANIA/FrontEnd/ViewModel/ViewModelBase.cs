@@ -97,8 +97,6 @@ namespace MITANIA.FrontEnd.ViewModel
 
         ~ViewModelBase()
         {
-            // The message is built but never logged or used.
-            string msg = string.Format("{0} ({1}) ({2}) Finalized", GetType().Name, DisplayName, GetHashCode());
         }
         #endregion // IDisposable Members
 
