@@ -90,7 +90,7 @@ namespace MITANIA.FrontEnd.ViewModel
         /// <summary>
         /// Gets card default properties when new card created
         /// </summary>
-        /// <param name="lstProp">Control</param>
+        /// <param name="lstProp">Receives the list of property rows built here.</param>
         private static void GetCardDefaultProperties(out List<ControlViewModel> lstProp)
         {
             lstProp = new List<ControlViewModel>();
@@ -141,7 +141,7 @@ namespace MITANIA.FrontEnd.ViewModel
         /// <summary>
         /// Gets control properties for the card
         /// </summary>
-        /// <param name="lstProp">Control</param>
+        /// <param name="lstProp">Receives the list of property rows built here.</param>
         /// <param name="cardID">CardID</param>
         private static void GetCardProperties(out List<ControlViewModel> lstProp, Int64 cardID)
         {
@@ -194,7 +194,7 @@ namespace MITANIA.FrontEnd.ViewModel
         /// <summary>
         /// Gets properties for the current control
         /// </summary>
-        /// <param name="lstProp">Control</param>
+        /// <param name="lstProp">Receives the list of property rows built here.</param>
         /// <param name="ControlType">ControlType</param>
         /// <param name="CtrId">CtrId</param>
         private static void GetControlProperties( out List<ControlViewModel> lstProp, string ControlType, Int64 CtrId)
@@ -333,7 +333,7 @@ namespace MITANIA.FrontEnd.ViewModel
         /// <summary>
         /// Gets control default properties when new control created
         /// </summary>
-        /// <param name="lstProp">Control</param>
+        /// <param name="lstProp">Receives the list of property rows built here.</param>
         /// <param name="ControlType">ControlType</param>
         private static void GetControlDefaultProperties(out List<ControlViewModel> lstProp, string ControlType)
         {

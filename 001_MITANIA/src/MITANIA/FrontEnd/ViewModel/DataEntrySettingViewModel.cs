@@ -115,11 +115,7 @@ namespace MITANIA.FrontEnd.ViewModel
         #endregion
 
         #region Commands
-        /// <summary>
-        /// RelayCommand class created in the ViewModels folder
-        /// This class implements must implement the 
-        /// System.Windows.Command.ICommand interface
-        /// </summary>
+        /// <summary>Apply button: saves the chosen photo folder for the selected field.</summary>
         public ICommand apply
         {
             get => new RelayCommand(param => onapply());

@@ -183,9 +183,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                 // element's own X/Y.
                                 Rectangle dr = CalculateBackgroundImageRectangle(myRectangle, b, System.Windows.Forms.ImageLayout.Zoom);
                                 dr.Y = myRectangle.Height <= dr.Height ? myRectangle.Y : myRectangle.Y + (myRectangle.Height / 2 - dr.Height / 2);
-                                // When the zoomed width fills the element, the left edge uses ctrX
-                                // untruncated, which the int cast in the Rectangle constructor
-                                // matches.
+                                // When the zoomed width fills the element, the left edge uses
+                                // (int)ctrX, the same as myRectangle.X.
                                 dr.X = myRectangle.Width <= dr.Width ? (int)ctrX : myRectangle.X + (myRectangle.Width / 2 - dr.Width / 2);
                                 g.DrawImage(b, dr);
                             }

@@ -347,7 +347,6 @@ namespace MITANIA.FrontEnd.ViewModel
                             else
                             {
                                 if (row[1].ToString() != "34")
-                                //chk photo/signtaure - image
                                 {
                                     DataRow dr = dt.NewRow();
                                     dr["FieldName"] = row["FieldName"].ToString();

@@ -32,11 +32,7 @@ namespace MITANIA.FrontEnd.ViewModel
                }
             }
        #region Make-Admin Command
-       /// <summary>
-       /// RelayCommand class created in the ViewModels folder
-       /// This class implements must implement the
-       /// System.Windows.Command.ICommand interface
-       /// </summary>
+       /// <summary>Make Admin radio button: enables Next and Finish, as no source user is needed.</summary>
        public ICommand rmakeadmin
        {
            get => new RelayCommand(param => onrmakeadmin());
@@ -56,11 +52,7 @@ namespace MITANIA.FrontEnd.ViewModel
         }
        #endregion
        #region Copy-User Command
-       /// <summary>
-       /// RelayCommand class created in the ViewModels folder
-       /// This class implements must implement the
-       /// System.Windows.Command.ICommand interface
-       /// </summary>
+       /// <summary>Copy privileges radio button: lists the other users to copy privileges from.</summary>
        public ICommand rcopyuser
        {
            get => new RelayCommand(param => onrcopyuser());
@@ -108,11 +100,7 @@ namespace MITANIA.FrontEnd.ViewModel
        }
        #endregion
        #region Customize Command
-       /// <summary>
-       /// RelayCommand class created in the ViewModels folder
-       /// This class implements must implement the
-       /// System.Windows.Command.ICommand interface
-       /// </summary>
+       /// <summary>Customize radio button: only Next is enabled, as the privileges are set on the next page.</summary>
        public ICommand rcustamize
        {
            get => new RelayCommand(param => onrcustamize());
