@@ -116,19 +116,19 @@ namespace MITANIA.FrontEnd.Model
                     Scmd.CommandText = "create table CTemplate.Card_Master as select * from card_master where cardid = " + CardId.ToString();
                     Scmd.ExecuteNonQuery();
 
-                    Scmd.CommandText = "create table CTemplate.Card_Graphic as select * from Card_Graphic where cardid = " + CardId.ToString();
+                    Scmd.CommandText = "create table CTemplate.Card_Graphic as select * from Card_Graphic where cardid = " + CardId;
                     Scmd.ExecuteNonQuery();
 
-                    Scmd.CommandText = "create table CTemplate.Card_Laminate as select * from Card_Laminate where cardid = " + CardId.ToString();
+                    Scmd.CommandText = "create table CTemplate.Card_Laminate as select * from Card_Laminate where cardid = " + CardId;
                     Scmd.ExecuteNonQuery();
 
-                    Scmd.CommandText = "create table CTemplate.Card_Print as select * from Card_Print where cardid = " + CardId.ToString();
+                    Scmd.CommandText = "create table CTemplate.Card_Print as select * from Card_Print where cardid = " + CardId;
                     Scmd.ExecuteNonQuery();
 
-                    Scmd.CommandText = "create table CTemplate.Design_Master as select * from Design_Master where cardid = " + CardId.ToString();
+                    Scmd.CommandText = "create table CTemplate.Design_Master as select * from Design_Master where cardid = " + CardId;
                     Scmd.ExecuteNonQuery();
 
-                    Scmd.CommandText = "create table CTemplate.Design_Property as select * from Design_Property where designid in (select designid from Design_Master where cardid = " + CardId.ToString() + ")";
+                    Scmd.CommandText = "create table CTemplate.Design_Property as select * from Design_Property where designid in (select designid from Design_Master where cardid = " + CardId + ")";
                     Scmd.ExecuteNonQuery();
                 }
                 else
@@ -143,7 +143,7 @@ namespace MITANIA.FrontEnd.Model
                 if (ImportData)
                 {
                     string datacols = "";
-                    DataTable dataqry = ConnectionHelper.ExecuteDataTable("select * from Design_Master where cardid = " + CardId.ToString());
+                    DataTable dataqry = ConnectionHelper.ExecuteDataTable("select * from Design_Master where cardid = " + CardId);
                     foreach (DataRow drqry in dataqry.Rows)
                     {
                         datacols += "Field_" + drqry["DesignId"].ToString() + " TEXT,";
@@ -154,21 +154,21 @@ namespace MITANIA.FrontEnd.Model
                     // The record table has columns for the fields that take input only; the copy
                     // names those, and the template's other field columns stay empty.
                     string reccols = "";
-                    foreach (DataColumn column in ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId.ToString() + " where 1=0").Columns)
+                    foreach (DataColumn column in ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId + " where 1=0").Columns)
                         if (datacols.ToLower().Contains(column.ColumnName.ToLower() + " text,"))
                             reccols += "," + column.ColumnName;
-                    Scmd.CommandText = "create table CTemplate.Card_" + CardId.ToString() + " (RecId INTEGER PRIMARY KEY  AUTOINCREMENT  NOT NULL , AddedDate TEXT, AddedBy TEXT, ModifiedDate TEXT, ModifiedBy TEXT, Printed NUMERIC, " + creatcols + ")";
+                    Scmd.CommandText = "create table CTemplate.Card_" + CardId + " (RecId INTEGER PRIMARY KEY  AUTOINCREMENT  NOT NULL , AddedDate TEXT, AddedBy TEXT, ModifiedDate TEXT, ModifiedBy TEXT, Printed NUMERIC, " + creatcols + ")";
                     Scmd.ExecuteNonQuery();
                     if (ConnectionHelper.ActiveConnection == "Default")
                     {
-                        Scmd.CommandText = "insert into CTemplate.Card_" + CardId.ToString() + " (RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + ") select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + " from Card_" + CardId.ToString();
+                        Scmd.CommandText = "insert into CTemplate.Card_" + CardId + " (RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + ") select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + " from Card_" + CardId;
                         Scmd.ExecuteNonQuery();
                     }
                     else
                     {
-                        using (DataTable dt = ConnectionHelper.ExecuteDataTable("select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + " from Card_" + CardId.ToString()))
+                        using (DataTable dt = ConnectionHelper.ExecuteDataTable("select RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + " from Card_" + CardId))
                         {
-                            String cols = "insert into CTemplate.Card_" + CardId.ToString() + "(RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + ")VALUES(";
+                            String cols = "insert into CTemplate.Card_" + CardId + "(RecId, AddedDate, AddedBy, ModifiedDate, ModifiedBy, Printed" + reccols + ")VALUES(";
                             foreach (DataRow row in dt.Rows)
                             {
                                 String Values = "";
@@ -183,7 +183,7 @@ namespace MITANIA.FrontEnd.Model
 
                     if (ConnectionHelper.ActiveConnection == "Default")
                     {
-                        Scmd.CommandText = "create table CTemplate.ImageSave as select * from ImageSave where cardid = " + CardId.ToString();
+                        Scmd.CommandText = "create table CTemplate.ImageSave as select * from ImageSave where cardid = " + CardId;
                         Scmd.ExecuteNonQuery();
                         Scmd.CommandText = "create table CTemplate.ImageSrcs(RecId Int, DesignId int, imageval TEXT, FileName TEXT)";
                         Scmd.ExecuteNonQuery();
@@ -322,27 +322,27 @@ namespace MITANIA.FrontEnd.Model
                 foreach (DataRow row in ConnectionHelper.ExecuteDataSet(cmd).Tables[0].Rows)
                 {
                     CardId = row["CardId"].ToString();
-                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Master " : "create table CTemplate.Card_Master as ") + "select * from card_master where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Master " : "create table CTemplate.Card_Master as ") + "select * from card_master where cardid = " + CardId;
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Graphic " : "create table CTemplate.Card_Graphic as ") + "select * from Card_Graphic where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Graphic " : "create table CTemplate.Card_Graphic as ") + "select * from Card_Graphic where cardid = " + CardId;
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Laminate " : "create table CTemplate.Card_Laminate as ") + "select * from Card_Laminate where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Laminate " : "create table CTemplate.Card_Laminate as ") + "select * from Card_Laminate where cardid = " + CardId;
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Print " : "create table CTemplate.Card_Print as ") + "select * from Card_Print where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Card_Print " : "create table CTemplate.Card_Print as ") + "select * from Card_Print where cardid = " + CardId;
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = (created ? "insert into CTemplate.Design_Master " : "create table CTemplate.Design_Master as ") + "select * from Design_Master where cardid = " + CardId.ToString();
+                    Scmd.CommandText = (created ? "insert into CTemplate.Design_Master " : "create table CTemplate.Design_Master as ") + "select * from Design_Master where cardid = " + CardId;
                     ConnectionHelper.ExecuteNonQuery(Scmd);
 
-                    Scmd.CommandText = (created ? "insert into CTemplate.Design_Property " : "create table CTemplate.Design_Property as ") + "select * from Design_Property where designid in (select designid from Design_Master where cardid = " + CardId.ToString() + ")";
+                    Scmd.CommandText = (created ? "insert into CTemplate.Design_Property " : "create table CTemplate.Design_Property as ") + "select * from Design_Property where designid in (select designid from Design_Master where cardid = " + CardId + ")";
                     ConnectionHelper.ExecuteNonQuery(Scmd);
                     created = true;
                     if (ImportData)
                     {
-                        Scmd.CommandText = "create table CTemplate.Card_" + CardId.ToString() + " as select * from Card_" + CardId.ToString();
+                        Scmd.CommandText = "create table CTemplate.Card_" + CardId + " as select * from Card_" + CardId;
                         ConnectionHelper.ExecuteNonQuery(Scmd);
                     }
                 }
