@@ -14,16 +14,16 @@ namespace MITANIA.FrontEnd.ViewModel
 {
 	public partial class DataEntryViewModel : ViewModelBase
 	{
-		public void LoadCardRecords(long CardId, string QueryFilter, DataRow LiveLinkId, string type, int recordcount)
+		public void LoadCardRecords(long CardId, string QueryFilter, DataRow liveLinkRow, string type, int recordcount)
 		{
 			try
 			{
 				if (type.Equals(string.Empty))
 				{
-					string connectionString = LiveLinkId["ConnectionString"].ToString();
-					string linkedTo = LiveLinkId["LinkedTo"].ToString();
-					string liveLinkIdText = LiveLinkId["LiveLinkId"].ToString();
-					string tableName = LiveLinkId["TableName"].ToString();
+					string connectionString = liveLinkRow["ConnectionString"].ToString();
+					string linkedTo = liveLinkRow["LinkedTo"].ToString();
+					string liveLinkIdText = liveLinkRow["LiveLinkId"].ToString();
+					string tableName = liveLinkRow["TableName"].ToString();
 					DataTable linkFields = ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + liveLinkIdText);
 					DataTable cardTable = ConnectionHelper.ExecuteDataTable("select * from Card_" + CardId.ToString() + " limit 1");
 					if (linkedTo == "Sql Server")
@@ -280,7 +280,7 @@ namespace MITANIA.FrontEnd.ViewModel
 				{
 					try
 					{
-						if (LiveLinkId == null)
+						if (liveLinkRow == null)
 						{
 							string searchQuery = string.Format("select * from  Card_" + CardId.ToString() + " where ", new object[0]);
 							if (QueryFilter != "")
@@ -298,10 +298,10 @@ namespace MITANIA.FrontEnd.ViewModel
 						}
 						else
 						{
-							string connectionString = LiveLinkId["ConnectionString"].ToString();
-							string linkedTo = LiveLinkId["LinkedTo"].ToString();
-							string liveLinkIdText = LiveLinkId["LiveLinkId"].ToString();
-							string tableName = LiveLinkId["TableName"].ToString();
+							string connectionString = liveLinkRow["ConnectionString"].ToString();
+							string linkedTo = liveLinkRow["LinkedTo"].ToString();
+							string liveLinkIdText = liveLinkRow["LiveLinkId"].ToString();
+							string tableName = liveLinkRow["TableName"].ToString();
 							string query2 = "select CardField, DbField, LiveLinkDetId from Card_LiveLink_Detail where LiveLinkId = " + liveLinkIdText;
 							ConnectionHelper.sqlCon();
 							DataTable linkFields = ConnectionHelper.ExecuteDataTable(query2);
