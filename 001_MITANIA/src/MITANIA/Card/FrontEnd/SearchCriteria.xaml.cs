@@ -64,12 +64,12 @@ namespace MITANIA.Card.FrontEnd
         }
 
         /// <summary>
-        /// Date selection is locked whenever DataEntryViewModel.LiveLinkId is set, and unlocked
+        /// Date selection is locked whenever DataEntryViewModel.LiveLinkRow is set, and unlocked
         /// again on every load when it is null.
         /// </summary>
         private void searchForm_Loaded(object sender, RoutedEventArgs e)
         {
-            if (DataEntryViewModel.LiveLinkId != null )
+            if (DataEntryViewModel.LiveLinkRow != null )
                 SelectByDateVisible.IsEnabled = false;
             else
                 SelectByDateVisible.IsEnabled = true;

@@ -24,7 +24,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 DEntry.SearchType = string.Empty;
                 moverecord = 0;
                 // A live link's record list is rebuilt with the new criteria.
-                if (LiveLinkId != null)
+                if (LiveLinkRow != null)
                     UpdateLiveLinkDT();
                 OnViewData();
             }));

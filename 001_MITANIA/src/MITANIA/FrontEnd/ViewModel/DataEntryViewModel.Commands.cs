@@ -159,7 +159,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         }
                                         if (System.IO.File.Exists(strpath))
                                         {
-                                            if (LiveLinkId != null)
+                                            if (LiveLinkRow != null)
                                             {
                                                 using (DataTable cropimage = new DataTable())
                                                 {

@@ -235,7 +235,7 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private void onMoveRecord(object param, int position)
         {
-            DataRow dr = DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType, position);
+            DataRow dr = DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkRow, DEntry.SearchType, position);
             RecordCount = position == 0 ? (int)DEntry.totalrecords : Math.Min(position, (int)DEntry.totalrecords);
             LoadControls(dr, param ?? grdDataEntry, "all");
         }

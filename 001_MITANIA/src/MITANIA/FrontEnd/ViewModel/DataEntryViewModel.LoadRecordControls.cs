@@ -53,7 +53,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             RecordId = drRecords["UFLDEXCELREFNEW_U"].ToString();
                             RecordIDSt = "L";                        
                      
-                        if (DEntry.IsLiveLinkDataPrinted(LiveLinkId[0].ToString(), RecordId))
+                        if (DEntry.IsLiveLinkDataPrinted(LiveLinkRow[0].ToString(), RecordId))
                             Printed = Visibility.Visible;
                         else
                             Printed = Visibility.Hidden;
@@ -326,7 +326,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 // row instead.
                                                 if (ConnectionHelper.ActiveConnection == "Default")
                                                     PhotoFilename = drRecords["Field_" + dr["DesignId"].ToString()].ToString();
-                                                if (LiveLinkId != null && DEntry.livelinktype != "Excel")
+                                                if (LiveLinkRow != null && DEntry.livelinktype != "Excel")
                                                 {
                                                     if (!File.Exists(PhotoFilename))
                                                     {
@@ -361,7 +361,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 try
                                                 {
                                                     PhotoFilename = drRecords["Field_" + dr["DesignId"].ToString()].ToString();
-                                                    if (LiveLinkId != null && DEntry.livelinktype != "Excel")
+                                                    if (LiveLinkRow != null && DEntry.livelinktype != "Excel")
                                                     {
                                                         if (dtLink.Select("CardField='" + dr["DesignId"].ToString() + "'")[0]["DbField"].ToString().StartsWith("1####<Folderstring>####1"))
                                                         {
@@ -384,7 +384,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                             if (File.Exists(PhotoFilename) || ConnectionHelper.ActiveConnection != "Default")
                                             {
 
-                                                if (LiveLinkId != null)
+                                                if (LiveLinkRow != null)
                                                 {
                                                     using (System.Data.DataTable dttemp = new System.Data.DataTable())
                                                     {

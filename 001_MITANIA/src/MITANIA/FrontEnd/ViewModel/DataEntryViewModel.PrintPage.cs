@@ -1067,7 +1067,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 // Without a live link, the stored adjustments for this card,
                                 // record and image are loaded. The image is identified by the
                                 // number after the last '_' in the child's name.
-                                if (LiveLinkId == null)
+                                if (LiveLinkRow == null)
                                 {
                                     var imgdr = ImageProcess.SelectCroppedImage((int) CardID, Int32.Parse(RecordId),
                                         Int32.Parse(
@@ -1106,7 +1106,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                     encoder.Save(ms);
                                     // Live-linked photos skip the database lookup and are printed
                                     // with record "0".
-                                    if (LiveLinkId == null)
+                                    if (LiveLinkRow == null)
                                     {
                                         using (
                                             var imageSources = ImageProcess.SelectImageSources(imageId, int.Parse(RecordIDSt),
@@ -2221,7 +2221,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 e.Graphics.Transform = matrix;
                                 dest = new Rectangle((int) ctrX, (int) ctrY, (int) ctrWidth, (int) ctrHeight);
                                 imgdest.Source = ((Image) ((Border) element).Child).Source;
-                                if (LiveLinkId == null)
+                                if (LiveLinkRow == null)
                                 {
                                     var imgdr = ImageProcess.SelectCroppedImage((int) CardID, Int32.Parse(RecordId),
                                         Int32.Parse(
@@ -2252,7 +2252,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                             ((FrameworkElement) ((Border) element).Child).Name.LastIndexOf('_') + 1);
 
                                     encoder.Save(ms);
-                                    if (LiveLinkId == null)
+                                    if (LiveLinkRow == null)
                                     {
                                         using (
                                             var imageSources = ImageProcess.SelectImageSources(imageId, int.Parse(RecordIDSt),

@@ -138,7 +138,7 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private void SetPrintDataValues()
         {
-            if (DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType, RecordCount) != null)
+            if (DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkRow, DEntry.SearchType, RecordCount) != null)
             {
                 if (DEntry.totalrecords >= 1)
                 {
@@ -224,20 +224,20 @@ namespace MITANIA.FrontEnd.ViewModel
                             RecordCount = i + 1;
                             // With no live link the controls sit in the data entry form's grid;
                             // otherwise they are in grdDataEntry.
-                            if (LiveLinkId == null)
+                            if (LiveLinkRow == null)
                             {
                                 // Page and magnetic-stripe counters are reset for every card so
                                 // each record starts a fresh print job.
                                 pd_pages = 0;
                                 mag_printed = 0;
-                                LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType, RecordCount), DataEntryForm.grdDataEntryAcc, "all");
+                                LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkRow, DEntry.SearchType, RecordCount), DataEntryForm.grdDataEntryAcc, "all");
                                 PrintDocument(param);
                             }
                             else
                             {
                                 pd_pages = 0;
                                 mag_printed = 0;
-                                LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType, RecordCount), grdDataEntry, "all");
+                                LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkRow, DEntry.SearchType, RecordCount), grdDataEntry, "all");
                                 PrintDocument(param);
                             }
                             // Leaves a short gap between successive print jobs sent to the
@@ -247,17 +247,17 @@ namespace MITANIA.FrontEnd.ViewModel
                         IsBatchPrint = false;
                         // After the batch, the last printed record (RecordCount) is loaded again
                         // so the screen shows it.
-                        if (LiveLinkId == null)
+                        if (LiveLinkRow == null)
                         {
                             pd_pages = 0;
                             mag_printed = 0;
-                            LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType, RecordCount), DataEntryForm.grdDataEntryAcc, "all");
+                            LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkRow, DEntry.SearchType, RecordCount), DataEntryForm.grdDataEntryAcc, "all");
                         }
                         else
                         {
                             pd_pages = 0;
                             mag_printed = 0;
-                            LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType, RecordCount), grdDataEntry, "all");
+                            LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkRow, DEntry.SearchType, RecordCount), grdDataEntry, "all");
                         }
                     }
                     else
@@ -294,7 +294,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     MessageBox.Show("No Data For Printing", "LORVOTO");
                     return;
                 }
-                var dtCard = DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType, RecordCount);
+                var dtCard = DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkRow, DEntry.SearchType, RecordCount);
 
                 PrintDocument(param);
                 // If there is no data or no record count, the form is not reloaded after printing.
@@ -558,13 +558,13 @@ namespace MITANIA.FrontEnd.ViewModel
                         saveChangesFlag = false;
                         // Records without a live link mark the print on the card record. Records
                         // with a live link raise the live link print count and refresh its table.
-                        if (LiveLinkId == null)
+                        if (LiveLinkRow == null)
                         {
                             DataEntryModel.SetPrintFields(CardId.ToString(), RecId, "print");
                         }
                         else
                         {
-                            DEntry.UpdateLiveLinkPrintCount(LiveLinkId[0].ToString(), RecordId);
+                            DEntry.UpdateLiveLinkPrintCount(LiveLinkRow[0].ToString(), RecordId);
                             UpdateLiveLinkDT();
                         }
                         Printed = Visibility.Visible;

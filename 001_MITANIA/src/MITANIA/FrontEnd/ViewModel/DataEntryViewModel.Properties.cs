@@ -23,7 +23,7 @@ namespace MITANIA.FrontEnd.ViewModel
     {
         #region Public Var
 
-        public static DataRow LiveLinkId;
+        public static DataRow LiveLinkRow;
 
         public static double  bVal;
         public static double cVal;
@@ -49,7 +49,7 @@ namespace MITANIA.FrontEnd.ViewModel
             {
            
                 // Clicks do nothing while a live link row is set.
-                if (LiveLinkId != null)
+                if (LiveLinkRow != null)
                     return;
 
                 ContentControl c = (ContentControl)sender;
@@ -60,7 +60,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 photoid = img.Name.Substring(img.Name.LastIndexOf('_') + 1);
                 MITANIA.Card.FrontEnd.CropImage CImage = new MITANIA.Card.FrontEnd.CropImage();
 
-                ((CropViewModel)CImage.DataContext).livelink = LiveLinkId;
+                ((CropViewModel)CImage.DataContext).livelink = LiveLinkRow;
 
                 Image ImgSrc = new Image();
 

@@ -334,7 +334,7 @@ namespace MITANIA.FrontEnd.ViewModel
                             catch
                             { }
                         }
-                        LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, Model.DEntry.SearchType, RecordCount), grdDataEntry, "all");
+                        LoadControls(DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkRow, Model.DEntry.SearchType, RecordCount), grdDataEntry, "all");
                     }
                 }
                 moverecord = -1;

@@ -13,19 +13,19 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private void onUseLiveLink()
         {
-            LiveLinkId = UseLiveLink ? CheckLiveLink() : null;
-            if (LiveLinkId == null)
+            LiveLinkRow = UseLiveLink ? CheckLiveLink() : null;
+            if (LiveLinkRow == null)
             {
                 dtLink = null;
                 return;
             }
             // The card field / table field pairs, read by the photo and signature folder mapping.
-            dtLink = LiveLinkModel.SelectLiveLinkDetailsById(Convert.ToInt32(LiveLinkId["LiveLinkId"]));
-            if (LiveLinkId["LinkedTo"].ToString() == "Excel")
+            dtLink = LiveLinkModel.SelectLiveLinkDetailsById(Convert.ToInt32(LiveLinkRow["LiveLinkId"]));
+            if (LiveLinkRow["LinkedTo"].ToString() == "Excel")
             {
-                ExcelFilePath = LiveLinkId["ConnectionString"].ToString();
-                TableName = LiveLinkId["TableName"].ToString();
-                DalnoTia.View.Admin.ReadExcel.linkid = LiveLinkId["LiveLinkId"].ToString();
+                ExcelFilePath = LiveLinkRow["ConnectionString"].ToString();
+                TableName = LiveLinkRow["TableName"].ToString();
+                DalnoTia.View.Admin.ReadExcel.linkid = LiveLinkRow["LiveLinkId"].ToString();
                 GlobalServices.ModalService.NavigateTo(new DalnoTia.View.Admin.ReadExcel(), new BackNavigationEventHandler((returnValue) =>
                 {
                     if (!returnValue)

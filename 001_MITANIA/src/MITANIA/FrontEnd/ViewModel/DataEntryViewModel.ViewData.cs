@@ -36,7 +36,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 // The first column of the selected view row holds the card id; Convert.ToInt64
                 // throws on DBNull, and the outer catch then leaves the grid unchanged.
                 long CardId = Convert.ToInt64(SelectedView.Row[0]);
-                DataTable CardViews = DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkId, DEntry.SearchType);
+                DataTable CardViews = DataEntryModel.LoadCardRecords(CardId, searchCriteria, LiveLinkRow, DEntry.SearchType);
 
                 // The count is taken before any image rewriting, so it always matches the number
                 // of records returned by the search.

@@ -24,14 +24,14 @@ namespace MITANIA.FrontEnd.ViewModel
 
             #region livelink
 
-            DataTable dtlivelinkfld = ConnectionHelper.ActiveConnection == "Sql Server" ? ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON CONVERT(VARCHAR,Design_Master.DesignId) = Card_LiveLink_Detail.CardField  where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString())
-                : (ConnectionHelper.ActiveConnection == "Access" ? ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId =cint(Card_LiveLink_Detail.CardField)  where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " and Card_LiveLink_Detail.CardField<>'U'") : ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString()));
+            DataTable dtlivelinkfld = ConnectionHelper.ActiveConnection == "Sql Server" ? ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON CONVERT(VARCHAR,Design_Master.DesignId) = Card_LiveLink_Detail.CardField  where LiveLinkId = " + LiveLinkRow["LiveLinkId"].ToString())
+                : (ConnectionHelper.ActiveConnection == "Access" ? ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId =cint(Card_LiveLink_Detail.CardField)  where LiveLinkId = " + LiveLinkRow["LiveLinkId"].ToString() + " and Card_LiveLink_Detail.CardField<>'U'") : ConnectionHelper.ExecuteDataTable("select CardField, DbField, LiveLinkDetId, TypeID from Card_LiveLink_Detail INNER JOIN Design_Master ON Design_Master.DesignId = Card_LiveLink_Detail.CardField  where LiveLinkId = " + LiveLinkRow["LiveLinkId"].ToString()));
 
-            if (LiveLinkId["LinkedTo"].ToString() == "Sql Server")
+            if (LiveLinkRow["LinkedTo"].ToString() == "Sql Server")
             {
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
                 SqlConnection olecon = new SqlConnection();
-                olecon.ConnectionString = LiveLinkId["ConnectionString"].ToString() + ";Connection Timeout=5000";
+                olecon.ConnectionString = LiveLinkRow["ConnectionString"].ToString() + ";Connection Timeout=5000";
                 try
                 {
                     olecon.Open();
@@ -96,8 +96,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                     strclientsort = strclientsort.Remove(strclientsort.LastIndexOf(','));
                             }
                         }
-                        dtclientfld = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " AND CardField='U'");
-                        using (dataAdapter = new SqlDataAdapter("select " + dtclientfld.Rows[0][0].ToString() + " from " + LiveLinkId["TableName"].ToString(), olecon))
+                        dtclientfld = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkRow["LiveLinkId"].ToString() + " AND CardField='U'");
+                        using (dataAdapter = new SqlDataAdapter("select " + dtclientfld.Rows[0][0].ToString() + " from " + LiveLinkRow["TableName"].ToString(), olecon))
                         {
                             if (strclientsort.EndsWith(","))
                                 strclientsort = strclientsort.Remove(strclientsort.LastIndexOf(','));
@@ -106,7 +106,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                             StringBuilder strQry1 = new StringBuilder();
                             strQry1.Append("Select CONVERT(VARCHAR(200)," + dtclientfld.Rows[0][0].ToString() + ") AS UFLDEXCELREFNEW_U from ");
-                            strQry1.Append(LiveLinkId["TableName"].ToString() + " " + strclient);
+                            strQry1.Append(LiveLinkRow["TableName"].ToString() + " " + strclient);
                             if (strclientsort != "")
                                 strQry1.Append(" " + strclientsort);
 
@@ -174,11 +174,11 @@ namespace MITANIA.FrontEnd.ViewModel
                 }
 
             }
-            else if (LiveLinkId["LinkedTo"].ToString() == "Oracle")
+            else if (LiveLinkRow["LinkedTo"].ToString() == "Oracle")
             {
                 OracleDataAdapter dataAdapter = new OracleDataAdapter();
                 OracleConnection olecon = new OracleConnection();
-                olecon.ConnectionString = LiveLinkId["ConnectionString"].ToString() == null ? "" : LiveLinkId["ConnectionString"].ToString();
+                olecon.ConnectionString = LiveLinkRow["ConnectionString"].ToString() == null ? "" : LiveLinkRow["ConnectionString"].ToString();
                 try
                 {
                     olecon.Open();
@@ -243,8 +243,8 @@ namespace MITANIA.FrontEnd.ViewModel
                                     strclientsort = strclientsort.Remove(strclientsort.LastIndexOf(','));
                             }
                         }
-                        dtclientfld = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " AND CardField='U'");
-                        using (dataAdapter = new OracleDataAdapter("select " + dtclientfld.Rows[0][0].ToString() + " from " + LiveLinkId["TableName"].ToString(), olecon))
+                        dtclientfld = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkRow["LiveLinkId"].ToString() + " AND CardField='U'");
+                        using (dataAdapter = new OracleDataAdapter("select " + dtclientfld.Rows[0][0].ToString() + " from " + LiveLinkRow["TableName"].ToString(), olecon))
                         {
                             if (strclientsort.EndsWith(","))
                                 strclientsort = strclientsort.Remove(strclientsort.LastIndexOf(','));
@@ -253,7 +253,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
                             StringBuilder strQry1 = new StringBuilder();
                             strQry1.Append("Select TO_CHAR(" + dtclientfld.Rows[0][0].ToString() + ") AS UFLDEXCELREFNEW_U from ");
-                            strQry1.Append(LiveLinkId["TableName"].ToString() + " " + strclient);
+                            strQry1.Append(LiveLinkRow["TableName"].ToString() + " " + strclient);
                             if (strclientsort != "")
                                 strQry1.Append(" " + strclientsort);
 
@@ -320,12 +320,12 @@ namespace MITANIA.FrontEnd.ViewModel
                     MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message);
                 }
             }
-            else if (LiveLinkId["LinkedTo"].ToString() == "Access")
+            else if (LiveLinkRow["LinkedTo"].ToString() == "Access")
             {
                 OleDbDataAdapter dataAdapter = new OleDbDataAdapter();
                 OleDbConnection olecon = new OleDbConnection();
 
-                olecon.ConnectionString = LiveLinkId["ConnectionString"].ToString();
+                olecon.ConnectionString = LiveLinkRow["ConnectionString"].ToString();
                 try
                 {
                     olecon.Open();
@@ -397,12 +397,12 @@ namespace MITANIA.FrontEnd.ViewModel
                         }
                         if (olecon.State != ConnectionState.Open)
                             olecon.Open();
-                        string strQuanlified = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkId["LiveLinkId"].ToString() + " AND CardField='U'").Rows[0][0].ToString();
-                        using (dataAdapter = new OleDbDataAdapter("select " + strclientfield1 + " from " + LiveLinkId["TableName"].ToString(), olecon))
+                        string strQuanlified = ConnectionHelper.ExecuteDataTable("select  DbField from Card_LiveLink_Detail where LiveLinkId = " + LiveLinkRow["LiveLinkId"].ToString() + " AND CardField='U'").Rows[0][0].ToString();
+                        using (dataAdapter = new OleDbDataAdapter("select " + strclientfield1 + " from " + LiveLinkRow["TableName"].ToString(), olecon))
                         {
 
                             StringBuilder strQry1 = new StringBuilder();
-                            strQry1.Append("Select " + strQuanlified + " from " + LiveLinkId["TableName"].ToString() + " " + strclient);
+                            strQry1.Append("Select " + strQuanlified + " from " + LiveLinkRow["TableName"].ToString() + " " + strclient);
                             OleDbDataAdapter adp = new OleDbDataAdapter(strQry1.ToString(), olecon);
                             for (int i = 0; i < whereValues.Count; i++)
                                 adp.SelectCommand.Parameters.AddWithValue("?", whereValues[i]);
@@ -413,7 +413,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 if (dtEdit.Rows[0][0].GetType().ToString().Equals("System.String"))
                                 {
                                     StringBuilder strQry1t = new StringBuilder();
-                                    strQry1t.Append("Select " + strQuanlified + " AS UFLDEXCELREFNEW_U from " + LiveLinkId["TableName"].ToString() + " " + strclient);
+                                    strQry1t.Append("Select " + strQuanlified + " AS UFLDEXCELREFNEW_U from " + LiveLinkRow["TableName"].ToString() + " " + strclient);
                                     if (strclientsort != "")
                                         strQry1t.Append(" " + strclientsort);
 
@@ -470,7 +470,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
 
                                     StringBuilder strQry1t = new StringBuilder();
-                                    strQry1t.Append("Select CStr(" + strQuanlified + ") AS UFLDEXCELREFNEW_U from " + LiveLinkId["TableName"].ToString() + " " + strclient);
+                                    strQry1t.Append("Select CStr(" + strQuanlified + ") AS UFLDEXCELREFNEW_U from " + LiveLinkRow["TableName"].ToString() + " " + strclient);
                                     if (strclientsort != "")
                                         strQry1t.Append(" " + strclientsort);
                                     using (OleDbCommand command = new OleDbCommand(strQry1t.ToString(), olecon))
@@ -542,13 +542,13 @@ namespace MITANIA.FrontEnd.ViewModel
                     MessageBox.Show("Could not Connect to Access" + Environment.NewLine + ex.Message);
                 }
             }
-            else if (LiveLinkId["LinkedTo"].ToString() == "Excel")
+            else if (LiveLinkRow["LinkedTo"].ToString() == "Excel")
             {
                 if (MITANIA.FrontEnd.Model.DEntry.dsExcel != null)
                 {
                     try
                     {
-                        using (DataTable dtExcelPrinted = ConnectionHelper.ExecuteDataTable("SELECT FieldValue AS UFLDEXCELREFNEW_U, '1' AS UFLDEXCELREFNEW_U_Printed FROM LiveLink_Print_Details WHERE LiveLinkId=" + LiveLinkId[0].ToString()))
+                        using (DataTable dtExcelPrinted = ConnectionHelper.ExecuteDataTable("SELECT FieldValue AS UFLDEXCELREFNEW_U, '1' AS UFLDEXCELREFNEW_U_Printed FROM LiveLink_Print_Details WHERE LiveLinkId=" + LiveLinkRow[0].ToString()))
                         {
                             var existingexceldt = MITANIA.FrontEnd.Model.DEntry.dsExcel.AsEnumerable().Select(c => c.Field<string>("UFLDEXCELREFNEW_U"));
                             var existingdt = dtExcelPrinted.AsEnumerable().Select(c => c.Field<string>("UFLDEXCELREFNEW_U"));
@@ -579,10 +579,10 @@ namespace MITANIA.FrontEnd.ViewModel
             }
             try
             {
-                if (MITANIA.FrontEnd.Model.DEntry.dtlivelnk != null && MITANIA.FrontEnd.Model.DEntry.dtlivelnk.Rows.Count > 0 && LiveLinkId["LinkedTo"].ToString() != "Excel")
+                if (MITANIA.FrontEnd.Model.DEntry.dtlivelnk != null && MITANIA.FrontEnd.Model.DEntry.dtlivelnk.Rows.Count > 0 && LiveLinkRow["LinkedTo"].ToString() != "Excel")
                 {
                     ConnectionHelper.sqlCon();
-                    using (DataTable dtExcelPrinted = ConnectionHelper.ExecuteDataTable("SELECT FieldValue AS UFLDEXCELREFNEW_U, 1 AS Printed FROM LiveLink_Print_Details WHERE LiveLinkId=" + LiveLinkId[0].ToString()))
+                    using (DataTable dtExcelPrinted = ConnectionHelper.ExecuteDataTable("SELECT FieldValue AS UFLDEXCELREFNEW_U, 1 AS Printed FROM LiveLink_Print_Details WHERE LiveLinkId=" + LiveLinkRow[0].ToString()))
                     {
 
                         var existingexceldt = MITANIA.FrontEnd.Model.DEntry.dtlivelnk.AsEnumerable().Select(c => c.Field<string>("UFLDEXCELREFNEW_U"));
@@ -611,7 +611,7 @@ namespace MITANIA.FrontEnd.ViewModel
             dataentrygrid = param;
             MITANIA.Card.FrontEnd.QuickSearch ad = new MITANIA.Card.FrontEnd.QuickSearch();
             long cid = DataEntryViewModel.dataentrycardId;
-            DataRow livelinks = DataEntryViewModel.LiveLinkId;
+            DataRow livelinks = DataEntryViewModel.LiveLinkRow;
             GlobalServices.ModalService.NavigateTo(ad, new BackNavigationEventHandler(delegate (bool returnValue)
             {
                 if (!returnValue)
