@@ -126,32 +126,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                     }
                                     catch (Exception ex)
                                     {
-                                        bool isSucceed = true;
-                                        if (ex.Message.ToLower().Contains("memory"))
-                                        {
-                                            while (isSucceed)
-                                            {
-                                                try
-                                                {
-                                                    MITANIA.FrontEnd.Model.DEntry.dtlivelnk = new DataTable();
-                                                    Thread.Sleep(200);
-                                                    dataAdapter1.Fill(DEntry.dtlivelnk);
-                                                    isSucceed = false;
-                                                }
-                                                catch
-                                                {
-                                                    olecon.Close();
-                                                    throw;
-                                                }
-                                            }
-                                        }
-                                        else
-                                        {
-                                            olecon.Close();
+                                        // An out-of-memory error is retried once; any other error, or a second failure,
+                                        // goes to the outer catch.
+                                        if (!ex.Message.ToLower().Contains("memory"))
                                             throw;
-                                        }
-
-
+                                        MITANIA.FrontEnd.Model.DEntry.dtlivelnk = new DataTable();
+                                        Thread.Sleep(200);
+                                        dataAdapter1.Fill(DEntry.dtlivelnk);
                                     }
 
                                     if (olecon.State == System.Data.ConnectionState.Open)
@@ -171,6 +152,10 @@ namespace MITANIA.FrontEnd.ViewModel
                 catch (Exception ex)
                 {
                     MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message);
+                }
+                finally
+                {
+                    olecon.Close();
                 }
 
             }
@@ -273,32 +258,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                     }
                                     catch (Exception ex)
                                     {
-                                        bool isSucceed = true;
-                                        if (ex.Message.ToLower().Contains("memory"))
-                                        {
-                                            while (isSucceed)
-                                            {
-                                                try
-                                                {
-                                                    MITANIA.FrontEnd.Model.DEntry.dtlivelnk = new DataTable();
-                                                    Thread.Sleep(200);
-                                                    dataAdapter1.Fill(DEntry.dtlivelnk);
-                                                    isSucceed = false;
-                                                }
-                                                catch
-                                                {
-                                                    olecon.Close();
-                                                    throw;
-                                                }
-                                            }
-                                        }
-                                        else
-                                        {
-                                            olecon.Close();
+                                        // An out-of-memory error is retried once; any other error, or a second failure,
+                                        // goes to the outer catch.
+                                        if (!ex.Message.ToLower().Contains("memory"))
                                             throw;
-                                        }
-
-
+                                        MITANIA.FrontEnd.Model.DEntry.dtlivelnk = new DataTable();
+                                        Thread.Sleep(200);
+                                        dataAdapter1.Fill(DEntry.dtlivelnk);
                                     }
 
                                     if (olecon.State == System.Data.ConnectionState.Open)
@@ -318,6 +284,10 @@ namespace MITANIA.FrontEnd.ViewModel
                 catch (Exception ex)
                 {
                     MessageBox.Show("Could not Connect to Sql Server" + Environment.NewLine + ex.Message);
+                }
+                finally
+                {
+                    olecon.Close();
                 }
             }
             else if (LiveLinkRow["LinkedTo"].ToString() == "Access")
@@ -432,33 +402,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                             }
                                             catch (Exception ex)
                                             {
-                                                bool isSucceed = true;
-                                                if (ex.Message.ToLower().Contains("memory"))
-                                                {
-                                                    while (isSucceed)
-                                                    {
-                                                        try
-                                                        {
-                                                            Thread.Sleep(200);
-                                                            MITANIA.FrontEnd.Model.DEntry.dtlivelnk = new DataTable();
-                                                            dataAdapter1.Fill(DEntry.dtlivelnk);
-                                                            isSucceed = false;
-
-                                                        }
-                                                        catch
-                                                        {
-                                                            olecon.Close();
-                                                            throw;
-                                                        }
-                                                    }
-                                                }
-                                                else
-                                                {
-                                                    olecon.Close();
+                                                // An out-of-memory error is retried once; any other error, or a second failure,
+                                                // goes to the outer catch.
+                                                if (!ex.Message.ToLower().Contains("memory"))
                                                     throw;
-                                                }
-
-
+                                                Thread.Sleep(200);
+                                                MITANIA.FrontEnd.Model.DEntry.dtlivelnk = new DataTable();
+                                                dataAdapter1.Fill(DEntry.dtlivelnk);
                                             }
 
                                             if (olecon.State == System.Data.ConnectionState.Open)
@@ -489,33 +439,13 @@ namespace MITANIA.FrontEnd.ViewModel
                                             }
                                             catch (Exception ex)
                                             {
-                                                bool isSucceed = true;
-                                                if (ex.Message.ToLower().Contains("memory"))
-                                                {
-                                                    while (isSucceed)
-                                                    {
-                                                        try
-                                                        {
-                                                            Thread.Sleep(200);
-                                                            MITANIA.FrontEnd.Model.DEntry.dtlivelnk = new DataTable();
-                                                            dataAdapter1.Fill(DEntry.dtlivelnk);
-                                                            isSucceed = false;
-
-                                                        }
-                                                        catch
-                                                        {
-                                                            olecon.Close();
-                                                            throw;
-                                                        }
-                                                    }
-                                                }
-                                                else
-                                                {
-                                                    olecon.Close();
+                                                // An out-of-memory error is retried once; any other error, or a second failure,
+                                                // goes to the outer catch.
+                                                if (!ex.Message.ToLower().Contains("memory"))
                                                     throw;
-                                                }
-
-
+                                                Thread.Sleep(200);
+                                                MITANIA.FrontEnd.Model.DEntry.dtlivelnk = new DataTable();
+                                                dataAdapter1.Fill(DEntry.dtlivelnk);
                                             }
 
                                             if (olecon.State == System.Data.ConnectionState.Open)
@@ -540,6 +470,10 @@ namespace MITANIA.FrontEnd.ViewModel
                 catch (Exception ex)
                 {
                     MessageBox.Show("Could not Connect to Access" + Environment.NewLine + ex.Message);
+                }
+                finally
+                {
+                    olecon.Close();
                 }
             }
             else if (LiveLinkRow["LinkedTo"].ToString() == "Excel")
