@@ -550,29 +550,12 @@ namespace MITANIA.FrontEnd.Model
                                                     }
                                                     catch (Exception exMemory)
                                                     {
-                                                        bool memorystatus = true;
-                                                        if (exMemory.Message.ToLower().Contains("memory"))
-                                                        {
-                                                            while (memorystatus)
-                                                            {
-                                                                try
-                                                                {
-                                                                    System.Threading.Thread.Sleep(200);
-                                                                    sqlda.Fill(dtdata);
-                                                                    memorystatus = false;
-                                                                }
-                                                                catch
-                                                                {
-                                                                    sqlCon.Close();
-                                                                    throw;
-                                                                }
-                                                            }
-                                                        }
-                                                        else
-                                                        {
-                                                            sqlCon.Close();
+                                                        // An out-of-memory error is retried once; any other error, or a second failure,
+                                                        // goes to the outer catch.
+                                                        if (!exMemory.Message.ToLower().Contains("memory"))
                                                             throw;
-                                                        }
+                                                        System.Threading.Thread.Sleep(200);
+                                                        sqlda.Fill(dtdata);
                                                     }
 
                                                     if (sqlCon.State == ConnectionState.Open)
@@ -592,6 +575,10 @@ namespace MITANIA.FrontEnd.Model
                                     {
                                         MessageBox.Show("Could not Connect to Sql Server" + System.Environment.NewLine + ex.Message);
                                         return null;
+                                    }
+                                    finally
+                                    {
+                                        sqlCon.Close();
                                     }
                                 }
                                 #endregion
@@ -707,29 +694,12 @@ namespace MITANIA.FrontEnd.Model
                                                     }
                                                     catch (Exception exMemory)
                                                     {
-                                                        bool memorystatus = true;
-                                                        if (exMemory.Message.ToLower().Contains("memory"))
-                                                        {
-                                                            while (memorystatus)
-                                                            {
-                                                                try
-                                                                {
-                                                                    System.Threading.Thread.Sleep(200);
-                                                                    sqlda.Fill(dtdata);
-                                                                    memorystatus = false;
-                                                                }
-                                                                catch
-                                                                {
-                                                                    sqlCon.Close();
-                                                                    throw;
-                                                                }
-                                                            }
-                                                        }
-                                                        else
-                                                        {
-                                                            sqlCon.Close();
+                                                        // An out-of-memory error is retried once; any other error, or a second failure,
+                                                        // goes to the outer catch.
+                                                        if (!exMemory.Message.ToLower().Contains("memory"))
                                                             throw;
-                                                        }
+                                                        System.Threading.Thread.Sleep(200);
+                                                        sqlda.Fill(dtdata);
                                                     }
 
                                                     if (sqlCon.State == ConnectionState.Open)
@@ -749,6 +719,10 @@ namespace MITANIA.FrontEnd.Model
                                     {
                                         MessageBox.Show("Could not Connect to Oracle" + System.Environment.NewLine + ex.Message);
                                         return null;
+                                    }
+                                    finally
+                                    {
+                                        sqlCon.Close();
                                     }
                                 }
                                 #endregion
@@ -901,29 +875,12 @@ namespace MITANIA.FrontEnd.Model
                                                             }
                                                             catch (Exception exMemory)
                                                             {
-                                                                bool memorystatus = true;
-                                                                if (exMemory.Message.ToLower().Contains("memory"))
-                                                                {
-                                                                    while (memorystatus)
-                                                                    {
-                                                                        try
-                                                                        {
-                                                                            System.Threading.Thread.Sleep(200);
-                                                                            oledbAdapter.Fill(dtdata);
-                                                                            memorystatus = false;
-                                                                        }
-                                                                        catch
-                                                                        {
-                                                                            OleDbCon.Close();
-                                                                            throw;
-                                                                        }
-                                                                    }
-                                                                }
-                                                                else
-                                                                {
-                                                                    OleDbCon.Close();
+                                                                // An out-of-memory error is retried once; any other error, or a second failure,
+                                                                // goes to the outer catch.
+                                                                if (!exMemory.Message.ToLower().Contains("memory"))
                                                                     throw;
-                                                                }
+                                                                System.Threading.Thread.Sleep(200);
+                                                                oledbAdapter.Fill(dtdata);
                                                             }
 
                                                             if (OleDbCon.State == ConnectionState.Open)
@@ -956,29 +913,12 @@ namespace MITANIA.FrontEnd.Model
                                                             }
                                                             catch (Exception exMemory)
                                                             {
-                                                                bool memorystatus = true;
-                                                                if (exMemory.Message.ToLower().Contains("memory"))
-                                                                {
-                                                                    while (memorystatus)
-                                                                    {
-                                                                        try
-                                                                        {
-                                                                            System.Threading.Thread.Sleep(200);
-                                                                            oledbAdapter.Fill(dtdata);
-                                                                            memorystatus = false;
-                                                                        }
-                                                                        catch
-                                                                        {
-                                                                            OleDbCon.Close();
-                                                                            throw;
-                                                                        }
-                                                                    }
-                                                                }
-                                                                else
-                                                                {
-                                                                    OleDbCon.Close();
+                                                                // An out-of-memory error is retried once; any other error, or a second failure,
+                                                                // goes to the outer catch.
+                                                                if (!exMemory.Message.ToLower().Contains("memory"))
                                                                     throw;
-                                                                }
+                                                                System.Threading.Thread.Sleep(200);
+                                                                oledbAdapter.Fill(dtdata);
                                                             }
 
                                                             if (OleDbCon.State == ConnectionState.Open)
@@ -1000,6 +940,10 @@ namespace MITANIA.FrontEnd.Model
                                     {
                                         MessageBox.Show("Could not Connect to Access" + System.Environment.NewLine + ex.Message);
                                         return null;
+                                    }
+                                    finally
+                                    {
+                                        OleDbCon.Close();
                                     }
                                 }
                                 #endregion
