@@ -39,6 +39,8 @@ namespace MITANIA.FrontEnd.Controls
         }
         protected override void OnRender(DrawingContext dc)
         {
+            // The panel draws its background first, so the lines drawn below stay on top of it.
+            base.OnRender(dc);
             int count = 0;
             if (this.ShowCustomGridLines)
             {
@@ -51,7 +53,6 @@ namespace MITANIA.FrontEnd.Controls
                     count++;
                 }
             }
-            base.OnRender(dc);
         }
         static GridControl()
         {
