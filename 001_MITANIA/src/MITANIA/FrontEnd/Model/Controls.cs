@@ -19,9 +19,9 @@ namespace MITANIA.FrontEnd.Model
             get
             {
                 List<ToolBoxControls> lstToolboxControls = new List<ToolBoxControls>();
-                // Only rows with a display order up to 1200 and a non-empty thumbnail image are
-                // listed, sorted by display order ascending.
-                using (DataTable dt = ConnectionHelper.ExecuteDataTable("select ThumpImg, Seperator,  TypeId, TypeName from FieldType_Master where DisplyOrder <=1200 AND ThumpImg !='' Order by DisplyOrder ASC"))
+                // Only rows with a display order up to 12 (the shapes list takes those above) and a
+                // non-empty thumbnail image are listed, sorted by display order ascending.
+                using (DataTable dt = ConnectionHelper.ExecuteDataTable("select ThumpImg, Seperator,  TypeId, TypeName from FieldType_Master where DisplyOrder <=12 AND ThumpImg !='' Order by DisplyOrder ASC"))
                 {
                     // A Seperator value of "0" hides the separator; any other value, including an
                     // empty cell, shows it.
@@ -33,8 +33,8 @@ namespace MITANIA.FrontEnd.Model
         }
 
         /// <summary>
-        /// Shapes are rows whose display order is above 12 and that have a thumbnail, so a row can
-        /// appear in both this list and the controls list.
+        /// Shapes are rows whose display order is above 12 and that have a thumbnail; the controls
+        /// list takes the rows up to 12.
         /// </summary>
         public static List<ToolBoxControls> GetToolBoxShapes
         {
