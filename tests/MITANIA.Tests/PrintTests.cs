@@ -25,5 +25,16 @@ namespace MITANIA.Tests
             model.SetPrintFields("5", "1", "sRecordId.ToString()e");
             Assert.Equal(0, System.Convert.ToInt32(ConnectionHelper.ExecuteDataTable("select Printed from Card_5 where RecId=1").Rows[0][0]));
         }
+
+        [Fact]
+        public void CardPrinterSettingsReadBackForACardWithDesigns()
+        {
+            long cardId = (long)ConnectionHelper.ExecuteDataTable("insert into Card_Master (CardName, ProjectId) values('Staff', 1); " + ConnectionHelper.GetLastInsertRowID).Rows[0][0];
+            ConnectionHelper.ExecuteNonQuery("insert into Card_Graphic (CardId, PrinterSettings) values (" + cardId + ", 'AAEAAA==')");
+            long designId = (long)ConnectionHelper.ExecuteDataTable("insert into Design_Master (CardId, TypeId, ControlUniqueName, Place) values (" + cardId + ", 1, 'dc_1', 'Front'); " + ConnectionHelper.GetLastInsertRowID).Rows[0][0];
+            ConnectionHelper.ExecuteNonQuery("insert into Design_Property (DesignId, TypeDetId, PropertyValue) values (" + designId + ", 2, '10')");
+
+            Assert.Equal("AAEAAA==", new DEntry { CardId = cardId }.PrinterSttng);
+        }
     }
 }

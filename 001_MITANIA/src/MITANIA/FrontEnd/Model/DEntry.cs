@@ -199,7 +199,7 @@ namespace MITANIA.FrontEnd.Model
             {
                 using (SQLiteConnection Con = ConnectionHelper.sqlCon())
                 {
-                    using (DataTable dt= ConnectionHelper.ExecuteDataTable("select dp.DesignId, dp.PropertyValue, ftd.ActualPropertyName from Design_Property dp inner join Design_Master dm on dp.DesignId = dm.DesignId inner join FieldType_Details ftd on dp.TypeDetId = ftd.TypeDetId where CardId = " + CardId + " and ActualPropertyName in ('Field Name', 'Height', 'Width', 'Left', 'Top','Text','Data','Symbology','BorderThickness','BorderBrush','Number','Step','Track1','Track2','Track3','Position','Interpretation','Foreground','MaxLength','DataType','Mandatory','CharacterCasing','FillUnusedLeadingSpaceWith','AutoReduceText','List','Format', 'ApplyCondition', 'Condition', 'ConditionField', 'ConditionCriteria', 'ConditionValue','CustomFormat','DeviceName', 'Track1StartSentinal', 'Track1EndSentinal', 'Track2StartSentinal', 'Track2EndSentinal', 'Track3StartSentinal', 'Track3EndSentinal', 'Unique');"))
+                    using (DataTable dt= DataEntryLoadControls.Tables[2])
                     {
                         if (dt.Rows.Count > 0)
                             return dt.Rows[0]["PrinterSettings"].ToString();
