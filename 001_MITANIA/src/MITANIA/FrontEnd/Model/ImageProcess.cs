@@ -231,9 +231,7 @@ namespace MITANIA.FrontEnd.Model
                 // of the current record back into ImageSource.
                 ConnectionHelper.ExecuteNonQuery("DELETE FROM ImageSource WHERE CardId=" + cardid.ToString() + " and recid=0");
                 ConnectionHelper.ExecuteNonQuery("DELETE FROM ImageSave WHERE CardId=" + cardid.ToString() + " and recid=0");
-                // This selects by RecordIDSt only, with no card filter, so saved crops of the same
-                // record id on other cards are included as well.
-                using (DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT * FROM ImageSave WHERE recid=" + ViewModel.DataEntryViewModel.RecordIDSt))
+                using (DataTable dt = ConnectionHelper.ExecuteDataTable("SELECT * FROM ImageSave WHERE recid=" + ViewModel.DataEntryViewModel.RecordIDSt + " and CardId=" + cardid.ToString()))
                 {
                     foreach (DataRow row in dt.Rows)
                     {
