@@ -338,14 +338,12 @@ namespace MITANIA.FrontEnd.ViewModel
                         }
                         else if (ci.ActualPropertyName.Equals("EAN"))
                         {
-                            // Every EAN option currently maps to the same value, 0. The cast needs
-                            // CurrentControl to be the barcode itself, but this branch only runs
-                            // for a StackPanel, so the cast throws and the outer catch skips the
-                            // rest of the edit.
-                            if (ci.ComboValue == "None") ((Controls.BarcodePanel)CurrentControl).EANStandards = 0;
-                            if (ci.ComboValue == "ISBN") ((Controls.BarcodePanel)CurrentControl).EANStandards = 0;
-                            if (ci.ComboValue == "ISBN13") ((Controls.BarcodePanel)CurrentControl).EANStandards = 0;
-                            if (ci.ComboValue == "ISSN") ((Controls.BarcodePanel)CurrentControl).EANStandards = 0;
+                            // Each option sets the inner barcode's EANStandards to the barcode
+                            // library's value of the same name.
+                            if (ci.ComboValue == "None") ((Controls.BarcodePanel)((StackPanel)CurrentControl).Children[0]).EANStandards = (int)Net.ConnectCode.Barcode.Barcodes.EANStandardsEnum.None;
+                            if (ci.ComboValue == "ISBN") ((Controls.BarcodePanel)((StackPanel)CurrentControl).Children[0]).EANStandards = (int)Net.ConnectCode.Barcode.Barcodes.EANStandardsEnum.ISBN;
+                            if (ci.ComboValue == "ISBN13") ((Controls.BarcodePanel)((StackPanel)CurrentControl).Children[0]).EANStandards = (int)Net.ConnectCode.Barcode.Barcodes.EANStandardsEnum.ISBN13;
+                            if (ci.ComboValue == "ISSN") ((Controls.BarcodePanel)((StackPanel)CurrentControl).Children[0]).EANStandards = (int)Net.ConnectCode.Barcode.Barcodes.EANStandardsEnum.ISSN;
                         }
                     }
                     #endregion
