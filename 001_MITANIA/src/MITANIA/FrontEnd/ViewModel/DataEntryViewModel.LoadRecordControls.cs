@@ -179,7 +179,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                             // The control's Tag holds the design element. It
                                             // becomes the active control, and its property
                                             // collection is refreshed before any property reads.
-                                            ActiveControl.CurrentControl = (FrameworkElement)((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Tag;
+                                            ActiveControl.CurrentControl = (FrameworkElement)((TextBox)LogicalTreeHelper.FindLogicalNode(Types.Equals("ShowAll") ? grdDataEntry : (DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Tag;
                                             if (Types.Equals("ShowAll"))
                                                 ((DependencyObject)((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Tag).SetValue(DragDropViewModel.CtrPCollection, ControlViewModel.GetControlProperty(((DependencyObject)((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Tag).GetValue(DragDropViewModel.ControlType).ToString(), Convert.ToInt64(dr["DesignId"])));
                                             else
@@ -226,7 +226,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                             if (Types.Equals("ShowAll"))
                                                 ((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Text = (drRecords["Field_" + dr["DesignId"].ToString()].ToString());
                                             else
-                                                ((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Text = (drRecords["Field_" + dr["DesignId"].ToString()].ToString());
+                                                ((TextBox)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).Text = (drRecords["Field_" + dr["DesignId"].ToString()].ToString());
                                         }
 
                                         // SetReferalPath runs after the text is set, so it sees
