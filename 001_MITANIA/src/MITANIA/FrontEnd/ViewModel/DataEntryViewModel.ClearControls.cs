@@ -22,13 +22,12 @@ namespace MITANIA.FrontEnd.ViewModel
         /// </summary>
         private void ClearControls()
         {
-            // Any exception stops the remaining controls from being reset, and nothing is
-            // reported.
-            try
+            // Each child of both panels is a Panel whose second child is the input control.
+            // Union skips an element that appears in both panels, so it is reset only once.
+            foreach (UIElement element in DataEntryForm.wpanelTextAcc.Children.Cast<UIElement>().Union(DataEntryForm.wpanelImageACC.Children.Cast<UIElement>()))
             {
-                // Each child of both panels is a Panel whose second child is the input control.
-                // Union skips an element that appears in both panels, so it is reset only once.
-                foreach (UIElement element in DataEntryForm.wpanelTextAcc.Children.Cast<UIElement>().Union(DataEntryForm.wpanelImageACC.Children.Cast<UIElement>()))
+                // A control whose reset throws keeps its value; the others are still reset.
+                try
                 {
                     // These are exact type matches, so a subclass of DesignControl, Design_Combo
                     // or Design_Date would match none of the branches.
@@ -113,11 +112,11 @@ namespace MITANIA.FrontEnd.ViewModel
                                                                             
                     }
                 }
+                catch (Exception)
+                {
+                }
             }
-            catch (Exception)
-            {
-            }
-            // This runs after the catch, so the flag is cleared even when the reset stops partway.
+            // The flag is cleared even when a control could not be reset.
             CardDesignViewModel.saveFlag = 0;
     }
 
