@@ -84,7 +84,7 @@ namespace MITANIA.FrontEnd.ViewModel
 
         /// <summary>
         /// Imports the template file at filePath as a new project named projectname. Returns false
-        /// only when the name already exists.
+        /// when the name already exists or the import fails, after showing why.
         /// </summary>
         public bool ImportProjectTemplate(string projectname, string filePath)
         {
@@ -206,7 +206,8 @@ namespace MITANIA.FrontEnd.ViewModel
             {
                 // Closing lets go of the attached file, so that the next import can attach one.
                 ConnectionHelper.sqlCon().Close();
-
+                System.Windows.Forms.MessageBox.Show(ex.Message, "Project not imported");
+                return false;
             }
             return true;
         }
