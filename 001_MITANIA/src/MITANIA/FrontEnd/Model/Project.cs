@@ -224,9 +224,10 @@ namespace MITANIA.FrontEnd.Model
                     this.UpdateDefaultModuleInfo((int)ProjectViewModel.projectID, Cards.GetCardID());
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-            
+                MessageBox.Show(ex.Message);
+                return false;
             }
             return true;
         }
@@ -255,9 +256,10 @@ namespace MITANIA.FrontEnd.Model
                     this.UpdateDefaultModuleInfo((int)ProjectViewModel.projectID, Cards.GetCardID());
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
+                return false;
             }
             return true;
         }
