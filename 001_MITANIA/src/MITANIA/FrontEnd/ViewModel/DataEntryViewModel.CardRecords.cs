@@ -260,6 +260,17 @@ namespace MITANIA.FrontEnd.ViewModel
 									cardTable.Rows.Add(cardRow);
 									cardTable.AcceptChanges();
 								}
+								// As for Sql Server: the record at recordcount, or the last one when
+								// recordcount is 0 or past the end, goes into the controls.
+								DEntry.totalrecords = cardTable.Rows.Count;
+								if (recordcount == 0 || DEntry.totalrecords < recordcount)
+								{
+									recordcount = cardTable.Rows.Count;
+								}
+								if (recordcount > 0)
+								{
+									this.LoadControls(cardTable.Rows[recordcount - 1], DataEntryViewModel.DataEntryForm.grdDataEntryAcc, "all");
+								}
 							}
 							else
 							{
