@@ -126,13 +126,16 @@ namespace MITANIA.FrontEnd.ViewModel
        }
         /// <summary>
         /// Finishes without showing page two: runs Privilege2viewmodel's finish directly, disposes
-        /// it, and sets the static finishFlag before going back.
+        /// it, and once the rights are saved sets the static finishFlag before going back; when
+        /// nothing could be saved the wizard stays open.
         /// </summary>
         void onbtnfinish()
         {
             Privilege2viewmodel p2vm = new Privilege2viewmodel(new Privilege2(uid,objpr1),uid);
-            p2vm.onbtnfinish();
+            bool saved = p2vm.onbtnfinish();
             p2vm.Dispose();
+            if (!saved)
+                return;
             Privilege2viewmodel.finishFlag = true;
             ModalService.GoBackward(true);
         }

@@ -150,13 +150,13 @@ namespace MITANIA.FrontEnd.ViewModel
         {
             get { return new RelayCommand(param => this.onbtnfinish()); }
         }
-        public void onbtnfinish()
+        public bool onbtnfinish()
         {
             
             if (objp2.chk_adminAcc.IsChecked == false && objp2.chk_designtemplateAcc.IsChecked == false && objp2.chk_modifyAcc.IsChecked == false && objp2.chk_deleteTemplateAcc.IsChecked == false && objp2.chk_addrecordAcc.IsChecked == false && objp2.chk_deleterecordAcc.IsChecked == false && objp2.chk_editrecordAcc.IsChecked == false && objp2.chk_printACC.IsChecked == false && objp2.chk_importAcc.IsChecked == false && objp2.chk_exportAcc.IsChecked == false && objp2.chk_viewreportAcc.IsChecked == false && objp2.chk_printreportAcc.IsChecked == false && objp2.chk_createprojectAcc.IsChecked == false && objp2.chk_deleteprojectAcc.IsChecked == false)
             {
                 MessageBox.Show("Please select atleast one permision to continue");
-                return;
+                return false;
             }
             else
             {
@@ -220,6 +220,7 @@ namespace MITANIA.FrontEnd.ViewModel
                 MessageBox.Show("Privileges saved.");
                 finishFlag = true;
                 MITANIA.Card.FrontEnd.GlobalServices.ModalService.GoBackward(true);
+                return true;
             }
         }
         public System.Windows.Input.ICommand btncancel
