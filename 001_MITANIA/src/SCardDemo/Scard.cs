@@ -407,7 +407,7 @@ namespace SCardDemo
             return 0;
         }
 
-        public static int SCardEstablish(IntPtr r)
+        public static int SCardEstablish(out IntPtr r)
         {
             
 
@@ -415,7 +415,7 @@ namespace SCardDemo
 
         }
 
-        public static int SCard_Connect(IntPtr r, IntPtr hcard, UInt32 mdwCurrentProtocol, string readername)
+        public static int SCard_Connect(IntPtr r, out IntPtr hcard, out UInt32 mdwCurrentProtocol, string readername)
         {
 
            return SCard.SCardConnect(r, readername, SCARD_SHARE_SHARED, SCARD_PROTOCOL_T0 | SCARD_PROTOCOL_T1, out hcard, out mdwCurrentProtocol);
