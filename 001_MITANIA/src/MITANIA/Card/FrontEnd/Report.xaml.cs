@@ -410,9 +410,16 @@ namespace MITANIA.Card.FrontEnd
                 // Each row becomes a horizontal strip of fixed 100-unit cells added under the
                 // header strip, so a column lines up with its header only while both loops walk
                 // dtActivities.Columns in the same order.
+                int serialNo = 0;
                 foreach (DataRow drow in dtActivities.Rows)
                 {
                     StackPanel spanel = new StackPanel();
+                    // The row's serial number goes under the header's "Sl NO" cell.
+                    TextBlock serialText = new TextBlock();
+                    serialText.Width = 100;
+                    serialText.Background = Brushes.Silver;
+                    serialText.Text = "  " + (++serialNo).ToString() + " ";
+                    spanel.Children.Add(serialText);
 
                     foreach (System.Data.DataColumn dcol in dtActivities.Columns)
                     {
@@ -433,8 +440,7 @@ namespace MITANIA.Card.FrontEnd
         }
 
         /// <summary>
-        /// The header gets one extra leading "Sl NO" cell, while the row loop adds no serial cell,
-        /// so data cells sit one column to the left of their headers.
+        /// The header starts with an "Sl NO" cell, over the serial number that starts each row.
         /// </summary>
         private void SetTableHeader()
         {
