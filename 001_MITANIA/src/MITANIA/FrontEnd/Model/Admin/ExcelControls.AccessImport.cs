@@ -140,7 +140,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     if (chCase == "Upper" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToUpper();
                                     if (chCase == "Lower" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToLower();
                                 }
-                                appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                             }
                             else if (CardDbFieldLink[field_count].Type == "PHOTO" || CardDbFieldLink[field_count].Type == "SIGNATURE")
                             {
@@ -208,7 +208,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     val = DateTime.Parse(dsAccess.Tables[0].Rows[i][indxCol].ToString()).ToString();
                                 }
                                 catch { }
-                                appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                             }
                         }
                     }
@@ -280,7 +280,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         if (chCase == "Upper" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToUpper();
                                         if (chCase == "Lower" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToLower();
                                     }
-                                    appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                    appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                                 }
                                 else if (CardDbFieldLink[field_count].Type == "PHOTO" || CardDbFieldLink[field_count].Type == "SIGNATURE")
                                 {
@@ -348,7 +348,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         val = DateTime.Parse(dsAccess.Tables[0].Rows[i][indxCol].ToString()).ToString();
                                     }
                                     catch { }
-                                    appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                    appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                                 }
                             }
                         }
@@ -410,7 +410,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             if (chCase == "Upper" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToUpper();
                                             if (chCase == "Lower" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToLower();
                                         }
-                                        appendString.Append("Field_" + CardDbFieldLink[field_count].CardId + " = " + (indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                        appendString.Append("Field_" + CardDbFieldLink[field_count].CardId + " = " + (indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                                     }
                                     else if (CardDbFieldLink[field_count].Type == "PHOTO" || CardDbFieldLink[field_count].Type == "SIGNATURE")
                                     {
@@ -480,7 +480,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             val = DateTime.Parse(dsAccess.Tables[0].Rows[i][indxCol].ToString()).ToString();
                                         }
                                         catch { }
-                                        appendString.Append("Field_" + CardDbFieldLink[field_count].CardId + " = " + (indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                        appendString.Append("Field_" + CardDbFieldLink[field_count].CardId + " = " + (indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                                     }
                                 }
                             }
@@ -544,7 +544,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             if (chCase == "Upper" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToUpper();
                                             if (chCase == "Lower" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToLower();
                                         }
-                                        appendString.Append("Field_" + CardDbFieldLink[field_count].CardId + " = " + (indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                        appendString.Append("Field_" + CardDbFieldLink[field_count].CardId + " = " + (indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                                     }
                                     else if (CardDbFieldLink[field_count].Type == "PHOTO" || CardDbFieldLink[field_count].Type == "SIGNATURE")
                                     {
@@ -616,7 +616,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             val = DateTime.Parse(dsAccess.Tables[0].Rows[i][indxCol].ToString()).ToString();
                                         }
                                         catch { }
-                                        appendString.Append("Field_" + CardDbFieldLink[field_count].CardId + " = " + (indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                        appendString.Append("Field_" + CardDbFieldLink[field_count].CardId + " = " + (indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                                     }
                                 }
                             }
@@ -679,7 +679,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         if (chCase == "Upper" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToUpper();
                                         if (chCase == "Lower" && indxCol >= 0) val = dsAccess.Tables[0].Rows[i][indxCol].ToString().ToLower();
                                     }
-                                    appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                    appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                                 }
                                 else if (CardDbFieldLink[field_count].Type == "PHOTO" || CardDbFieldLink[field_count].Type == "SIGNATURE")
                                 {
@@ -746,7 +746,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         val = DateTime.Parse(dsAccess.Tables[0].Rows[i][indxCol].ToString()).ToString();
                                     }
                                     catch { }
-                                    appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "") + "',"));
+                                    appendString.Append((indxCol == -1 ? "''," : "'" + val.Replace("'", "''") + "',"));
                                 }
                             }
                         }

@@ -139,7 +139,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     if (strCharacterCasing == "Lower" && index >= 0)
                                         cellValue = dsExcel.Tables[0].Rows[rowcounter][index].ToString().ToLower();
                                 }
-                                strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                             }
                             else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                             {
@@ -241,7 +241,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     {
                                     }
                                 }
-                                strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                             }
                         }
                     }
@@ -325,7 +325,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     catch
                                     {
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                 }
                                 else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                                 {
@@ -427,7 +427,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         {
                                         }
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                 }
                             }
                         }
@@ -502,7 +502,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             catch
                                             {
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                         }
                                         else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                                         {
@@ -605,7 +605,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 {
                                                 }
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                         }
                                     }
                                 }
@@ -682,7 +682,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                             catch
                                             {
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                         }
                                         else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                                         {
@@ -785,7 +785,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                                 {
                                                 }
                                             }
-                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                            strInsert.Append("Field_" + tControl2[i].CardId + " = " + (index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                         }
                                     }
                                 }
@@ -861,7 +861,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                     catch
                                     {
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                 }
                                 else if (tControl2[i].Type == "PHOTO" || tControl2[i].Type == "SIGNATURE")
                                 {
@@ -967,7 +967,7 @@ namespace MITANIA.FrontEnd.Model.Admin
                                         {
                                         }
                                     }
-                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "") + "',"));
+                                    strInsert.Append((index == -1 ? "''," : "'" + cellValue.Replace("'", "''") + "',"));
                                 }
                             }
                         }
