@@ -1101,7 +1101,12 @@ namespace MITANIA.FrontEnd.ViewModel
                 // ClearControls runs once, after every row has been built.
                 ClearControls();
             }
-            catch (Exception ee){}
+            catch (Exception ee)
+            {
+                // A failed load (for example a card with no settings row) is reported instead of
+                // leaving a half-built form without a word.
+                MessageBox.Show(ee.Message);
+            }
         }
     }
 }
