@@ -304,7 +304,10 @@ namespace MITANIA.FrontEnd.ViewModel
 										searchQuery += string.Format(column["name"].ToString() + " like '%" + (QueryFilter ?? string.Empty).Replace("'", "''") + "%'  or ", new object[0]);
 									}
 								}
-								ConnectionHelper.ExecuteDataTable(searchQuery.TrimEnd("or ".ToCharArray()));
+								// As in DEntry.LoadCardRecords, the first match goes into the controls.
+								DataTable found = ConnectionHelper.ExecuteDataTable(searchQuery.TrimEnd("or ".ToCharArray()));
+								if (found.Rows.Count > 0)
+									this.LoadControls(found.Rows[0], DataEntryViewModel.DataEntryForm.grdDataEntryAcc, "all");
 							}
 						}
 						else
@@ -342,6 +345,8 @@ namespace MITANIA.FrontEnd.ViewModel
 											cardTable.Rows.Add(cardRow);
 											cardTable.AcceptChanges();
 										}
+										if (cardTable.Rows.Count > 0)
+											this.LoadControls(cardTable.Rows[0], DataEntryViewModel.DataEntryForm.grdDataEntryAcc, "all");
 									}
 								}
 								catch (Exception)
@@ -377,6 +382,8 @@ namespace MITANIA.FrontEnd.ViewModel
 											cardTable.Rows.Add(cardRow);
 											cardTable.AcceptChanges();
 										}
+										if (cardTable.Rows.Count > 0)
+											this.LoadControls(cardTable.Rows[0], DataEntryViewModel.DataEntryForm.grdDataEntryAcc, "all");
 									}
 								}
 								catch (Exception)
