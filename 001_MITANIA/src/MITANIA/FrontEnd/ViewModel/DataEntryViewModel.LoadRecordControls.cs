@@ -211,11 +211,11 @@ namespace MITANIA.FrontEnd.ViewModel
                                             Int64 criStep = 1;
                                             if (GetControlProp("Step") != "")
                                                 criStep = Convert.ToInt32(GetControlProp("Step"));
-                                            // If the result equals the step value or "0", the
-                                            // plain starting Number is shown instead. For example,
-                                            // Number 0 and Step 1 at record 2 computes "1", which
-                                            // equals the step and is replaced by "0".
-                                            if (((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Text == criStep.ToString() || ((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Text == 0.ToString())
+                                            // A result of Number minus Step (RecordCount 0, before
+                                            // the first record) or of "0" shows the plain starting
+                                            // Number instead. For example, Number 0 and Step 1
+                                            // give "0", "1", "2" for records 1 to 3.
+                                            if (((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Text == (int.Parse(GetControlProp("Number")) - criStep).ToString() || ((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Text == 0.ToString())
                                                 ((TextBox)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).Text = GetControlProp("Number");
 
                                         }
