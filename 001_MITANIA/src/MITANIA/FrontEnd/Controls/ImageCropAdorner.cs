@@ -271,8 +271,11 @@ namespace MITANIA.FrontEnd.Controls
                 // requested 120 gives 100.
                 if (adornedElement.MaxHeight <= newheight || Canvas.GetTop(adornedElement) + newheight >= adornedElement.MaxHeight)
                     newheight = adornedElement.MaxHeight - Canvas.GetTop(adornedElement);
+                // Square mode moves the right edge with it, as far as the image allows.
+                if (SquareSelection) newheight = Math.Min(newheight, maxX - Canvas.GetLeft(adornedElement));
 
                 adornedElement.Height = newheight;
+                if (SquareSelection) adornedElement.Width = newheight;
             }
             catch (Exception) { }
         }
@@ -309,6 +312,8 @@ namespace MITANIA.FrontEnd.Controls
                 double newwidth = Math.Max(adornedElement.Width - args.HorizontalChange, hitThumb.DesiredSize.Width);
 
                 double left = Canvas.GetLeft(adornedElement);
+                // Square mode moves the bottom edge with it, as far as the image allows.
+                if (SquareSelection) newwidth = Math.Min(newwidth, maxY - Canvas.GetTop(adornedElement));
 
                 // Widening to the left moves the left edge by the same amount, so the right edge
                 // stays put. For example, left 50, width 100 and a drag of -20 gives left 30,
@@ -317,6 +322,7 @@ namespace MITANIA.FrontEnd.Controls
                 {
                     
                     adornedElement.Width = newwidth;
+                    if (SquareSelection) adornedElement.Height = newwidth;
 
                     Canvas.SetLeft(adornedElement, left - (newwidth - width0));
                 }
@@ -353,8 +359,11 @@ namespace MITANIA.FrontEnd.Controls
                 // right edge stops 1 unit short of it, so MaxWidth 220 with left 20 gives 199.
                 if (adornedElement.MaxWidth <= newwidth || Canvas.GetLeft(adornedElement) + newwidth >= adornedElement.MaxWidth)
                     newwidth = adornedElement.MaxWidth - 1 - Canvas.GetLeft(adornedElement);
+                // Square mode moves the bottom edge with it, as far as the image allows.
+                if (SquareSelection) newwidth = Math.Min(newwidth, maxY - Canvas.GetTop(adornedElement));
 
                 adornedElement.Width = newwidth;
+                if (SquareSelection) adornedElement.Height = newwidth;
             }
             catch (Exception) { }
         }
