@@ -659,8 +659,8 @@ namespace SCardDemo
 
         /// <summary>
         /// Loads the key and, for cards other than Ultralight, authenticates block 6 once before
-        /// the loop. Each row is then written with Sector sent as P1 and BlockNo as P2 unmapped,
-        /// and read back from the same address. It ends by reading block 6. As in
+        /// the loop. Each row is then written to the block that Sector and BlockNo map to, sent
+        /// in P2, and read back from the same block. It ends by reading block 6. As in
         /// WriteBinaryDataFargo, false means an exception was thrown, and rows written before it
         /// stay written.
         /// </summary>
@@ -724,10 +724,12 @@ namespace SCardDemo
                     byte[] mfgCode4Datawriting = new byte[21];
                     mfgCode4Datawriting[0] = 255;
                     mfgCode4Datawriting[1] = 0xD6;
-                    // Values above 255 wrap when cast to a byte, for example 260 becomes 4.
-                    // Non-numeric text throws FormatException, which ends the method with false.
-                    mfgCode4Datawriting[2] = (byte)int.Parse(dr["Sector"].ToString());
-                    mfgCode4Datawriting[3] = (byte)int.Parse(dr["BlockNo"].ToString());
+                    // Sector and BlockNo map to one block number as in WriteBinaryDataFargo; P1
+                    // stays 0 and the block number goes in P2. Non-numeric text throws
+                    // FormatException, which ends the method with false.
+                    int blockNumber = SCard.GetFargoSectorNO(cardtype.Contains("ULTRALIGHT") ? 1 : 0, int.Parse(dr["Sector"].ToString())) + int.Parse(dr["BlockNo"].ToString());
+                    mfgCode4Datawriting[2] = 0x00;
+                    mfgCode4Datawriting[3] = (byte)blockNumber;
                     mfgCode4Datawriting[4] = 16;
 
                     int mLen;
@@ -770,9 +772,9 @@ namespace SCardDemo
 
                     String mt1 = BitConverter.ToString(outpandm, 0, (int)length);
 
-                    // Reads back the 16 bytes just written at the same Sector and BlockNo. Each
-                    // row shows two message boxes.
-                    byte[] readBackCommand = new byte[] { 255, 176, (byte)int.Parse(dr["Sector"].ToString()), (byte)int.Parse(dr["BlockNo"].ToString()), 16 };
+                    // Reads back the 16 bytes just written at the same block. Each row shows two
+                    // message boxes.
+                    byte[] readBackCommand = new byte[] { 255, 176, 0x00, (byte)blockNumber, 16 };
 
                     m_pioSendPci.dwProtocol = SCARD_PROTOCOL_T0;
                     m_pioSendPci.cbPciLength = 8;
