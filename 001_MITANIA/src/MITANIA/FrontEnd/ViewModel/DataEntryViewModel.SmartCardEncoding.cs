@@ -217,11 +217,6 @@ namespace MITANIA.FrontEnd.ViewModel
                                                 new Movement(PrinterName).MoveTo(Station.Encoder, 0);
                                                 return false;
                                             }
-
-                                            // This runs only after a successful write, so each
-                                            // written block advances blockno once more in addition
-                                            // to the step at the top of the loop.
-                                            blockno++;
                                         }
                                         else
                                         {
