@@ -662,8 +662,8 @@ namespace MITANIA.FrontEnd.Model.Admin
                     // property can tell this is a restore.
                     loadfrmdb = true;
                     // Row 0 is the "--Select--" placeholder, so a saved sheet index n selects the
-                    // n-th worksheet. An index past the last sheet throws and is swallowed by the
-                    // catch below.
+                    // n-th worksheet. An index past the last sheet throws, and the catch below
+                    // reports it.
                     SelectedViewSheets = ((DataView)Sheets.SourceCollection)[index];
                     // SheetIndex is stored as a string, and for real sheets it matches Excel's
                     // 1-based Sheets index.
@@ -697,8 +697,9 @@ namespace MITANIA.FrontEnd.Model.Admin
                     MessageBox.Show("Required file is in use", "Access denied !", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Excel", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
             if (excelCreate != null)
                 excelCreate.Quit();
