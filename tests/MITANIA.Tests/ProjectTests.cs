@@ -51,6 +51,21 @@ namespace MITANIA.Tests
         }
 
         [Fact]
+        public void DefaultProjectWhoseTemplateCannotBeImportedIsNotReportedSaved()
+        {
+            string template = AppDomain.CurrentDomain.BaseDirectory + "/Default.lorvoto";
+            File.WriteAllText(template, "not a template");
+            try
+            {
+                Assert.False(new Project().SaveDefaultProjectClientServer("Default Project"));
+            }
+            finally
+            {
+                File.Delete(template);
+            }
+        }
+
+        [Fact]
         public void TemplateExportedWithDataImportsIntoAFreshDatabase()
         {
             new Project().SaveProject("Staff");

@@ -252,7 +252,8 @@ namespace MITANIA.FrontEnd.Model
                         ProjectViewModel.projectID = Convert.ToInt64(ConnectionHelper.ExecuteDataTable("insert into  Project_Master (ProjectName) values('" + projectName.Replace("'", "''") + "');" + ConnectionHelper.GetLastInsertRowID).Rows[0][0]);
                     }
                      
-                    new ImportTemplateModel().ImportTemplate(AppDomain.CurrentDomain.BaseDirectory + "/Default.lorvoto", "Default", ProjectViewModel.projectID.ToString());
+                    if (!new ImportTemplateModel().ImportTemplate(AppDomain.CurrentDomain.BaseDirectory + "/Default.lorvoto", "Default", ProjectViewModel.projectID.ToString()))
+                        return false;
                     this.UpdateDefaultModuleInfo((int)ProjectViewModel.projectID, Cards.GetCardID());
                 }
             }
