@@ -3,12 +3,14 @@ using MITANIA.FrontEnd.DataAccess;
 using MITANIA.FrontEnd.Model;
 using Microsoft.Win32;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -247,9 +249,14 @@ namespace MITANIA.FrontEnd.ViewModel
                                 {
                                     try
                                     {
-                                        // DateTime.Parse uses the current culture. An empty or
-                                        // unparsable value throws, and the picker keeps its
-                                        // previous date.
+                                        // The picker first shows the design's default date, as a
+                                        // cleared form does. DateTime.Parse uses the current
+                                        // culture, and an empty or unparsable value throws and
+                                        // leaves that default, not the previous record's date.
+                                        DateTimePicker datePicker = (DateTimePicker)LogicalTreeHelper.FindLogicalNode(Types.Equals("ShowAll") ? grdDataEntry : (DependencyObject)param, "Ctr_" + dr["DesignId"].ToString());
+                                        ControlViewModel datecord = (CollectionViewSource.GetDefaultView(((DependencyObject)datePicker.Tag).GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Text"));
+                                        if (datecord != null)
+                                            datePicker.DateTimeSelected = ((DateItem)datecord).DateValue;
                                         if (Types.Equals("ShowAll"))
                                             ((DateTimePicker)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DateTimeSelected = DateTime.Parse(drRecords["Field_" + dr["DesignId"].ToString()].ToString());
                                         else
