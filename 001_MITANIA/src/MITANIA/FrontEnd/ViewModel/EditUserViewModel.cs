@@ -94,7 +94,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     objedu.btn_privilagesAcc.IsEnabled = true;
                 char[] nameChars = _txtusrname.ToCharArray();
 
-                if (char.IsDigit(nameChars[0]) == true)
+                if (nameChars.Length > 0 && char.IsDigit(nameChars[0]) == true)
                 {
                     MessageBox.Show("cannot enter  digit first");
                     objedu.txt_unameAcc.Clear();
@@ -105,6 +105,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         MessageBox.Show("user name cannot support this character");
                         objedu.txt_unameAcc.Clear();
+                        break;
                     }
                     else if (char.IsDigit(ch) == false && char.IsLetter(ch) == false)
                         MessageBox.Show("user name must accept string or digits");
@@ -122,6 +123,7 @@ namespace MITANIA.FrontEnd.ViewModel
                     {
                         MessageBox.Show("user name cannot support this character");
                         objedu.txt_descriptionAcc.Clear();
+                        break;
                     }
                     else if (char.IsDigit(ch) == false && char.IsLetter(ch) == false)
                         MessageBox.Show(" user name must accept string or digits");
