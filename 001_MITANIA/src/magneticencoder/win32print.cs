@@ -647,7 +647,7 @@ namespace magneticencoder
 
         [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "OpenPrinterA",
         SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern long OpenPrinter(string pPrinterName, long phPrinter, PRINTER_DEFAULTS pDefault);
+        public static extern long OpenPrinter(string pPrinterName, out long phPrinter, PRINTER_DEFAULTS pDefault);
 
         [System.Runtime.InteropServices.DllImport("winspool.drv", EntryPoint = "ClosePrinter",
         SetLastError = true, CharSet = CharSet.Auto)]
