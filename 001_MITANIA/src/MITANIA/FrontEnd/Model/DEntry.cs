@@ -54,7 +54,9 @@ namespace MITANIA.FrontEnd.Model
 
         public System.ComponentModel.ICollectionView DataEntryCardTemplatesRept(string ProjectId)
         {
-            DataTable dtCardTemplates = ConnectionHelper.ExecuteDataTable("select CardId, CardName from Card_Master where ProjectId=" + ProjectViewModel.projectID + " Order By lower(CardName)");
+            DataTable dtCardTemplates = ConnectionHelper.ActiveConnection == "Access" ?
+                ConnectionHelper.ExecuteDataTable("select CardId, CardName from Card_Master where ProjectId=" + ProjectViewModel.projectID + " Order By lcase(CardName)") :
+                ConnectionHelper.ExecuteDataTable("select CardId, CardName from Card_Master where ProjectId=" + ProjectViewModel.projectID + " Order By lower(CardName)");
 
             if (ConnectionHelper.ActiveConnection == "Oracle")
             {
