@@ -94,6 +94,9 @@ namespace MITANIA.FrontEnd.ViewModel
                             if (LoadKeys(hCard) == true)
                             {
                                 System.Threading.Thread.Sleep(500);
+                                // Each card starts its own block sequence, so a card encoded after
+                                // one that reached block 36 starts again from its first sector.
+                                blockno = 0;
                                 foreach (DataRow dr in dtSmartCardCntrls.Rows)
                                 {
                                     // Block numbers come from the sector squared until they reach
