@@ -257,10 +257,7 @@ namespace MITANIA.FrontEnd.ViewModel
                                         ControlViewModel datecord = (CollectionViewSource.GetDefaultView(((DependencyObject)datePicker.Tag).GetValue(DragDropViewModel.CtrPCollection)).SourceCollection as IEnumerable<ControlViewModel>).FirstOrDefault(m => m.ActualPropertyName.Equals("Text"));
                                         if (datecord != null)
                                             datePicker.DateTimeSelected = ((DateItem)datecord).DateValue;
-                                        if (Types.Equals("ShowAll"))
-                                            ((DateTimePicker)LogicalTreeHelper.FindLogicalNode(grdDataEntry, "Ctr_" + dr["DesignId"].ToString())).DateTimeSelected = DateTime.Parse(drRecords["Field_" + dr["DesignId"].ToString()].ToString());
-                                        else
-                                            ((DateTimePicker)LogicalTreeHelper.FindLogicalNode((DependencyObject)param, "Ctr_" + dr["DesignId"].ToString())).DateTimeSelected = DateTime.Parse(drRecords["Field_" + dr["DesignId"].ToString()].ToString());
+                                        datePicker.DateTimeSelected = DateTime.Parse(drRecords["Field_" + dr["DesignId"].ToString()].ToString());
                                     }
                                     catch
                                     {
